@@ -1,0 +1,278 @@
+using UnityEngine;
+
+public class IngameUiManager : MonoBehaviour
+{
+    private GameManager _gameManager;
+
+    public UISprite[] btnSprtie;
+    public UISprite[] btnOutlineSprite;
+    public UISprite[] btnSkillNameSprite;
+    public Color[] charColor;
+
+    public UILabel[] btnStackLabel;
+    public TweenScale[] btnScale;
+    public int[] btnStackNum;
+
+    public UISprite skillBarIconSprite;
+    public UISprite skillBarNameSprite;
+    public UILabel skillBarStackLabel;
+    public UISprite skillBarOutlineColor;
+    public float[] skillBarTime;
+    public bool skillBarActive;
+
+    private int currSkillCharNum;
+
+    public void Init(GameManager gameManager)
+    {
+        _gameManager = gameManager;
+        InitBtnStackNum();
+    }
+
+    void Update()
+    {
+        UseSkillBar();
+    }
+
+    #region BOTTOM BTN
+    /// <summary>
+    /// One stack count per jz entry. When ou is set and ov is 0, every button gets 1 and the table
+    /// lookups are skipped.
+    /// </summary>
+    private void InitBtnStackNum()
+    {
+        btnStackNum = new int[A.k.asf.jz.Length];
+
+        bool moreSkill = false;
+        // oi[3] above zero adds itemUI.moreSkill to every button outside the ou/ov case.
+        if(A.k.asf.oi[3] > 0) moreSkill = true; 
+
+        for (int i = 0; i < btnStackNum.Length; i++)
+        {
+            if (A.k.asf.ou && A.k.asf.ov == 0)
+            {
+                btnStackNum[i] = 1;
+            }
+            else
+            {
+                btnStackNum[i] = (int)A.k.asf.hl[i, A.k.asf.hz[A.k.asf.jz[i]]];
+                btnStackNum[i] += moreSkill ? _gameManager.itemUI.moreSkill : 0;
+
+				Debug.Log("======================== btn " + i + " : " + A.k.asf.jz[i]);
+                // Only the jz values 0 and 13 get an extra from ho, each behind its own ka check.
+                if(A.k.asf.jz[i] == 0) {
+                    if(A.k.asf.ka[0] > 0) {
+                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[i]];
+                    }
+                } else if(A.k.asf.jz[i] == 13) {
+					Debug.Log("======================== shushuCostume " + A.k.asf.ka[i]);
+					if(A.k.asf.ka[13] == 1) {
+                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[i]];
+					}
+                }
+            }
+        }
+        SetBottomBtn();
+    }
+
+    /// <summary>
+    /// kb maps a character to its button index, and ResetSkillBar and UseSkillBar read it. It must
+    /// be filled here before either of them runs.
+    /// </summary>
+    private void SetBottomBtn()
+    {
+        for (int i = 0; i < btnSprtie.Length; i++)
+        {
+            if (A.k.asf.ou && A.k.asf.ov == 0)
+            {
+                btnSprtie[i].spriteName = A.k.asf.hj[i] + "0_Btn";
+                btnSprtie[i].MakePixelPerfect();
+                A.k.asf.kb[i] = i;
+            }
+            else
+            {
+                btnSprtie[i].spriteName = A.k.asf.hj[A.k.asf.jz[i]] + "0_Btn";
+                btnSprtie[i].MakePixelPerfect();
+                A.k.asf.kb[A.k.asf.jz[i]] = i;
+            }
+
+            SetBtnStackLabel(i);
+            SetBtnOutlineColor(i);
+        }
+    }
+
+    private void SetBtnOutlineColor(int btnNum)
+    {
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.hh[btnNum]];
+            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.hj[btnNum] + "0";
+            btnSkillNameSprite[btnNum].MakePixelPerfect();
+        }
+        else
+        {
+            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.hh[A.k.asf.jz[btnNum]]];
+            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.hj[A.k.asf.jz[btnNum]] + "0";
+            btnSkillNameSprite[btnNum].MakePixelPerfect();
+        }
+    }
+
+    public void SetBtnStackLabel(int btnNum)
+    {
+        var tempNum = btnStackNum[btnNum];
+        btnStackLabel[btnNum].text = tempNum.ToString();
+    }
+
+	#endregion
+
+    #region SKILL BAR
+    public void InitSkillBar()
+    {
+        // Buttons with no stacks keep a bar time of 0.
+        skillBarTime = new float[btnStackNum.Length];
+        for (int i = 0; i < skillBarTime.Length; i++)
+        {
+            if (btnStackNum[i] > 0)
+            {
+                skillBarTime[i] = (float)A.k.asf.hm[A.k.asf.jz[i], A.k.asf.hz[A.k.asf.jz[i]]];
+            }
+        }
+    }
+
+    public void ResetSkillBar(int charNum)
+    {   //스킬 사용이나 레벨업으로 인한 스킬 변화 발생시 
+        CalcuBtnStack(A.k.asf.kb[charNum]);
+    }
+
+    public void ChangeSkillBar(int charNum)
+    {   //변신 스킬 버튼 사용시 
+        skillBarActive = false;
+    }
+
+    /// <summary>
+    /// Runs every frame from Update while skillBarActive is set, counting down the bar of the
+    /// current character's button.
+    /// </summary>
+    private void UseSkillBar()
+    {   //스킬바 사용
+        if (!skillBarActive) return;
+
+        var tempNum = A.k.asf.kb[currSkillCharNum];
+
+        skillBarTime[tempNum] -= Time.deltaTime;
+
+        // skillBarTime is not reset here, so once it reaches zero a stack is taken every frame
+        // until the bar is turned off.
+        if (skillBarTime[tempNum] <= 0)
+        {
+            CalcuBtnStack(tempNum);
+        }
+    }
+
+    /// <summary>
+    /// Takes one use and clamps at zero, so the count never goes negative.
+    /// </summary>
+    public void CalcuBtnStack(int btnNum)
+    {
+        btnStackNum[btnNum]--;
+
+        if (btnStackNum[btnNum] <= 0)
+        {
+            btnStackNum[btnNum] = 0;
+        }
+
+        SetBtnStackLabel(btnNum);
+
+    }
+    #endregion
+
+    #region ONCLICK
+
+    /// <summary>
+    /// Outside the ou/ov case the button sends the character in jz at its slot, not the slot index.
+    /// </summary>
+    public void ClickButton0()
+    {   //스킬 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(0);
+        }
+        else
+        {
+            _gameManager.ClickButton(A.k.asf.jz[0]);
+        }
+        
+    }
+    public void ClickButton1()
+    {   //스킬 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(1);
+        }
+        else
+        {
+            _gameManager.ClickButton(A.k.asf.jz[1]);
+        }
+
+    }
+    public void ClickButton2()
+    {   //스킬 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(2);
+        }
+        else
+        {
+            _gameManager.ClickButton(A.k.asf.jz[2]);
+        }
+
+    }
+    public void ClickButton3()
+    {   //스킬 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(3);
+        }
+        else
+        {
+            _gameManager.ClickButton(A.k.asf.jz[3]);
+        }
+
+    }
+    public void ClickButton4()
+    {   //스킬 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(4);
+        }
+        else
+        {
+            _gameManager.ClickButton(A.k.asf.jz[4]);
+        }
+
+    }
+    public void ClickSkillBarBtn()
+    {   //스킬바 버튼 클릭시
+        if (A.k.asf.ou && A.k.asf.ov == 0)
+        {
+            _gameManager.ClickButton(0);
+        }
+        else
+        {
+            // The skill bar sends the previous texture number as the character.
+            _gameManager.ClickButton(_gameManager.preTextureNum);
+        }
+    }
+    
+    private void ClickGogoBtn()
+    {
+
+		_gameManager.ClickBtnGogoFever();
+    }
+
+	private void ClickShieldBtn()
+	{
+		_gameManager.ClickBtnShield();
+	}
+
+    #endregion
+}

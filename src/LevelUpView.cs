@@ -1,0 +1,68 @@
+using UnityEngine;
+using System;
+using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+[Serializable]
+public class LevelUpView
+{
+    public GameObject levelupViewPanelGo;
+
+    public UILabel levelLabel;
+    public UILabel bonusLabel;
+    public UILabel jewelLabel;
+    public UILabel coinLabel;
+
+    public void Init()
+    {
+        // Labels are set before the totals change; og and oh are added to hx and hw locally.
+        levelLabel.text = A.k.asf.hv.ToString();
+        jewelLabel.text = ((int)A.k.asf.oh).ToString();
+        coinLabel.text = ((int)A.k.asf.og).ToString();
+        bonusLabel.text = "+" + (float) A.k.asf.qe[A.k.asf.hv] / 10 + "%";
+
+        A.k.asf.hx += (int)A.k.asf.og;
+        A.k.asf.hw += (int)A.k.asf.oh;
+
+		int heartBonus = 0;
+		
+		// Tops hearts up to 5, and heartBonus records how many were added. For example ni 2 gives
+		// a bonus of 3, and ni 5 or more gives 0.
+		if(((int)A.k.asf.ni) < 5) {
+			heartBonus = 5-((int)A.k.asf.ni);
+			A.k.asf.ni = (ObscuredInt)5;
+		}
+
+        // JSON body of the form {"jewel":J,"coin":C,"heart":H}.
+        System.Text.StringBuilder param = new System.Text.StringBuilder();
+        param.Append("{\"jewel\":");
+        param.Append(A.k.asf.oh.ToString());
+        param.Append(",\"coin\":");
+        param.Append(A.k.asf.og.ToString());
+        param.Append(",\"heart\":");
+		param.Append(heartBonus.ToString());
+        param.Append("}");
+        if(Debug.isDebugBuild) Debug.Log("===================================== levelup Request : " + param);
+
+        GameMaster.Instance.RequestReward2(2, param.ToString(), 0, levelupRewardCoinCallback);
+
+		// nq is cleared right after sending, without waiting for the callback.
+		A.k.asf.nq = false;
+	}
+
+    /// <summary>
+    /// The outcome only reaches the debug log. A failure leaves the local totals unchanged.
+    /// </summary>
+    public void levelupRewardCoinCallback(TorretiaNetManager net)
+    {
+        if (net.isSuccess)
+        {
+            if (Debug.isDebugBuild) Debug.Log("===================================== levelup Request : success");
+
+        }
+        else
+        {
+        }
+    }
+
+}

@@ -1,0 +1,955 @@
+using A;
+using CodeStage.AntiCheat.ObscuredTypes;
+using LitJson;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class ShopManager : MonoBehaviour
+{
+	/// <summary>
+	/// On regaining focus, a failed dataInstance.rd() check hands off to oj(4) and nothing else
+	/// runs; otherwise the scene reloads only if the app was away longer than the he interval.
+	/// </summary>
+	private void ApplicationFocus(bool focus)
+	{
+		if (dataInstance == null)
+		{
+			return;
+		}
+		if (focus)
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=================================== onFocus : ");
+			}
+			if (!dataInstance.rd())
+			{
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== onFocus : inspect");
+				}
+				dataInstance.oj(4);
+			}
+			else
+			{
+				if (dataInstance.kr)
+				{
+					dataInstance.kr = false;
+					// ik holds the tick count stored when focus was lost, so this is true when
+					// more than he has passed since then. For example, if he is ten minutes and
+					// the app was away for eleven, the Loading scene is loaded.
+					if (dataInstance.ik + dataInstance.he.Ticks < k.asf.qt().Ticks)
+					{
+						if (Debug.isDebugBuild)
+						{
+							Debug.Log("=================================== onFocus : load Start");
+						}
+						// ij is set before LoadLevel so the Loading scene can see the reload came
+						// from a return to the app.
+						dataInstance.ij = true;
+						Application.LoadLevel("Loading");
+					}
+					else if (Debug.isDebugBuild)
+					{
+						Debug.Log("=================================== onFocus : end");
+					}
+				}
+				else if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== out of App : in");
+				}
+				// The first notice in mv wins over the review reward: if its seq matches ng, ne is
+				// set to 2 and PopVoteReward is not called on this focus.
+				if (dataInstance.mv.Count > 0 && (int)dataInstance.ng == dataInstance.mv[0].notice_seq)
+				{
+					dataInstance.ne = 2;
+				}
+				else if ((int)dataInstance.ne == 1)
+				{
+					PopVoteReward();
+				}
+			}
+		}
+		else
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=================================== out of App : watch");
+			}
+			// Mark the app as away and stamp the time, so the next focus can measure the time
+			// spent outside.
+			dataInstance.kr = true;
+			dataInstance.ik = k.asf.qt().Ticks;
+		}
+	}
+
+	/// <summary>
+	/// Grants the review reward once. ne is set to 2 and saved under a per-user key before any
+	/// coins are added, so a later focus does not pay it again.
+	/// </summary>
+	private void PopVoteReward()
+	{
+		dataInstance.ne = 2;
+		ObscuredPrefs.SetInt((string)k.asf.jv + KakaoLocalUser.Instance.sno + k.asf.nf, (int)dataInstance.ne);
+		dataInstance.hx += (int)dataInstance.jp;
+		shopTopbarView.coinLabel.text = k.asf.hx.ToString("n0");
+		shopTopbarView.jewelLabel.text = k.asf.hw.ToString("n0");
+		shopMissionCongratLabel[0].text = "You received\n" + dataInstance.jp + " Coins for review.";
+		shopMissionCongratGo[0].SetActive(true);
+		if (!d25FogGo.activeSelf)
+		{
+			d25FogGo.SetActive(true);
+		}
+	}
+
+	private void OnRecommendEventRewardCallback(TorretiaNetManager net)
+	{
+		if (net.isSuccess)
+		{
+			// delivery_mode 1 means the reward is not applied here, so no balance or popup
+			// changes.
+			if (int.Parse(net.result["delivery_mode"].ToString()) == 1)
+			{
+				return;
+			}
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("============================== vote Reward Success.");
+			}
+			// "@cu" holds a JSON string that is parsed a second time. Each of coin, jewel, point,
+			// heart and items is optional and only added when the key exists.
+			JsonData jsonData = JsonMapper.ToObject(net.result["@cu"].ToString());
+			string text = net.result["msg_complete"].ToString();
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "coin"))
+			{
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== vote Reward Coin : " + jsonData["coin"]);
+				}
+				dataInstance.hx += int.Parse(jsonData["coin"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "jewel"))
+			{
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== vote Reward Jewel : " + jsonData["jewel"]);
+				}
+				dataInstance.hw += int.Parse(jsonData["jewel"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "point"))
+			{
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== loginReward (point)");
+				}
+				dataInstance.hy += int.Parse(jsonData["point"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "heart"))
+			{
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("=================================== vote Reward heart : " + jsonData["heart"]);
+				}
+				k data = dataInstance;
+				data.ni = (ObscuredInt)((int)data.ni + int.Parse(jsonData["heart"].ToString()));
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
+			{
+				// items is a comma list of reward codes, and each code is applied on its own by
+				// AddRewardItem.
+				string[] array = jsonData["items"].ToString().Split(new char[1]
+				{
+					','
+				});
+				for (int i = 0; i < array.Length; i++)
+				{
+					if (Debug.isDebugBuild)
+					{
+						Debug.Log("=================================== loginReward : " + array[i]);
+					}
+					AddRewardItem(array[i]);
+				}
+			}
+			shopMissionCongratLabel[0].text = text;
+			shopMissionCongratGo[0].SetActive(true);
+			if (!d25FogGo.activeSelf)
+			{
+				d25FogGo.SetActive(true);
+			}
+			SetTopbarPanel();
+			SetHeartCount();
+		}
+		else if (Debug.isDebugBuild)
+		{
+			Debug.Log("============================== vote Reward Error.");
+		}
+	}
+
+	/// <summary>
+	/// Codes starting with "c" give a character ("cNN0") or costume slot S ("cNNS"); NN is two
+	/// digits at positions 1-2. Any other code adds the number from index 4 on to ia[NN]. For
+	/// example, "i05_30" adds 30 to ia[5]. Short, non-numeric or out-of-range codes throw into the
+	/// empty catches below and are skipped without changing anything.
+	/// </summary>
+	private void AddRewardItem(string item)
+	{
+		try
+		{
+			if (item.Substring(0, 1) == "c")
+			{
+				int num = int.Parse(item.Substring(1, 2));
+				if (item.Substring(3, 1) == "0")
+				{
+					// The character is granted only if it is not already marked above 1. Setting
+					// it to 1 also runs the achievement check and builds the costume extra.
+					if (dataInstance.hz[(int)dataInstance.hk[num]] > 1)
+					{
+						return;
+					}
+					dataInstance.hz[(int)dataInstance.hk[num]] = 1;
+					CheckCharAchieve((int)dataInstance.hh[(int)dataInstance.hk[num]]);
+					CreateCostumeCharExtraOne((int)dataInstance.hk[num]);
+				}
+				else
+				{
+					// A costume that is already owned returns early, so its achievement is not
+					// counted twice.
+					if (dataInstance.ib[(int)dataInstance.hk[num], int.Parse(item.Substring(3, 1))] > 0)
+					{
+						return;
+					}
+					dataInstance.ib[(int)dataInstance.hk[num], int.Parse(item.Substring(3, 1))] = 1;
+					CheckCostumeAchieve(int.Parse(item.Substring(3, 1)));
+				}
+			}
+			else
+			{
+				int num2 = int.Parse(item.Substring(1, 2));
+				dataInstance.ia[num2] += int.Parse(item.Substring(4));
+			}
+		}
+		catch (IndexOutOfRangeException)
+		{
+		}
+		catch (ArgumentOutOfRangeException)
+		{
+		}
+		catch (FormatException)
+		{
+		}
+		catch (OverflowException)
+		{
+		}
+	}
+
+	public void CloseBtn()
+	{
+		CreateRankInfoWithKakao(true);
+	}
+
+	private void SetTopbarPanel()
+	{
+		shopTopbarView.coinLabel.text = k.asf.hx.ToString("n0");
+		shopTopbarView.jewelLabel.text = k.asf.hw.ToString("n0");
+		shopTopbarView.expLvLabel.text = k.asf.hv.ToString();
+		// When hv equals the length of qg the level is the last one and there is no next
+		// threshold; this branch also keeps qg[hv] from being read out of range.
+		if (k.asf.hv == k.asf.qg.Length)
+		{
+			shopTopbarView.expLabel.text = "MAX";
+			shopTopbarView.expSlider.value = 0f;
+		}
+		else
+		{
+			// Progress is hu divided by the threshold for the current level. For example, hu 150
+			// with qg[hv] 600 shows "25 %" and sets the slider to 0.25.
+			float num = (float)k.asf.hu / (float)k.asf.qg[k.asf.hv] * 100f;
+			shopTopbarView.expLabel.text = ((int)num).ToString() + " %";
+			shopTopbarView.expSlider.value = (float)k.asf.hu / (float)k.asf.qg[k.asf.hv];
+		}
+		if (CheckAchieveState())
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=========================== trophy on");
+			}
+			achieveRewardCountFSM.Fsm.Event("TROPHY_ON");
+		}
+		else
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=========================== trophy off");
+			}
+			achieveRewardCountFSM.Fsm.Event("TROPHY_OFF");
+		}
+		// The invite bubble stays visible while the first invite event is below step 3.
+		if (dataInstance.mr.Count > 0 && dataInstance.mr[0].step < 3)
+		{
+			if (!inviteEventBubbleGo.activeSelf)
+			{
+				inviteEventBubbleGo.SetActive(true);
+			}
+		}
+		else
+		{
+			inviteEventBubbleGo.SetActive(false);
+		}
+	}
+
+	private void ApplyGameExp()
+	{
+		StartCoroutine(shopTopbarView.PlayExpSlideBar());
+	}
+
+	/// <summary>
+	/// The mail list is saved as a count under base+mx, plus one JSON entry per index under
+	/// base+mx+i. AddUnopenedMail reads it back in the same layout.
+	/// </summary>
+	private void SaveGetMail()
+	{
+		mailFilename = (string)k.asf.jv + KakaoLocalUser.Instance.sno;
+		ES2.Save(k.asf.mw.Count, mailFilename + k.asf.mx);
+		for (int i = 0; i < k.asf.mw.Count; i++)
+		{
+			string value = JsonMapper.ToJson(k.asf.mw[i]);
+			ES2.Save(value, mailFilename + k.asf.mx + i);
+		}
+	}
+
+	/// <summary>
+	/// Saved mail is loaded first, and then the server is asked only for mail after seq oy, so
+	/// earlier mail is not fetched again.
+	/// </summary>
+	private void CheckMailList()
+	{
+		k.asf.mw.Clear();
+		AddUnopenedMail();
+		GameMaster.Instance.RequestMailList(k.asf.oy, OnMailListCallback);
+	}
+
+	private void AddUnopenedMail()
+	{
+		mailFilename = (string)k.asf.jv + KakaoLocalUser.Instance.sno;
+		// The existence check uses pf as its key prefix, while the loads use mailFilename; both
+		// have to name the same stored file.
+		if (ES2.Exists(dataInstance.pf + k.asf.mx))
+		{
+			int num = ES2.Load<int>(mailFilename + k.asf.mx);
+			for (int i = 0; i < num; i++)
+			{
+				string value = ES2.Load<string>(mailFilename + k.asf.mx + i);
+				MailInfo item = new MailInfo();
+				item = JsonMapper.ToObject<MailInfo>(value);
+				k.asf.mw.Add(item);
+			}
+		}
+	}
+
+	private void OnMailListCallback(TorretiaNetManager net)
+	{
+		if (net.isSuccess)
+		{
+			for (int i = 0; i < net.result["list"].Count; i++)
+			{
+				JsonData jsonData = net.result["list"][i];
+				MailInfo mailInfo = new MailInfo
+				{
+					mailSeq = int.Parse(jsonData["mail_seq"].ToString()),
+					type = int.Parse(jsonData["mail_type"].ToString()),
+					from = ((jsonData["from_sns_uid"] != null) ? jsonData["from_sns_uid"].ToString() : "0"),
+					msg = jsonData["msg"].ToString(),
+					time = k.asf.qu(int.Parse(jsonData["create_ts"].ToString()))
+				};
+				dataInstance.mw.Add(mailInfo);
+				// oy ends as the seq of the last entry in the list and is saved below as the next
+				// request cursor.
+				dataInstance.oy = mailInfo.mailSeq;
+			}
+			RefreshMailBox();
+			ObscuredPrefs.SetInt((string)k.asf.jv + KakaoLocalUser.Instance.sno + dataInstance.oz, dataInstance.oy);
+			SaveGetMail();
+		}
+	}
+
+	public void RefreshMailBox()
+	{
+		if (dataInstance.mw.Count > 0)
+		{
+			shopMainMailCountLabel.text = dataInstance.mw.Count.ToString();
+			shopMainMailCountGo.SetActive(true);
+		}
+		else
+		{
+			shopMainMailCountGo.SetActive(false);
+		}
+	}
+
+	public void ClickMailBoxBtn()
+	{
+		k.asf.na = k.asf.qt();
+		int itemCount = k.asf.mw.Count;
+		mailDragPanel.Init(itemCount, onMailListCallback);
+		mailDragPanel.Grid.Reposition();
+		mailDragPanel.ResetPosition();
+	}
+
+	public void ResetMailBox()
+	{
+		SaveGetMail();
+		int itemCount = k.asf.mw.Count;
+		mailDragPanel.Init(itemCount, onMailListCallback);
+		mailDragPanel.Grid.Reposition();
+		mailDragPanel.ResetPosition();
+		RefreshMailBox();
+	}
+
+	private void onMailListCallback(cUIListItem item, int index)
+	{
+		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
+		component.SetMailData(index, OnClickMailSlotBtnCallback);
+	}
+
+	public void OnClickMailSlotBtnCallback(int index, int mailType)
+	{
+		// The slot index and type are kept so the popup Yes/No handlers and the reward callback
+		// can act on the same mail.
+		tempSendIndex = index;
+		tempSelectMailSlotType = mailType;
+		switch (mailType)
+		{
+		// Type 12: one heart is added and accepted at once, and the mail is removed before the box
+		// is rebuilt.
+		case 12:
+		{
+			k data = dataInstance;
+			data.ni = (ObscuredInt)((int)data.ni + 1);
+			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, 0);
+			SetHeartCount();
+			responseSno = dataInstance.mw[tempSendIndex].from;
+			dataInstance.mw.RemoveAt(tempSendIndex);
+			mailPopupAcceptLabel.text = "Received a Heart.";
+			mailPopupAcceptGo.SetActive(true);
+			ResetMailBox();
+			break;
+		}
+		// Type 5 only removes the mail here. The heart is added and accepted later in
+		// ClickAcceptMailYesBtn, through responseSeq.
+		case 5:
+			responseSno = dataInstance.mw[tempSendIndex].from;
+			responseSeq = dataInstance.mw[tempSendIndex].mailSeq;
+			dataInstance.mw.RemoveAt(tempSendIndex);
+			mailPopupLable.text = "Accept your friend's request and receive a Heart.";
+			mailPopupSelectBtn.SetActive(true);
+			break;
+		case 2:
+		{
+			int value3;
+			// A limitTime heart also grants 5 social points. The same value is sent to the server,
+			// so the local and server totals match.
+			if (dataInstance.mw[tempSendIndex].limitTime)
+			{
+				value3 = 5;
+				mailPopupLable.text = "Receive the Heart and social points \nand send your friend a Heart.\n(A Facebook message will be sent to your friend.)";
+			}
+			else
+			{
+				value3 = 0;
+				mailPopupLable.text = "A Heart has been received!\nDo you want to send your friend a Heart?\n(A Facebook message will be sent to your friend.)";
+			}
+			k data2 = dataInstance;
+			data2.ni = (ObscuredInt)((int)data2.ni + 1);
+			dataInstance.hy += value3;
+			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, value3);
+			SetHeartCount();
+			responseSno = dataInstance.mw[tempSendIndex].from;
+			dataInstance.mw.RemoveAt(tempSendIndex);
+			mailPopupSelectBtn.SetActive(true);
+			break;
+		}
+		// Type 3 keeps the mail until the server answers. OnMailRewardCallback removes it by
+		// tempSendIndex, so that index must not change before the callback.
+		case 3:
+			GameMaster.Instance.RequestAcceptMail(dataInstance.mw[tempSendIndex].mailSeq, OnMailRewardCallback);
+			break;
+		}
+	}
+
+	public void OnMailRewardCallback(TorretiaNetManager net)
+	{
+		if (net.isSuccess)
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=================================== mail Reward Success ");
+			}
+			JsonData jsonData = JsonMapper.ToObject(net.result["@cu"].ToString());
+			string text = net.result["msg_gain"].ToString();
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "jewel"))
+			{
+				dataInstance.hw += int.Parse(jsonData["jewel"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "coin"))
+			{
+				dataInstance.hx += int.Parse(jsonData["coin"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "point"))
+			{
+				dataInstance.hy += int.Parse(jsonData["point"].ToString());
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "heart"))
+			{
+				k data = dataInstance;
+				data.ni = (ObscuredInt)((int)data.ni + int.Parse(jsonData["heart"].ToString()));
+			}
+			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
+			{
+				string[] array = jsonData["items"].ToString().Split(new char[1]
+				{
+					','
+				});
+				for (int i = 0; i < array.Length; i++)
+				{
+					AddRewardItem(array[i]);
+				}
+			}
+			mailPopupAcceptLabel.text = text;
+			SetHeartCount();
+			SetTopbarPanel();
+			// This removal depends on tempSendIndex still pointing at the mail that was accepted.
+			dataInstance.mw.RemoveAt(tempSendIndex);
+			ResetMailBox();
+		}
+		else
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("=================================== mail Reward Error ");
+			}
+			mailPopupAcceptLabel.text = "Sorry, Network Error";
+		}
+		mailPopupAcceptGo.SetActive(true);
+	}
+
+	public void ClickAcceptMailYesBtn()
+	{
+		d30FogGo.SetActive(false);
+		mailPopupSelectBtn.SetActive(false);
+		// A negative index is the accept-all marker set by ClickAcceptAllMail.
+		if (tempSendIndex < 0)
+		{
+			AcceptAllMail();
+			SetHeartCount();
+			ResetMailBox();
+		}
+		else if (tempSelectMailSlotType == 5)
+		{
+			k data = dataInstance;
+			data.ni = (ObscuredInt)((int)data.ni + 1);
+			SetHeartCount();
+			GameMaster.Instance.RequestAcceptHeart(responseSeq, 0);
+			AcceptMailYes();
+		}
+		else if (tempSelectMailSlotType == 2)
+		{
+			AcceptMailYes();
+		}
+	}
+
+	private void AcceptMailYes()
+	{
+		ResetMailBox();
+		// With no sender, only the mailbox is rebuilt and no reply heart is sent.
+		if (responseSno == null)
+		{
+			return;
+		}
+		if (k.asf.os.ContainsKey(responseSno))
+		{
+			KakaoFriends.Friend friend = k.asf.os[responseSno];
+			KakaoFriends.Instance.SendMessage(friend.userid, "[PuzzleRun] " + KakaoLocalUser.Instance.extraData.nickname + " sent Heart to " + friend.extraData.nickname, OnSendHeartComplete, OnSendHeartError);
+		}
+		GameMaster.Instance.RequestSendHeartReply(responseSno, 0);
+	}
+
+	public void ClickAcceptMailNoBtn()
+	{
+		ResetMailBox();
+	}
+
+	/// <summary>
+	/// Type 2 and 12 mails are turned into hearts (type 2 with limitTime also adds 5 points), and
+	/// every other mail is kept. One request with seq 0 reports the summed points. For example, two
+	/// limited type-2 mails and one type-12 mail give 3 hearts and 10 points.
+	/// </summary>
+	public void AcceptAllMail()
+	{
+		List<MailInfo> list = new List<MailInfo>();
+		int num = 0;
+		for (int i = 0; i < dataInstance.mw.Count; i++)
+		{
+			if (dataInstance.mw[i].type == 2)
+			{
+				if (k.asf.mw[i].limitTime)
+				{
+					num += 5;
+				}
+				k data = k.asf;
+				data.ni = (ObscuredInt)((int)data.ni + 1);
+			}
+			else if (dataInstance.mw[i].type == 12)
+			{
+				k data2 = k.asf;
+				data2.ni = (ObscuredInt)((int)data2.ni + 1);
+			}
+			else
+			{
+				list.Add(k.asf.mw[i]);
+			}
+		}
+		k.asf.mw.Clear();
+		for (int j = 0; j < list.Count; j++)
+		{
+			k.asf.mw.Add(list[j]);
+		}
+		dataInstance.hy += num;
+		GameMaster.Instance.RequestAcceptHeart(0, num);
+		SetHeartCount();
+		SetSocialPointLabel();
+		SaveGetMail();
+	}
+
+	public void ClickAcceptAllMail()
+	{
+		if (dataInstance.mw.Count <= 0)
+		{
+			return;
+		}
+		int num = 0;
+		for (int i = 0; i < dataInstance.mw.Count; i++)
+		{
+			if (dataInstance.mw[i].type == 2 || dataInstance.mw[i].type == 12)
+			{
+				num++;
+			}
+		}
+		// The confirm popup appears only when at least one heart mail exists; other mail types
+		// cannot be accepted in bulk.
+		if (num != 0)
+		{
+			tempSendIndex = -1;
+			mailPopupLable.text = "If you accept all the Hearts at once,\nyou will not be able to send your friend a Heart.";
+			mailPopupSelectBtn.SetActive(true);
+		}
+	}
+
+	public void InitDragPanel(bool isWorld)
+	{
+		if (!isWorld)
+		{
+			if (KakaoFriends.Instance.appFriends.Count <= 0)
+			{
+				return;
+			}
+			dragPanelFriendRanking.Init(KakaoFriends.Instance.appFriends.Count, ItemFriendListCallback);
+			dragPanelFriendRanking.Grid.Reposition();
+			dragPanelFriendRanking.ResetPosition();
+		}
+		else
+		{
+			if (KakaoFriends.Instance.worldFriend.Count <= 0)
+			{
+				return;
+			}
+			dragPanelWorldRanking.Init(KakaoFriends.Instance.worldFriend.Count, ItemWorldListCallback);
+			dragPanelWorldRanking.Grid.Reposition();
+			dragPanelWorldRanking.ResetPosition();
+			ItemPersonalSlotSetting();
+		}
+	}
+
+	private void ItemPersonalSlotSetting()
+	{
+		personalSlotForWorld.SetMyWorldData(delegate
+		{
+		}, delegate
+		{
+		});
+	}
+
+	private void ItemFriendListCallback(cUIListItem item, int index)
+	{
+		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
+		component.SetData(index, SLOT_TYPE.RANK, delegate(int index2, Slot_Rank slotRank)
+		{
+			OnClickSendHeartBtnCallback(index2, slotRank, false);
+		}, delegate(int index3, Slot_Rank slotRank)
+		{
+			OnClickProfileBtnCallback(index3, slotRank, false);
+		});
+	}
+
+	private void ItemWorldListCallback(cUIListItem item, int index)
+	{
+		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
+		component.SetData(index, SLOT_TYPE.WORLDRANK, delegate(int index2, Slot_Rank slotRank)
+		{
+			OnClickSendHeartBtnCallback(index2, slotRank, true);
+		}, delegate(int index3, Slot_Rank slotRank)
+		{
+			OnClickProfileBtnCallback(index3, slotRank, true);
+		});
+	}
+
+	public void OnClickSendHeartBtnCallback(int index, Slot_Rank slotRank, bool isWorld)
+	{
+		tempSlotRank = slotRank;
+		KakaoFriends.Friend friendData = KakaoFriends.Instance.getFriendData(isWorld, index);
+		// A heart can be sent only after the friend's cooldown tick has passed and if the friend
+		// does not reject hearts; otherwise the slot shows the remaining time.
+		if (k.asf.qt().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
+		{
+			sendHeartPopupGo.SetActive(true);
+		}
+		else
+		{
+			slotRank.SendHeartTimeCountRest();
+		}
+	}
+
+	public void OnClickProfileBtnCallback(int index, Slot_Rank slotRank, bool isWorld)
+	{
+		KakaoFriends.Friend friendData = KakaoFriends.Instance.getFriendData(isWorld, index);
+		if (friendData.extraData == null)
+		{
+			return;
+		}
+		if (KakaoLocalUser.Instance.sno == friendData.sno && !isWorld)
+		{
+			shopProfileView.myCharChangeBtnGo.SetActive(true);
+		}
+		else
+		{
+			shopProfileView.myCharChangeBtnGo.SetActive(false);
+		}
+		shopProfileView.charSprite.spriteName = ((friendData.extraData.myCharName == null) ? ((string)dataInstance.ll) : friendData.extraData.myCharName);
+		shopProfileView.charSprite.MakePixelPerfect();
+		string[] array;
+		if (!string.IsNullOrEmpty(friendData.extraData.combineChar) && friendData.extraData.combineChar.Length > 0)
+		{
+			array = friendData.extraData.combineChar.Split(',');
+		}
+		else
+		{
+			// Without saved combine data, five default parts are shown. charCombi must not be
+			// longer than the array used.
+			array = new string[5]
+			{
+				"c000",
+				"c010",
+				"c020",
+				"c030",
+				"c040"
+			};
+		}
+		for (int i = 0; i < shopProfileView.charCombi.Length; i++)
+		{
+			shopProfileView.charCombi[i].spriteName = array[i] + "_s";
+			shopProfileView.charCombi[i].MakePixelPerfect();
+		}
+		shopProfileView.nicknameLabel.text = friendData.extraData.nickname;
+		shopProfileView.bestComboLabel.text = friendData.extraData.bestCombo.ToString("n0");
+		shopProfileView.bestScoreLabel.text = friendData.extraData.bestScore.ToString("n0");
+		shopProfileView.profileImageTexture.mainTexture = defaultProfileImage;
+		string text = friendData.sno.ToString();
+		string profileImageUrl = friendData.extraData.profileImageUrl;
+		shopProfileView.profileImageTexture.mainTexture = LoginManager.Instance.GetProfileImage(text, profileImageUrl, shopProfileView.profileImageTexture);
+		shopProfileView.profileImageTexture.MakePixelPerfect();
+		if (k.asf.me == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.oo.Count <= 0)
+		{
+			if (!isWorld)
+			{
+				friendData.score = KakaoLocalUser.Instance.extraData.bestScore;
+			}
+		}
+		shopProfileView.scoreLabel.text = ((friendData.score <= 0) ? "NO SCORE" : friendData.score.ToString());
+	}
+
+	public void ClickSendHeartOkBtn()
+	{
+		sendHeartPopupGo.SetActive(false);
+		d25FogGo.SetActive(false);
+		// The friend is read from appFriends by tempSendIndex, not from the index of the tapped
+		// slot.
+		KakaoFriends.Friend friend = KakaoFriends.Instance.appFriends[tempSendIndex];
+		ObscuredString jv = k.asf.jv;
+		string ls = k.asf.ls;
+		string text = KakaoLocalUser.Instance.sno.ToString();
+		string value = friend.sno.ToString();
+		string key = (string)jv + text + ls + value;
+		string message = "[PuzzleRun] " + KakaoLocalUser.Instance.extraData.nickname + " sent Heart to " + friend.extraData.nickname;
+		KakaoFriends.Instance.SendMessage(friend.extraData.userId, message, OnSendHeartComplete, OnSendHeartError);
+		GameMaster.Instance.RequestSendHeart(value, 1, RequestSendHeartCallback);
+		// The cooldown ends gz after now. It is stored under a key built from both users' sno, so
+		// it survives restarts for each pair.
+		friend.sendHeartTimeTick = k.asf.qt().Ticks + dataInstance.gz.Ticks;
+		ES2.Save(friend.sendHeartTimeTick, key);
+		tempSlotRank.ranking.giftBtnSprite.spriteName = k.asf.lu;
+		tempSlotRank.ranking.giftBtnSprite.MakePixelPerfect();
+	}
+
+	private void RequestSendHeartCallback(TorretiaNetManager net)
+	{
+		if (net.isSuccess)
+		{
+			if (Debug.isDebugBuild)
+			{
+				Debug.Log("callSendHeart : result = Success ");
+			}
+			dataInstance.hy++;
+			SetSocialPointLabel();
+		}
+		else if (Debug.isDebugBuild)
+		{
+			Debug.Log("ERROR : result code = " + net.resultCode);
+		}
+	}
+
+	private void OnSendHeartComplete(string index)
+	{
+		if (Debug.isDebugBuild)
+		{
+			Debug.Log("=================================== OnSendHeartComplete !!!");
+		}
+	}
+
+	private void OnSendHeartError(string status, string message, string index)
+	{
+		if (Debug.isDebugBuild)
+		{
+			Debug.Log("=================================== OnSendHeartError !!!");
+		}
+	}
+
+	private void SetHeartInfoAll()
+	{
+		CheckHeartTime();
+		SetHeartCount();
+	}
+
+	private void SetHeartTimeCount()
+	{
+		// Hearts refill only below 5, and counts above 5 are shown as "+ n".
+		if (k.asf.ni >= 5)
+		{
+			return;
+		}
+		TimeSpan timeSpan = k.asf.lm - k.asf.qt();
+		shopMainHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
+		shopItemHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
+		// A negative remaining time means the next heart is due: one heart is added and the timer
+		// restarts a full gw from now.
+		if (timeSpan.Ticks < 0)
+		{
+			k.asf.ni++;
+			GameMaster.Instance.RequestReward(2, 8, string.Empty, 1);
+			k.asf.lm = k.asf.qt() + k.asf.gw;
+			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
+			SetHeartCount();
+		}
+	}
+
+	private void CheckHeartTime()
+	{
+		if (k.asf.ni >= 5)
+		{
+			return;
+		}
+		TimeSpan timeSpan = k.asf.qt() - k.asf.lm;
+		if (timeSpan.Ticks >= 0)
+		{
+			// Hearts owed are full gw periods since lm, plus one for lm itself. For example, 25
+			// minutes past lm with a 10 minute gw gives 3 hearts, and the leftover 5 minutes is
+			// carried into the next timer.
+			long num = timeSpan.Ticks / k.asf.gw.Ticks;
+			long num2 = timeSpan.Ticks % k.asf.gw.Ticks;
+			k data = k.asf;
+			data.ni = (ObscuredInt)((int)data.ni + ((int)num + 1));
+			if (k.asf.ni >= 5)
+			{
+				// Past the cap only the hearts up to 5 are reported. For example, from 3 hearts
+				// with 4 owed, 2 are requested. The timer is not saved on this path.
+				int value = (int)num + 1 - ((int)k.asf.ni - 5);
+				k.asf.ni = 5;
+				GameMaster.Instance.RequestReward(2, 8, string.Empty, value);
+				return;
+			}
+			k.asf.lm = k.asf.qt() + new TimeSpan(num2);
+			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
+			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)num + 1);
+		}
+	}
+
+	private void SetHeartCount()
+	{
+		if (k.asf.ni >= 5)
+		{
+			shopMainHeartTime.text = "+ " + ((int)k.asf.ni - 5);
+			shopItemHeartTime.text = "+ " + ((int)k.asf.ni - 5);
+		}
+		for (int i = 0; i < 5; i++)
+		{
+			// Hearts fill from the end of the array: with 3 hearts, slots 0-1 are hidden and slots
+			// 2-4 are shown.
+			if (i < 5 - k.asf.ni)
+			{
+				shopMainHeartGo[i].SetActive(false);
+				shopItemHeartGo[i].gameObject.SetActive(false);
+			}
+			else
+			{
+				shopMainHeartGo[i].SetActive(true);
+				shopItemHeartGo[i].gameObject.SetActive(true);
+			}
+		}
+		SetSocialPointLabel();
+	}
+
+	public void ClickMyCharChangeBtn()
+	{
+		myCharSelectPopupGo.SetActive(true);
+		prevState = viewState;
+		viewState = ViewState.MY_CHAR_SELECT;
+		tempMyChar = 0;
+		SetMyCharView();
+	}
+
+	private void SetMyCharView()
+	{
+		for (int i = 0; i < myCharSlot.Length; i++)
+		{
+			// Slots beyond the number of characters in hj are hidden; the rest show owned or
+			// locked according to hz.
+			if (i >= dataInstance.hj.Length)
+			{
+				myCharSlot[i].gameObject.SetActive(false);
+				continue;
+			}
+			myCharSlot[i].gameObject.SetActive(true);
+			if (dataInstance.hz[i] > 0)
+			{
+				myCharSlot[i].HaveChar();
+			}
+			else
+			{
+				myCharSlot[i].LockChar();
+			}
+		}
+	}
+
+	public void ClickMyCharSelect(int charNum)
+	{
+		tempMyChar = charNum;
+	}
+}

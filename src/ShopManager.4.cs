@@ -1,0 +1,796 @@
+using UnityEngine;
+using System;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+public partial class ShopManager : MonoBehaviour {
+
+
+	/// <summary>
+	/// My Char Event
+	/// </summary>
+	public void ClickMyCharOkBtn(){
+		
+		KakaoLocalUser.Instance.extraData.myCharName = dataInstance.SelectChars[tempMyChar] + "0";
+		ObscuredPrefs.SetString (GameData.Instance.path+GameData.Instance.myCharKey, KakaoLocalUser.Instance.extraData.myCharName);
+		
+		if (Debug.isDebugBuild) Debug.Log("============================= Save myChar : "+GameData.Instance.path+GameData.Instance.myCharKey +" - "+KakaoLocalUser.Instance.extraData.myCharName);
+		
+		shopProfileView.charSprite.spriteName = (KakaoLocalUser.Instance.extraData.myCharName==null)?"c040":KakaoLocalUser.Instance.extraData.myCharName;
+		
+		shopProfileView.charSprite.MakePixelPerfect();
+		InitDragPanel(false);
+		InitDragPanel(true);
+		viewState = prevState;
+	}//==============================
+
+	public void ClickCloseMyCharSelectBtn(){
+		viewState = prevState;
+	}//==============================
+
+
+
+	public void CreateRankInfoWithKakao(bool activePanel=true){
+		
+		if(!dataInstance.GetDataComplete()){
+			dataInstance.OnCompleteLoad(4);
+			return;
+		}
+
+
+		if(LoginManager.Instance.onProgressWorldRank){
+			GameData.Instance.mainShop.d55LoadingFogGo.SetActive(true);
+		}
+
+		if(!bgmManager.isBgmPlay){
+			bgmManager.BgmPlay(0, true, .5f);
+		}
+
+		if(!shopMainPanelGo.activeSelf && activePanel){
+			shopMainPanelGo.SetActive(true);
+		}
+
+		if(!shopTopbarView.topbarPanelGo.activeSelf){
+			shopTopbarView.topbarPanelGo.SetActive(true);
+		}
+
+		SetTopbarPanel();
+		CheckIngameTutorialComplete();
+		CheckMainPanelLockBtn();
+
+		CheckShopTutorialInMainPanel();
+
+		SetMissionBar();
+
+
+		SetHeartInfoAll();
+
+		if(!hspServer_Test){
+			if(Debug.isDebugBuild) Debug.Log("=================================== Check InitDrag 1");
+			if(GameData.Instance.friendRankDataList.Count<=0 ){
+				if(Debug.isDebugBuild) Debug.Log("=================================== Check InitDrag 2");
+				InitDragPanel(false);
+				InitDragPanel(true);
+			}
+			if(Debug.isDebugBuild) Debug.Log("=================================== Check InitDrag 3");
+		}
+		else{
+			M_ScrText.Instance.AddText("CreateRankInfoWithKakao LoadRank");
+			LoginManager.Instance.LoadFriendRank();
+			LoginManager.Instance.LoadWorldRank();
+		}
+
+
+		if(goToShopDirect){
+			goToShopDirect = false;
+			if(shopMainPanelGo.activeSelf){
+				d55LoadingFogGo.SetActive(false);
+				shopMainPanelGo.SetActive(false);
+			}
+		}
+
+	}
+
+
+
+	private void SetSocialPointLabel(){
+
+		shopMainSocialPointLabel.text = dataInstance.SocialPoint.ToString();
+		requestHeartSPLabel.text= dataInstance.SocialPoint.ToString();
+		shopGachaView.socialPointLabel.text = dataInstance.SocialPoint.ToString();
+	}
+
+
+//===================================== Shop Event a1===================================
+
+	public void ReadyNewBtn() {
+		viewState = ViewState.SHOP_ITEM;
+
+		if(dataInstance.HeroNum==dataInstance.MaxHeroNum && GameData.Instance.ShopTutorial==0){
+			GameData.Instance.TutorialSteps[0] = 1;
+			OnTuto1Complete();
+		}
+		else{
+			SetShopItemValue();
+		}
+	}//==============================
+
+	public void OnTuto1Complete(){
+		GameData.Instance.ShopTutorial = 1;
+		ES2.Save(GameData.Instance.ShopTutorial, GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+GameData.Instance.ShopTutorialKey);
+
+		SetShopItemValue();
+	}
+
+//==================================MainPanel Event =========================================
+
+	public void ClickMainShopBtn() {
+		
+		if (!shopCharView.charPanelGo.activeSelf) {
+			shopCharView.charPanelGo.transform.localPosition = Vector3.zero;
+			shopCharView.charPanelGo.SetActive (true);
+		}
+		
+		tutoCostumeToggle = false;
+		ClickShopCharTap ();
+		RefreshShopCharView ();
+		SetTopbarPanel ();
+	}//==============================
+
+	public void ClickMainGachaBtn() {
+		SetGachaView ();
+	}//==============================
+
+	public void ClickMainMissionBtn() {
+		SetMissionView ();
+	}//==============================
+
+
+	void CheckIngameTutorialComplete(){
+
+		if(dataInstance.isTuto && dataInstance.TutoPlayCount == 1 && !dataInstance.OnGetTutoReward){
+			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.TutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
+			GameData.Instance.ShopTutorial = 0;
+			ES2.Save(GameData.Instance.ShopTutorial, GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+GameData.Instance.ShopTutorialKey);
+			dataInstance.OnGetTutoReward = true;
+		}
+	}//==============================
+
+	void CheckShopTutorialInMainPanel(){
+
+		if(GameData.Instance.ShopTutorial == 4 && tempOverTuto){
+			tempOverTuto = false;
+			PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value = true;
+			tutoPanelGo[3].SetActive(true);
+		}
+		else if(GameData.Instance.ShopTutorial == 6 && tempOverTuto){
+			tempOverTuto = false;
+			PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value = true;
+			tutoPanelGo[2].SetActive(true);
+			if(Debug.isDebugBuild) Debug.Log("=================================== gachaTtuto "+PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value);
+		}
+
+	}//==============================
+
+
+	void CheckMainPanelLockBtn(){
+		if(dataInstance.HeroNum < dataInstance.MinHeroNumForGachaLock){
+			gachaInBtnGo.SetActive (false);
+			gachaLockBtnGo.SetActive (true);
+		}
+		else{
+			gachaInBtnGo.SetActive (true);
+			gachaLockBtnGo.SetActive (false);
+		}
+
+		if(dataInstance.HeroNum < dataInstance.MinHeroNumForShopLock){
+			shopInBtnGo.SetActive (false);
+			shopLockBtnGo.SetActive (true);
+		}
+		else{
+			shopInBtnGo.SetActive (true);
+			shopLockBtnGo.SetActive (false);
+		}
+	}//=============================
+
+	public void ClickFreeUpgradeBtn(){
+
+		if(Debug.isDebugBuild) Debug.Log("Click Request UpgradeChar by Coin");
+		d40ColGo.SetActive (true);
+		GameMaster.Instance.RequestUpgradeChar (GameData.Instance.SelectChars[shopEndState]+"0", (GameData.Instance.CharLevels[shopEndState]+1), 0, 0, (TorretiaNetManager net) => {
+			d40ColGo.SetActive(false);
+			if (net.isSuccess) {
+				GameData.Instance.CharLevels[shopEndState]++;
+				shopCharView.charUpgradePlayMaker.Fsm.Event("UpEffect");
+				SetShopCharView ();
+				SetShopCharDescValue ();
+			}
+		});
+	}//==============================
+
+
+// ============================ Store Popup Event =================================
+
+	public void SetCoinShop(){
+		
+		if(dataInstance.SaleRates[1]>0){
+			for(int i=0; i<storePopupView.coinShopPriceLabel.Length; i++){
+				storePopupView.coinShopBuyQtyLabel[i].text = "+"+dataInstance.COIN_BUY_QTY[i].ToString("n0");
+				
+				storePopupView.coinShopSaleGo[i].SetActive(true);
+				storePopupView.coinShopSaleLabel[i].text = "!J"+dataInstance.COIN_BUY_COST[i].ToString();
+				
+				int saleRate = (int)dataInstance.COIN_BUY_COST[i] - (((int)dataInstance.COIN_BUY_COST[i]*dataInstance.SaleRates[1])/100);
+				storePopupView.coinShopPriceLabel[i].text = "!J"+saleRate.ToString();
+				storePopupView.coinShopBuyGo[i].SetActive(false);
+			}
+		}
+		else{
+			
+			for(int i=0; i<storePopupView.coinShopPriceLabel.Length; i++){
+				storePopupView.coinShopBuyQtyLabel[i].text = "+"+dataInstance.COIN_BUY_QTY[i].ToString("n0");
+				
+				storePopupView.coinShopSaleGo[i].SetActive(false);
+				storePopupView.coinShopPriceLabel[i].text = "!J"+dataInstance.COIN_BUY_COST[i].ToString();
+				storePopupView.coinShopBuyGo[i].SetActive(true);
+			}
+		}
+		
+	}//==============================
+
+
+	public void SetJewelShop(){
+		
+		if(dataInstance.SaleRates[0]>0){
+			for(int i=0; i<storePopupView.jewelShopSaleLabel.Length; i++){
+				int saleRate = (int)dataInstance.JEWEL_BUY_QTY[i]*dataInstance.SaleRates[0]/100;
+				storePopupView.jewelShopSaleLabel[i].text = "+"+saleRate.ToString("n0");
+				
+				storePopupView.jewelShopSaleGo[i].SetActive(true);
+				storePopupView.jewelShopPriceLabel[i].text = dataInstance.JEWEL_BUY_QTY[i].ToString("n0");
+				
+			}
+		}
+		else{
+			
+			for(int i=0; i<storePopupView.jewelShopSaleLabel.Length; i++){
+				storePopupView.jewelShopSaleGo[i].SetActive(false);
+				storePopupView.jewelShopPriceLabel[i].text = dataInstance.JEWEL_BUY_QTY[i].ToString("n0");
+				
+			}
+		}
+	}//==================================
+
+
+
+	public void SetHeartShop(){
+		
+		if(dataInstance.SaleRates[2]>0){
+			if(Debug.isDebugBuild) Debug.Log("============================ heart Sale: "+dataInstance.SaleRates[2].ToString());
+			for(int i=0; i<storePopupView.heartShopPriceLabel.Length; i++){
+				storePopupView.heartShopSaleGo[i].SetActive(true);
+				storePopupView.heartShopSaleLabel[i].text = "!J"+dataInstance.HEART_BUY_COST[i].ToString();
+				
+				int saleRate = (int)dataInstance.HEART_BUY_COST[i] - (((int)dataInstance.HEART_BUY_COST[i]*dataInstance.SaleRates[2])/100);
+				storePopupView.heartShopPriceLabel[i].text = "!J"+saleRate.ToString();
+				storePopupView.heartShopBuyGo[i].SetActive(false);
+			}
+		}
+		else{
+			
+			for(int i=0; i<storePopupView.heartShopPriceLabel.Length; i++){
+				storePopupView.heartShopSaleGo[i].SetActive(false);
+				storePopupView.heartShopPriceLabel[i].text = "!J"+dataInstance.HEART_BUY_COST[i].ToString();
+				storePopupView.heartShopBuyGo[i].SetActive(true);
+			}
+		}
+	}//========================================
+	
+
+	public void ClickBuyHeart1Btn(){
+		SetBuyHeart(0);
+	}//==============================
+	
+	public void ClickBuyHeart2Btn(){
+		SetBuyHeart(1);
+	}//==============================
+
+	public void ClickBuyHeart3Btn(){
+		SetBuyHeart(2);
+	}//==============================
+
+	public void ClickBuyHeart4Btn(){
+		SetBuyHeart(3);
+	}//==============================
+	
+	public void ClickBuyCoin1Btn(){
+		SetBuyCoin(0);
+	}//==============================
+	
+	public void ClickBuyCoin2Btn(){
+		SetBuyCoin(1);
+	}//==============================
+	
+	public void ClickBuyCoin3Btn(){
+		SetBuyCoin(2);
+	}//==============================
+	
+	public void ClickBuyCoin4Btn(){
+		SetBuyCoin(3);
+	}//==============================
+	
+	public void ClickBuyCoin5Btn(){
+		SetBuyCoin(4);
+	}//==============================
+	
+	public void ClickBuyJewel1Btn(){
+		SetBuyJewel(0);
+		ClickBuyJewelOkBtn ();
+	}//==============================
+	
+	public void ClickBuyJewel2Btn(){
+		SetBuyJewel(1);
+		ClickBuyJewelOkBtn ();
+	}//==============================
+	
+	public void ClickBuyJewel3Btn(){
+		SetBuyJewel(2);
+		ClickBuyJewelOkBtn ();
+	}//==============================
+	
+	public void ClickBuyJewel4Btn(){
+		SetBuyJewel(3);
+		ClickBuyJewelOkBtn ();
+	}//==============================
+	
+	public void ClickBuyJewel5Btn(){
+		SetBuyJewel(4);
+		ClickBuyJewelOkBtn ();
+	}//==============================
+	
+	
+	
+	public void SetBuyHeart(int index){
+		tempBuyQty = (int)dataInstance.HEART_BUY_QTY[index];
+		
+		if(dataInstance.SaleRates[2]>0){
+			tempUseJewel = (int)dataInstance.HEART_BUY_COST[index] - (((int)dataInstance.HEART_BUY_COST[index]*dataInstance.SaleRates[2])/100);
+		}
+		else{
+			tempUseJewel = (int)dataInstance.HEART_BUY_COST[index];
+		}
+		
+		tempBuyStr = "hs"+(index+1).ToString();
+		
+		if(GameData.Instance.JewelCount < tempUseJewel){
+			moveHeartToJewelPopGo.SetActive(true);
+		}
+		else{
+			buyHeartPopGo.SetActive(true);
+		}
+	}//==============================
+	
+	
+	public void SetBuyCoin(int index){
+		tempBuyQty = (int)dataInstance.COIN_BUY_QTY[index];
+		if(dataInstance.SaleRates[1]>0){
+			tempUseJewel = (int)dataInstance.COIN_BUY_COST[index] - (((int)dataInstance.COIN_BUY_COST[index]*dataInstance.SaleRates[1])/100);
+		}
+		else{
+			tempUseJewel = (int)dataInstance.COIN_BUY_COST[index];
+		}
+		tempBuyStr = "cs"+(index+1).ToString();
+		
+		if(GameData.Instance.JewelCount < tempUseJewel){
+			moveCoinToJewelPopGo.SetActive(true);
+		}
+		else{
+			buyCoinPopGo.SetActive(true);
+		}
+	}//==============================
+	
+	
+	public void SetBuyJewel(int index){
+		
+		if(dataInstance.SaleRates[0]>0){
+			tempBuyQty = (int)dataInstance.JEWEL_BUY_QTY[index] + (((int)dataInstance.JEWEL_BUY_QTY[index]*dataInstance.SaleRates[0])/100);
+		}
+		else{
+			tempBuyQty = (int)dataInstance.JEWEL_BUY_QTY[index];
+		}
+		
+		tempBuyStr = "js"+(index+1).ToString();
+		tempBuyCodeStr = "a_pr_p2_"+(index+1).ToString();
+	}//==============================
+	
+	
+	public void ClickBuyHeartOkBtn(){
+		if(buyHeartPopGo.activeSelf){
+			buyHeartPopGo.SetActive(false);
+		}
+		if(!d55LoadingFogGo.activeSelf){
+			d55LoadingFogGo.SetActive(true);
+		}
+		GameMaster.Instance.RequestBuyHeart(tempBuyQty, 0, tempUseJewel, tempBuyStr, new TorretiaNetManager.Callback(onBuyHeartComplete));
+	}//==============================
+	
+	public void ClickBuyCancelBtn(){
+		if(buyHeartPopGo.activeSelf){
+			buyHeartPopGo.SetActive(false);
+		}
+		
+		if(buyCoinPopGo.activeSelf){
+			buyCoinPopGo.SetActive(false);
+		}
+		
+		tempBuyQty = 0;
+		tempUseJewel = 0;
+		tempBuyStr = string.Empty;
+		tempBuyCodeStr = string.Empty;
+
+	}//==============================
+	
+	private void onBuyHeartComplete(TorretiaNetManager net){
+		
+		if(d55LoadingFogGo.activeSelf){
+			d55LoadingFogGo.SetActive(false);
+		}
+		if(d25FogGo.activeSelf){
+			d25FogGo.SetActive(false);
+		}
+		GameData.Instance.HeartCount += tempBuyQty;
+		GameData.Instance.JewelCount -= tempUseJewel;
+		SetTopbarPanel ();
+		SetHeartCount ();
+		
+		
+		buyHeartCompletePopGo.SetActive(true);
+	}//==============================
+	
+	
+	
+	public void ClickBuyCoinOkBtn(){
+		if(buyCoinPopGo.activeSelf){
+			buyCoinPopGo.SetActive(false);
+		}
+		
+		if(!d55LoadingFogGo.activeSelf){
+			d55LoadingFogGo.SetActive(true);
+		}
+		GameMaster.Instance.RequestBuyCoin(tempBuyQty, tempUseJewel, tempBuyStr, new TorretiaNetManager.Callback(onBuyCoinComplete));
+	}//==============================
+
+	private void onBuyCoinComplete(TorretiaNetManager net){
+	
+		if(d55LoadingFogGo.activeSelf){
+			d55LoadingFogGo.SetActive(false);
+		}
+		if(d25FogGo.activeSelf){
+			d25FogGo.SetActive(false);
+		}
+		
+		GameData.Instance.CoinCount += tempBuyQty;
+		GameData.Instance.JewelCount -= tempUseJewel;
+		
+		SetTopbarPanel();
+
+		buyCoinCompletePopGo.SetActive(true);
+	}//==============================
+	
+
+	public void ClickBuyJewelOkBtn(){
+
+		dataInstance.OnRequestComplete = false;
+		LoginManager.Instance.PurchaseJewel (tempBuyCodeStr);
+	}//==============================
+
+
+	public void onBuyJewelFromHsp(bool onComplete){
+
+		if(onComplete){
+			if(Debug.isDebugBuild) Debug.Log("============================== receive Buy success from Hsp");
+			if(dataInstance.isLabServer){
+				HSPItemDelivery.RequestItemDelivery(new CallbackManager.DeliveryCallback());
+			}
+			else{
+				RequestBuyJewel();
+			}
+		
+		}
+		else{
+			if(Debug.isDebugBuild) Debug.Log("============================== receive Buy Fail from Hsp");
+		}
+	}//==============================
+	
+	public void RequestBuyJewel(){
+		if(!dataInstance.isLabServer){
+			string tempSaveDelivery = tempBuyQty.ToString()+","+tempBuyStr;
+			ObscuredPrefs.SetString(dataInstance.path+(string)(dataInstance.deliveryKey), tempSaveDelivery);
+
+			if(Debug.isDebugBuild) Debug.Log("============================== save Delivery : "+tempSaveDelivery);
+		}
+
+		GameMaster.Instance.RequestBuyJewel(tempBuyQty, tempBuyStr, new TorretiaNetManager.Callback(onBuyJewelComplete));
+
+	}//==============================
+
+	private void onBuyJewelComplete(TorretiaNetManager net){
+		if(net.isSuccess){
+			if(Debug.isDebugBuild) Debug.Log("============================== receive Buy success from gameServer");
+			if(!dataInstance.isLabServer){
+				if(ObscuredPrefs.HasKey(dataInstance.path+(string)(dataInstance.deliveryKey))){
+					ObscuredPrefs.DeleteKey(dataInstance.path+(string)(dataInstance.deliveryKey));
+					if(Debug.isDebugBuild) Debug.Log("============================== delete Delivery ");
+				}
+			}
+			else{
+				HSPItemDelivery.FinishItemDelivery(GameData.Instance.deliveryItemId, GameData.Instance.deliveryTransactionId);
+			}
+
+			GameData.Instance.JewelCount += tempBuyQty;
+			SetTopbarPanel();
+		}
+		else{
+			if(Debug.isDebugBuild) Debug.Log("============================== receive Buy Fail from gameServer");
+			CheckDelivery();
+		}
+	}//==============================
+
+	private void CheckDelivery(){
+		if(!dataInstance.isLabServer){
+			if(ObscuredPrefs.HasKey(dataInstance.path+(string)(dataInstance.deliveryKey))){
+				string tempSaveDelivery = ObscuredPrefs.GetString(dataInstance.path+(string)(dataInstance.deliveryKey));
+				string[] tempDelivery = tempSaveDelivery.Split(',');
+				
+				if(Debug.isDebugBuild) Debug.Log("============================== check Delivery ");
+				
+				GameMaster.Instance.RequestBuyJewel(int.Parse(tempDelivery[0]), tempDelivery[1], new TorretiaNetManager.Callback(onBuyJewelComplete));
+			}
+		}
+
+		HSPItemDelivery.RequestItemDelivery(new CallbackManager.DeliveryCallback());
+
+	}//==============================
+	
+
+//======================================== Mission Event ======================================
+
+
+
+	private void PopupMissionView(){
+		SetMissionView ();
+		if (dataInstance.missionIndex == -1) {
+			shopMissionCongratLabel[0].text = "Mission complete!\nYou Received\n"+dataInstance.LastMissionReward+"Coins!";
+			shopMissionCongratGo[0].SetActive(true);
+			if(!d25FogGo.activeSelf){
+				d25FogGo.SetActive(true);
+			}
+		}
+		else{
+			shopMissionGo.SetActive(true);
+		}
+	}//==============================
+
+	public void ClickDailyLoginOkBtn(){
+		CheckVoteEvent();
+	}//=============================
+
+	public void ClickMissionOKBtn(){
+		if(tempEventIndex == -4){
+			shopMissionCongratGo[0].SetActive(false);
+			d25FogGo.SetActive(false);
+			tempEventIndex = -1;
+		}
+		else if(tempEventIndex == -3){
+			d30ColGo.SetActive(false);
+			shopMissionCongratGo[0].SetActive(false);
+			tempEventIndex = -1;
+			if(Debug.isDebugBuild) Debug.Log("==================================== checkDaily reward");
+		}
+		else if(tempEventIndex == -2){
+			shopMissionCongratGo[0].SetActive(false);
+			shopMissionCongratGo[1].SetActive(false);
+			tempEventIndex = -1;
+			CheckDailyLoginEvent();
+		}
+		else if(tempEventIndex >= 0){
+			RequestLoginEventReward();
+		}
+		else if(dataInstance.PlusTutoCoin == 2){
+			dataInstance.PlusTutoCoin = 3;
+			ObscuredPrefs.SetInt (GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + GameData.Instance.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
+			shopMissionCongratGo[0].SetActive(false);
+			shopMissionCongratGo[1].SetActive(false);
+			d25FogGo.SetActive(false);
+		}
+		else{
+			SetMissionBar();
+			shopMissionCongratGo[0].SetActive(false);
+			shopMissionCongratGo[1].SetActive(false);
+			d25FogGo.SetActive(false);
+		}
+
+	}//==============================
+
+	private void SetMissionView(){
+
+		if(dataInstance.missionIndex == -1){
+			shopMissionCheatBtnGo.SetActive(false);
+			GameData.Instance.CoinCount += (int)dataInstance.LastMissionReward;
+			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
+			SetTopbarPanel();
+		}
+		else if(GameData.Instance.missionIndex<-1){
+			shopMissionCheatBtnGo.SetActive(false);
+			CheckMissionResetTime();
+			shopMissionSlider.value = 0f;
+			shopMissionLabel.text = missionCurrBarMent;
+			shopMissionPopupLabel.text = missionCurrBarMent;
+
+		}
+		else{
+
+			if(dataInstance.isDevMode){
+				shopMissionCheatBtnGo.SetActive(true);
+			}
+
+			if(Debug.isDebugBuild) Debug.Log("mission Index : "+GameData.Instance.missionIndex);
+			if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==1){
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission1Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission1Ment;
+			}
+			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==3){
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission3Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission2Ment;
+			}
+			else{
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission2Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission3Ment;
+			}
+			shopMissionPopupLabel.text += "\n( Reward : "+dataInstance.LastMissionReward.ToString()+" Coins. )";
+		}
+	}//====================================
+
+
+
+	private void SetMissionBar(){
+		if(Debug.isDebugBuild) Debug.Log("================================= missionIndex : "+dataInstance.missionIndex.ToString()+" / "+dataInstance.missionMax.ToString());
+
+		if(needSetMissionResult){
+			needSetMissionResult = false;
+			StartCoroutine(ShowMissionBar());
+			if(dataInstance.missionIndex == -1){
+				PopupMissionView();
+			}
+		}	
+		else if(dataInstance.missionIndex >= 0){
+			string missionValueStr = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
+			shopMissionLabel.text = missionValueStr;
+			float missionProgress = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
+			shopMissionSlider.value = missionProgress;
+		}
+		else if(dataInstance.missionIndex == -1){
+
+			//====== mission count check
+			if(dataInstance.missionCount <dataInstance.MissionMaxCount){
+				dataInstance.missionCount ++;
+				ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
+				dataInstance.ResetMissionIndex();
+				shopMissionLabel.text = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
+				shopMissionSlider.value = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
+			}
+			else{
+				dataInstance.missionIndex = -2;
+				ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
+				CheckMissionResetTime();
+				shopMissionLabel.text = missionCurrBarMent;
+				shopMissionSlider.value = 0f;
+			}
+
+		}
+		else {
+			CheckMissionResetTime();
+			shopMissionSlider.value = 0f;
+			shopMissionLabel.text = missionCurrBarMent;
+		}
+	}//====================
+
+//--------------------- Mission cheat -------------
+	public void ClickMissionCheatBtn(){
+		dataInstance.myMissionValue += ((int)dataInstance.missionMax - (int)dataInstance.myMissionValue -1);
+		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
+		ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+		SetMissionView();
+		StartCoroutine(ShowMissionBar());
+	}//==============================
+//--------- Set Current Mission ---------------
+	private void CheckCurrMission(){
+		if(dataInstance.missionIndex < 0) return;
+
+		tempMyMissionValue = dataInstance.myMissionValue;
+		tempMissionAddValue = 0f;
+		string missionValueStr = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
+		shopMissionLabel.text = missionValueStr;
+		if(Debug.isDebugBuild) Debug.Log("missionMax : "+dataInstance.missionMax);
+		float missionProgress = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
+		shopMissionSlider.value = missionProgress;
+
+		if(dataInstance.MissionTable[dataInstance.missionIndex,0]==1){
+			dataInstance.myMissionValue += (dataInstance.MyScore+dataInstance.PlayCount);
+		}
+		else if(dataInstance.MissionTable[dataInstance.missionIndex,0]==3){
+			dataInstance.myMissionValue += dataInstance.BestChasingDistance;
+		}
+		else{
+			dataInstance.myMissionValue += dataInstance.MyCombo;
+		}
+
+		if(dataInstance.myMissionValue >= dataInstance.missionMax){
+			dataInstance.myMissionValue = dataInstance.missionMax;
+			dataInstance.missionIndex = -1;
+		}
+
+		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
+		ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+
+	}//==============================
+
+	private void ResetNextMissionTime(){
+
+		System.DateTime updateTime = GameData.Instance.GetCurrentTime();
+	
+		if(updateTime.Hour>= (int)GameData.Instance.RESET_MISSION_HOUR && updateTime.Minute >= (int)GameData.Instance.RESET_MISSION_MINUTE){
+			GameData.Instance.nextMissionTime = new System.DateTime(System.DateTime.Today.AddDays(1).Ticks);
+		}
+		else{
+			GameData.Instance.nextMissionTime = new System.DateTime(System.DateTime.Today.Ticks);
+		}
+		GameData.Instance.nextMissionTime = new System.DateTime(GameData.Instance.nextMissionTime.Year, GameData.Instance.nextMissionTime.Month, GameData.Instance.nextMissionTime.Day,(int)GameData.Instance.RESET_MISSION_HOUR, (int)GameData.Instance.RESET_MISSION_MINUTE,0);
+
+		GameData.Instance.testMessage("nextTime : "+GameData.Instance.nextMissionTime.ToString());
+		ObscuredPrefs.SetString("nextMissionTime", GameData.Instance.nextMissionTime.Ticks.ToString());
+	}//============================
+	
+	void ResetMissionMax(){
+		if(GameData.Instance.missionIndex >= 0){
+			if(GameData.Instance.missionIndex == GameData.Instance.MissionTable.GetLength(0)-1){
+				GameData.Instance.missionMax = GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1];
+			}
+			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==1){
+				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestScore * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+			}
+			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==2){
+				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestCombo * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+			}
+			else{
+				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestDistance * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+			}
+			
+		}
+	}//============================================
+	
+	private void CheckMissionResetTime(){
+		TimeSpan betweenTime = GameData.Instance.nextMissionTime - GameData.Instance.GetCurrentTime();
+		if(betweenTime.Ticks < 0){
+			GameData.Instance.missionIndex = UnityEngine.Random.Range(0, GameData.Instance.MissionTable.GetLength(0));
+			ObscuredPrefs.SetInt(dataInstance.path+"missionIndex", (int)GameData.Instance.missionIndex);
+			GameData.Instance.myMissionValue = 0;
+			ObscuredPrefs.SetInt(dataInstance.path+"myMissionValue", (int)GameData.Instance.myMissionValue);
+			GameData.Instance.onMissionToday = false;
+			ResetMissionMax();
+			dataInstance.EMSave();
+		}
+		else if(betweenTime.Hours < 1){
+			missionCurrBarMent = string.Format((englishFont)?missionBar2Ment_eng:missionBar2Ment, betweenTime.Minutes, betweenTime.Seconds);
+		}
+		else{
+			missionCurrBarMent = string.Format((englishFont)?missionBar1Ment_eng:missionBar1Ment, betweenTime.Hours, betweenTime.Minutes);
+		}
+		
+	}//===========================
+	
+	
+	private void SetMissionTimeCount(){
+		if(!GameData.Instance.onMissionToday){
+			return;
+		}
+
+	}//===============================
+
+}
