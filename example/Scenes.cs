@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace Example
+{
+	/// <summary>Which scripts each scene holds, and what the prefabs the scripts instantiate carry.</summary>
+	public static class Scenes
+	{
+		public const string First = "Login";
+
+		public static void Register()
+		{
+			SceneSetup.Prefabs["bgmPrefab"] = new[] { typeof(BgmManager) };
+			SceneSetup.Prefabs["poolPrefab"] = new[] { typeof(SpawnPools) };
+
+			Engine.Scenes["Login"] = () =>
+			{
+				SceneSetup.Add("LoginRef", typeof(LoginRef));
+				SceneSetup.Add("LoginManager", typeof(LoginManager));
+			};
+		}
+	}
+}
