@@ -14,6 +14,8 @@ namespace Example
 		{
 			Settings.Parse(args);
 			Scenes.Register();
+			// The stand-in game server runs in this process, unless another instance's already answers.
+			GameServer server = GameServer.PortInUse(Settings.GetInt("port", 18480)) ? null : GameServer.Start();
 			Engine.LoadScene(Scenes.First);
 			Engine.Frame();
 			string line;
@@ -26,6 +28,7 @@ namespace Example
 				if (!Host.Run(line, Console.WriteLine)) Console.WriteLine("commands: " + Host.Help);
 			}
 			if (Engine.quitRequested) Console.WriteLine("[the game quit]");
+			server?.Dispose();
 			return 0;
 		}
 	}

@@ -17,6 +17,7 @@ namespace Example
 				SceneSetup.Add("LoginRef", typeof(LoginRef));
 				SceneSetup.Add("LoginManager", typeof(LoginManager));
 			};
+			Engine.Scenes["Loading"] = () => SceneSetup.Add("LoadingManager", typeof(LoadingManager));
 		}
 	}
 }

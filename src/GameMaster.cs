@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using HSPCore;
+using static HSPCore;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 #region GameMaster
@@ -488,7 +488,7 @@ public class GameMaster : MonoBehaviour {
 			}
 			
 			A.k.asf.jq = int.Parse(net.result["mnum"].ToString());
-			A.k.asf.jr = int.Parse(net.result["mcoin"].ToString());
+			A.k.asf.mcoin = int.Parse(net.result["mcoin"].ToString());
 			
 			A.k.asf.gn = net.result["balance_data"].ToString();	// client 뽑기 코인 별 등급
 			A.k.asf.qq();

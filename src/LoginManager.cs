@@ -135,6 +135,7 @@ public class LoginManager : MonoBehaviour
 		HSPCore hsp = HSPCore.GetInstance();
 		HSPCore.HSPLoginType type = hsp.GetLoginType();
 		KakaoLocalUser.Instance.sno = hsp.GetMemberNo();
+		A.k.asf.me = type;
 		LoginType = type == HSPCore.HSPLoginType.Guest ? eLoginType.Guest
 			: type == HSPCore.HSPLoginType.HSPLoginTypeFacebook ? eLoginType.Facebook : eLoginType.Kakao;
 		NextPhase(type == HSPCore.HSPLoginType.Guest ? LoginMngWhere.GUEST_HSPCORE_COMPLETE : LoginMngWhere.HSPCORE_COMPLETE);

@@ -15,7 +15,9 @@ public class KakaoExtraData
 
 public class KakaoLocalUser
 {
-	public static KakaoLocalUser Instance { get; } = new KakaoLocalUser();
+	public static KakaoLocalUser Instance { get; private set; } = new KakaoLocalUser();
+	/// <summary>A new start of the program forgets the signed-in user.</summary>
+	public static void Reset() { Instance = new KakaoLocalUser(); }
 	public long sno;
 	public KakaoExtraData extraData = new KakaoExtraData();
 }

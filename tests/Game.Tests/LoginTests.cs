@@ -14,9 +14,8 @@ namespace Game.Tests
 			Assert.Equal("START_INITIALIZATION", loginRef.loginStateLabel.text);
 			Play.Wait(0.1f);
 			Assert.Equal("COMPLETE_HSPCORE_LOGIN", loginRef.loginStateLabel.text);
-			Play.Wait(1f);
+			Play.Until(() => Application.loadedLevelName == "Loading");
 
-			Assert.Equal("Loading", Application.loadedLevelName);
 			Assert.Equal(4242, KakaoLocalUser.Instance.sno);
 			Assert.Equal(eLoginType.Kakao, LoginManager.Instance.LoginType);
 			Assert.Equal(LoginMngWhere.GAMESERVER_WAIT, LoginManager.Instance.loginWhere);

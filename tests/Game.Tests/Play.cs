@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -8,21 +10,44 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Starts the program as the host does, on a fresh data folder, with the given settings.</summary>
+	/// <summary>Starts the program as the host does, on a fresh data folder and stand-in server, with the given settings.</summary>
 	public static class Play
 	{
+		public static GameServer Server { get; private set; }
+
 		public static void Start(params string[] settings)
 		{
-			Engine.Reset();
+			Server?.Dispose();
 			Settings.Clear();
 			Settings.Set("data", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 			Settings.Set("seed", "7");
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Settings.Set("port", ((IPEndPoint)probe.LocalEndpoint).Port.ToString());
+			probe.Stop();
 			Settings.Parse(settings);
+			Server = GameServer.Start();
+			Restart();
+		}
+
+		/// <summary>A new start of the program on the same device (data folder) and server.</summary>
+		public static void Restart()
+		{
+			Engine.Reset();
 			PlayerPrefs.Reload();
 			UnityEngine.Random.Reseed();
+			KakaoLocalUser.Reset();
+			A.k.asf = new A.k();
 			Engine.Log = null;
 			Example.Scenes.Register();
 			Engine.LoadScene(Example.Scenes.First);
+		}
+
+		/// <summary>Runs frames until the condition holds (at most the given seconds of game time).</summary>
+		public static void Until(Func<bool> condition, float seconds = 10f)
+		{
+			for (int i = 0; i < seconds * 30 && !condition(); i++) Engine.Frame();
+			Assert.True(condition(), "condition not reached in " + seconds + " s");
 		}
 
 		public static void Wait(float seconds) { Engine.Run(seconds); }

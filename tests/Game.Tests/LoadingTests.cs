@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using A;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class LoadingTests
+	{
+		static void LoggedIn() { Play.Until(() => GameMaster.Instance.onLoginGameServer && Application.loadedLevelName == "0815_Shop"); }
+
+		[Fact]
+		public void FirstStartJoinsLaterStartsLogInWithTheStoredKey()
+		{
+			Play.Start("sno=5001");
+			LoggedIn();
+			Assert.Equal(5000, k.asf.hx);
+			Assert.Equal(10, k.asf.hw);
+			Assert.Equal(5, (int)k.asf.ni);
+			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.hz[0], k.asf.hz[1], k.asf.hz[2], k.asf.hz[3], k.asf.hz[4], k.asf.hz[5] });
+			Assert.Single(k.asf.mp);
+			Assert.Single(k.asf.mm);
+			Assert.Equal(7, k.asf.mo.Count);
+			Assert.Equal(20, k.asf.ih[2]);
+			Assert.Equal(LoginMngWhere.ACTIVATE_NEXT_SCENE, LoginManager.Instance.loginWhere);
+			string key = GameMaster.Instance.authKey;
+
+			Play.Server.EditUser("5001", u => u["coin"] = 1234);
+			Play.Restart();
+			LoggedIn();
+			Assert.Equal(key, GameMaster.Instance.authKey);
+			Assert.Equal(1234, k.asf.hx);
+			Play.NoErrors();
+		}
+
+		[Theory]
+		[InlineData(0, 0, 0f)]
+		[InlineData(250, 1, 150f)]
+		[InlineData(300, 2, 0f)]
+		[InlineData(99999999, 20, 0f)]
+		public void LoginTurnsCumulativeExpIntoLevelAndRemainder(int exp, int level, float rest)
+		{
+			Play.Start("sno=5002");
+			LoggedIn();
+			Play.Server.EditUser("5002", u => u["exp"] = exp);
+			Play.Restart();
+			LoggedIn();
+			Assert.Equal(level, k.asf.hv);
+			Assert.Equal(rest, k.asf.hu);
+		}
+
+		[Fact]
+		public void LoginReadsCharacterCostumeAndItemIds()
+		{
+			Play.Start("sno=5003");
+			LoggedIn();
+			Play.Server.EditUser("5003", u =>
+			{
+				u["characters"]["12"] = 4;
+				u["costumes"] = new JsonArray("c022", "c121");
+				u["items"][7] = 3;
+			});
+			Play.Restart();
+			LoggedIn();
+			Assert.Equal(4, k.asf.hz[12]);
+			Assert.Equal(1, k.asf.ib[2, 2]);
+			Assert.Equal(1, k.asf.ib[12, 1]);
+			Assert.Equal(0, k.asf.ib[2, 1]);
+			Assert.Equal(3, k.asf.ia[7]);
+		}
+
+		[Fact]
+		public void CallsRunInTheOrderTheyWereMadeAndCountUp()
+		{
+			Play.Start("sno=5004");
+			LoggedIn();
+			var order = new List<string>();
+			int before = GameMaster.Instance.callNumber;
+			GameMaster.Instance.RequestReward(3, 3, "", 100, net => order.Add("reward " + net.isSuccess));
+			GameMaster.Instance.RequestMailList(0, net => order.Add("mail " + net.isSuccess));
+			GameMaster.Instance.RequestBuyCoinGacha(2000, net => order.Add("gacha " + net.isSuccess));
+			Play.Until(() => order.Count == 3);
+			Assert.Equal(new[] { "reward True", "mail True", "gacha True" }, order);
+			Assert.Equal(before + 3, GameMaster.Instance.callNumber);
+			Assert.Equal(5000 + 100 - 2000, (int)Play.Server.UserRecord("5004")["coin"]);
+		}
+
+		[Fact]
+		public void AnAnswerWhoseHashDoesNotMatchFailsTheCall()
+		{
+			Play.Start("sno=5005");
+			LoggedIn();
+			TorretiaNetManager answer = null;
+			Play.Server.corruptReplies = true;
+			GameMaster.Instance.RequestReward(3, 3, "", 100, net => answer = net);
+			Play.Until(() => answer != null);
+			Assert.False(answer.isSuccess);
+			Assert.Equal(-9001, answer.resultCode);
+			Assert.Null(answer.result);
+		}
+	}
+}
