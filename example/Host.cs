@@ -49,7 +49,8 @@ namespace Example
 			MonoBehaviour script = found[0].Item1;
 			MethodInfo call = found[0].Item2;
 			object[] values = call.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-			try { call.Invoke(script, values); }
+			// A coroutine is started, as PlayMaker's "start coroutine" action does.
+			try { if (call.Invoke(script, values) is System.Collections.IEnumerator routine) script.StartCoroutine(routine); }
 			catch (TargetInvocationException e) { Engine.Errors.Add(e.InnerException); return "[exception] " + e.InnerException; }
 			return "tapped " + script.GetType().Name + "." + method;
 		}
@@ -81,8 +82,11 @@ namespace Example
 			foreach (GameObject go in Engine.AllObjects)
 			{
 				UILabel label = go.GetComponent<UILabel>();
-				if (label != null && go.activeInHierarchy && label.text.Length > 0)
-					lines.Add(go.name + ": " + label.text.Replace("\n", "\\n"));
+				if (label == null || !go.activeInHierarchy || label.text.Length == 0) continue;
+				// A label inside a list row is named after its row.
+				Transform row = go.transform.parent;
+				string name = row != null && row.name.EndsWith("]") ? row.name + "." + go.name : go.name;
+				lines.Add(name + ": " + label.text.Replace("\n", "\\n"));
 			}
 			return string.Join(Environment.NewLine, lines);
 		}

@@ -11,6 +11,8 @@ namespace Example
 		{
 			SceneSetup.Prefabs["bgmPrefab"] = new[] { typeof(BgmManager) };
 			SceneSetup.Prefabs["poolPrefab"] = new[] { typeof(SpawnPools) };
+			SceneSetup.Prefabs["itemPrefab"] = new[] { typeof(Slot_Rank) };
+			SceneSetup.Prefabs["costumeCharExtraPref"] = new[] { typeof(CostumeCharSelect) };
 
 			Engine.Scenes["Login"] = () =>
 			{
@@ -18,6 +20,7 @@ namespace Example
 				SceneSetup.Add("LoginManager", typeof(LoginManager));
 			};
 			Engine.Scenes["Loading"] = () => SceneSetup.Add("LoadingManager", typeof(LoadingManager));
+			Engine.Scenes["0815_Shop"] = () => SceneSetup.Add("ShopManager", typeof(ShopManager));
 		}
 	}
 }

@@ -141,7 +141,7 @@ public partial class GameManager : MonoBehaviour {
 
     void SetMapProperty()
     {
-        int playerLevel = (int)GameData.Instance.playerLevel;
+        int playerLevel = (int)A.k.asf.playerLevel;
 
         // The event additions are reset first so a level without an event adds nothing. A player
         // level outside both cases keeps the previous anyMapsAt1000M.
@@ -151,10 +151,10 @@ public partial class GameManager : MonoBehaviour {
         switch (playerLevel)
         {
             case (int)PUZZLERUN_PLAYER_LEVEL.BEGINNER:
-                if (GameData.Instance.isEventOn == true)
+                if (A.k.asf.isEventOn == true)
                 {
-                    additiveBubbleInterval = GameData.Instance.eventBubbleIntervalBeginner;
-                    additiveDefaultSpeed = GameData.Instance.eventSpeedBeginner;
+                    additiveBubbleInterval = A.k.asf.eventBubbleIntervalBeginner;
+                    additiveDefaultSpeed = A.k.asf.eventSpeedBeginner;
                 }
                 anyMapsAt1000M = new AnyMapAtPos[anyMapsForBeginner.Length];
                 // The array allocated on the previous line is replaced by a reference to the
@@ -162,10 +162,10 @@ public partial class GameManager : MonoBehaviour {
                 anyMapsAt1000M = anyMapsForBeginner;
                 break;
             case (int)PUZZLERUN_PLAYER_LEVEL.NORMAL:
-                if (GameData.Instance.isEventOn == true)
+                if (A.k.asf.isEventOn == true)
                 {
-                    additiveBubbleInterval = GameData.Instance.eventBubbleIntervalNormal;
-                    additiveDefaultSpeed = GameData.Instance.eventSpeedNormal;
+                    additiveBubbleInterval = A.k.asf.eventBubbleIntervalNormal;
+                    additiveDefaultSpeed = A.k.asf.eventSpeedNormal;
                 }
                 anyMapsAt1000M = new AnyMapAtPos[anyMapsForNormal.Length];
                 anyMapsAt1000M = anyMapsForNormal;
@@ -324,7 +324,7 @@ public partial class GameManager : MonoBehaviour {
         playerState = PLAYER_STATE.PASS_GOGO;
         prevPassGogoColor = textureNum;
 
-        int skillIndex = GameData.Instance.skillIndexByColor[(int)textureNum];
+        int skillIndex = A.k.asf.skillIndexByColor[(int)textureNum];
         btnSkillFSM[skillIndex].Fsm.Event("SKILL OFF");
         GetSkillTouchGuideInfo(skillIndex, false);
 
@@ -366,7 +366,7 @@ public partial class GameManager : MonoBehaviour {
         numBeforeWildGogo = (bearCount == (lineNumMax - lineNumStart)) ? 0 : bearCount;
         prevPassGogoColor = textureNum;
 
-        int skillIndex = GameData.Instance.skillIndexByColor[(int)textureNum];
+        int skillIndex = A.k.asf.skillIndexByColor[(int)textureNum];
         btnSkillFSM[skillIndex].Fsm.Event("SKILL OFF");
         GetSkillTouchGuideInfo(skillIndex, false);
 
@@ -556,12 +556,12 @@ public partial class GameManager : MonoBehaviour {
             {
                 // In delivery mode the platform delivery is closed with the sequence and item id
                 // stored for it, instead of clearing the offline record.
-                HSPItemDelivery.FinishItemDelivery(GameData.Instance.pendingDeliverySeq, GameData.Instance.pendingDeliveryItemId);
+                HSPItemDelivery.FinishItemDelivery(A.k.asf.pendingDeliverySeq, A.k.asf.pendingDeliveryItemId);
             }
             // Jewels are credited on the client only after the server reports success, using the
             // quantity from the last SetBuyJewel call.
-            GameData.Instance.jewelCount += tempBuyQty;
-            topViewJewelLabel.text = GameData.Instance.jewelCount.ToString();
+            A.k.asf.jewelCount += tempBuyQty;
+            topViewJewelLabel.text = A.k.asf.jewelCount.ToString();
         }
         else
         {
@@ -596,7 +596,7 @@ public partial class GameManager : MonoBehaviour {
         }
         else
         {
-            if (GameData.Instance.itemCounts[5] > 0)
+            if (A.k.asf.itemCounts[5] > 0)
             {
                 itemUI.wildGogoBtn.SetActive(true);
             }
@@ -604,7 +604,7 @@ public partial class GameManager : MonoBehaviour {
             {
                 itemUI.wildGogoBtn.SetActive(false);
             }
-            if (GameData.Instance.itemCounts[4] > 0)
+            if (A.k.asf.itemCounts[4] > 0)
             {
                 itemUI.gogoBombBtn.SetActive(true);
             }
@@ -618,21 +618,21 @@ public partial class GameManager : MonoBehaviour {
     void ResetItemValue()
     {
         coinCount = 0;
-        skillActiveReady = new bool[GameData.Instance.charCodes.Length];
-        skillActive = new bool[GameData.Instance.charCodes.Length];
-        for (int i = 0; i < GameData.Instance.charCodes.Length; i++)
+        skillActiveReady = new bool[A.k.asf.charCodes.Length];
+        skillActive = new bool[A.k.asf.charCodes.Length];
+        for (int i = 0; i < A.k.asf.charCodes.Length; i++)
         {
             skillActiveReady[i] = false;
             skillActive[i] = false;
         }
 
-        if (GameData.Instance.isTutorialMode == true && GameData.Instance.tutorialStep == 0)
+        if (A.k.asf.isTutorialMode == true && A.k.asf.tutorialStep == 0)
         {
             SetIngameItem(false);
         }
         else
         {
-            if (GameData.Instance.itemCounts[7] > 0)
+            if (A.k.asf.itemCounts[7] > 0)
             {
                 itemUI.paintBubbleBtn.SetActive(true);
             }
@@ -641,7 +641,7 @@ public partial class GameManager : MonoBehaviour {
                 itemUI.paintBubbleBtn.SetActive(false);
             }
 
-            if (GameData.Instance.itemCounts[1] > 0)
+            if (A.k.asf.itemCounts[1] > 0)
             {
                 itemMoreFever = itemUI.moreFever;
                 itemUI.feverPlusBtn.SetActive(true);
@@ -652,7 +652,7 @@ public partial class GameManager : MonoBehaviour {
                 itemUI.feverPlusBtn.SetActive(false);
             }
 
-            if (GameData.Instance.itemCounts[2] > 0)
+            if (A.k.asf.itemCounts[2] > 0)
             {
                 shield = itemUI.useShieldMax;
                 itemUI.shieldBtn.SetActive(true);
@@ -709,7 +709,7 @@ public partial class GameManager : MonoBehaviour {
                     case (int)PUZZLERUN_COLOR.BLACK:
                     case (int)PUZZLERUN_COLOR.BLUE:
                     case (int)PUZZLERUN_COLOR.RED:
-                        timeMax += (int)GameData.Instance.costumeTimeBonus[dataInstance.charColorOrder[s], GameData.Instance.costumeLevels[dataInstance.charColorOrder[s]]];
+                        timeMax += (int)A.k.asf.costumeTimeBonus[dataInstance.charColorOrder[s], A.k.asf.costumeLevels[dataInstance.charColorOrder[s]]];
                         if (Debug.isDebugBuild)
                         {
                             Debug.Log("===================== costumeBonus : time - " + (PUZZLERUN_COLOR)dataInstance.charColorOrder[s]);
@@ -737,7 +737,7 @@ public partial class GameManager : MonoBehaviour {
         timeProgressBar.value = currTime / timeMax;
         timeLabel.text = ((int)currTime).ToString();
         timesUp = false;
-        if (GameData.Instance.itemCounts[6] > 0)
+        if (A.k.asf.itemCounts[6] > 0)
         {
             itemPlusTime = itemUI.timePlus;
         }

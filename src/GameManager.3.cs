@@ -67,7 +67,7 @@ public partial class GameManager : MonoBehaviour
     {
       if(lineObjs[i] != null)
       {
-        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[(int)UserDataManager.instance.userInfo.skillEffectIndex[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
+        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[(int)A.k.asf.skillEffectIndex[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
         AttachParent(tempFxTrans, skillEffects.whoParent);
         // The MUMU effect despawns itself on a timer. Other effects persist as the lane's dust and
         // replace any earlier one in that lane.
@@ -124,7 +124,7 @@ public partial class GameManager : MonoBehaviour
     {
       // The integer Range excludes its maximum, so this picks one of colorOrder slots 0..4.
       textureColorIndex = UnityEngine.Random.Range(0, 5);
-      preTextureNum = textureNum = (PUZZLERUN_COLOR)UserDataManager.instance.userInfo.colorOrder[textureColorIndex];
+      preTextureNum = textureNum = (PUZZLERUN_COLOR)A.k.asf.colorOrder[textureColorIndex];
     }
     
     
@@ -135,7 +135,7 @@ public partial class GameManager : MonoBehaviour
       Vector3 linePos = new Vector3(playerLineInterval * (i - playeMax / 2), 0, playerController.position.z);
       linePos += oddOffset;
    
-      Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[UserDataManager.instance.userInfo.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+      Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
 
       tempPlayers.parent = playerController;
       // Maps bear i into the middle of lineObjs so the row stays centred for any bear count. For
@@ -154,7 +154,7 @@ public partial class GameManager : MonoBehaviour
     Vector3 linePos = new Vector3(playerLineInterval * (lineNum - maxLineCount / 2), 0, playerController.position.z);
     linePos += oddOffset;
 
-    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[UserDataManager.instance.userInfo.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
 
     tempPlayers.parent = playerController;
     lineObjs[lineNum] = tempPlayers.gameObject;
@@ -185,7 +185,7 @@ public partial class GameManager : MonoBehaviour
     linePos += oddOffset;
     
     
-    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[UserDataManager.instance.userInfo.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
 
     tempPlayers.parent = playerController;
     lineObjs[originLineNum - offsetLineNum] = tempPlayers.gameObject;
@@ -397,7 +397,7 @@ public partial class GameManager : MonoBehaviour
   {
     bool hotBubbleMake = false;
 
-    if(UserDataManager.instance.userInfo.colorItemCounts[(int)PUZZLERUN_COLOR.HOT]>0)
+    if(A.k.asf.colorItemCounts[(int)PUZZLERUN_COLOR.HOT]>0)
     {
       if(UnityEngine.Random.Range(0,100)<paintBubbleChance)
       {
@@ -409,7 +409,7 @@ public partial class GameManager : MonoBehaviour
     {
       for (int i = 0; i < bubbleNumLimited.Length; i++)
       {
-        if(UserDataManager.instance.userInfo.userLevel < bubbleNumLimited[i].limitedLv || bubbleNumLimited[i].limitedLv == 0)
+        if(A.k.asf.userLevel < bubbleNumLimited[i].limitedLv || bubbleNumLimited[i].limitedLv == 0)
         {
           tempNeedColor = bubbleNumLimited[i].bubbleNum[anyMapsAt1000M[bubbleMapIndex].lineNum - 3];
 
@@ -450,7 +450,7 @@ public partial class GameManager : MonoBehaviour
       
       if(skillActive[(int)SKILL.FLY]
       && luluFlyEarly==true
-      && UserDataManager.instance.userInfo.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
+      && A.k.asf.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
       {
         randomBtnNum = randomBtnNum + 1;
         // Skips LULU while the early fly skill is active, wrapping over the five pool slots 0..4.
@@ -474,8 +474,8 @@ public partial class GameManager : MonoBehaviour
       }
       else
       {
-        tempBearLineInfo.bubbles[i] = spawnPools.spawnPoolObject.Spawn(crystals[UserDataManager.instance.userInfo.colorOrder[randomBtnNum]], newBubblePos, Quaternion.identity);
-        tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)UserDataManager.instance.userInfo.colorOrder[randomBtnNum];
+        tempBearLineInfo.bubbles[i] = spawnPools.spawnPoolObject.Spawn(crystals[A.k.asf.colorOrder[randomBtnNum]], newBubblePos, Quaternion.identity);
+        tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)A.k.asf.colorOrder[randomBtnNum];
       }
       tempBearLineInfo.bearNumPosZ = newBubblePos.z;
     }
@@ -641,7 +641,7 @@ public partial class GameManager : MonoBehaviour
       {
         for (int i = 0; i < bubbleNumLimited.Length; i++)
         {
-          if(UserDataManager.instance.userInfo.userLevel < bubbleNumLimited[i].limitedLv || bubbleNumLimited[i].limitedLv == 0)
+          if(A.k.asf.userLevel < bubbleNumLimited[i].limitedLv || bubbleNumLimited[i].limitedLv == 0)
           {
             tempNeedColor = bubbleNumLimited[i].bubbleNum[templineNumMax - templineNumStart - 3];
 
@@ -662,7 +662,7 @@ public partial class GameManager : MonoBehaviour
       }
 
       bool hotBubbleMake = false;
-      if(UserDataManager.instance.userInfo.colorItemCounts[(int)PUZZLERUN_COLOR.HOT]>0)
+      if(A.k.asf.colorItemCounts[(int)PUZZLERUN_COLOR.HOT]>0)
       {
         if(UnityEngine.Random.Range(0,100)<paintBubbleChance)
         {
@@ -702,7 +702,7 @@ public partial class GameManager : MonoBehaviour
         
         if(skillActive[(int)SKILL.FLY]
         && luluFlyEarly==true
-        && UserDataManager.instance.userInfo.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
+        && A.k.asf.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
         {
           randomBtnNum = randomBtnNum + 1;
           if(randomBtnNum > 4)
@@ -755,8 +755,8 @@ public partial class GameManager : MonoBehaviour
         }
         else
         {
-          tempSpawnedComingObj = spawnPools.spawnPoolObject.Spawn(crystals[sameNum==-1 ? UserDataManager.instance.userInfo.colorOrder[randomBtnNum] : sameNum], newBubblePos, Quaternion.identity);
-          tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)(sameNum==-1 ? UserDataManager.instance.userInfo.colorOrder[randomBtnNum] : sameNum);
+          tempSpawnedComingObj = spawnPools.spawnPoolObject.Spawn(crystals[sameNum==-1 ? A.k.asf.colorOrder[randomBtnNum] : sameNum], newBubblePos, Quaternion.identity);
+          tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)(sameNum==-1 ? A.k.asf.colorOrder[randomBtnNum] : sameNum);
         }
         tempBearLineInfo.bearNumPosZ = newBubblePos.z;
         tempBearLineInfo.bears[i] = tempSpawnedComingObj.gameObject;
@@ -879,7 +879,7 @@ public partial class GameManager : MonoBehaviour
           {
             // Each row gets one color, chosen from its first live bubble. A row that matched the
             // fever color is redrawn through ComingObjByLevel.
-            randomColor = UserDataManager.instance.userInfo.colorOrder[ComingObjByLevel()];
+            randomColor = A.k.asf.colorOrder[ComingObjByLevel()];
           }
           else
           {

@@ -10,7 +10,7 @@ public partial class GameManager : MonoBehaviour {
 	private int IsAllRandom (PUZZLERUN_COLOR[] bgroupColors, int randomNum, int linePos)
 	{
 		// 왼쪽부터 등장을 위해, linePos가 #이면 bgroupColors[#]에 값 할당
-		bgroupColors [linePos] = (PUZZLERUN_COLOR)DataManager.instance.userData.oneLvInLineNums [randomNum];	// (int <-> PUZZLERUN_COLOR[])
+		bgroupColors [linePos] = (PUZZLERUN_COLOR)A.k.asf.oneLvInLineNums [randomNum];	// (int <-> PUZZLERUN_COLOR[])
 		
 		// templineNumStart ~ linePos : 왼쪽에서 linePos까지의 개체 수
 		int sameColorNums = 0;
@@ -153,7 +153,7 @@ public partial class GameManager : MonoBehaviour {
 		// tier to win.
 		comingOjbInterval += additiveBubbleInterval;
 		for (int i = 0; i < comboBubbleMoreDist.Length; ++i) {
-			if (DataManager.instance.userData.myLevel < comboBubbleMoreDist [i].limitedLv) {
+			if (A.k.asf.myLevel < comboBubbleMoreDist [i].limitedLv) {
 				comingOjbInterval += comboBubbleMoreDist [i].moreDistance;
 				break;
 			}
@@ -505,7 +505,7 @@ public partial class GameManager : MonoBehaviour {
 
 	private bool CheckLimitLvTouchGuide()
 	{
-		if (DataManager.instance.userData.myLevel < dataInstance.touchGuideLimitLv) {
+		if (A.k.asf.myLevel < dataInstance.touchGuideLimitLv) {
 			return true;
 		}
 
@@ -557,7 +557,7 @@ public partial class GameManager : MonoBehaviour {
 					if(isBlinkTap) {
 						isBlinkTap = false;
 					}
-					int btnIndex = DataManager.instance.userData.colorToBtnIndex[(int)textureNum];
+					int btnIndex = A.k.asf.colorToBtnIndex[(int)textureNum];
 					GetSkillTouchGuideInfo(btnIndex, true);
 				}
 				

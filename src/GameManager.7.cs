@@ -9,7 +9,7 @@ public partial class GameManager : MonoBehaviour
         // A zero-second wait still defers the rest of the routine by at least one frame.
         yield return new WaitForSeconds(0.0f);
         Transform trans_particle;
-        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[(int)TextureSetting.instance.textureSet.effectIndex[colorNum]], target.position, Quaternion.identity);
+        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[(int)A.k.asf.effectIndex[colorNum]], target.position, Quaternion.identity);
         AttachParent(trans_particle, crashOther.whoParent);
         StartCoroutine(DespawnEffect(spawnPools.spawnPoolParticle, trans_particle, crashOther.despawnTime, crashOther.whoParent));
 
@@ -34,7 +34,7 @@ public partial class GameManager : MonoBehaviour
         Vector3 startPos = new Vector3((playerLineInterval * (lineNum - maxLineCount / 2)), 0, playerController.position.z);
         startPos += oddOffset;
 
-        Transform tmpInstance = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[TextureSetting.instance.textureSet.skinIndex[(int)textureNum]], startPos, Quaternion.identity);
+        Transform tmpInstance = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], startPos, Quaternion.identity);
         tmpInstance.parent = playerController;
         lineObjs[lineNum] = tmpInstance.gameObject;
         tmpInstance.GetComponent<Animation>().Play("walk");

@@ -1,5 +1,8 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using LitJson;
 
 /// <summary>
 /// Phases of the login; the names are the events of LoginStateMessage.stateDict.
@@ -29,6 +32,7 @@ public class LoginManager : MonoBehaviour
 
 	public LoginMngWhere loginWhere = LoginMngWhere.START_GAME;
 	public eLoginType LoginType;
+	public bool onProgressWorldRank;
 	public string loadingScene = "Loading";
 
 	LoginStateMessage stateMessage = new LoginStateMessage();
@@ -81,6 +85,7 @@ public class LoginManager : MonoBehaviour
 			NextPhase(LoginMngWhere.HSP_FRIEND_WAIT);
 			break;
 		case LoginMngWhere.HSP_FRIEND_WAIT:
+			KakaoFriends.Instance.LoadFriends(KakaoLocalUser.Instance.sno);
 			NextPhase(LoginMngWhere.HSP_FRIEND_COMPLETE);
 			break;
 		case LoginMngWhere.HSP_FRIEND_COMPLETE:
@@ -139,5 +144,101 @@ public class LoginManager : MonoBehaviour
 		LoginType = type == HSPCore.HSPLoginType.Guest ? eLoginType.Guest
 			: type == HSPCore.HSPLoginType.HSPLoginTypeFacebook ? eLoginType.Facebook : eLoginType.Kakao;
 		NextPhase(type == HSPCore.HSPLoginType.Guest ? LoginMngWhere.GUEST_HSPCORE_COMPLETE : LoginMngWhere.HSPCORE_COMPLETE);
+	}
+
+	// ---------------------------------------------------------------- ranking
+
+	/// <summary>
+	/// Reports a score (0 only asks for the rank) with the player's extra data; with answer set, the
+	/// shop gets the player's score and rank among the friends.
+	/// </summary>
+	public void ReportScore(int score, string extraJson, bool answer)
+	{
+		HSPScore mine = HSPRanking.Report(KakaoLocalUser.Instance.sno, score, extraJson);
+		if (answer)
+			StartCoroutine(AnswerScore(mine));
+	}
+
+	IEnumerator AnswerScore(HSPScore mine)
+	{
+		yield return null;
+		int rank = 1;
+		foreach (KakaoFriends.Friend friend in KakaoFriends.Instance.appFriends)
+			if (friend.sno != mine.memberNo && HSPRanking.Of(friend.sno).score > mine.score)
+				rank++;
+		A.k.asf.shopManager.OnQueryScoreCallback(mine, rank);
+	}
+
+	/// <summary>
+	/// Fills the friends' scores, extra data and heart timers, best first, and has the shop list them.
+	/// </summary>
+	public void LoadFriendRank()
+	{
+		A.k.asf.os.Clear();
+		foreach (KakaoFriends.Friend friend in KakaoFriends.Instance.appFriends)
+		{
+			Fill(friend, HSPRanking.Of(friend.sno));
+			string pair = (string)A.k.asf.jv + KakaoLocalUser.Instance.sno;
+			if (ES2.Exists(pair + A.k.asf.ls + friend.sno)) friend.sendHeartTimeTick = ES2.Load<long>(pair + A.k.asf.ls + friend.sno);
+			if (ES2.Exists(pair + A.k.asf.ly + friend.sno)) friend.requestHeartTimeTick = ES2.Load<long>(pair + A.k.asf.ly + friend.sno);
+			A.k.asf.os[friend.sno.ToString()] = friend;
+		}
+		KakaoFriends.Instance.appFriends.Sort((a, b) => b.score.CompareTo(a.score));
+		A.k.asf.shopManager.InitDragPanel(false);
+	}
+
+	/// <summary>
+	/// Lists every member's best score, best first, and has the shop show it.
+	/// </summary>
+	public void LoadWorldRank()
+	{
+		onProgressWorldRank = true;
+		StartCoroutine(WorldRank());
+	}
+
+	IEnumerator WorldRank()
+	{
+		yield return null;
+		List<KakaoFriends.Friend> world = new List<KakaoFriends.Friend>();
+		foreach (HSPScore score in HSPRanking.All())
+		{
+			KakaoFriends.Friend friend = new KakaoFriends.Friend();
+			friend.sno = score.memberNo;
+			Fill(friend, score);
+			world.Add(friend);
+		}
+		KakaoFriends.Instance.worldFriend = world;
+		onProgressWorldRank = false;
+		A.k.asf.shopManager.d55LoadingFogGo.SetActive(false);
+		A.k.asf.shopManager.InitDragPanel(true);
+	}
+
+	static void Fill(KakaoFriends.Friend friend, HSPScore score)
+	{
+		friend.score = score.score;
+		KakaoExtraData reported = JsonMapper.ToObject<KakaoExtraData>(score.extra);
+		reported.userId = friend.extraData.userId.Length > 0 ? friend.extraData.userId : reported.userId;
+		reported.nickname = friend.extraData.nickname.Length > 0 ? friend.extraData.nickname : reported.nickname;
+		friend.extraData = reported;
+	}
+
+	/// <summary>
+	/// A friend's profile picture; with no picture (no art here) a blank one.
+	/// </summary>
+	public Texture GetProfileImage(string sno, string url, UITexture target)
+	{
+		Texture2D picture = new Texture2D(1, 1);
+		picture.name = url;
+		return picture;
+	}
+
+	// ---------------------------------------------------------------- billing
+
+	/// <summary>
+	/// Buys a jewel pack through HSP billing; its answer (paid or not) goes to the shop.
+	/// </summary>
+	public void PurchaseJewel(string code)
+	{
+		HSPBilling.Purchase(code, paid => A.k.asf.shopManager.onBuyJewelFromHsp(paid));
 	}
 }

@@ -36,14 +36,14 @@ public class ResultView
     public Transform gameExpPos;
 
     //하단 캐릭터 
-    public GameObject[] startCharSpriteGo;
+    public GameObject[] startCharSpriteGo = new GameObject[5];
     /// <summary>
     /// startCharSpriteGo, startCharSprite, startCharOutline and startCharPropLabel are parallel
     /// arrays, one entry per bottom character slot.
     /// </summary>
-    public UISprite[] startCharSprite;
-    public GameObject[] startCharOutline;
-    public UILabel[] startCharPropLabel;
+    public UISprite[] startCharSprite = new UISprite[5];
+    public GameObject[] startCharOutline = new GameObject[5];
+    public UILabel[] startCharPropLabel = new UILabel[5];
 
     public PlayMakerFSM gameScorePlayMaker;
     public PlayMakerFSM gameComboPlayMaker;

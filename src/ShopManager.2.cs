@@ -136,7 +136,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// </summary>
 	private void CheckDailyLoginEvent()
 	{
-		if (DataStorageHub.instance.dailyEventList.Count <= 0)
+		if (A.k.asf.dailyEventList.Count <= 0)
 		{
 			if (Debug.isDebugBuild)
 				Debug.Log("==================================== checkDaily noCount");
@@ -148,7 +148,7 @@ public partial class ShopManager : MonoBehaviour {
 		long dayChangeTicks = dataInstance.GetServerHourDateChange().ToUniversalTime().Ticks;
 		// extraStr holds the tick count of the last reward. An empty string counts as 0, which
 		// always lands in the day-1 branch below.
-		long lastRewardTicks = (DataStorageHub.instance.dailyEventList[0].extraStr.Length > 0) ? long.Parse(DataStorageHub.instance.dailyEventList[0].extraStr) : 0;
+		long lastRewardTicks = (A.k.asf.dailyEventList[0].extraStr.Length > 0) ? long.Parse(A.k.asf.dailyEventList[0].extraStr) : 0;
 		
 		if (Debug.isDebugBuild)
 			Debug.Log("==================================== loginToday : " + new DateTime(nowTicks).ToString() + " , loginReward : " + new DateTime(lastRewardTicks).ToLocalTime().ToString());
@@ -164,10 +164,10 @@ public partial class ShopManager : MonoBehaviour {
 			// A reward taken after the day change but before now advances the streak by one day.
 			// Going past the last configured day wraps back to 1; with 7 login rewards, day 8
 			// becomes day 1.
-			DataStorageHub.instance.dailyEventList[0].step ++;
-			if (DataStorageHub.instance.dailyEventList[0].step > DataStorageHub.instance.eventLogin.Count)
-				DataStorageHub.instance.dailyEventList[0].step = 1;
-			SetDailyLoginPopup(DataStorageHub.instance.dailyEventList[0].step);
+			A.k.asf.dailyEventList[0].step ++;
+			if (A.k.asf.dailyEventList[0].step > A.k.asf.eventLogin.Count)
+				A.k.asf.dailyEventList[0].step = 1;
+			SetDailyLoginPopup(A.k.asf.dailyEventList[0].step);
 		}
 		else
 		{
@@ -190,7 +190,7 @@ public partial class ShopManager : MonoBehaviour {
 	private void SetDailyLoginPopup(int dayNum)
 	{
 		if (Debug.isDebugBuild)
-			Debug.Log("==================================== checkDaily today" + DataStorageHub.instance.GetDailyEventTime().Ticks.ToString());
+			Debug.Log("==================================== checkDaily today" + A.k.asf.GetDailyEventTime().Ticks.ToString());
 
 		d30ColGo.SetActive(true);
 		
@@ -198,7 +198,7 @@ public partial class ShopManager : MonoBehaviour {
 		// requests its reward, and earlier slots are marked complete.
 		for (int ii = 0; ii < dailyLoginGo.Length; ii++)
 		{
-			if (ii >= DataStorageHub.instance.eventLogin.Count)
+			if (ii >= A.k.asf.eventLogin.Count)
 			{
 				dailyLoginGo[ii].SetActive(false);
 				continue;
@@ -389,7 +389,7 @@ public partial class ShopManager : MonoBehaviour {
 		SetHeartTimeCount();
 		SetGachaCountAll();
 		
-		if (DataStorageHub.instance.missionEnabled && DataStorageHub.instance.gameModeIndex < -1)
+		if (A.k.asf.missionEnabled && A.k.asf.gameModeIndex < -1)
 		{
 			CheckMissionResetTime();
 			SetMissionView();
@@ -476,12 +476,12 @@ public partial class ShopManager : MonoBehaviour {
 	{
 		// Global PlayMaker variables feed the FSM count-up animations, so they must be set before
 		// the result panel is activated.
-		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedScore").Value = (int)DataStorageHub.instance.scoreAdd;
-		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedCoin").Value = (int)DataStorageHub.instance.coinAdd;
-		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedExp").Value = (int)DataStorageHub.instance.expAdd;
+		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedScore").Value = (int)A.k.asf.scoreAdd;
+		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedCoin").Value = (int)A.k.asf.coinAdd;
+		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedExp").Value = (int)A.k.asf.expAdd;
 		
-		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = (int)DataStorageHub.instance.gameScore;
-		resultView.gameComboPlayMaker.FsmVariables.GetFsmInt("combo_i").Value = (int)DataStorageHub.instance.maxCombo;
+		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = (int)A.k.asf.gameScore;
+		resultView.gameComboPlayMaker.FsmVariables.GetFsmInt("combo_i").Value = (int)A.k.asf.maxCombo;
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("bestScore").Value = KakaoLocalUser.Instance.extraData.bestScore;
 		
 		resultView.totalScoreLabel.text = "0";
@@ -491,18 +491,18 @@ public partial class ShopManager : MonoBehaviour {
 			resultView.bestScoreLabel.text = dataInstance.newBestScore.ToString();
 		else
 			resultView.bestScoreLabel.text = KakaoLocalUser.Instance.extraData.bestScore.ToString("n0");
-		resultView.gameScoreLabel.text = DataStorageHub.instance.gameScore.ToString("n0");
-		resultView.levelBonusLabel.text = DataStorageHub.instance.levelBonus.ToString("n0");
-		resultView.distanceLabel.text = DataStorageHub.instance.distance.ToString("n0") + "m";
-		resultView.maxComboLabel.text = DataStorageHub.instance.maxCombo.ToString("n0");
+		resultView.gameScoreLabel.text = A.k.asf.gameScore.ToString("n0");
+		resultView.levelBonusLabel.text = A.k.asf.levelBonus.ToString("n0");
+		resultView.distanceLabel.text = A.k.asf.distance.ToString("n0") + "m";
+		resultView.maxComboLabel.text = A.k.asf.maxCombo.ToString("n0");
 		
-		CheckMaraAchieve((int)DataStorageHub.instance.distance);
-		CheckCombosAchieve((int)DataStorageHub.instance.maxCombo);
+		CheckMaraAchieve((int)A.k.asf.distance);
+		CheckCombosAchieve((int)A.k.asf.maxCombo);
 		CheckGamesAchieve();
 
 		// Mission coins are added as soon as the result screen is set up. Run coins are added
 		// later, in AfterCostumeImageEffect.
-		DataStorageHub.instance.dataCoin += (int)DataStorageHub.instance.missionCoin;
+		A.k.asf.dataCoin += (int)A.k.asf.missionCoin;
 		
 		for (int ii = 0; ii < resultView.startCharSprite.Length; ii++)
 		{
@@ -534,9 +534,9 @@ public partial class ShopManager : MonoBehaviour {
 	IEnumerator ResultCounting()
 	{
 		yield return new WaitForSeconds(0.5f);		// 차이나는 부분 보정
-		resultView.totalScoreLabel.text = ((int)DataStorageHub.instance.scoreAdd).ToString();
-		resultView.coinCountLabel.text = ((int)DataStorageHub.instance.coinAdd).ToString();
-		resultView.gameExpLabel.text = ((int)DataStorageHub.instance.expAdd).ToString();
+		resultView.totalScoreLabel.text = ((int)A.k.asf.scoreAdd).ToString();
+		resultView.coinCountLabel.text = ((int)A.k.asf.coinAdd).ToString();
+		resultView.gameExpLabel.text = ((int)A.k.asf.expAdd).ToString();
 	}
 	
 	public void SetResultViewBtn()
@@ -562,9 +562,9 @@ public partial class ShopManager : MonoBehaviour {
 
 		// Scores are reported only for server logins. Both branches report; only a run without
 		// cleared missions applies the exp and costume effects here.
-		if (DataStorageHub.instance.loginType == eLoginUserType.Server)
+		if (A.k.asf.loginType == eLoginUserType.Server)
 		{
-			if (DataStorageHub.instance.isMissionClear.Count > 0)
+			if (A.k.asf.isMissionClear.Count > 0)
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
 				LoginManager.Instance.ReportScore((int)dataInstance.gameScore + (int)dataInstance.scoreAdd, str, true);
@@ -577,7 +577,7 @@ public partial class ShopManager : MonoBehaviour {
 				AfterCostumeImageEffect();
 			}
 			
-			DataStorageHub.instance.EndGameReport();
+			A.k.asf.EndGameReport();
 		}
 	}
 	
@@ -709,9 +709,9 @@ public partial class ShopManager : MonoBehaviour {
 		float countCondition = 20f;
 		while (tempScore < countCondition)				// 스코어 2초간 커짐
 		{
-			resultView.totalScoreLabel.text = ((int)(tempScore*(DataStorageHub.instance.scoreAdd/countCondition))).ToString();
-			resultView.coinCountLabel.text = ((int)(tempScore*(DataStorageHub.instance.coinAdd/countCondition))).ToString();
-			resultView.gameExpLabel.text = ((int)(tempScore*(DataStorageHub.instance.expAdd/countCondition))).ToString();
+			resultView.totalScoreLabel.text = ((int)(tempScore*(A.k.asf.scoreAdd/countCondition))).ToString();
+			resultView.coinCountLabel.text = ((int)(tempScore*(A.k.asf.coinAdd/countCondition))).ToString();
+			resultView.gameExpLabel.text = ((int)(tempScore*(A.k.asf.expAdd/countCondition))).ToString();
 			tempScore += 1;
 			yield return new WaitForSeconds(dataInstance.resultCountCalc);
 		}
@@ -754,7 +754,7 @@ public partial class ShopManager : MonoBehaviour {
 		else
 		{
 			// 만렙여부 체크 및 만렙페이지 띄우기
-			if (DataStorageHub.instance.levelUpFlag)
+			if (A.k.asf.levelUpFlag)
 			{
 				levelupView.Init();
 				levelupView.levelupViewPanelGo.SetActive(true);
@@ -807,7 +807,7 @@ public partial class ShopManager : MonoBehaviour {
 		reverseView.reverseViewPanelGo.SetActive(false);
 		
 		// 만렙여부 체크 및 만렙페이지 띄우기
-		if (DataStorageHub.instance.levelUpFlag)
+		if (A.k.asf.levelUpFlag)
 		{
 			levelupView.Init();
 			levelupView.levelupViewPanelGo.SetActive(true);
@@ -1004,7 +1004,7 @@ public partial class ShopManager : MonoBehaviour {
 		if (dataInstance.noticeEventList.Count > 0)
 		{
 			dataInstance.recommendNoticeSeq = dataInstance.noticeEventList[0].notice_seq;
-            ObscuredPrefs.SetInt(dataInstance.KEYNOTICERECOMMENDED + DataStorageHub.instance.KEYUSERNUM, dataInstance.recommendNoticeSeq);
+            ObscuredPrefs.SetInt(dataInstance.KEYNOTICERECOMMENDED + A.k.asf.KEYUSERNUM, dataInstance.recommendNoticeSeq);
 			GameMaster.Instance.RequestEventReward(dataInstance.noticeEventList[0].notice_seq, 1, string.Empty, new TorretiaNetManager.Callback(OnRecommendEventRewardCallback));
 		}
 		else if (dataInstance.recommendRewarded < 1)
@@ -1015,7 +1015,7 @@ public partial class ShopManager : MonoBehaviour {
 		// Marked as rewarded on every path, so the level-up review prompt never appears again for
 		// this user.
 		dataInstance.recommendRewarded = 1;
-		ObscuredPrefs.SetInt(DataStorageHub.instance.KEYPREFIX + KakaoLocalUser.Instance.sno.ToString() + DataStorageHub.instance.KEYRECOMMENDED, dataInstance.recommendRewarded);
+		ObscuredPrefs.SetInt(A.k.asf.KEYPREFIX + KakaoLocalUser.Instance.sno.ToString() + A.k.asf.KEYRECOMMENDED, dataInstance.recommendRewarded);
 		
 		Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.puzzlerun");
 	}

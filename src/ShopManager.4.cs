@@ -11,9 +11,9 @@ public partial class ShopManager : MonoBehaviour {
 	public void ClickMyCharOkBtn(){
 		
 		KakaoLocalUser.Instance.extraData.myCharName = dataInstance.SelectChars[tempMyChar] + "0";
-		ObscuredPrefs.SetString (GameData.Instance.path+GameData.Instance.myCharKey, KakaoLocalUser.Instance.extraData.myCharName);
+		ObscuredPrefs.SetString (A.k.asf.path+A.k.asf.myCharKey, KakaoLocalUser.Instance.extraData.myCharName);
 		
-		if (Debug.isDebugBuild) Debug.Log("============================= Save myChar : "+GameData.Instance.path+GameData.Instance.myCharKey +" - "+KakaoLocalUser.Instance.extraData.myCharName);
+		if (Debug.isDebugBuild) Debug.Log("============================= Save myChar : "+A.k.asf.path+A.k.asf.myCharKey +" - "+KakaoLocalUser.Instance.extraData.myCharName);
 		
 		shopProfileView.charSprite.spriteName = (KakaoLocalUser.Instance.extraData.myCharName==null)?"c040":KakaoLocalUser.Instance.extraData.myCharName;
 		
@@ -38,7 +38,7 @@ public partial class ShopManager : MonoBehaviour {
 
 
 		if(LoginManager.Instance.onProgressWorldRank){
-			GameData.Instance.mainShop.d55LoadingFogGo.SetActive(true);
+			A.k.asf.mainShop.d55LoadingFogGo.SetActive(true);
 		}
 
 		if(!bgmManager.isBgmPlay){
@@ -66,7 +66,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(!hspServer_Test){
 			if(Debug.isDebugBuild) Debug.Log("=================================== Check InitDrag 1");
-			if(GameData.Instance.friendRankDataList.Count<=0 ){
+			if(A.k.asf.friendRankDataList.Count<=0 ){
 				if(Debug.isDebugBuild) Debug.Log("=================================== Check InitDrag 2");
 				InitDragPanel(false);
 				InitDragPanel(true);
@@ -105,8 +105,8 @@ public partial class ShopManager : MonoBehaviour {
 	public void ReadyNewBtn() {
 		viewState = ViewState.SHOP_ITEM;
 
-		if(dataInstance.HeroNum==dataInstance.MaxHeroNum && GameData.Instance.ShopTutorial==0){
-			GameData.Instance.TutorialSteps[0] = 1;
+		if(dataInstance.HeroNum==dataInstance.MaxHeroNum && A.k.asf.ShopTutorial==0){
+			A.k.asf.TutorialSteps[0] = 1;
 			OnTuto1Complete();
 		}
 		else{
@@ -115,8 +115,8 @@ public partial class ShopManager : MonoBehaviour {
 	}//==============================
 
 	public void OnTuto1Complete(){
-		GameData.Instance.ShopTutorial = 1;
-		ES2.Save(GameData.Instance.ShopTutorial, GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+GameData.Instance.ShopTutorialKey);
+		A.k.asf.ShopTutorial = 1;
+		ES2.Save(A.k.asf.ShopTutorial, A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 
 		SetShopItemValue();
 	}
@@ -149,20 +149,20 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(dataInstance.isTuto && dataInstance.TutoPlayCount == 1 && !dataInstance.OnGetTutoReward){
 			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.TutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
-			GameData.Instance.ShopTutorial = 0;
-			ES2.Save(GameData.Instance.ShopTutorial, GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+GameData.Instance.ShopTutorialKey);
+			A.k.asf.ShopTutorial = 0;
+			ES2.Save(A.k.asf.ShopTutorial, A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 			dataInstance.OnGetTutoReward = true;
 		}
 	}//==============================
 
 	void CheckShopTutorialInMainPanel(){
 
-		if(GameData.Instance.ShopTutorial == 4 && tempOverTuto){
+		if(A.k.asf.ShopTutorial == 4 && tempOverTuto){
 			tempOverTuto = false;
 			PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value = true;
 			tutoPanelGo[3].SetActive(true);
 		}
-		else if(GameData.Instance.ShopTutorial == 6 && tempOverTuto){
+		else if(A.k.asf.ShopTutorial == 6 && tempOverTuto){
 			tempOverTuto = false;
 			PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value = true;
 			tutoPanelGo[2].SetActive(true);
@@ -196,10 +196,10 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(Debug.isDebugBuild) Debug.Log("Click Request UpgradeChar by Coin");
 		d40ColGo.SetActive (true);
-		GameMaster.Instance.RequestUpgradeChar (GameData.Instance.SelectChars[shopEndState]+"0", (GameData.Instance.CharLevels[shopEndState]+1), 0, 0, (TorretiaNetManager net) => {
+		GameMaster.Instance.RequestUpgradeChar (A.k.asf.SelectChars[shopEndState]+"0", (A.k.asf.CharLevels[shopEndState]+1), 0, 0, (TorretiaNetManager net) => {
 			d40ColGo.SetActive(false);
 			if (net.isSuccess) {
-				GameData.Instance.CharLevels[shopEndState]++;
+				A.k.asf.CharLevels[shopEndState]++;
 				shopCharView.charUpgradePlayMaker.Fsm.Event("UpEffect");
 				SetShopCharView ();
 				SetShopCharDescValue ();
@@ -361,7 +361,7 @@ public partial class ShopManager : MonoBehaviour {
 		
 		tempBuyStr = "hs"+(index+1).ToString();
 		
-		if(GameData.Instance.JewelCount < tempUseJewel){
+		if(A.k.asf.JewelCount < tempUseJewel){
 			moveHeartToJewelPopGo.SetActive(true);
 		}
 		else{
@@ -380,7 +380,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		tempBuyStr = "cs"+(index+1).ToString();
 		
-		if(GameData.Instance.JewelCount < tempUseJewel){
+		if(A.k.asf.JewelCount < tempUseJewel){
 			moveCoinToJewelPopGo.SetActive(true);
 		}
 		else{
@@ -437,8 +437,8 @@ public partial class ShopManager : MonoBehaviour {
 		if(d25FogGo.activeSelf){
 			d25FogGo.SetActive(false);
 		}
-		GameData.Instance.HeartCount += tempBuyQty;
-		GameData.Instance.JewelCount -= tempUseJewel;
+		A.k.asf.HeartCount += tempBuyQty;
+		A.k.asf.JewelCount -= tempUseJewel;
 		SetTopbarPanel ();
 		SetHeartCount ();
 		
@@ -468,8 +468,8 @@ public partial class ShopManager : MonoBehaviour {
 			d25FogGo.SetActive(false);
 		}
 		
-		GameData.Instance.CoinCount += tempBuyQty;
-		GameData.Instance.JewelCount -= tempUseJewel;
+		A.k.asf.CoinCount += tempBuyQty;
+		A.k.asf.JewelCount -= tempUseJewel;
 		
 		SetTopbarPanel();
 
@@ -523,10 +523,10 @@ public partial class ShopManager : MonoBehaviour {
 				}
 			}
 			else{
-				HSPItemDelivery.FinishItemDelivery(GameData.Instance.deliveryItemId, GameData.Instance.deliveryTransactionId);
+				HSPItemDelivery.FinishItemDelivery(A.k.asf.deliveryItemId, A.k.asf.deliveryTransactionId);
 			}
 
-			GameData.Instance.JewelCount += tempBuyQty;
+			A.k.asf.JewelCount += tempBuyQty;
 			SetTopbarPanel();
 		}
 		else{
@@ -597,7 +597,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		else if(dataInstance.PlusTutoCoin == 2){
 			dataInstance.PlusTutoCoin = 3;
-			ObscuredPrefs.SetInt (GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + GameData.Instance.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
+			ObscuredPrefs.SetInt (A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + A.k.asf.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
 			shopMissionCongratGo[0].SetActive(false);
 			shopMissionCongratGo[1].SetActive(false);
 			d25FogGo.SetActive(false);
@@ -615,11 +615,11 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(dataInstance.missionIndex == -1){
 			shopMissionCheatBtnGo.SetActive(false);
-			GameData.Instance.CoinCount += (int)dataInstance.LastMissionReward;
+			A.k.asf.CoinCount += (int)dataInstance.LastMissionReward;
 			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
 			SetTopbarPanel();
 		}
-		else if(GameData.Instance.missionIndex<-1){
+		else if(A.k.asf.missionIndex<-1){
 			shopMissionCheatBtnGo.SetActive(false);
 			CheckMissionResetTime();
 			shopMissionSlider.value = 0f;
@@ -633,15 +633,15 @@ public partial class ShopManager : MonoBehaviour {
 				shopMissionCheatBtnGo.SetActive(true);
 			}
 
-			if(Debug.isDebugBuild) Debug.Log("mission Index : "+GameData.Instance.missionIndex);
-			if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==1){
-				shopMissionPopupLabel.text = (englishFont)?string.Format(mission1Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission1Ment;
+			if(Debug.isDebugBuild) Debug.Log("mission Index : "+A.k.asf.missionIndex);
+			if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==1){
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission1Ment_eng, A.k.asf.missionMax.ToString("n0")):A.k.asf.missionMax.ToString("n0")+mission1Ment;
 			}
-			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==3){
-				shopMissionPopupLabel.text = (englishFont)?string.Format(mission3Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission2Ment;
+			else if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==3){
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission3Ment_eng, A.k.asf.missionMax.ToString("n0")):A.k.asf.missionMax.ToString("n0")+mission2Ment;
 			}
 			else{
-				shopMissionPopupLabel.text = (englishFont)?string.Format(mission2Ment_eng, GameData.Instance.missionMax.ToString("n0")):GameData.Instance.missionMax.ToString("n0")+mission3Ment;
+				shopMissionPopupLabel.text = (englishFont)?string.Format(mission2Ment_eng, A.k.asf.missionMax.ToString("n0")):A.k.asf.missionMax.ToString("n0")+mission3Ment;
 			}
 			shopMissionPopupLabel.text += "\n( Reward : "+dataInstance.LastMissionReward.ToString()+" Coins. )";
 		}
@@ -654,7 +654,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(needSetMissionResult){
 			needSetMissionResult = false;
-			StartCoroutine(ShowMissionBar());
+			StartCoroutine(ExpFillIE());
 			if(dataInstance.missionIndex == -1){
 				PopupMissionView();
 			}
@@ -670,14 +670,14 @@ public partial class ShopManager : MonoBehaviour {
 			//====== mission count check
 			if(dataInstance.missionCount <dataInstance.MissionMaxCount){
 				dataInstance.missionCount ++;
-				ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
+				ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
 				dataInstance.ResetMissionIndex();
 				shopMissionLabel.text = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
 				shopMissionSlider.value = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
 			}
 			else{
 				dataInstance.missionIndex = -2;
-				ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
+				ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
 				CheckMissionResetTime();
 				shopMissionLabel.text = missionCurrBarMent;
 				shopMissionSlider.value = 0f;
@@ -695,9 +695,9 @@ public partial class ShopManager : MonoBehaviour {
 	public void ClickMissionCheatBtn(){
 		dataInstance.myMissionValue += ((int)dataInstance.missionMax - (int)dataInstance.myMissionValue -1);
 		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
-		ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+		ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
 		SetMissionView();
-		StartCoroutine(ShowMissionBar());
+		StartCoroutine(ExpFillIE());
 	}//==============================
 //--------- Set Current Mission ---------------
 	private void CheckCurrMission(){
@@ -727,52 +727,52 @@ public partial class ShopManager : MonoBehaviour {
 		}
 
 		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
-		ObscuredPrefs.SetInt(GameData.Instance.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+		ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
 
 	}//==============================
 
 	private void ResetNextMissionTime(){
 
-		System.DateTime updateTime = GameData.Instance.GetCurrentTime();
+		System.DateTime updateTime = A.k.asf.GetCurrentTime();
 	
-		if(updateTime.Hour>= (int)GameData.Instance.RESET_MISSION_HOUR && updateTime.Minute >= (int)GameData.Instance.RESET_MISSION_MINUTE){
-			GameData.Instance.nextMissionTime = new System.DateTime(System.DateTime.Today.AddDays(1).Ticks);
+		if(updateTime.Hour>= (int)A.k.asf.RESET_MISSION_HOUR && updateTime.Minute >= (int)A.k.asf.RESET_MISSION_MINUTE){
+			A.k.asf.nextMissionTime = new System.DateTime(System.DateTime.Today.AddDays(1).Ticks);
 		}
 		else{
-			GameData.Instance.nextMissionTime = new System.DateTime(System.DateTime.Today.Ticks);
+			A.k.asf.nextMissionTime = new System.DateTime(System.DateTime.Today.Ticks);
 		}
-		GameData.Instance.nextMissionTime = new System.DateTime(GameData.Instance.nextMissionTime.Year, GameData.Instance.nextMissionTime.Month, GameData.Instance.nextMissionTime.Day,(int)GameData.Instance.RESET_MISSION_HOUR, (int)GameData.Instance.RESET_MISSION_MINUTE,0);
+		A.k.asf.nextMissionTime = new System.DateTime(A.k.asf.nextMissionTime.Year, A.k.asf.nextMissionTime.Month, A.k.asf.nextMissionTime.Day,(int)A.k.asf.RESET_MISSION_HOUR, (int)A.k.asf.RESET_MISSION_MINUTE,0);
 
-		GameData.Instance.testMessage("nextTime : "+GameData.Instance.nextMissionTime.ToString());
-		ObscuredPrefs.SetString("nextMissionTime", GameData.Instance.nextMissionTime.Ticks.ToString());
+		A.k.asf.testMessage("nextTime : "+A.k.asf.nextMissionTime.ToString());
+		ObscuredPrefs.SetString("nextMissionTime", A.k.asf.nextMissionTime.Ticks.ToString());
 	}//============================
 	
 	void ResetMissionMax(){
-		if(GameData.Instance.missionIndex >= 0){
-			if(GameData.Instance.missionIndex == GameData.Instance.MissionTable.GetLength(0)-1){
-				GameData.Instance.missionMax = GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1];
+		if(A.k.asf.missionIndex >= 0){
+			if(A.k.asf.missionIndex == A.k.asf.MissionTable.GetLength(0)-1){
+				A.k.asf.missionMax = A.k.asf.MissionTable[A.k.asf.missionIndex, 1];
 			}
-			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==1){
-				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestScore * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+			else if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==1){
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestScore * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
-			else if(GameData.Instance.MissionTable[GameData.Instance.missionIndex, 0]==2){
-				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestCombo * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+			else if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==2){
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestCombo * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
 			else{
-				GameData.Instance.missionMax = (KakaoLocalUser.Instance.extraData.bestDistance * (int)GameData.Instance.MissionTable[GameData.Instance.missionIndex, 1]);
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestDistance * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
 			
 		}
 	}//============================================
 	
 	private void CheckMissionResetTime(){
-		TimeSpan betweenTime = GameData.Instance.nextMissionTime - GameData.Instance.GetCurrentTime();
+		TimeSpan betweenTime = A.k.asf.nextMissionTime - A.k.asf.GetCurrentTime();
 		if(betweenTime.Ticks < 0){
-			GameData.Instance.missionIndex = UnityEngine.Random.Range(0, GameData.Instance.MissionTable.GetLength(0));
-			ObscuredPrefs.SetInt(dataInstance.path+"missionIndex", (int)GameData.Instance.missionIndex);
-			GameData.Instance.myMissionValue = 0;
-			ObscuredPrefs.SetInt(dataInstance.path+"myMissionValue", (int)GameData.Instance.myMissionValue);
-			GameData.Instance.onMissionToday = false;
+			A.k.asf.missionIndex = UnityEngine.Random.Range(0, A.k.asf.MissionTable.GetLength(0));
+			ObscuredPrefs.SetInt(dataInstance.path+"missionIndex", (int)A.k.asf.missionIndex);
+			A.k.asf.myMissionValue = 0;
+			ObscuredPrefs.SetInt(dataInstance.path+"myMissionValue", (int)A.k.asf.myMissionValue);
+			A.k.asf.onMissionToday = false;
 			ResetMissionMax();
 			dataInstance.EMSave();
 		}
@@ -787,7 +787,7 @@ public partial class ShopManager : MonoBehaviour {
 	
 	
 	private void SetMissionTimeCount(){
-		if(!GameData.Instance.onMissionToday){
+		if(!A.k.asf.onMissionToday){
 			return;
 		}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using HSPCore;
+using static HSPCore;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class ShopManager : MonoBehaviour

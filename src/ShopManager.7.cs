@@ -40,7 +40,7 @@ public partial class ShopManager : MonoBehaviour {
 			}
 			shopCharView.btnPriceLabel.gameObject.SetActive(true);
 		} else {
-			useLv = UserDataManager.Instance.currCharLevel[shopEndState];
+			useLv = A.k.asf.currCharLevel[shopEndState];
 			// Ten is the hard cap for the max-level badge here, independent of maxLv;
 			// ClickShopCharBuyBtn separately refuses upgrades once useLv reaches maxLv.
 			if(10 <= useLv) {
@@ -51,7 +51,7 @@ public partial class ShopManager : MonoBehaviour {
 			} else if (0 < useLv) {
 				// Level prices are indexed by the next level, clamped so a character at maxLv
 				// reads the maxLv entry rather than one past it.
-				useGold = (int)(UserDataManager.Instance.skillPrice[shopEndState, (useLv + 1 > maxLv) ? maxLv : (useLv + 1)]);
+				useGold = (int)(A.k.asf.skillPrice[shopEndState, (useLv + 1 > maxLv) ? maxLv : (useLv + 1)]);
 				showJewel = 1;
 
 				shopCharView.btnBuyFontSprite.spriteName = "SkillUp_Font";
@@ -93,7 +93,7 @@ public partial class ShopManager : MonoBehaviour {
 			if (!englishFont) shopCharView.skillDescLabel.text = charSkillEffectMent[shopEndState];
 			// Stack text uses the current level clamped to maxLv; a locked character (level 0)
 			// reads column 0.
-			shopCharView.skillStackLabel.text = string.Format(englishFont ? charSkillStackMentEng : charSkillStackMent, UserDataManager.Instance.skillStack[shopEndState, (useLv > maxLv) ? maxLv : useLv]);
+			shopCharView.skillStackLabel.text = string.Format(englishFont ? charSkillStackMentEng : charSkillStackMent, A.k.asf.skillStack[shopEndState, (useLv > maxLv) ? maxLv : useLv]);
 		}
 	}
 

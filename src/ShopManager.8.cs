@@ -459,7 +459,7 @@ public partial class ShopManager : MonoBehaviour
 			string actionName = string.Empty;
 			string actionLink = string.Empty;
 			string reference = string.Empty;
-			string[] to = null;
+			Dictionary<string, string[]> to = null;
 			FB.Feed(message, string.Empty, linkName, linkCaption, linkDescription, picture, mediaSource, actionName, actionLink, reference, to, SendScreenshotCallback);
 		}
 		// The local count and the server request both add 10 here, and this runs whether or not

@@ -37,7 +37,7 @@ public partial class ShopManager : MonoBehaviour {
 	private SpawnPools spawnPools;
 	
 	private BgmManager bgmManager;
-	private GameDataManager dataInstance;
+	private A.k dataInstance;
 	private int maxLv = 10;
 	private int itemMax = 8;
 	
@@ -103,7 +103,7 @@ public partial class ShopManager : MonoBehaviour {
 	public UISprite[] inviteRewardSprite;
 	public UILabel[] inviteRewardQtyLabel;
 	public UILabel[] inviteRewardNumLabel;
-	public GameObject[] inviteRewardGotGo;	// popup
+	public GameObject[] inviteRewardGotGo = new GameObject[3];	// popup
 
 	public ShopProfileView shopProfileView;
 	public ShopTopbarView shopTopbarView;
@@ -424,7 +424,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// InitShopManager already reach the popup.
 	/// </summary>
 	void Start () {
-		dataInstance = GameDataManager.Instance;
+		dataInstance = A.k.asf;
 		dataInstance.onDuplicatedLogin = DuplicatedLogin;
 		InitShopManager();
 	}
@@ -481,21 +481,21 @@ public partial class ShopManager : MonoBehaviour {
 		
 		// waitingCallback marks a return from a round. It is cleared first so a later load of this
 		// scene takes the normal start-up path.
-		if (GameDataManager.Instance.waitingCallback) {
-			GameDataManager.Instance.waitingCallback = false;
+		if (A.k.asf.waitingCallback) {
+			A.k.asf.waitingCallback = false;
 			goToShopDirect = false;
 			
 			// The pause-menu flags are one-shot. Each is cleared before its branch runs, so it
 			// fires only once.
-			if(GameDataManager.Instance.ingamePauseRetry) {
-				GameDataManager.Instance.ingamePauseRetry = false;
+			if(A.k.asf.ingamePauseRetry) {
+				A.k.asf.ingamePauseRetry = false;
 				// A player with no tickets left gets 5 back when retrying from the pause menu.
 				if(dataInstance.myTicket < 1)
 					dataInstance.myTicket = 5;
 				IngamePauseRetryProc();
 			}
-			else if(GameDataManager.Instance.ingamePauseMainmenu) {
-				GameDataManager.Instance.ingamePauseMainmenu = false;
+			else if(A.k.asf.ingamePauseMainmenu) {
+				A.k.asf.ingamePauseMainmenu = false;
 				// The same refill to 5 tickets applies when leaving to the main menu from pause.
 				if(dataInstance.myTicket < 1)
 					dataInstance.myTicket = 5;
@@ -540,7 +540,7 @@ public partial class ShopManager : MonoBehaviour {
 		
 		// The loading fog stays up while the score report runs. Nothing in this method hides it
 		// again.
-		GameDataManager.Instance.shopManager.d55LoadingFogGo.SetActive(true);
+		A.k.asf.shopManager.d55LoadingFogGo.SetActive(true);
 		
 		// REPORT SCORE
 		string jsonData = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
@@ -552,16 +552,16 @@ public partial class ShopManager : MonoBehaviour {
 		CheckDelivery();
 
 		// A stored guest step overrides the in-memory value, so progress survives an app restart.
-		if (ObscuredPrefs.HasKey(GameDataManager.Instance.PREF_GO_GUEST_STEP)) {
-			GameDataManager.Instance.goGuestStep = ObscuredPrefs.GetInt(GameDataManager.Instance.PREF_GO_GUEST_STEP);
+		if (ObscuredPrefs.HasKey(A.k.asf.PREF_GO_GUEST_STEP)) {
+			A.k.asf.goGuestStep = ObscuredPrefs.GetInt(A.k.asf.PREF_GO_GUEST_STEP);
 		}
 
 		// Step 2 is moved to 3 and saved before the reward request is sent. This means the
 		// 10000-coin guest bonus is requested at most once, even if the app closes before the
 		// callback.
-		if(GameDataManager.Instance.goGuestStep == 2) {
-			GameDataManager.Instance.goGuestStep = 3;
-			ObscuredPrefs.SetInt(GameDataManager.Instance.PREF_GO_GUEST_STEP, GameDataManager.Instance.goGuestStep);
+		if(A.k.asf.goGuestStep == 2) {
+			A.k.asf.goGuestStep = 3;
+			ObscuredPrefs.SetInt(A.k.asf.PREF_GO_GUEST_STEP, A.k.asf.goGuestStep);
 			GameMaster.Instance.RequestReward(3, 10, string.Empty, 10000, OnGuestStepCallback);
 		}
 		
@@ -569,7 +569,7 @@ public partial class ShopManager : MonoBehaviour {
 		// regular notices and login events come after it.
 		if (dataInstance.inviteEventNoticeList.Count > 0) {
 			d35FogGo.SetActive(true);
-			StartCoroutine(MakeImage(dataInstance.inviteEventNoticeList[0].img_url, inviteNoticeTexture));
+			StartCoroutine(LoadUrlTexture(dataInstance.inviteEventNoticeList[0].img_url, inviteNoticeTexture));
 			inviteNoticePanelGo.SetActive(true); 
 		}else {
 			CheckNoticeRead();
@@ -583,14 +583,14 @@ public partial class ShopManager : MonoBehaviour {
 		
 		// Only on guest step 3 is the real best score reported. The step is then set to -1 and its
 		// pref key deleted, so this happens once. Every other case reports 0.
-		if(GameDataManager.Instance.goGuestStep == 3) {
+		if(A.k.asf.goGuestStep == 3) {
 			LoginManager.Instance.ReportScore(KakaoLocalUser.Instance.extraData.bestScore, jsonData, true);
-			GameDataManager.Instance.goGuestStep = -1;
-			if (ObscuredPrefs.HasKey(GameDataManager.Instance.PREF_GO_GUEST_STEP)) {
-				ObscuredPrefs.DeleteKey(GameDataManager.Instance.PREF_GO_GUEST_STEP);
+			A.k.asf.goGuestStep = -1;
+			if (ObscuredPrefs.HasKey(A.k.asf.PREF_GO_GUEST_STEP)) {
+				ObscuredPrefs.DeleteKey(A.k.asf.PREF_GO_GUEST_STEP);
 			}
 		}
-		else if(GameDataManager.Instance.serverScoreMail.Count > 0) {
+		else if(A.k.asf.serverScoreMail.Count > 0) {
 			LoginManager.Instance.ReportScore(0, jsonData, true);
 		}
 		else {
@@ -603,13 +603,13 @@ public partial class ShopManager : MonoBehaviour {
 	/// </summary>
 	private void OnGuestStepCallback(TorretiaNetManager net) {
 		if (net.isSuccess) {
-			GameDataManager.Instance.OutputText("callReward : result = Success ");
+			A.k.asf.OutputText("callReward : result = Success ");
 			// The coin amount added locally must match the amount sent in RequestReward (10000),
 			// or the displayed balance drifts from the server.
-			GameDataManager.Instance.payCoin += 10000;
-			shopTopbarView.coinLabel.text = GameDataManager.Instance.payCoin.ToString("n0");
+			A.k.asf.payCoin += 10000;
+			shopTopbarView.coinLabel.text = A.k.asf.payCoin.ToString("n0");
 		}else {
-			GameDataManager.Instance.OutputText("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 
@@ -675,7 +675,7 @@ public partial class ShopManager : MonoBehaviour {
 		// 강제 종료
 		else if (errorType == 4) {
 			networkError = true;
-			networkErrorLabel.text = GameDataManager.Instance.serverMsgForceQuit;
+			networkErrorLabel.text = A.k.asf.serverMsgForceQuit;
 			networkErrorPopupGo.SetActive(true);
 		}
 	}
@@ -698,7 +698,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// Without notices, the flow moves straight on to login events.
 	/// </summary>
 	private void CheckNoticeRead() {
-		if (GameDataManager.Instance.noticeList.Count > 0) {
+		if (A.k.asf.noticeList.Count > 0) {
 			// Panel 0 is shown first. Panel 1 is hidden and gets shown when panel 0 is closed.
 			noticePanelGo[0].SetActive(true);
 			d35FogGo.SetActive(true);
@@ -707,13 +707,13 @@ public partial class ShopManager : MonoBehaviour {
 			// ones are closed.
 			for (int i = 0; i < noticePanelGo.Length; i++) {
 				// The loop stops early when there are fewer notices than panels.
-				if (i == noticePanelGo.Length || i >= GameDataManager.Instance.noticeList.Count) {
+				if (i == noticePanelGo.Length || i >= A.k.asf.noticeList.Count) {
 					break;
 				}
 				// Only image URLs containing "http" are fetched. Other values leave the texture
 				// unchanged.
 				if (dataInstance.noticeList[i].img_url.Contains("http")) {
-					StartCoroutine(MakeImage(dataInstance.noticeList[i].img_url, noticeTexture[i]));
+					StartCoroutine(LoadUrlTexture(dataInstance.noticeList[i].img_url, noticeTexture[i]));
 				}
 			}
 		}else {
@@ -727,10 +727,10 @@ public partial class ShopManager : MonoBehaviour {
 		// A visible check mark means "don't show again". The notice is then hidden until now plus
 		// profileNoVisitInterval.
 		if (inviteNoticeCheckSprite.alpha > 0) {
-			DateTime noVisitTime = GameDataManager.Instance.GetCurrentTime() + dataInstance.profileNoVisitInterval;
+			DateTime noVisitTime = A.k.asf.GetCurrentTime() + dataInstance.profileNoVisitInterval;
 			// The stored value is a timestamp in seconds. For example, a current stamp of 1000
 			// plus a one-day interval gives 87400.
-			int noVisitTimeStamp = GameDataManager.Instance.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
+			int noVisitTimeStamp = A.k.asf.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
 			// The pref key combines the cache file name, the category key and the notice sequence
 			// number, so each notice is muted separately.
 			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + dataInstance.inviteEventNoticeList[0].notice_seq.ToString(), noVisitTimeStamp);
@@ -744,15 +744,15 @@ public partial class ShopManager : MonoBehaviour {
 	public void ClickCloseNoticeBtn() {
 		int index = clickNoticeNum - 1;
 		if (noticeCheckSprite[index % noticePanelGo.Length].alpha > 0) {
-			DateTime noVisitTime = GameDataManager.Instance.GetCurrentTime() + dataInstance.profileNoVisitInterval;
-			int noVisitTimeStamp = GameDataManager.Instance.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
+			DateTime noVisitTime = A.k.asf.GetCurrentTime() + dataInstance.profileNoVisitInterval;
+			int noVisitTimeStamp = A.k.asf.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
 			// This saves the "don't show again" timestamp for the notice being closed, using the
 			// same key scheme as the invite notice.
-			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + GameDataManager.Instance.noticeList[index].notice_seq.ToString(), noVisitTimeStamp);
+			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + A.k.asf.noticeList[index].notice_seq.ToString(), noVisitTimeStamp);
 		}
 		// When the closed notice was the last one, the fog is removed and the daily checks start.
 		// No further panel is opened.
-		if (clickNoticeNum >= GameDataManager.Instance.noticeList.Count) {
+		if (clickNoticeNum >= A.k.asf.noticeList.Count) {
 			StartCoroutine(FogOffDelay(d35FogGo));
 			return;
 		}
@@ -764,12 +764,12 @@ public partial class ShopManager : MonoBehaviour {
 		// images were preloaded. For example, with 2 panels and 4 notices, closing notice 0 shows
 		// panel 1 without loading anything. Closing notice 1 then loads notice 2's image into
 		// panel 0.
-		if (clickNoticeNum >= GameDataManager.Instance.noticeList.Count
+		if (clickNoticeNum >= A.k.asf.noticeList.Count
 		    || clickNoticeNum < noticePanelGo.Length) {
 			return;
 		}
-		if (GameDataManager.Instance.noticeList[clickNoticeNum].img_url.Contains("http")) {
-			StartCoroutine(MakeImage(GameDataManager.Instance.noticeList[clickNoticeNum].img_url, noticeTexture[clickNoticeNum % noticePanelGo.Length]));
+		if (A.k.asf.noticeList[clickNoticeNum].img_url.Contains("http")) {
+			StartCoroutine(LoadUrlTexture(A.k.asf.noticeList[clickNoticeNum].img_url, noticeTexture[clickNoticeNum % noticePanelGo.Length]));
 		}
 	}
 
@@ -780,13 +780,13 @@ public partial class ShopManager : MonoBehaviour {
 	private IEnumerator FogOffDelay(GameObject target) {
 		target.SetActive(false);
 		bgmManager.BgmPlay(0);
-		yield return StartCoroutine(GameDataManager.Instance.CheckDailyAchieveGoal());
-		yield return StartCoroutine(GameDataManager.Instance.CheckBearEquipSkill());
+		yield return StartCoroutine(A.k.asf.CheckDailyAchieveGoal());
+		yield return StartCoroutine(A.k.asf.CheckBearEquipSkill());
 		
 		// A member achievement reward is requested only when a daily achievement goal was found
 		// (seq not -1).
-		if(GameDataManager.Instance.daily_achieve_goal_seq != -1)
-			yield return StartCoroutine(GameDataManager.Instance.CheckMemberAchieveReward(GameDataManager.Instance.daily_achieve_goal_seq, OnAchieveCallback));
+		if(A.k.asf.daily_achieve_goal_seq != -1)
+			yield return StartCoroutine(A.k.asf.CheckMemberAchieveReward(A.k.asf.daily_achieve_goal_seq, OnAchieveCallback));
 	}
 
 	/// <summary>
@@ -807,6 +807,6 @@ public partial class ShopManager : MonoBehaviour {
 	private void RequestLoginEventReward() {
 		// The reward request sends the current time's ticks as a string, along with the notice
 		// sequence of the event at tempEventIndex.
-		GameMaster.Instance.RequestEventReward(dataInstance.loginEventNoticeList[tempEventIndex].notice_seq, 1, GameDataManager.Instance.GetCurrentTime().Ticks.ToString(), LoginEventCallback);
+		GameMaster.Instance.RequestEventReward(dataInstance.loginEventNoticeList[tempEventIndex].notice_seq, 1, A.k.asf.GetCurrentTime().Ticks.ToString(), LoginEventCallback);
 	}
 }

@@ -2,4 +2,3 @@
 // `using` lines and calls nothing in them.
 namespace MoreMountains.NiceVibrations { internal static class NamespaceMarker { } }
 namespace GameDataEditor { internal static class NamespaceMarker { } }
-namespace Facebook { internal static class NamespaceMarker { } }

@@ -40,7 +40,7 @@ public class HSPCore
 
 	public HSPLoginType GetLoginType()
 	{
-		switch (Settings.Get("loginType", "Guest"))
+		switch (Settings.Get("loginType", "Kakao"))
 		{
 			case "Kakao": return HSPLoginType.SUCCESS_LOGIN;
 			case "Facebook": return HSPLoginType.HSPLoginTypeFacebook;
@@ -110,4 +110,43 @@ public static class HSPMessage
 {
 	public static bool pushNotification { get; private set; } = true;
 	public static void SetPushNotification(bool on, HSPCallback cb) { pushNotification = on; cb.OnResult(true); }
+}
+
+/// <summary>A member's score on the HSP ranking, with the extra data reported with it.</summary>
+public class HSPScore
+{
+	public long memberNo { get; set; }
+	public int score { get; set; }
+	public string extra { get; set; } = "{}";
+}
+
+/// <summary>The HSP ranking: every member's best reported score, kept in hsp_scores.json in the data folder.</summary>
+public static class HSPRanking
+{
+	static string File { get { return System.IO.Path.Combine(Settings.DataFolder, "hsp_scores.json"); } }
+
+	public static System.Collections.Generic.List<HSPScore> All()
+	{
+		if (!System.IO.File.Exists(File)) return new System.Collections.Generic.List<HSPScore>();
+		var all = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.List<HSPScore>>(System.IO.File.ReadAllText(File));
+		all.Sort((a, b) => b.score.CompareTo(a.score));
+		return all;
+	}
+
+	public static HSPScore Of(long memberNo)
+	{
+		return All().Find(s => s.memberNo == memberNo) ?? new HSPScore { memberNo = memberNo };
+	}
+
+	/// <summary>Keeps the best of the reported and the earlier score, with the latest extra data.</summary>
+	public static HSPScore Report(long memberNo, int score, string extra)
+	{
+		var all = All();
+		HSPScore mine = all.Find(s => s.memberNo == memberNo);
+		if (mine == null) all.Add(mine = new HSPScore { memberNo = memberNo });
+		mine.score = Math.Max(mine.score, score);
+		mine.extra = extra;
+		System.IO.File.WriteAllText(File, System.Text.Json.JsonSerializer.Serialize(all));
+		return mine;
+	}
 }

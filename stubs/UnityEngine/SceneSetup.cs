@@ -84,7 +84,8 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(Engine).Assembly)
 			{
 				Component existing = sceneScripts.FirstOrDefault(s => type.IsInstanceOfType(s));
-				if (existing != null) return existing;
+				// A prefab cannot point at a scene's script: the code sets such fields itself.
+				if (existing != null || owner.asset) return existing;
 			}
 			if (type == typeof(GameObject))
 			{
@@ -98,7 +99,7 @@ namespace UnityEngine
 			{
 				GameObject child = Child(name, owner);
 				Component c = Engine.AddComponent(child, type, false);
-				if (type.Assembly != typeof(Engine).Assembly && !owner.asset) { sceneScripts.Add(c); Fill(c, child, "", sceneScripts); }
+				if (type.Assembly != typeof(Engine).Assembly) Fill(c, child, "", sceneScripts);
 				return c;
 			}
 			if (typeof(Object).IsAssignableFrom(type))
@@ -123,10 +124,10 @@ namespace UnityEngine
 		static GameObject Prefab(string field, Type[] carried)
 		{
 			if (prefabAssets.TryGetValue(field, out GameObject existing) && Object.Alive(existing)) return existing;
-			var prefab = new GameObject(field, true);
+			var prefab = prefabAssets[field] = new GameObject(field, true);
 			var parts = carried.Select(t => Engine.AddComponent(prefab, t, false)).ToList();
 			foreach (Component c in parts) Fill(c, prefab, "", parts);
-			return prefabAssets[field] = prefab;
+			return prefab;
 		}
 	}
 }

@@ -52,6 +52,29 @@ namespace Game.Tests
 
 		public static void Wait(float seconds) { Engine.Run(seconds); }
 
+		/// <summary>Starts the program and waits for the shop's main panel.</summary>
+		public static ShopManager Shop(params string[] settings)
+		{
+			Start(settings);
+			return WaitShop();
+		}
+
+		public static ShopManager WaitShop()
+		{
+			Until(() => Application.loadedLevelName == "0815_Shop" && Script<ShopManager>() != null && Script<ShopManager>().shopMainPanelGo.activeSelf);
+			Wait(0.2f);
+			return Script<ShopManager>();
+		}
+
+		/// <summary>The rows a list (cUIDraggablePanel) shows, by their name label.</summary>
+		public static string[] Rows(cUIDraggablePanel list)
+		{
+			var rows = new System.Collections.Generic.List<string>();
+			foreach (Transform row in list.Grid.transform)
+				if (row.gameObject.activeSelf) rows.Add(row.GetComponent<Slot_Rank>().nameLabel.text + " " + row.GetComponent<Slot_Rank>().infoLabel.text);
+			return rows.ToArray();
+		}
+
 		public static T Script<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 		public static string Tap(string target, params string[] args) { string r = Example.Host.Tap(target, args); Engine.Frame(); return r; }

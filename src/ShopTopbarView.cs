@@ -1,0 +1,52 @@
+using UnityEngine;
+using System;
+using System.Collections;
+
+/// <summary>
+/// The shop's top bar: coins, jewels, level and the exp bar.
+/// </summary>
+[Serializable]
+public class ShopTopbarView
+{
+	public GameObject topbarPanelGo;
+	public UILabel coinLabel;
+	public UILabel jewelLabel;
+	public UILabel expLvLabel;
+	public UILabel expLabel;
+	public UISlider expSlider;
+
+	/// <summary>
+	/// Shows the level and the share of the level's exp already earned.
+	/// </summary>
+	public void ApplyGameExp()
+	{
+		coinLabel.text = A.k.asf.hx.ToString("n0");
+		jewelLabel.text = A.k.asf.hw.ToString("n0");
+		expLvLabel.text = A.k.asf.hv.ToString();
+		if (A.k.asf.hv >= A.k.asf.qg.Length)
+		{
+			expLabel.text = "MAX";
+			expSlider.value = 0f;
+			return;
+		}
+		float rate = A.k.asf.hu / A.k.asf.qg[A.k.asf.hv];
+		expLabel.text = ((int)(rate * 100f)).ToString() + " %";
+		expSlider.value = rate;
+	}
+
+	/// <summary>
+	/// Fills the exp bar up to the current share over half a second.
+	/// </summary>
+	public IEnumerator PlayExpSlideBar()
+	{
+		float from = expSlider.value;
+		ApplyGameExp();
+		float to = expSlider.value;
+		for (float t = 0f; t < 0.5f; t += Time.deltaTime)
+		{
+			expSlider.value = Mathf.Lerp(from, to, t / 0.5f);
+			yield return null;
+		}
+		expSlider.value = to;
+	}
+}

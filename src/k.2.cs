@@ -1,0 +1,372 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using LitJson;
+
+namespace A
+{
+	/// <summary>
+	/// The shop's part of A.k.asf: the readable names the shop scripts use for the values above (one
+	/// storage each), and the shop's own tables and state.
+	/// </summary>
+	public partial class k
+	{
+		// ---------------------------------------------------------------- one value, several names
+		public int payCoin { get { return hx; } set { hx = value; } }
+		public int dataCoin { get { return hx; } set { hx = value; } }
+		public int mCoin { get { return hx; } set { hx = value; } }
+		public int userCoin { get { return hx; } set { hx = value; } }
+		public int CoinCount { get { return hx; } set { hx = value; } }
+		public int dataJewel { get { return hw; } set { hw = value; } }
+		public int mJewel { get { return hw; } set { hw = value; } }
+		public int userJewel { get { return hw; } set { hw = value; } }
+		public int JewelCount { get { return hw; } set { hw = value; } }
+		public int jewelCount { get { return hw; } set { hw = value; } }
+		public int SocialPoint { get { return hy; } set { hy = value; } }
+		public int dataPoint { get { return hy; } set { hy = value; } }
+		public int mPoint { get { return hy; } set { hy = value; } }
+		public ObscuredInt heartInventory { get { return ni; } set { ni = value; } }
+		public ObscuredInt mHeart { get { return ni; } set { ni = value; } }
+		public ObscuredInt HeartCount { get { return ni; } set { ni = value; } }
+		public ObscuredInt myTicket { get { return ni; } set { ni = value; } }
+		public DateTime mHeartTime { get { return lm; } set { lm = value; } }
+		public TimeSpan mTenMin { get { return gw; } set { gw = value; } }
+		public int userLevel { get { return hv; } set { hv = value; } }
+		public int myLevel { get { return hv; } set { hv = value; } }
+
+		public string[] charName { get { return hj; } }
+		public string[] SelectChars { get { return hj; } }
+		public string[] dataCharInfoKeyArray { get { return hj; } }
+		public string[] mCharName { get { return hj; } }
+		public string[] charCodes { get { return hj; } }
+		public int[] charCodeArray { get { return hk; } }
+		public int[] currCharLevel { get { return hz; } }
+		public int[] dataCharacterGradeArray { get { return hz; } }
+		public int[] CharLevels { get { return hz; } }
+		public int[] mCharLev { get { return hz; } }
+		public int[] charHeroCountArray { get { return hh; } }
+		public int[] charOrder { get { return hh; } }
+		public int[] currCostume { get { return ka; } }
+		public int[] charCostumeArray { get { return ka; } }
+		public int[] skinIndex { get { return ka; } }
+		public int[,] dataCostumeCharacterArray { get { return ib; } }
+		public int[,] costumeBuyList { get { return ib; } }
+		public int[,] charSaleValue { get { return ic; } }
+		public int[] mSaleItemPrecent { get { return ie; } }
+		public int[] SaleRates { get { return ih; } }
+		public int[] dataItemArray { get { return ia; } }
+		public int[] mItem { get { return ia; } }
+		public string[] dataItemName { get { return qi; } }
+		public string[] mShopOutItemDescs { get { return qi; } }
+		public int[] charStartNum { get { return jz; } }
+		public int[] mCharNameNum { get { return jz; } }
+		public int[] playCharacterArray { get { return jz; } }
+		public eLoginUserType loginUserType { get { return jx; } set { jx = value; } }
+		public eLoginUserType loginType { get { return jx; } set { jx = value; } }
+		public HSPCore.HSPLoginType threeLoginType { get { return me; } set { me = value; } }
+		public HSPCore.HSPLoginType dataKakaoLoginType { get { return me; } set { me = value; } }
+		public HSPCore.HSPLoginType m_netState { get { return me; } set { me = value; } }
+		public string KEYPREFIX { get { return jv; } }
+		public string SaveKeyPrefix { get { return jv; } }
+		public string m_UserKey { get { return jv; } }
+		public string m_SaveKeyPrefix { get { return jv; } }
+		public string path { get { return pf; } }
+		public string tempChachFileName { get { return pf; } }
+		public string serverFireKeyCategory { get { return mk; } }
+		public string KEYRECOMMENDED { get { return nf; } }
+		public int recommendRewarded { get { return ne; } set { ne = value; } }
+		public int recommendNoticeSeq { get { return ng; } set { ng = value; } }
+		public int reviewCoinValue { get { return jp; } set { jp = value; } }
+		public List<NoticeInfo> noticeList { get { return ml; } }
+		public List<NoticeInfo> inviteEventNoticeList { get { return mm; } }
+		public List<NoticeInfo> dailyEventList { get { return mn; } }
+		public List<InviteEventInfo> eventLogin { get { return mo; } }
+		public List<NoticeInfo> loginEventNoticeList { get { return mp; } }
+		public List<NoticeInfo> eventList { get { return mp; } }
+		public List<NoticeInfo> noticeEventList { get { return mv; } }
+		public List<NoticeInfo> mNoticeInfoList { get { return mr; } }
+		public List<InviteEventInfo> mFriendRewardInfoList { get { return ms; } }
+		public int mInviteSendCount { get { return mt; } set { mt = value; } }
+		public int mFriendInvitePoint { get { return jm; } set { jm = value; } }
+		public int mFriendInviteCoin { get { return jl; } set { jl = value; } }
+		public Action<int> onDuplicatedLogin { get { return oj; } set { oj = value; } }
+		public string serverMsgDuplicatedLogin { get { return ol; } }
+		public string serverMsgNetworkError { get { return ok; } }
+		public string serverMsgForceQuit { get { return om; } }
+		public bool levelUpFlag { get { return nq; } set { nq = value; } }
+		public int missionMax { get { return le; } set { le = value; } }
+		public ShopManager mainShop { get { return shopManager; } set { shopManager = value; } }
+
+		public void OutputText(string text) { ro(text); }
+		public void testMessage(string text) { ro(text); }
+		public DateTime GetCurrentTime() { return qt(); }
+		public DateTime GetNowTime() { return qt(); }
+		public int GetCurrentTimeStamp() { return qs(); }
+
+		// ---------------------------------------------------------------- characters
+		public int[] hh = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
+		public int[] hq = new int[20];						// 2 = hidden until owned
+		public int[] ka = new int[20];						// equipped costume tier
+		public int[] jz = { 0, 1, 2, 3, 4 };				// the five characters a run starts with
+		public int[] charNextPrice = { 0, 0, 0, 0, 0, 5000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
+		public int[] charNextJewel = { 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 0, 1, 0, 0, 1, 0, 1, 0, 1, 1 };	// 1 = coins, 0 = jewels
+		public int[] mCharMaxLev = { 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10 };
+		public int[,] skillPrice = new int[20, 11];			// coins to reach a level
+		public int[,] skillStack = new int[20, 11];			// skill uses a run at a level
+		public int[,] costumeStatus = new int[20, 5];		// 0 not for sale, 1 for sale, 2 hidden
+		public int[,] costumePrice = new int[20, 5];
+		public int[,] costumePriceType = new int[20, 5];	// 0 jewels, 1 coins
+		public ObscuredString ll = "c040";					// profile character when none is chosen
+		public string myCharKey = "myChar";
+		public string saveDataURL = "PR_save_";
+		public int HeroNum { get { int n = 0; for (int i = 0; i < hj.Length; i++) if (hz[i] > 0) n++; return n; } }
+		public int MaxHeroNum = 5;
+		public int MinHeroNumForGachaLock = 0;
+		public int MinHeroNumForShopLock = 0;
+
+		// ---------------------------------------------------------------- items and stores
+		public string[] qi = { "Item_Together", "Item_Fever", "Item_Shield", "Item_Skill", "Item_Bomb", "Item_GogoRun", "Item_Time", "Item_Paint", "Item_MoreTime", "Item_PassGogo" };
+		public int[] mItemEquip = new int[10];				// 0 off, 1 from stock, 2 bought with coins
+		public int[] mPrice = { 500, 800, 1000, 1200, 0, 0, 0, 0, 0, 0 };
+		public int[] mPurType = { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0 };
+		public int[] COIN_BUY_QTY = { 1000, 5500, 12000, 25000, 65000 };
+		public int[] COIN_BUY_COST = { 10, 50, 100, 200, 500 };
+		public int[] HEART_BUY_QTY = { 1, 5, 12, 25 };
+		public int[] HEART_BUY_COST = { 1, 4, 9, 18 };
+		public int[] JEWEL_BUY_QTY = { 10, 55, 120, 250, 650 };
+		public ObscuredString deliveryKey = "jewelDelivery";
+		public bool isLabServer;
+		public bool OnRequestComplete = true;
+		public long deliveryItemId;
+		public long deliveryTransactionId;
+		public int mStage { get { return hv; } }
+		public int FAST_STAGE = 3;
+		public int GACHA_OPEN_STAGE = 0;
+		public int SHOP_OPEN_STAGE = 0;
+		public bool m_tutoDefault;
+		public int m_tutoStage = 1;
+		public int mPanelShopNum;
+		public int m_Mode;
+		public bool m_breakState;
+		public int m_breakDist;
+		public int mOutItemTime;
+		public bool m_itemUseToy;
+		public List<object> cheatBreakCnt = new List<object>();
+
+		// ---------------------------------------------------------------- timers and keys
+		public DateTime lm;									// when the next heart is due
+		public TimeSpan gw = new TimeSpan(0, 10, 0);		// one heart every ten minutes
+		public TimeSpan gx = new TimeSpan(6, 0, 0);			// free coin draw interval
+		public TimeSpan gy = new TimeSpan(6, 0, 0);			// free social draw interval
+		public TimeSpan gz = new TimeSpan(1, 0, 0);			// send-heart cooldown per friend
+		public TimeSpan ha = new TimeSpan(1, 0, 0);			// request-heart cooldown per friend
+		public TimeSpan he = new TimeSpan(0, 10, 0);		// away longer than this: log in again
+		public TimeSpan FRIEND_INVITE_TIME = new TimeSpan(24, 0, 0);
+		public TimeSpan profileNoVisitInterval = new TimeSpan(24, 0, 0);
+		public DateTime lo;									// next free coin draw
+		public DateTime lq;									// next free social draw
+		public DateTime na;									// mail box last opened
+		public bool kr;										// the app is away
+		public long ik;										// when it went away
+		public bool kk = true, km = true, ko = true;		// music, effects, push messages
+		public ObscuredString kl = "bgm", kn = "effect", kp = "push";
+		public bool kq;
+		public string ls = "sendHeart", ly = "requestHeart", lu = "Btn_Gift_Off", mc = "rejectHeart", mu = "inviteCount";
+		public string mx = "mail", oz = "mailSeq", nf = "recommend";
+		public string KEYNOTICERECOMMENDED = "recommendNotice";
+		public string KEYUSERNUM = "userNum";
+		public string KEYOVERTUTORIALSKIP = "overTutorialSkip";
+		public string PREF_GO_GUEST_STEP = "goGuestStep";
+		public string m_UserDataKey = "achieve";
+		public string m_UserID { get { return KakaoLocalUser.Instance.sno.ToString(); } }
+		public bool m_localLogin;
+		public bool lx = true;								// the request-heart list must be rebuilt
+
+		// ---------------------------------------------------------------- mail, friends, events
+		public List<MailInfo> mw = new List<MailInfo>();
+		public int oy;										// last mail seq received
+		public Dictionary<string, KakaoFriends.Friend> os = new Dictionary<string, KakaoFriends.Friend>();
+		public List<object> oo = new List<object>();
+		public List<object> friendRankDataList = new List<object>();
+		public List<object> serverScoreMail = new List<object>();
+		public int mt;										// invites toward the current invite-event step
+		public int ne;										// review: 1 went to the store, 2 rewarded
+		public int ng;										// review notice already answered
+		public int jp = 1000;								// review reward coins
+		public int goGuestStep = -1;
+		public ShopManager shopManager;
+
+		// ---------------------------------------------------------------- result of a run
+		public bool waitingCallback;
+		public bool ingamePauseRetry;
+		public bool ingamePauseMainmenu;
+		public int gameScore;
+		public float scoreAdd, coinAdd, expAdd;
+		public int levelBonus, distance, maxCombo, missionCoin, newBestScore;
+		public bool recordWithKakaoFlag;
+		public int lh, li, nk, nl, no, np;
+		public List<object> isMissionClear = new List<object>();
+		public float resultCountCalc = 0.05f;
+		public int resultReverseFlag;
+		public int gameModeIndex;
+		public int reverseBestScore = -1;
+		public int reverseRanking;
+		public bool reverseRankAnimationFlag = true;
+		public bool nq;
+		public bool serverGetLevelUp;
+		public int[] qe = new int[21];						// level bonus, tenths of a percent
+		public int og = 1000, oh = 1;						// level-up coins and jewels
+		public int playedGameIndex, tutorialSkipIndex, condition7to4, condition9to0, overTutorialSkip;
+
+		// ---------------------------------------------------------------- missions
+		public bool missionEnabled = true;
+		public int missionIndex, missionCount, MissionMaxCount = 3, le, LastMissionReward = 500;
+		public float myMissionValue;
+		public int[,] MissionTable = { { 1, 2 }, { 2, 2 }, { 3, 2 }, { 1, 100000 } };	// kind (1 score, 2 combo, 3 distance), factor of the best (the last: the target)
+		public float MyScore, PlayCount, MyCombo, BestChasingDistance;
+		public DateTime nextMissionTime;
+		public int RESET_MISSION_HOUR = 4, RESET_MISSION_MINUTE;
+		public bool onMissionToday;
+		public bool isDevMode;
+
+		// ---------------------------------------------------------------- tutorial
+		public bool ou;										// tutorial mode
+		public int ov;										// tutorial step: 0 = the tutorial run is due
+		public bool isTuto;
+		public int TutoPlayCount;
+		public bool OnGetTutoReward;
+		public int tutoRewardCoin = 3000;
+		public int TutoRewardCoin { get { return tutoRewardCoin; } set { tutoRewardCoin = value; } }
+		public int ShopTutorial;
+		public string ShopTutorialKey = "shopTutorial";
+		public int[] TutorialSteps = new int[5];
+		public string PlusTutoKey = "plusTuto";
+		public int PlusTutoCoin;
+
+		// ---------------------------------------------------------------- achievements
+		public List<AchieveInfo> mAchieveInfoList = new List<AchieveInfo>();
+		public List<AchieveInfo> mOpenAchieveList = new List<AchieveInfo>();
+		public int[] mAchieveMaxValue = { 5, 50, 500, 100, 1000, 10000, 3, 3, 3, 3, 3, 3, 3, 10, 100, 1000, 10, 10 };
+		public string[] mAchieveMent = {
+			"Run 5 km in total", "Run 50 km in total", "Run 500 km in total",
+			"Make 100 combos in total", "Make 1,000 combos in total", "Make 10,000 combos in total",
+			"Own 3 yellow characters", "Own 3 pink characters", "Own 3 blue characters", "Own 3 green characters", "Own 3 purple characters",
+			"Own 3 costumes of the first line", "Own 3 costumes of the second line",
+			"Play 10 games", "Play 100 games", "Play 1,000 games",
+			"Draw 10 social gachas", "Draw 10 coin gachas" };
+		public int mAchieveReward = 5;
+		public string mAchieveRewardMent = "Achievement reward:";
+		public int daily_achieve_goal_seq = -1;
+
+		// ---------------------------------------------------------------- checks and loading
+
+		/// <summary>False while the sign-in service refuses the game (maintenance, update, blocked).</summary>
+		public bool rd()
+		{
+			return HSPCore.GetInstance().GetServiceProperties().GetLaunchingState() == HSPServiceProperties.HSPLaunchingState.HSPLaunchingStateSuccess;
+		}
+
+		/// <summary>True once the game server's data for this player is in.</summary>
+		public bool GetDataComplete()
+		{
+			return jx == eLoginUserType.Server && GameMaster.Instance.onLoginGameServer;
+		}
+
+		/// <summary>The player's data is missing: log in again through the Loading scene.</summary>
+		public void OnCompleteLoad(int nextView)
+		{
+			Application.LoadLevel("Loading");
+		}
+
+		public IEnumerator OnStartData()
+		{
+			while (!GetDataComplete())
+				yield return null;
+		}
+
+		// ---------------------------------------------------------------- days
+
+		/// <summary>Today, on the server's clock (the day starts at midnight).</summary>
+		public DateTime GetNowServertDate() { return qt().Date; }
+
+		/// <summary>The day change before today's: a daily reward taken before it broke the streak.</summary>
+		public DateTime GetServerHourDateChange() { return GetNowServertDate().AddDays(-1); }
+
+		public DateTime GetDailyEventTime() { return GetNowServertDate(); }
+
+		// ---------------------------------------------------------------- saving
+
+		/// <summary>Keeps the hearts and the heart timer on this device.</summary>
+		public void SaveUserInfo()
+		{
+			ObscuredPrefs.SetInt(pf + "heart", (int)ni);
+			ObscuredPrefs.SetString(pf + "heartTime", lm.Ticks.ToString());
+		}
+
+		/// <summary>A new mission: a random kind, no progress, and its target from the player's best.</summary>
+		public void ResetMissionIndex()
+		{
+			missionIndex = UnityEngine.Random.Range(0, MissionTable.GetLength(0));
+			myMissionValue = 0;
+			int kind = MissionTable[missionIndex, 0], factor = MissionTable[missionIndex, 1];
+			KakaoExtraData best = KakaoLocalUser.Instance.extraData;
+			if (missionIndex == MissionTable.GetLength(0) - 1) missionMax = factor;
+			else missionMax = (kind == 1 ? best.bestScore : kind == 2 ? best.bestCombo : best.bestDistance) * factor;
+			EMSave();
+		}
+
+		/// <summary>Keeps the mission state on this device.</summary>
+		public void EMSave()
+		{
+			ObscuredPrefs.SetInt(pf + "missionIndex", missionIndex);
+			ObscuredPrefs.SetInt(pf + "myMissionValue", (int)myMissionValue);
+			ObscuredPrefs.SetInt(pf + "missionMax", missionMax);
+			ObscuredPrefs.SetInt(pf + "missionCount", missionCount);
+			ObscuredPrefs.SetString("nextMissionTime", nextMissionTime.Ticks.ToString());
+		}
+
+		/// <summary>Tells the game server the run's result: score, combo, distance, exp, coins and the lineup.</summary>
+		public void EndGameReport()
+		{
+			GameMaster.Instance.RequestWriteScore(KakaoLocalUser.Instance.extraData.combineChar, gameScore + (int)scoreAdd, maxCombo, distance, gameModeIndex,
+				(int)expAdd, (int)coinAdd, recordWithKakaoFlag, KakaoFriends.Instance.appFriends.Count, hv, hv, net => ro("callWriteScore : " + net.isSuccess));
+		}
+
+		// ---------------------------------------------------------------- achievements on entry
+
+		/// <summary>Finds an achievement ready to claim: daily_achieve_goal_seq is its 1-based number, or -1.</summary>
+		public IEnumerator CheckDailyAchieveGoal()
+		{
+			daily_achieve_goal_seq = mAchieveInfoList.FindIndex(a => a.complete == (int)ACHIEVE_STATE.GET);
+			if (daily_achieve_goal_seq >= 0) daily_achieve_goal_seq++;
+			yield break;
+		}
+
+		/// <summary>Keeps only owned characters in the lineup.</summary>
+		public IEnumerator CheckBearEquipSkill()
+		{
+			for (int i = 0; i < jz.Length; i++)
+				if (hz[jz[i]] <= 0) jz[i] = i;
+			yield break;
+		}
+
+		/// <summary>Claims achievement seq's reward from the game server and waits for the answer.</summary>
+		public IEnumerator CheckMemberAchieveReward(int seq, TorretiaNetManager.Callback cb)
+		{
+			bool answered = false;
+			GameMaster.Instance.RequestReward2((int)RECIEVED_REWARD_TYPE.GET_ACHEIVE, "{\"jewel\":" + mAchieveReward + "}", seq, net => { answered = true; cb(net); });
+			while (!answered)
+				yield return null;
+		}
+	}
+}
+
+/// <summary>One achievement's progress: complete is ACHIEVE_STATE.ING while counting, GET when it can be claimed, 1 once claimed.</summary>
+public class AchieveInfo
+{
+	public int index;
+	public int currValue;
+	public int complete = (int)ACHIEVE_STATE.ING;
+}
