@@ -437,6 +437,7 @@ public partial class ShopManager : MonoBehaviour {
 		if(d25FogGo.activeSelf){
 			d25FogGo.SetActive(false);
 		}
+		if(net.isSuccess){
 		A.k.asf.HeartCount += tempBuyQty;
 		A.k.asf.JewelCount -= tempUseJewel;
 		SetTopbarPanel ();
@@ -444,6 +445,7 @@ public partial class ShopManager : MonoBehaviour {
 		
 		
 		buyHeartCompletePopGo.SetActive(true);
+		}
 	}//==============================
 	
 	
@@ -468,12 +470,14 @@ public partial class ShopManager : MonoBehaviour {
 			d25FogGo.SetActive(false);
 		}
 		
+		if(net.isSuccess){
 		A.k.asf.CoinCount += tempBuyQty;
 		A.k.asf.JewelCount -= tempUseJewel;
 		
 		SetTopbarPanel();
 
 		buyCoinCompletePopGo.SetActive(true);
+		}
 	}//==============================
 	
 
@@ -543,7 +547,9 @@ public partial class ShopManager : MonoBehaviour {
 				
 				if(Debug.isDebugBuild) Debug.Log("============================== check Delivery ");
 				
-				GameMaster.Instance.RequestBuyJewel(int.Parse(tempDelivery[0]), tempDelivery[1], new TorretiaNetManager.Callback(onBuyJewelComplete));
+				// The answer credits tempBuyQty, so it has to be the quantity re-sent.
+				tempBuyQty = int.Parse(tempDelivery[0]);
+				GameMaster.Instance.RequestBuyJewel(tempBuyQty, tempDelivery[1], new TorretiaNetManager.Callback(onBuyJewelComplete));
 			}
 		}
 
