@@ -84,7 +84,7 @@ namespace Example
 				UILabel label = go.GetComponent<UILabel>();
 				if (label == null || !go.activeInHierarchy || label.text.Length == 0) continue;
 				// A label inside a list row is named after its row.
-				Transform row = go.transform.parent;
+				Transform row = go.transform.parent == null ? null : go.transform.parent.parent;
 				string name = row != null && row.name.EndsWith("]") ? row.name + "." + go.name : go.name;
 				lines.Add(name + ": " + label.text.Replace("\n", "\\n"));
 			}

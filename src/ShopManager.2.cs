@@ -75,10 +75,9 @@ public partial class ShopManager : MonoBehaviour {
 							// grants that costume slot of the character at charCodeArray[pp].
 							if (spl[ii].Substring(3,1) == "0")
 							{
-								// Grades of 1 or less are raised to 1, so an owned, higher-grade
-								// character is never downgraded. Duplicates skip the achievement
-								// and costume setup through continue.
-								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 1)
+								// Only a character not owned yet (grade 0) is raised to 1; an owned
+								// one skips the achievement and costume setup through continue.
+								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 0)
 								{
 									dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] = 1;
 									CheckCharAchieve(dataInstance.charHeroCountArray[dataInstance.charCodeArray[pp]]);
@@ -306,7 +305,7 @@ public partial class ShopManager : MonoBehaviour {
 							int pp = int.Parse(spl[ii].Substring(1, 2));
 							if (spl[ii].Substring(3,1) == "0")
 							{
-								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 1)
+								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 0)
 								{
 									dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] = 1;
 									CheckCharAchieve(dataInstance.charHeroCountArray[dataInstance.charCodeArray[pp]]);

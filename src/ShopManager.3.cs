@@ -201,9 +201,9 @@ public partial class ShopManager : MonoBehaviour
 				int num = int.Parse(item.Substring(1, 2));
 				if (item.Substring(3, 1) == "0")
 				{
-					// The character is granted only if it is not already marked above 1. Setting
-					// it to 1 also runs the achievement check and builds the costume extra.
-					if (dataInstance.hz[(int)dataInstance.hk[num]] > 1)
+					// The character is granted only if it is not owned yet. Setting it to 1 also
+					// runs the achievement check and builds the costume extra.
+					if (dataInstance.hz[(int)dataInstance.hk[num]] > 0)
 					{
 						return;
 					}

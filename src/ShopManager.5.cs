@@ -25,14 +25,13 @@ public partial class ShopManager : MonoBehaviour
 		SetTopbarPanel();
 		
 		for(int i=0; i<5; i++){
-			// Slot i shows the character at mCharNameNum[i]. The sprite name is that character's
-			// name with its current level appended, so every name/level pair needs a matching
-			// atlas sprite.
+			// Slot i shows the character at mCharNameNum[i]: its name with the equipped costume
+			// appended, and its current level.
 			int level = dataInstance.mCharLev[dataInstance.mCharNameNum[i]];
 			
-			shopItemView.startNewSprite[i].spriteName = dataInstance.mCharName[dataInstance.mCharNameNum[i]] + level.ToString();
+			shopItemView.startNewSprite[i].spriteName = dataInstance.mCharName[dataInstance.mCharNameNum[i]] + dataInstance.currCostume[dataInstance.mCharNameNum[i]].ToString();
 			shopItemView.startNewSprite[i].MakePixelPerfect();
-			shopItemView.startNewLvLabel[i].text = "Lv. " + dataInstance.mCharMaxLev[dataInstance.mCharNameNum[i]];
+			shopItemView.startNewLvLabel[i].text = "Lv. " + level;
 		}
 		
 		
@@ -487,12 +486,17 @@ public partial class ShopManager : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Skips the scene load while a network error or loading overlay is showing.
+	/// Skips the scene load while a network error is showing, and waits while the loading overlay
+	/// is.
 	/// </summary>
 	public void StartGameInNewPanel()
 	{
-		if(networkErrorPopupGo.activeSelf || d55LoadingFogGo.activeSelf)
+		if(networkErrorPopupGo.activeSelf)
 			return;
+		if(d55LoadingFogGo.activeSelf) {
+			StartCoroutine(StartGameAfterLoading());
+			return;
+		}
 		
 		if(Debug.isDebugBuild)
 			Debug.Log("============================ start Maingame");
@@ -506,7 +510,8 @@ public partial class ShopManager : MonoBehaviour
 	/// </summary>
 	public void ClickChangeCharBtn()
 	{
-		endStateBeforeGacha = shopEndState;
+		if(viewState == ViewState.SHOP_ITEM)
+			endStateBeforeGacha = shopEndState;
 		
 		viewState = ViewState.SHOP_SELECT_CHAR;
 		shopEndState = 21;

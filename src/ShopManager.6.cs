@@ -100,9 +100,9 @@ public partial class ShopManager : MonoBehaviour {
 					if (getItem[i].Substring(0,1) == "c") { // costume
 						int index = int.Parse(getItem[i].Substring(1,2));
 						if (getItem[i].Substring(3,1) == "0") { // char
-							// A character is only granted when its level is 0 or 1, and then it is
-							// set to 1; a character already past level 1 is never lowered.
-							if (dataInstance.hz[dataInstance.hk[index]] <= 1) {
+							// A character is only granted when it is not owned yet (level 0), and
+							// then it is set to 1.
+							if (dataInstance.hz[dataInstance.hk[index]] <= 0) {
 								inviteView.popupItemSprite.spriteName = getItem[i].Substring(0,4);
 								dataInstance.hz[dataInstance.hk[index]] = 1;
 								CheckCharAchieve(dataInstance.hh[dataInstance.hk[index]]);

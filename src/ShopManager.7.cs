@@ -105,6 +105,7 @@ public partial class ShopManager : MonoBehaviour {
 		if(viewState != ViewState.SHOP_CHAR) return;
 
 		if(shopEndState >= dataInstance.charName.Length) return;
+		SetShopCharDescValue();
 
 		if (useLv == 0) {
 			// A charNextJewel value of 1 means the unlock is paid in coins (coin amount sent,
@@ -113,8 +114,7 @@ public partial class ShopManager : MonoBehaviour {
 				if(Debug.isDebugBuild) Debug.Log("+++++++++++++++++++++++ itemPrice : " + useGold.ToString());
 				if (dataInstance.charSaleValue[shopEndState, 0] > 0) {
 					// useGold is overwritten with the discounted price, so it is both checked
-					// against the balance and sent to the server; calling this again without
-					// refreshing the view would discount twice.
+					// against the balance and sent to the server; it was read again above.
 					useGold = useGold - useGold * dataInstance.charSaleValue[shopEndState, 0] / 100;
 					if(Debug.isDebugBuild) Debug.Log("+++++++++++++++++++++++ itemSalePrice : " + useGold.ToString());
 				}
@@ -428,7 +428,9 @@ public partial class ShopManager : MonoBehaviour {
 					d40ColGo.SetActive(true);
 					GameMaster.Instance.RequestBuyCostume(dataInstance.charName[shopEndState] + shopCostumeTier.ToString(),0,tempCustomPrice,delegate(TorretiaNetManager net) { 
 				              	if (net.isSuccess) {
+				              		dataInstance.userJewel -= tempCustomPrice;
 				              	}
+				              	onBuyCostume(net);
                             });
 				}
 			} else {
@@ -441,7 +443,9 @@ public partial class ShopManager : MonoBehaviour {
 					d40ColGo.SetActive(true);
 					GameMaster.Instance.RequestBuyCostume(dataInstance.charName[shopEndState] + shopCostumeTier.ToString(),tempCustomPrice,0,delegate(TorretiaNetManager net) { 
 				              	if (net.isSuccess) {
+				              		dataInstance.userCoin -= tempCustomPrice;
 				              	}
+				              	onBuyCostume(net);
 				              });
 				}
 			}
@@ -459,15 +463,21 @@ public partial class ShopManager : MonoBehaviour {
 			// ending with the character index.
 			ES2.Save(dataInstance.currCostume[shopEndState], dataInstance.saveDataURL + KakaoLocalUser.Instance.sno + ".txt?tag=" + "startingCostume" + shopEndState.ToString());
 		}
-		// Runs after both buy and equip, refreshing sprite, slots and button; after a buy request
-		// it redraws from data the callback has not changed.
+		// Runs after both buy and equip, refreshing sprite, slots and button; a bought costume is
+		// redrawn again by onBuyCostume.
 		SetCostumeChar(shopEndState);
 		SetCostumeSlot(shopEndState);
 		SetCostumeBuyBtn();
 	}
 
 	void onBuyCostume(TorretiaNetManager net) {
+		d40ColGo.SetActive(false);
 		if(net.isSuccess) {
+			dataInstance.costumeBuyList[shopEndState, shopCostumeTier] = 1;
+			CheckCostumeAchieve(shopCostumeTier);
+			SetTopbarPanel();
+			SetCostumeSlot(shopEndState);
+			SetCostumeBuyBtn();
 			storePopupView.buySuccessGo.SetActive(true);
 		} else {
 		}

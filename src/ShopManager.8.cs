@@ -20,8 +20,9 @@ public partial class ShopManager : MonoBehaviour
 			}
 			for (int j = 0; j < dataInstance.hz.Length; j++)
 			{
-				// If every check is already active, the slot stays -1 and is saved as -1.
-				if (!shopSeleectView.selectCheckGo[j].activeSelf)
+				// If every owned character's check is already active, the slot stays -1 and is saved
+				// as -1.
+				if (!shopSeleectView.selectCheckGo[j].activeSelf && dataInstance.hz[j] > 0)
 				{
 					tempStartingNum[i] = j;
 					shopSeleectView.selectCheckGo[j].SetActive(true);
@@ -44,11 +45,11 @@ public partial class ShopManager : MonoBehaviour
 			shopItemView.startNewSprite[l].MakePixelPerfect();
 			shopItemView.startNewLvLabel[l].text = "Lv. " + dataInstance.hz[dataInstance.jz[l]];
 		}
-		ClickCharSelecetCloseBtn();
 	}
 
 	public void ClickCharSelecetCloseBtn()
 	{
+		SaveStartChar();
 		viewState = ViewState.SHOP_ITEM;
 		// A value of -1 means no end state is pending; a stored one is restored once and then
 		// cleared.

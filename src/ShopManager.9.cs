@@ -18,4 +18,14 @@ public partial class ShopManager : MonoBehaviour {
 		achievePopupLabel.gameObject.SetActive(true);
 		achievePopupGo.SetActive(true);
 	}
+
+	/// <summary>
+	/// Starts the run once the loading overlay is gone.
+	/// </summary>
+	private System.Collections.IEnumerator StartGameAfterLoading()
+	{
+		while(d55LoadingFogGo.activeSelf)
+			yield return null;
+		StartGameInNewPanel();
+	}
 }

@@ -108,16 +108,26 @@ namespace A
 		// ---------------------------------------------------------------- characters
 		public int[] hh = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
 		public int[] hq = new int[20];						// 2 = hidden until owned
-		public int[] ka = new int[20];						// equipped costume tier
+		public int[] ka = new int[18];						// equipped costume tier of each character
 		public int[] jz = { 0, 1, 2, 3, 4 };				// the five characters a run starts with
-		public int[] charNextPrice = { 0, 0, 0, 0, 0, 5000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
+		public int[] charNextPrice = { 0, 0, 0, 0, 0, 3000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
 		public int[] charNextJewel = { 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 0, 1, 0, 0, 1, 0, 1, 0, 1, 1 };	// 1 = coins, 0 = jewels
 		public int[] mCharMaxLev = { 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10 };
-		public int[,] skillPrice = new int[20, 11];			// coins to reach a level
-		public int[,] skillStack = new int[20, 11];			// skill uses a run at a level
-		public int[,] costumeStatus = new int[20, 5];		// 0 not for sale, 1 for sale, 2 hidden
-		public int[,] costumePrice = new int[20, 5];
-		public int[,] costumePriceType = new int[20, 5];	// 0 jewels, 1 coins
+		public int[,] skillPrice = Table(20, 11, (c, lv) => lv < 2 ? 0 : 500 * lv);		// coins to reach a level
+		public int[,] skillStack = Table(20, 11, (c, lv) => lv == 0 ? 0 : 1 + lv / 3);	// skill uses a run at a level
+		// 0 not for sale, 1 for sale, 2 hidden: tier 1 of every character with a costume, tier 2 of the first five
+		public int[,] costumeStatus = Table(20, 5, (c, t) => t == 1 && c < 18 && c != 8 && c != 12 && c != 16 || t == 2 && c < 5 ? 1 : 0);
+		public int[,] costumePrice = Table(20, 5, (c, t) => t == 1 ? 2000 : 5);
+		public int[,] costumePriceType = Table(20, 5, (c, t) => t == 1 ? 1 : 0);	// 0 jewels, 1 coins
+
+		static int[,] Table(int rows, int columns, Func<int, int, int> value)
+		{
+			int[,] table = new int[rows, columns];
+			for (int r = 0; r < rows; r++)
+				for (int c = 0; c < columns; c++)
+					table[r, c] = value(r, c);
+			return table;
+		}
 		public ObscuredString ll = "c040";					// profile character when none is chosen
 		public string myCharKey = "myChar";
 		public string saveDataURL = "PR_save_";
@@ -179,7 +189,7 @@ namespace A
 		public string KEYUSERNUM = "userNum";
 		public string KEYOVERTUTORIALSKIP = "overTutorialSkip";
 		public string PREF_GO_GUEST_STEP = "goGuestStep";
-		public string m_UserDataKey = "achieve";
+		public string m_UserDataKey { get { return KakaoLocalUser.Instance.sno + "achieve"; } }
 		public string m_UserID { get { return KakaoLocalUser.Instance.sno.ToString(); } }
 		public bool m_localLogin;
 		public bool lx = true;								// the request-heart list must be rebuilt

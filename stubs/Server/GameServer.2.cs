@@ -19,7 +19,7 @@ namespace StandIn
 		sealed class User
 		{
 			public string sns_uid, auth_key, session = "";
-			public int member_type, exp, coin = 5000, jewel = 10, social_point = 50, heart = 5;
+			public int member_type, exp, coin = 10000, jewel = 10, social_point = 50, heart = 5;
 			public int cm_play_cnt, cm_distance, cm_combo, cm_friendship_gacha, cm_coin_gacha, cm_best_score, cm_max_combo;
 			public string cm_best_combination = "", achievement_data = "";
 			public int mnum, mcoin, mailListedUpTo;

@@ -114,10 +114,13 @@ namespace UnityEngine
 			return holder;
 		}
 
+		/// <summary>A placeholder for a component field, under a parent of its own (code toggles a widget's parent).</summary>
 		static GameObject Child(string name, GameObject owner)
 		{
+			var holder = new GameObject(name + "/", owner.asset);
+			holder.transform.SetParent(owner.transform, false);
 			var go = new GameObject(name, owner.asset);
-			go.transform.SetParent(owner.transform, false);
+			go.transform.SetParent(holder.transform, false);
 			return go;
 		}
 

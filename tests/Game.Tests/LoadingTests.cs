@@ -15,7 +15,7 @@ namespace Game.Tests
 		{
 			Play.Start("sno=5001");
 			LoggedIn();
-			Assert.Equal(5000, k.asf.hx);
+			Assert.Equal(10000, k.asf.hx);
 			Assert.Equal(10, k.asf.hw);
 			Assert.Equal(5, (int)k.asf.ni);
 			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.hz[0], k.asf.hz[1], k.asf.hz[2], k.asf.hz[3], k.asf.hz[4], k.asf.hz[5] });
@@ -83,7 +83,7 @@ namespace Game.Tests
 			Play.Until(() => order.Count == 3);
 			Assert.Equal(new[] { "reward True", "mail True", "gacha True" }, order);
 			Assert.Equal(before + 3, GameMaster.Instance.callNumber);
-			Assert.Equal(5000 + 100 - 2000, (int)Play.Server.UserRecord("5004")["coin"]);
+			Assert.Equal(10000 + 100 - 2000, (int)Play.Server.UserRecord("5004")["coin"]);
 		}
 
 		[Fact]

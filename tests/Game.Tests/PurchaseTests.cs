@@ -29,15 +29,15 @@ namespace Game.Tests
 			Play.Tap("ClickBuyCoin1Btn");
 			Play.Tap("ClickBuyCoinOkBtn");
 			Play.Until(() => shop.buyCoinCompletePopGo.activeSelf);
-			Assert.Equal(6000, A.k.asf.hx);
+			Assert.Equal(11000, A.k.asf.hx);
 			Assert.Equal(2, A.k.asf.hw);
-			Assert.Equal(6000, Server("7002", "coin"));
+			Assert.Equal(11000, Server("7002", "coin"));
 
 			Play.Tap("ClickBuyCoin1Btn");
 			Assert.True(shop.moveCoinToJewelPopGo.activeSelf);
 			Play.Tap("ClickBuyCoinOkBtn");
 			Play.Wait(0.5f);
-			Assert.Equal(6000, A.k.asf.hx);
+			Assert.Equal(11000, A.k.asf.hx);
 			Assert.Equal(2, A.k.asf.hw);
 		}
 
