@@ -11,7 +11,7 @@ namespace Example
 	public static class Host
 	{
 		public static string Help =
-			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | quit";
+			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | quit";
 
 		/// <summary>Runs one command; returns false for an unknown one.</summary>
 		public static bool Run(string line, Action<string> print)
@@ -25,6 +25,7 @@ namespace Example
 			case "key": Input.Key(KeyCode.Escape); Engine.Frame(); return true;
 			case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
 			case "show": print(Show()); return true;
+			case "global": PlayMakerGlobals.Instance.Variables.GetFsmString(words[1]).Value = words[2]; return true;
 			default: return false;
 			}
 		}

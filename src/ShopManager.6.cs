@@ -443,7 +443,7 @@ public partial class ShopManager : MonoBehaviour {
 			if (A.k.asf.hw > 0) {
 				if(A.k.asf.jx == eLoginUserType.Server) {	// isServerSavable
 					// A paid refresh needs at least one jewel and a server login; the jewel is
-					// taken in the callback whatever the result.
+					// taken in the callback once the server has taken it.
 					GameMaster.Instance.RequestBuyGachaRefresh(0, 1, onCoinGachaRefresh);
 				}
 			}
@@ -451,7 +451,7 @@ public partial class ShopManager : MonoBehaviour {
 	}
 
 	void onCoinGachaRefresh(TorretiaNetManager net) {
-		A.k.asf.hw--; SetTopbarPanel();
+		if (net.isSuccess) A.k.asf.hw--; SetTopbarPanel();
 	}
 	
 	public void ClickSocialGachaRefreshBtn() {
@@ -471,7 +471,7 @@ public partial class ShopManager : MonoBehaviour {
 	}
 
 	void onSocialGachaRefresh(TorretiaNetManager net) {
-		A.k.asf.hw--; SetTopbarPanel();
+		if (net.isSuccess) A.k.asf.hw--; SetTopbarPanel();
 	}
 	
 	public void ClickCloseGachaBtn() {
