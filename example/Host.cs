@@ -11,7 +11,7 @@ namespace Example
 	public static class Host
 	{
 		public static string Help =
-			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | quit";
+			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | toggle NAME | quit";
 
 		/// <summary>Runs one command; returns false for an unknown one.</summary>
 		public static bool Run(string line, Action<string> print)
@@ -26,6 +26,7 @@ namespace Example
 			case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
 			case "show": print(Show()); return true;
 			case "global": PlayMakerGlobals.Instance.Variables.GetFsmString(words[1]).Value = words[2]; return true;
+			case "toggle": print(Toggle(words[1])); Engine.Frame(); return true;
 			default: return false;
 			}
 		}
@@ -62,6 +63,15 @@ namespace Example
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type == typeof(bool)) return text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>What tapping an NGUI checkbox does: its mark (a widget, by field name) shows or hides.</summary>
+		public static string Toggle(string name)
+		{
+			UIWidget mark = Engine.AllObjects.Where(o => o.name == name && o.activeInHierarchy).Select(o => o.GetComponent<UIWidget>()).FirstOrDefault(w => w != null);
+			if (mark == null) return "no active checkbox " + name;
+			mark.alpha = mark.alpha > 0 ? 0 : 1;
+			return name + (mark.alpha > 0 ? " ticked" : " unticked");
 		}
 
 		/// <summary>A one-lane swipe in the middle of the screen, over three frames.</summary>

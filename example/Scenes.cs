@@ -13,6 +13,9 @@ namespace Example
 			SceneSetup.Prefabs["poolPrefab"] = new[] { typeof(SpawnPools) };
 			SceneSetup.Prefabs["itemPrefab"] = new[] { typeof(Slot_Rank) };
 			SceneSetup.Prefabs["costumeCharExtraPref"] = new[] { typeof(CostumeCharSelect) };
+			// The notices' "don't show again" boxes start unticked.
+			SceneSetup.Transparent.Add("noticeCheckSprite");
+			SceneSetup.Transparent.Add("inviteNoticeCheckSprite");
 
 			Engine.Scenes["Login"] = () =>
 			{

@@ -184,6 +184,9 @@ public class LoginManager : MonoBehaviour
 			A.k.asf.os[friend.sno.ToString()] = friend;
 		}
 		KakaoFriends.Instance.appFriends.Sort((a, b) => b.score.CompareTo(a.score));
+		// Friends invited lately wait for their invite cooldown before they are listed again.
+		KakaoFriends.Instance.inviteFriends.RemoveAll(f => ES2.Exists(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid)
+			&& ES2.Load<long>(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid) > A.k.asf.qt().Ticks);
 		A.k.asf.shopManager.InitDragPanel(false);
 	}
 

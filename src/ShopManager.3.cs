@@ -706,9 +706,11 @@ public partial class ShopManager : MonoBehaviour
 	{
 		tempSlotRank = slotRank;
 		KakaoFriends.Friend friendData = KakaoFriends.Instance.getFriendData(isWorld, index);
-		// A heart can be sent only after the friend's cooldown tick has passed and if the friend
-		// does not reject hearts; otherwise the slot shows the remaining time.
-		if (k.asf.qt().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
+		// ClickSendHeartOkBtn sends to appFriends[tempSendIndex]: the tapped friend's place there.
+		tempSendIndex = KakaoFriends.Instance.appFriends.FindIndex(f => f.sno == friendData.sno);
+		// A heart can be sent only to a friend, after the friend's cooldown tick has passed and if
+		// the friend does not reject hearts; otherwise the slot shows the remaining time.
+		if (tempSendIndex >= 0 && k.asf.qt().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
 		{
 			sendHeartPopupGo.SetActive(true);
 		}
@@ -780,8 +782,7 @@ public partial class ShopManager : MonoBehaviour
 	{
 		sendHeartPopupGo.SetActive(false);
 		d25FogGo.SetActive(false);
-		// The friend is read from appFriends by tempSendIndex, not from the index of the tapped
-		// slot.
+		// The friend is read from appFriends by tempSendIndex, set by the slot's tap.
 		KakaoFriends.Friend friend = KakaoFriends.Instance.appFriends[tempSendIndex];
 		ObscuredString jv = k.asf.jv;
 		string ls = k.asf.ls;
@@ -848,14 +849,11 @@ public partial class ShopManager : MonoBehaviour
 		TimeSpan timeSpan = k.asf.lm - k.asf.qt();
 		shopMainHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
 		shopItemHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
-		// A negative remaining time means the next heart is due: one heart is added and the timer
-		// restarts a full gw from now.
+		// A negative remaining time means hearts are due: CheckHeartTime adds one for each period
+		// passed (several after a long absence) and restarts the timer.
 		if (timeSpan.Ticks < 0)
 		{
-			k.asf.ni++;
-			GameMaster.Instance.RequestReward(2, 8, string.Empty, 1);
-			k.asf.lm = k.asf.qt() + k.asf.gw;
-			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
+			CheckHeartTime();
 			SetHeartCount();
 		}
 	}
@@ -870,8 +868,8 @@ public partial class ShopManager : MonoBehaviour
 		if (timeSpan.Ticks >= 0)
 		{
 			// Hearts owed are full gw periods since lm, plus one for lm itself. For example, 25
-			// minutes past lm with a 10 minute gw gives 3 hearts, and the leftover 5 minutes is
-			// carried into the next timer.
+			// minutes past lm with a 10 minute gw gives 3 hearts, and as 5 minutes of the next
+			// period have passed, the next heart is due in 5 minutes.
 			long num = timeSpan.Ticks / k.asf.gw.Ticks;
 			long num2 = timeSpan.Ticks % k.asf.gw.Ticks;
 			k data = k.asf;
@@ -885,7 +883,7 @@ public partial class ShopManager : MonoBehaviour
 				GameMaster.Instance.RequestReward(2, 8, string.Empty, value);
 				return;
 			}
-			k.asf.lm = k.asf.qt() + new TimeSpan(num2);
+			k.asf.lm = k.asf.qt() + k.asf.gw - new TimeSpan(num2);
 			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
 			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)num + 1);
 		}

@@ -148,13 +148,14 @@ public partial class ShopManager : MonoBehaviour {
 		// lx marks that the request list still needs building; it is cleared after one pass, so
 		// later clicks reuse the same list and never add to it twice.
 		if (dataInstance.lx == true) {
-			long openTick = System.DateTime.UtcNow.Ticks;
+			long openTick = A.k.asf.qt().Ticks;
 			
 			for(int i=0; i<KakaoFriends.Instance.appFriends.Count; i++) {
 				if (KakaoFriends.Instance.appFriends[i].extraData.rejectHeart == true)
 					continue;
 				if (Debug.isDebugBuild)Debug.Log("============================ openTick : " + KakaoFriends.Instance.appFriends[i].sno+" - "+KakaoFriends.Instance.appFriends[i].requestHeartTimeTick);
-				// A friend is listed once the current UTC tick is past their saved cooldown tick.
+				// A friend is listed once now (qt, the clock the cooldown was saved on) is past their
+				// saved cooldown tick.
 				// The local user is left out, and so is anyone with rejectHeart set.
 				if (openTick > KakaoFriends.Instance.appFriends[i].requestHeartTimeTick && ( KakaoFriends.Instance.appFriends[i].sno != KakaoLocalUser.Instance.sno) ) {
 					KakaoFriends.Instance.requestHeartFriends.Add( KakaoFriends.Instance.appFriends[i] );

@@ -59,9 +59,9 @@ public partial class ShopManager : MonoBehaviour {
 	public GameObject d55LoadingFogGo;	// all
 	public GameObject d40ColGo;		// ingameMenu
 
-	public GameObject[] noticePanelGo;
-	public UITexture[] noticeTexture;
-	public UISprite[] noticeCheckSprite;
+	public GameObject[] noticePanelGo = new GameObject[2];
+	public UITexture[] noticeTexture = new UITexture[2];
+	public UISprite[] noticeCheckSprite = new UISprite[2];
 	public GameObject inviteNoticePanelGo;
 	public UITexture inviteNoticeTexture;
 	public UISprite inviteNoticeCheckSprite;
@@ -750,10 +750,11 @@ public partial class ShopManager : MonoBehaviour {
 			// same key scheme as the invite notice.
 			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + A.k.asf.noticeList[index].notice_seq.ToString(), noVisitTimeStamp);
 		}
-		// When the closed notice was the last one, the fog is removed and the daily checks start.
-		// No further panel is opened.
+		// When the closed notice was the last one, the fog is removed, the daily checks start and
+		// the entry chain goes on with the login events.
 		if (clickNoticeNum >= A.k.asf.noticeList.Count) {
 			StartCoroutine(FogOffDelay(d35FogGo));
+			StartCoroutine(RoutineHideCharUnlock(noticePanelGo[index % noticePanelGo.Length]));
 			return;
 		}
 		// The next notice's panel is shown with its check mark reset.

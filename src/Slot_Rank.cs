@@ -54,7 +54,7 @@ public class Slot_Rank : MonoBehaviour
 		this.index = index;
 		onMail = onTap;
 		MailInfo mail = A.k.asf.mw[index];
-		nameLabel.text = mail.from;
+		nameLabel.text = A.k.asf.os.ContainsKey(mail.from) ? A.k.asf.os[mail.from].extraData.nickname : mail.from;
 		infoLabel.text = mail.msg;
 	}
 

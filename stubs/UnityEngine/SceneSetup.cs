@@ -19,6 +19,8 @@ namespace UnityEngine
 		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
 		/// <summary>GameObject placeholders start inactive (panels and popups the code shows), except these.</summary>
 		public static readonly HashSet<string> Active = new HashSet<string>();
+		/// <summary>Widgets (by field name) that start transparent, such as a checkbox's unticked mark.</summary>
+		public static readonly HashSet<string> Transparent = new HashSet<string>();
 		/// <summary>The GameObject placeholders of the loaded scene (panels and popups), for the host to list.</summary>
 		public static readonly List<GameObject> Panels = new List<GameObject>();
 
@@ -99,6 +101,7 @@ namespace UnityEngine
 			{
 				GameObject child = Child(name, owner);
 				Component c = Engine.AddComponent(child, type, false);
+				if (c is UIWidget widget && Transparent.Contains(field)) widget.alpha = 0f;
 				if (type.Assembly != typeof(Engine).Assembly) Fill(c, child, "", sceneScripts);
 				return c;
 			}
