@@ -11,7 +11,7 @@ namespace Example
 	public static class Host
 	{
 		public static string Help =
-			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | toggle NAME | quit";
+			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | toggle NAME | focus on|off | quit";
 
 		/// <summary>Runs one command; returns false for an unknown one.</summary>
 		public static bool Run(string line, Action<string> print)
@@ -27,6 +27,7 @@ namespace Example
 			case "show": print(Show()); return true;
 			case "global": PlayMakerGlobals.Instance.Variables.GetFsmString(words[1]).Value = words[2]; return true;
 			case "toggle": print(Toggle(words[1])); Engine.Frame(); return true;
+			case "focus": Engine.Focus(words[1] == "on"); Engine.Frame(); return true;
 			default: return false;
 			}
 		}

@@ -194,7 +194,7 @@ public partial class ShopManager : MonoBehaviour {
 		d30ColGo.SetActive(true);
 		
 		// Slots beyond the configured login rewards are hidden. Only the slot for dayNum-1
-		// requests its reward, and earlier slots are marked complete.
+		// claims its reward (RoutineCompleteDaily), and earlier slots are marked complete.
 		for (int ii = 0; ii < dailyLoginGo.Length; ii++)
 		{
 			if (ii >= A.k.asf.eventLogin.Count)
@@ -205,7 +205,7 @@ public partial class ShopManager : MonoBehaviour {
 			dailyLoginCompleteGo[ii].SetActive(false);
 			if (ii == dayNum - 1)
 			{
-				StartCoroutine(RequestDailyLoginReward(ii));
+				StartCoroutine(RoutineCompleteDaily(ii));
 			}
 			else if (ii < dayNum)
 			{

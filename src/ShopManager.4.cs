@@ -621,8 +621,6 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(dataInstance.missionIndex == -1){
 			shopMissionCheatBtnGo.SetActive(false);
-			A.k.asf.CoinCount += (int)dataInstance.LastMissionReward;
-			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
 			SetTopbarPanel();
 		}
 		else if(A.k.asf.missionIndex<-1){
@@ -730,6 +728,9 @@ public partial class ShopManager : MonoBehaviour {
 		if(dataInstance.myMissionValue >= dataInstance.missionMax){
 			dataInstance.myMissionValue = dataInstance.missionMax;
 			dataInstance.missionIndex = -1;
+			// The reward is paid here, once; the mission view only shows it.
+			A.k.asf.CoinCount += (int)dataInstance.LastMissionReward;
+			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
 		}
 
 		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
@@ -780,6 +781,7 @@ public partial class ShopManager : MonoBehaviour {
 			ObscuredPrefs.SetInt(dataInstance.path+"myMissionValue", (int)A.k.asf.myMissionValue);
 			A.k.asf.onMissionToday = false;
 			ResetMissionMax();
+			ResetNextMissionTime();
 			dataInstance.EMSave();
 		}
 		else if(betweenTime.Hours < 1){
