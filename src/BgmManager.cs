@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Music and sound effects. One instance lives across scenes (created from bgmPrefab). Audio output
-/// belongs to the engine; this keeps which track plays and the last effect played.
+/// belongs to the engine; this keeps which track plays and the last effect played. Music plays
+/// while the music option (A.k.asf.kk) is on, effects while the effects option (km) is on.
 /// </summary>
 public class BgmManager : MonoBehaviour
 {
@@ -24,7 +25,7 @@ public class BgmManager : MonoBehaviour
 	public void BgmPlay(int index, bool fromStart, float volume)
 	{
 		bgmIndex = index;
-		isBgmPlay = true;
+		isBgmPlay = A.k.asf.kk;
 	}
 
 	public void IntroPlay(int index) { Effect("Intro" + index); }
@@ -59,6 +60,7 @@ public class BgmManager : MonoBehaviour
 
 	void Effect(string name)
 	{
-		lastEffect = name;
+		if (A.k.asf.km)
+			lastEffect = name;
 	}
 }
