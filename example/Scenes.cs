@@ -13,6 +13,9 @@ namespace Example
 			SceneSetup.Prefabs["poolPrefab"] = new[] { typeof(SpawnPools) };
 			SceneSetup.Prefabs["itemPrefab"] = new[] { typeof(Slot_Rank) };
 			SceneSetup.Prefabs["costumeCharExtraPref"] = new[] { typeof(CostumeCharSelect) };
+			// The bears and the gogo runner play their walk, move and fly animations.
+			SceneSetup.Prefabs["obj"] = new[] { typeof(Animation) };
+			SceneSetup.Prefabs["gogoObj"] = new[] { typeof(Animation), typeof(CharInfos) };
 			// The notices' "don't show again" boxes start unticked.
 			SceneSetup.Transparent.Add("noticeCheckSprite");
 			SceneSetup.Transparent.Add("inviteNoticeCheckSprite");
@@ -24,6 +27,13 @@ namespace Example
 			};
 			Engine.Scenes["Loading"] = () => SceneSetup.Add("LoadingManager", typeof(LoadingManager));
 			Engine.Scenes["0815_Shop"] = () => SceneSetup.Add("ShopManager", typeof(ShopManager));
+			Engine.Scenes["MainGame"] = () =>
+			{
+				SceneSetup.Add("GameManager", typeof(GameManager), typeof(IngameItemManager));
+				SceneSetup.Add("IngameUiManager", typeof(IngameUiManager));
+				SceneSetup.Add("Player", typeof(PlayerMove));
+				SceneSetup.Add("Main Camera", typeof(CameraMove), typeof(CurveShaderManager));
+			};
 		}
 	}
 }

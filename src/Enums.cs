@@ -32,3 +32,50 @@ public enum SLOT_TYPE { RANK, WORLDRANK }
 
 /// <summary>Reasons of the reward2 request (the level-up reward sends 2 as a literal).</summary>
 public enum RECIEVED_REWARD_TYPE { GET_ACHEIVE = 3 }
+
+// ---------------------------------------------------------------------------- the run
+
+/// <summary>Where a run is: waiting, the "Ready/Go" count, running, frozen (tutorial), over.</summary>
+public enum GAME_STAGE { MAINMENU, WAIT_TAP, INGAME_READY, INGAME_GO, FREEZE, GAMEOVER, STOP }
+
+/// <summary>The cycle of a row coming at the bears: AFTER, READY, COIN_CRASH, BEFORE, CRASHING, AFTER_WAIT.</summary>
+public enum CRASH { NONE, AFTER, READY, COIN_CRASH, BEFORE, CRASHING, AFTER_WAIT, CRASH }
+
+/// <summary>
+/// The bears' state. The order carries meaning: the gogo bomb only up to NORMAL; wild gogo blocked
+/// between NORMAL and INVINCILITY; walking dust up to WILD_GOGO; gogo bears from GOGO_OVER on.
+/// </summary>
+public enum PLAYER_STATE
+{
+	READY_CALL, IN_GAME, WALK, NORMAL, GOGO_BOBM, GOGO_OVER, WILD_GOGO, PASS_GOGO, WILD_GOGO_END,
+	ATOM, PASS_HALF, FEVER, INVINCILITY, OUT_GAME,
+}
+
+/// <summary>How many lanes the row has; the value is the lane count.</summary>
+public enum LINE_LEVEL { THREE_PLAYER = 3, FOUR_PLAYER, FIVE_PLAYER, SIX_PLAYER, SEVEN_PLAYER }
+
+/// <summary>Skill flags by character: LULU's flight (no lane-move animation, no crash check).</summary>
+public enum SKILL { FLY = PUZZLERUN_COLOR.LULU, MAGNET = PUZZLERUN_COLOR.LULU }
+
+/// <summary>A run-wide skill: while warping (LULU's flight) the clock cannot end the run.</summary>
+public enum GAME_SKILL { WARP = PUZZLERUN_COLOR.LULU, PLUSUP = PUZZLERUN_COLOR.KIKI }
+
+/// <summary>What a tutorial line waits for (tutoNeedAction): 0 is nothing.</summary>
+public enum TUTO_NEED_ACTION { ANY_TOUCH = 1, SLIDE, CHANGE_CHAR, GO_STRAIGHT, TIME_OVER }
+
+/// <summary>The same values as TUTO_NEED_ACTION's tap and slide.</summary>
+public enum ALL_TOUCH { CLICK = 1, SLIDE }
+
+public enum TUTO_PHASE { WAIT_CHANGE_PEPE, WAIT_CHANGE_GOGO, WAIT_CHANGE_POPO }
+public enum USEITEM_STATE { NONE, USING, LULU_HIDE, AFTER_USE, USED }
+public enum ITEM_STATE { SHIELD, CHECK_TIMEUP }
+public enum SWIPE_STATE { NONE, BEGAN, MOVE, ENDED }
+public enum DOUBLETAB { NONE, CLICK, DOUBLE_READY }
+public enum LINE_MOVE { NONE, LEFT, RIGHT }
+public enum BEAR_ROT { NONE, ROTTING }
+public enum WHO_PARENT { NONE, PLAYER }
+public enum LEVEL_UP { OPEN_WORM, EXPAND_LANE, SHRINK_LANE }
+public enum FX_TYPE { COIN_PARTICLE, COIN_PARTICLE_MK2 }
+public enum COIN_TYPE { COIN, GOGO }
+public enum PLAYER_GROUP { NONE = 0, TWO = 2 }
+public enum PUZZLERUN_PLAYER_LEVEL { BEGINNER, NORMAL }

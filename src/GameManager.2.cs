@@ -130,13 +130,12 @@ public partial class GameManager : MonoBehaviour {
 
         playerMove.SetDefaultSpeedByMap(anyMapRealIndex);
 
-        // CreatePlayer can end the run, for example through CheckBearCount, so the tap wait starts
-        // only when the run is still alive.
+        // The start (items, the skip offer, then Ready/Go) begins only when the run is still alive.
         if (gameStage == GAME_STAGE.GAMEOVER)
         {
             return;
         }
-        StartCoroutine(WaitTapTime());
+        StartCoroutine(GoGo());
     }
 
     void SetMapProperty()
@@ -264,17 +263,6 @@ public partial class GameManager : MonoBehaviour {
         CrashEvent();
     }
 
-    IEnumerator WaitTapTime()
-    {
-        while (true)
-        {
-            if (timeBeforeBtn == 0)
-            {
-                break;
-            }
-            yield return null;
-        }
-    }
 
     public void ClickPassGogoOKBtn()
     {
@@ -389,7 +377,7 @@ public partial class GameManager : MonoBehaviour {
         }
 
         playerState = PLAYER_STATE.GOGO_BOBM;
-        StartCoroutine(GogoBombEffect());
+        StartCoroutine(GogoBombAll());
     }
 
     void ReadyGame()
@@ -400,24 +388,9 @@ public partial class GameManager : MonoBehaviour {
         }
 
         ResetSoundValue();
-        StartCoroutine(StartMsgTimeOver());
+        StartCoroutine(InGameReady());
     }
 
-    IEnumerator StartMsgTimeOver()
-    {
-        timeBeforeBtn = GetTimeBeforeBtnSecond();
-
-        while (true)
-        {
-            if (gameStage != GAME_STAGE.STOP)
-            {
-                break;
-            }
-            yield return null;
-        }
-
-        timeOverAniGo.SetActive(true);
-    }
 
     public void SetJewelShop()
     {
@@ -801,35 +774,9 @@ public partial class GameManager : MonoBehaviour {
         {
             scoreFlashGameOver.PushLocal("!U");
         }
-        StartCoroutine(PreloadShopScene());
-        StartCoroutine(AfterGameover());
+        StartCoroutine(InResult());
     }
 
-    IEnumerator AfterGameover()
-    {
-        yield return new WaitForSeconds(0.5f);
-
-        if (newScoreLabel.gameObject.activeInHierarchy == true)
-        {
-            yield return new WaitForSeconds(1.5f);
-        }
-        else
-        {
-            yield return new WaitForSeconds(1f);
-        }
-
-        if (skipResult_Test == false)
-        {
-            yield break;
-        }
-
-        SetSkipResultValue();
-        // This waits while the shop transition flag stays set.
-        while (gotoShop == true)
-        {
-            yield return null;
-        }
-    }
 
     void SetSkipResultValue()
     {
@@ -921,150 +868,12 @@ public partial class GameManager : MonoBehaviour {
         }
     }
 
-    IEnumerator DesqawnAllObjects()
-    {
-        if (Application.loadedLevelName == "playing" && itemIconTweener != null)
-        {
-            itemIconTweener.Sample(0f, true);
-        }
 
-        for (int i = 0; i < 5; i++)
-        {
-            DespawnPlayerInfo(i, false);
-        }
-        if (skillActive[2] == true)
-        {
-            DespawnFlyTail();
-        }
 
-        TailOrNotTail(false);
-
-        if (skillActive[0] == true)
-        {
-            StopPlayerLight();
-        }
-
-        GameObject crashFXGo;
-        for (int i = 0; i < crashFXParent.transform.childCount; i++)
-        {
-            crashFXGo = crashFXParent.transform.GetChild(i).gameObject;
-            crashFXGo.SetActive(false);
-            Destroy(crashFXGo);
-        }
-
-        //player trail
-        foreach (KeyValuePair<string, Queue<Transform>> kvPair in trailControllers)
-        {
-            while (kvPair.Value.Count != 0)
-            {
-                trail = kvPair.Value.Dequeue();
-                trail.gameObject.SetActive(false);
-                Destroy(trail.gameObject);
-            }
-        }
-        trailHolder = null;
-        trail = null;
-
-        Transform lineObsTrans;
-        // Objects are cleared from the last entry down to gameLevel * lineMapDistance, with a 0.01
-        // s pause between them, which spreads the work across frames.
-        for (int i = lineObs.Length - 1; i >= ((int)gameLevel * lineMapDistance); i--)
-        {
-            lineObsTrans = lineObs[i].transform;
-            // Outside the "playing" scene, pieces still parked at the spawn position (z = -20) are
-            // skipped.
-            if (Application.loadedLevelName != "playing" && lineObsTrans.position == new Vector3(0f, 0f, -20f) && (lineObsTrans.rotation.y == 0 || lineObsTrans.rotation.y == 180f))
-            {
-                continue;
-            }
-
-            yield return new WaitForSeconds(0.01f);
-
-            if ((int)gameLevel < 2)
-            {
-                deco1Score.ahostiles[i].ahostiles_[0].ahostiles_.myObject.gameObject.SetActive(false);
-                deco2Score.ahostiles[i].ahostiles_[0].ahostiles_.myObject.gameObject.SetActive(false);
-            }
-            else
-            {
-                deco3Score.ahostiles[i].ahostiles_[0].ahostiles_.myObject.gameObject.SetActive(false);
-                deco4Score.ahostiles[i].ahostiles_[0].ahostiles_.myObject.gameObject.SetActive(false);
-            }
-
-            backgroundPlane[i].SetActive(false);
-
-            if ((int)gameLevel == 2 || (i % 2) == 0)
-            {
-                grassMeshScore.ahostiles[i].myObject.gameObject.SetActive(false);
-                grassMeshScore.ahostiles[i].ahostiles_[0].myObject.gameObject.SetActive(false);
-                grassMeshScore.ahostiles[i].ahostiles_[1].myObject.gameObject.SetActive(false);
-                grassMeshScore.ahostiles[i].ahostiles_[2].myObject.gameObject.SetActive(false);
-            }
-            else
-            {
-                grassMesh2Score.ahostiles[i].myObject.gameObject.SetActive(false);
-                grassMesh2Score.ahostiles[i].ahostiles_[0].myObject.gameObject.SetActive(false);
-                grassMesh2Score.ahostiles[i].ahostiles_[1].myObject.gameObject.SetActive(false);
-                grassMesh2Score.ahostiles[i].ahostiles_[2].myObject.gameObject.SetActive(false);
-            }
-
-            grassMeshScore.ahostiles[i].myObject.gameObject.SetActive(false);
-            grassMeshScore.ahostiles[i].ahostiles_[0].myObject.gameObject.SetActive(false);
-            grassMeshScore.ahostiles[i].ahostiles_[1].myObject.gameObject.SetActive(false);
-            grassMeshScore.ahostiles[i].ahostiles_[2].myObject.gameObject.SetActive(false);
-
-            obstacleScore.ahostiles[i].ahostiles_[1].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[1].ahostiles_[0].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[1].ahostiles_[1].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[1].ahostiles_[1].ahostiles_[0].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[1].ahostiles_[1].ahostiles_[1].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[1].ahostiles_[1].ahostiles_[1].ahostiles_[0].myObject.gameObject.SetActive(false);
-
-            obstacleScore.ahostiles[i].ahostiles_[0].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[0].ahostiles_[0].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[0].ahostiles_[1].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[0].ahostiles_[1].ahostiles_[0].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[0].ahostiles_[1].ahostiles_[1].myObject.gameObject.SetActive(false);
-            obstacleScore.ahostiles[i].ahostiles_[0].ahostiles_[1].ahostiles_[1].ahostiles_[0].myObject.gameObject.SetActive(false);
-        }
-
-        targetColorIndex = 0;
-        yield break;
-    }
-
-    public IEnumerator PreloadShopScene()
-    {
-        yield return null;
-
-        while (true)
-        {
-            if (Debug.isDebugBuild && GameMaster.Instance.currentStreet != null)
-            {
-                Debug.Log("==================================== LOG TEST 10- currentStreet != null " + GameMaster.Instance.currentStreet.name);
-            }
-            yield return null;
-            if (GameMaster.Instance.currentStreet != null)
-            {
-
-                break;
-            }
-        }
-
-        if (skipResult_Test == false)
-        {
-            yield break;
-        }
-
-        // GotoShop is called every frame until gotoShop becomes true, but only after a current
-        // street exists.
-        while (gotoShop == false)
-        {
-            GotoShop();
-            yield return null;
-        }
-    }
-
-    void GotoShop()
+    /// <summary>
+    /// Lets the shop scene that GotoShop is loading open.
+    /// </summary>
+    void SetGotoShop()
     {
         loadingTipPanel.SetActive(true);
         gotoShop = true;
@@ -1362,7 +1171,7 @@ public partial class GameManager : MonoBehaviour {
         if (isCrash == true)
         {
             walkDusts[pos].gameObject.SetActive(false);
-            StartCoroutine(DespawnAfterSeconds(lineObjTransform, 0f));
+            StartCoroutine(DespawnEffectDelay(lineObjTransform, 0f));
 
             Vector3 crashEffectPos = lineObjTransform.position + crashBubbleOffset;
             // The crash crystal uses the current textureNum colour and returns to the pool after 3
@@ -1372,7 +1181,7 @@ public partial class GameManager : MonoBehaviour {
         }
         else
         {
-            StartCoroutine(DespawnAfterSeconds(lineObjTransform, 0f));
+            StartCoroutine(DespawnEffectDelay(lineObjTransform, 0f));
         }
         // The lane is cleared right away, while the object itself is despawned through a
         // coroutine.

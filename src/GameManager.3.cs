@@ -177,7 +177,7 @@ public partial class GameManager : MonoBehaviour
     //트레일 확인하기
     TailOrNotTailOne(lineNum, true);
     // The run dust is hidden at spawn and turned back on after a delay.
-    StartCoroutine(SetActiveDelay(tempDust, true));
+    StartCoroutine(ParticleDelay(tempDust, true));
   }
   void SpawnLostFriend(int originLineNum, int offsetLineNum)
   {
@@ -190,7 +190,7 @@ public partial class GameManager : MonoBehaviour
     tempPlayers.parent = playerController;
     lineObjs[originLineNum - offsetLineNum] = tempPlayers.gameObject;
 
-    StartCoroutine(AdjustLinePos(tempPlayers, offsetLineNum));
+    StartCoroutine(GetLineOvered(tempPlayers, offsetLineNum));
     tempPlayers.animation.Play("walk");
     // The dust follows the bear from its original lane to the shifted one.
     walkDusts[originLineNum].gameObject.SetActive(false);

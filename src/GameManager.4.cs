@@ -426,39 +426,6 @@ public partial class GameManager : MonoBehaviour {
 		eLineMove = LINE_MOVE.LEFT;
 	}
 
-	// 슬로우비쥬얼이펙트
-	IEnumerator SlowTime ()
-	{
-		watershieldFSM.Fsm.Event ("USE");
-		yield return waitOneSecond;
-		itemUseState = USEITEM_STATE.USING;
-		itemTime = 0;
-		// itemTime counts fixed steps, not seconds, so itemUsingTime is in physics ticks.
-		while (itemTime < itemUsingTime) {
-			++itemTime;
-			yield return waitForFixedUpdate;
-		}
-		itemUseState = USEITEM_STATE.USED;
-	}
-	// 슬로우타임이펙트
-	IEnumerator SlowTimeShortly ()
-	{
-		// Intensity rises by 10 above its starting value, then falls to 0. It is reset to exactly
-		// 0 because the step may overshoot below zero.
-		tempInten10 = slowTimeEffectInten + 10;
-		while (slowTimeEffectInten < tempInten10) {
-			slowTimeEffectInten += slowTimeEffectSpeed;
-			chronoSphereRenderer.material.SetFloat ("_Intensity", slowTimeEffectInten);
-			yield return waitForFixedUpdate;
-		}
-		while (slowTimeEffectInten > 0) {
-			slowTimeEffectInten -= slowTimeEffectSpeed;
-			chronoSphereRenderer.material.SetFloat ("_Intensity", slowTimeEffectInten);
-			yield return waitForFixedUpdate;
-		}
-		slowTimeEffectInten = 0;
-		chronoSphereRenderer.material.SetFloat ("_Intensity", 0);
-	}
 
 	
 	private bool CheckLimitLvSkillTouchGuide()
@@ -807,7 +774,7 @@ public partial class GameManager : MonoBehaviour {
 			if (comingBearInfo.myColors [i] == PUZZLERUN_COLOR.GOGO) {
 				continue;
 			}
-			StartCoroutine (CreatePassBubbleEffect (i, comingBearInfo.bears [i].transform, (int)comingBearInfo.myColors [i]));
+			StartCoroutine (ShowBubbleBounceFx (comingBearInfo.bears [i].transform, (int)comingBearInfo.myColors [i]));
 			comingBearInfo.bears [i] = null;
 		}
 

@@ -51,10 +51,10 @@ public partial class GameManager : MonoBehaviour {
 				// While isToto is set, the SHUSHU colour passes through matching characters
 				// instead of crashing, so the player's character in that lane is kept.
 				if(textureNum == PUZZLERUN_COLOR.SHUSHU && playerMove.isToto){
-					StartCoroutine(CreatePassBubbleEffect(i, comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
+					StartCoroutine(ShowBubbleBounceFx(comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
 					comingBearInfo.bears[i] = null;
 				} else {
-					StartCoroutine(CreateCrashBubbleEffect(i, comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
+					StartCoroutine(EnchantementBomb(comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
 					comingBearInfo.bears[i] = null;
 					DespawnPlayerInfo(i, true);
 
@@ -81,7 +81,7 @@ public partial class GameManager : MonoBehaviour {
 					shieldHit = true;
 				}
 
-				StartCoroutine(CreatePassBubbleEffect(i, comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
+				StartCoroutine(ShowBubbleBounceFx(comingBearInfo.bears[i].transform, (int)comingBearInfo.myColors[i]));
 				comingBearInfo.bears[i] = null;
 			}
 		}
@@ -363,10 +363,9 @@ public partial class GameManager : MonoBehaviour {
 		playerState = PLAYER_STATE.WILD_GOGO_END;
 		ingameUiManager.ReplaceWildEndLabel(textureNum);
 		yield return new WaitForSeconds(ingameUiManager.durationGogoEnd);
-		ResetGame();
 		preTextureNum = PUZZLERUN_COLOR.GOGO;
-        ReplaceOriginBubble();
-		Fever();
+		// Back to walking with the bears the row had before the wild gogo.
+		StartCoroutine(WildTimeForGogo());
 	}
 
 	public void ClickBtnGogoFever(){
@@ -467,26 +466,6 @@ public partial class GameManager : MonoBehaviour {
 		}
 	}
 
-	IEnumerator CheckPopoTime(int charNum){
-		TailOrNotTailOne(charNum, false);
-
-		while(true){
-			// Stops one frame early, so popoTimeStop never goes negative here; the next cast still
-			// sees a value above 0 until the effects are cleared.
-			if(popoTimeStop > Time.deltaTime){
-				popoTimeStop -= Time.deltaTime;
-			} else {
-				for(int i = 0; i < dataInstance.hk.Length; i++){
-					if(popoHudEffect[i].activeSelf){
-						popoHudEffect[i].SetActive(false);
-					}
-				}
-				TailOrNotTailOne(charNum, true);
-				break;
-			}
-			yield return new WaitForSeconds(Time.deltaTime);
-		}
-	}
 
 	void ApplyMumuCoinBubble(int charNum){
 		mumuChangeCoin = true;
@@ -641,7 +620,7 @@ public partial class GameManager : MonoBehaviour {
 	public void AddLuluAfterLuluFlying(){
 		for(int i = lineNumStart; i < lineNumMax; i++){
 			if(lineObjs[i] != null){
-				DespawnPlayerInfo(i);
+				DespawnPlayerInfo(i, false);
 				SpawnFriend(i);
 			} else if(fullBeforeFly){
 				SpawnFriend(i);
@@ -760,7 +739,7 @@ public partial class GameManager : MonoBehaviour {
 	void ApplyKikiToFive(int charNum){
 		for(int i = lineNumStart; i < lineNumMax; i++){
 			if(lineObjs[i] != null){
-				DespawnPlayerInfo(i);
+				DespawnPlayerInfo(i, false);
 				SpawnFriend(i);
 			} else{
 				SpawnFriend(i);
@@ -910,12 +889,6 @@ public partial class GameManager : MonoBehaviour {
 		}
 	}
 
-	IEnumerator ShowSkillIcon(int skillNum){
-		btnSkillFSM[skillNum].Fsm.Event("SKILL_READY");
-
-		yield return new WaitForSeconds(0.8f);
-		btnSkillFSM[skillNum].Fsm.Event("SKILL_ON");
-	}
 
 	void ScaleCharBtn(int btnNum, bool onScale){
 	}
@@ -923,7 +896,7 @@ public partial class GameManager : MonoBehaviour {
 	void ReplaceAgroupObjs(){
 		for(int i = lineNumStart; i < lineNumMax; i++){
 			if(lineObjs[i] != null){
-				DespawnPlayerInfo(i);
+				DespawnPlayerInfo(i, false);
 				// Lanes are spaced around the centre. Example: with 5 lanes, lane 0 sits at -2 ×
 				// interval.
 				newColorCharPos.x = playerLineInterval * (i - maxLineCount / 2);

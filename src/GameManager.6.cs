@@ -387,63 +387,8 @@ public partial class GameManager : MonoBehaviour
     } // ShowTime()
 
 
-    IEnumerator TimeoffScale()
-    {
-        GameObject scaleGo = timelabelFSM.gameObject;
-
-        float beginScale = 1f;
-        float endScale = 1.3f;
-        // Each pulse takes 0.3 s to grow to 1.3x and 0.3 s to shrink back.
-        float second = 0.3f;            // scale time
-        float timeforSet = 0f;          // lapsed time
-
-        while (true)
-        {
-            while (timeforSet < second)
-            {
-                float scale = Mathf.Lerp(beginScale, endScale, timeforSet * (1f / second));
-                timeforSet += Time.deltaTime;
-
-                scaleGo.transform.localScale = new Vector3(scale, scale, scale);
-
-                yield return null;
-            } // while
-
-            while (timeforSet > 0)
-            {
-                float scale = Mathf.Lerp(beginScale, endScale, timeforSet * (1f / second));
-                timeforSet -= Time.deltaTime;
-
-                scaleGo.transform.localScale = new Vector3(scale, scale, scale);
-
-                yield return null;
-            } // while
-
-            scaleGo.transform.localScale = Vector3.one;
-
-            // The pulse keeps repeating while timesUp stays true. The current pulse always
-            // finishes and the scale resets to one before the loop stops.
-            if (timesUp == false)
-                break;
-        } // while
-    } // TimeoffScale()
 
 
-    IEnumerator TimeoffWarning()
-    {
-        while (true)
-        {
-            // The warning object is turned back on each time it turns itself off, until timesUp is
-            // cleared.
-            while (bigWarning.activeSelf)
-                yield return null;
-
-            bigWarning.SetActive(true);
-
-            if (timesUp == false) break;
-
-        } // while
-    } // TimeoffWarning()
 
 
     void Timeup(float bonusTime)
@@ -758,7 +703,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(3.5f);
 
         goEndingFogPanel.SetActive(true);
+        // DesqawnAllObjects starts the shop's load (GotoShop), which waits for this signal.
         StartCoroutine(DesqawnAllObjects());
+        SetGotoShop();
     } // InResult()
 
 

@@ -168,7 +168,7 @@ public partial class GameManager : MonoBehaviour
 			bgmManager.BgmPlay(bgmIndex, true, 1f);
 		}
 		playerMove.SetDefaultSpeedByMap(anyMapRealIndex);
-        StartCoroutine(SlowTimeShortly());
+        StartCoroutine(SlowTime());
 
 		// The curve offset is set only when the curve index is in range.
 		if (mapCurveIndex < mapCurves.Length && feverCurvStraight)

@@ -19,7 +19,7 @@ public partial class GameManager : MonoBehaviour {
 	public bool resetComboSpeedAfterFever;
     public bool useSkillInFever_Test = true;
     public bool useFeverDust_Test;
-    public string nextSceneName = "0615_Shop";
+    public string nextSceneName = "0815_Shop";
     public bool retry_Test;
     public bool comboFlashToSprite = true;
     public bool feverFontEffect_Test;
@@ -50,11 +50,11 @@ public partial class GameManager : MonoBehaviour {
 
     // Fields for layer
 	[HideInInspector] public bool isOddLine;
-    public MapCurve[] mapCurves;
+    public MapCurve[] mapCurves = { new MapCurve(), new MapCurve { side = 1f }, new MapCurve { side = -1f, updown = 1f }, new MapCurve { updown = -1f } };
 	private int mapCurveIndex;
 
     // 피버 옵션
-    public FeverOptByPhase[] feverOption;
+    public FeverOptByPhase[] feverOption = { new FeverOptByPhase { needComboMax = 10, feverMax = 10 }, new FeverOptByPhase { needComboMax = 15, feverMax = 12 }, new FeverOptByPhase { needComboMax = 20, feverMax = 14 }, new FeverOptByPhase { needComboMax = 25, feverMax = 16 } };
 
     private float itemPlusTime;
 
@@ -62,8 +62,8 @@ public partial class GameManager : MonoBehaviour {
     private int prevLeftPos = -1;
     private int prevRightPos = -1;
 
-    public BubbleLvNum[] bubbleNumLimited;
-    public ComboBubbleInterval[] comboBubbleMoreDist;
+    public BubbleLvNum[] bubbleNumLimited = { new BubbleLvNum { limitedLv = 3, bubbleNum = new[] { 2, 2, 2, 3, 3 } }, new BubbleLvNum() };
+    public ComboBubbleInterval[] comboBubbleMoreDist = { new ComboBubbleInterval() };
 
     // start value
     public int bearCount = 2;
@@ -188,10 +188,10 @@ public partial class GameManager : MonoBehaviour {
     public FxPrefs skillEffects;
     private GameObject[] lineDustObjs;
     public FxPrefs coinEffects;
-    public GameObject[] feverDust;
+    public GameObject[] feverDust = new GameObject[7];
     public Transform fxParent;
-    public Transform[] runDusts;
-    public Transform[] walkDusts;
+    public Transform[] runDusts = new Transform[7];
+    public Transform[] walkDusts = new Transform[7];
     public Transform kikiSmokeEffect;
     public Transform gogoBombEffect;
     public Transform parrotFlyTail;
@@ -208,14 +208,14 @@ public partial class GameManager : MonoBehaviour {
     // Utilities
     public Transform[] getDropItemEffect;
     public Transform lostDropItemEffect;
-    public GameObject[] flingFx;
+    public GameObject[] flingFx = new GameObject[4];
     public bool flingFx_Test;
 
     public GameObject feverBlur;
     public GameObject backgroundFeverPlane;
-    public GameObject[] backgroundPlane;
+    public GameObject[] backgroundPlane = new GameObject[4];
 
-    public PlayerObjectsInfo[] playerObjInfo;
+    public PlayerObjectsInfo[] playerObjInfo = new PlayerObjectsInfo[18];
     public Transform[] coinObjs;
 
     private int changeMapNum;
@@ -223,9 +223,9 @@ public partial class GameManager : MonoBehaviour {
     private int currMapIndex = -1;
     public int[] comingObjShufflePool = new int[]{ 0, 1, 2, 3, 4 };
     private float checkPointRange = 60f;
-    public LongMap[] longMaps;
-    public ShortMap[] checkpointMaps;
-    public Transform[] crystals;
+    public LongMap[] longMaps = new LongMap[4];
+    public ShortMap[] checkpointMaps = new ShortMap[3];
+    public Transform[] crystals = new Transform[24];
     public Transform[] bombObjs;
     public Transform gogoObj;
     public Transform[] dropItemObjs;
@@ -255,9 +255,9 @@ public partial class GameManager : MonoBehaviour {
     // HUD
 
     public Color scoreHudColor;
-    public HUDText[] scoreHud;
+    public HUDText[] scoreHud = new HUDText[7];
 
-    public GameObject[] popoHudEffect;
+    public GameObject[] popoHudEffect = new GameObject[7];
 
     public TweenScale[] btnScale;
     public GameObject[] skillPlusBtnEffect;
@@ -314,7 +314,7 @@ public partial class GameManager : MonoBehaviour {
     public PlayMakerFSM[] btnSkillFSM;
     public PlayMakerFSM maxComboFSM;
     public UILabel maxComboLabel;
-    public PlayMakerFSM[] feverbarFSM;
+    public PlayMakerFSM[] feverbarFSM = new PlayMakerFSM[4];
     private PlayMakerFSM currFeverbarFSM;
     public UISlider[] feverBar;
     private UISlider currFeverBar;
@@ -419,8 +419,8 @@ public partial class GameManager : MonoBehaviour {
 
     private float waitMentTime = 1.2f;
 
-    public AnyMapAtPos[] anyMapsForBeginner;
-    public AnyMapAtPos[] anyMapsForNormal;
+    public AnyMapAtPos[] anyMapsForBeginner = { new AnyMapAtPos(3, 10f), new AnyMapAtPos(4, 10f), new AnyMapAtPos(5, 5f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(6, 0f), new AnyMapAtPos(7, 0f) };
+    public AnyMapAtPos[] anyMapsForNormal = { new AnyMapAtPos(3, 0f), new AnyMapAtPos(4, 0f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(6, 0f), new AnyMapAtPos(7, 0f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(7, 0f) };
     public float additiveBubbleInterval;
     public float additiveDefaultSpeed;
 

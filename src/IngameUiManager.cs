@@ -4,13 +4,13 @@ public class IngameUiManager : MonoBehaviour
 {
     private GameManager _gameManager;
 
-    public UISprite[] btnSprtie;
-    public UISprite[] btnOutlineSprite;
-    public UISprite[] btnSkillNameSprite;
-    public Color[] charColor;
+    public UISprite[] btnSprtie = new UISprite[5];
+    public UISprite[] btnOutlineSprite = new UISprite[5];
+    public UISprite[] btnSkillNameSprite = new UISprite[5];
+    public Color[] charColor = { Color.red, Color.yellow, Color.green, Color.blue, Color.magenta };
 
-    public UILabel[] btnStackLabel;
-    public TweenScale[] btnScale;
+    public UILabel[] btnStackLabel = new UILabel[5];
+    public TweenScale[] btnScale = new TweenScale[5];
     public int[] btnStackNum;
 
     public UISprite skillBarIconSprite;
@@ -19,6 +19,13 @@ public class IngameUiManager : MonoBehaviour
     public UISprite skillBarOutlineColor;
     public float[] skillBarTime;
     public bool skillBarActive;
+
+    public float durationGogoEnd = 1f;
+    public Transform GogoFreezeOn;
+    public GameObject wildEndGo;
+    public UISprite wildEndSprite;
+    public GameObject checkPointGo;
+    public UILabel checkPointLabel;
 
     private int currSkillCharNum;
 
@@ -54,19 +61,19 @@ public class IngameUiManager : MonoBehaviour
             }
             else
             {
-                btnStackNum[i] = (int)A.k.asf.hl[i, A.k.asf.hz[A.k.asf.jz[i]]];
+                btnStackNum[i] = (int)A.k.asf.hl[A.k.asf.jz[i], A.k.asf.hz[A.k.asf.jz[i]]];
                 btnStackNum[i] += moreSkill ? _gameManager.itemUI.moreSkill : 0;
 
 				Debug.Log("======================== btn " + i + " : " + A.k.asf.jz[i]);
                 // Only the jz values 0 and 13 get an extra from ho, each behind its own ka check.
                 if(A.k.asf.jz[i] == 0) {
                     if(A.k.asf.ka[0] > 0) {
-                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[i]];
+                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[A.k.asf.jz[i]]];
                     }
                 } else if(A.k.asf.jz[i] == 13) {
-					Debug.Log("======================== shushuCostume " + A.k.asf.ka[i]);
+					Debug.Log("======================== shushuCostume " + A.k.asf.ka[A.k.asf.jz[i]]);
 					if(A.k.asf.ka[13] == 1) {
-                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[i]];
+                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[A.k.asf.jz[i]]];
 					}
                 }
             }
@@ -185,6 +192,46 @@ public class IngameUiManager : MonoBehaviour
     }
     #endregion
 
+    #region RUN
+    /// <summary>
+    /// Empties the fever gauge of a phase (and the phases above it were emptied before).
+    /// </summary>
+    public void ReduceFeverGauge(int phase)
+    {
+        _gameManager.feverBar[phase].value = 0f;
+        _gameManager.feverbarFSM[phase].Fsm.Event("RESET FEVER");
+    }
+
+    /// <summary>
+    /// The end of a wild gogo: shows the character the row goes back to.
+    /// </summary>
+    public void ReplaceWildEndLabel(PUZZLERUN_COLOR charNum)
+    {
+        wildEndSprite.spriteName = A.k.asf.hj[(int)charNum] + "0_Btn";
+        wildEndGo.SetActive(true);
+    }
+
+    /// <summary>
+    /// The run goes on (after a continue): the buttons show their uses again.
+    /// </summary>
+    public void InGameStart()
+    {
+        wildEndGo.SetActive(false);
+        for (int i = 0; i < btnStackNum.Length; i++)
+            SetBtnStackLabel(i);
+        _gameManager.scoreFlashGo.PushLocal("!G");
+    }
+
+    /// <summary>
+    /// A checkpoint is passed.
+    /// </summary>
+    public void CheckPointAlarm()
+    {
+        checkPointLabel.text = "CHECK POINT";
+        checkPointGo.SetActive(true);
+    }
+    #endregion
+
     #region ONCLICK
 
     /// <summary>
@@ -259,7 +306,7 @@ public class IngameUiManager : MonoBehaviour
         else
         {
             // The skill bar sends the previous texture number as the character.
-            _gameManager.ClickButton(_gameManager.preTextureNum);
+            _gameManager.ClickButton((int)_gameManager.preTextureNum);
         }
     }
     

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using LitJson;
 
@@ -226,7 +227,7 @@ namespace A
 		public bool reverseRankAnimationFlag = true;
 		public bool nq;
 		public bool serverGetLevelUp;
-		public int[] qe = new int[21];						// level bonus, tenths of a percent
+		public int[] qe = Table(1, 21, (r, lv) => lv * 10).Cast<int>().ToArray();	// level bonus, tenths of a percent
 		public int og = 1000, oh = 1;						// level-up coins and jewels
 		public int playedGameIndex, tutorialSkipIndex, condition7to4, condition9to0, overTutorialSkip;
 
@@ -243,7 +244,7 @@ namespace A
 
 		// ---------------------------------------------------------------- tutorial
 		public bool ou;										// tutorial mode
-		public int ov;										// tutorial step: 0 = the tutorial run is due
+		public int ov = 1;									// tutorial step: 0 = the tutorial run is due
 		public bool isTuto;
 		public int TutoPlayCount;
 		public bool OnGetTutoReward;

@@ -232,10 +232,13 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { floats[name] = value; }
 	}
 	public class Renderer : Component { public Material material { get; set; } = new Material(); }
+	public class AnimationState { public float speed = 1f; public float time; }
 	public class Animation : Behaviour
 	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public string lastPlayed { get; private set; }
 		public bool Play(string animation) { lastPlayed = animation; return true; }
+		public AnimationState this[string name] { get { return states.TryGetValue(name, out var s) ? s : states[name] = new AnimationState(); } }
 	}
 	public static class GUI { public static void DrawTexture(Rect position, Texture image) { } }
 	public static class GUIUtility { public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { } }

@@ -66,6 +66,18 @@ namespace Game.Tests
 			return Script<ShopManager>();
 		}
 
+		/// <summary>From the shop's main panel: the item panel, start (a heart), the run scene; the first run's skip offer refused.</summary>
+		public static GameManager Run()
+		{
+			Tap("ReadyNewBtn");
+			Tap("ClickGameStartBtn");
+			Tap("RoutineHeartMove");
+			Until(() => Script<GameManager>() != null && (Script<GameManager>().passGogoGo.activeSelf || Script<GameManager>().gameStage == GAME_STAGE.INGAME_GO), 20f);
+			if (Script<GameManager>().passGogoGo.activeSelf) Tap("ClickPassGogoCancelBtn");
+			Until(() => Script<GameManager>().gameStage == GAME_STAGE.INGAME_GO);
+			return Script<GameManager>();
+		}
+
 		/// <summary>The rows a list (cUIDraggablePanel) shows, by their name label.</summary>
 		public static string[] Rows(cUIDraggablePanel list)
 		{

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The run's UI root.
+/// </summary>
+public class UIManager : MonoBehaviour
+{
+}
