@@ -16,6 +16,12 @@ namespace Example
 			// The bears and the gogo runner play their walk, move and fly animations.
 			SceneSetup.Prefabs["obj"] = new[] { typeof(Animation) };
 			SceneSetup.Prefabs["gogoObj"] = new[] { typeof(Animation), typeof(CharInfos) };
+			// The coins carry their pick-up trigger.
+			foreach (string coin in new[] { "coinPrefab", "coinObjs" })
+			{
+				SceneSetup.Prefabs[coin] = new[] { typeof(CoinTrigger) };
+				SceneSetup.Tags[coin] = "coin";
+			}
 			// The notices' "don't show again" boxes start unticked.
 			SceneSetup.Transparent.Add("noticeCheckSprite");
 			SceneSetup.Transparent.Add("inviteNoticeCheckSprite");

@@ -42,12 +42,13 @@ public enum GAME_STAGE { MAINMENU, WAIT_TAP, INGAME_READY, INGAME_GO, FREEZE, GA
 public enum CRASH { NONE, AFTER, READY, COIN_CRASH, BEFORE, CRASHING, AFTER_WAIT, CRASH }
 
 /// <summary>
-/// The bears' state. The order carries meaning: the gogo bomb only up to NORMAL; wild gogo blocked
-/// between NORMAL and INVINCILITY; walking dust up to WILD_GOGO; gogo bears from GOGO_OVER on.
+/// The bears' state; a run begins walking (the first value). The order carries meaning: the shield
+/// only up to IN_GAME; the gogo bomb only up to NORMAL; wild gogo blocked between NORMAL and
+/// INVINCILITY; walking dust up to WILD_GOGO.
 /// </summary>
 public enum PLAYER_STATE
 {
-	READY_CALL, IN_GAME, WALK, NORMAL, GOGO_BOBM, GOGO_OVER, WILD_GOGO, PASS_GOGO, WILD_GOGO_END,
+	WALK, READY_CALL, IN_GAME, NORMAL, GOGO_BOBM, GOGO_OVER, WILD_GOGO, PASS_GOGO, WILD_GOGO_END,
 	ATOM, PASS_HALF, FEVER, INVINCILITY, OUT_GAME,
 }
 

@@ -686,6 +686,7 @@ public partial class GameManager : MonoBehaviour {
 					// which CheckLineColorInFever counts down.
 					comboStep = feverOption [feverPhase].feverMax + itemMoreFever;
 					feverReady = true;
+					isFeverPhase = true;
 				}
 			} else {
 				tempDuduComboNum = 1;
@@ -760,7 +761,10 @@ public partial class GameManager : MonoBehaviour {
 
 		if (comboStep == 0) {
 			playerState = PLAYER_STATE.WALK;
+			isFeverPhase = false;
 			StartCoroutine (CheckFeverTime (0.1f));
+			StartCoroutine (BackgroudnChangeFever (0.1f));
+			StartCoroutine (TurnoffRunDust (0.1f));
 		}
 	}
 

@@ -395,7 +395,7 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	IEnumerator ApplyTotoSpeed(int charNum){
-		TailOrNotTailOne(charNum, false);
+		TailOrNotTail(false);
 
 		playerMove.ApplyAliceTotoSpeed(false);
 		if(isSound) {bgmManager.CharSound(charNum, 0);}
@@ -404,7 +404,7 @@ public partial class GameManager : MonoBehaviour {
 		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[2]]);
 
 		totoSpeedBlur.SetActive(false);
-		TailOrNotTailOne(charNum, true);
+		TailOrNotTail(true);
 
 		playerMove.ApplyTotoSpeed(false);
 		playerMove.ApplyAliceTotoSpeed(false);
@@ -455,7 +455,7 @@ public partial class GameManager : MonoBehaviour {
 			if(popoTimeStop > 0f){
 				popoTimeStop -= Time.deltaTime;
 			} else {
-				for(int i = 0; i < dataInstance.hk.Length; i++){
+				for(int i = 0; i < popoHudEffect.Length; i++){
 					if(popoHudEffect[i].activeSelf){
 						popoHudEffect[i].SetActive(false);
 					}
@@ -673,7 +673,7 @@ public partial class GameManager : MonoBehaviour {
 		spawnPools.spawnPoolParticle.Despawn(tempFlyTail);
 	}
 
-	IEnumerator ApplyPipiFreeze(){
+	IEnumerator ApplyPipiFreeze(int charNum){
 		PlayAni("freeze", 1f, 0);		
 		DespawnSkillEffect();
 		Transform freezeTarget = spawnPools.spawnPoolParticle.Spawn(ingameUiManager.GogoFreezeOn, 
@@ -697,7 +697,7 @@ public partial class GameManager : MonoBehaviour {
 		yield return new WaitForSeconds((float)freezeToNormalTween[0]);
 
 		freezePanel.SetActive(false);
-		SkillOverProc((int)PUZZLERUN_COLOR.POPO);
+		SkillOverProc(charNum);
 	}
 
 	void EndFreeze(){

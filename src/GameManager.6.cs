@@ -109,7 +109,7 @@ public partial class GameManager : MonoBehaviour
                     ApplyKikiToFive(getTextureNum);
                     break;
                 case PUZZLERUN_COLOR.PEPE:
-                    StartCoroutine(ApplyPipiFreeze());
+                    StartCoroutine(ApplyPipiFreeze(getTextureNum));
                     break;
 
                 case PUZZLERUN_COLOR.LEON:
@@ -134,7 +134,7 @@ public partial class GameManager : MonoBehaviour
                     break;
                 case PUZZLERUN_COLOR.MELON:
                     ApplyMumuCoinBubble(getTextureNum);
-                    StartCoroutine(ApplyPipiFreeze());
+                    StartCoroutine(ApplyPipiFreeze(getTextureNum));
                     break;
                 case PUZZLERUN_COLOR.SHUSHU:
                     StartCoroutine(ApplyTotoSpeed(getTextureNum));
@@ -466,6 +466,7 @@ public partial class GameManager : MonoBehaviour
             }
 
             StartCoroutine(CheckPointAlarm(nextCheckMeter));
+            StartCoroutine(CheckpointTimeUp(nextCheckMeter));
             realGameLevel = this.currGameLevel;
 
             // The PASS_GOGO state lasts until the next checkpoint, then normal walking resumes

@@ -250,6 +250,7 @@ public partial class GameManager : MonoBehaviour
 			popoTimeStop = 0;
 
 			DespawnSkillEffect();
+			StartCoroutine(DespawnSkillDusts());
 			popoStopPlayMaker.Fsm.Event("EndEffect");
 		}
 	}

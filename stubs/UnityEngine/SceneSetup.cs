@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static int DefaultArrayLength = 20;
 		/// <summary>Prefab fields by name, with the scripts the prefab carries.</summary>
 		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
+		/// <summary>The tags of prefabs, by field name.</summary>
+		public static readonly Dictionary<string, string> Tags = new Dictionary<string, string>();
 		/// <summary>GameObject placeholders start inactive (panels and popups the code shows), except these.</summary>
 		public static readonly HashSet<string> Active = new HashSet<string>();
 		/// <summary>Widgets (by field name) that start transparent, such as a checkbox's unticked mark.</summary>
@@ -131,6 +133,7 @@ namespace UnityEngine
 		{
 			if (prefabAssets.TryGetValue(field, out GameObject existing) && Object.Alive(existing)) return existing;
 			var prefab = prefabAssets[field] = new GameObject(field, true);
+			if (Tags.TryGetValue(field, out string tag)) prefab.tag = tag;
 			var parts = carried.Select(t => Engine.AddComponent(prefab, t, false)).ToList();
 			foreach (Component c in parts) Fill(c, prefab, "", parts);
 			return prefab;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using StandIn;
@@ -76,6 +77,53 @@ namespace Game.Tests
 			if (Script<GameManager>().passGogoGo.activeSelf) Tap("ClickPassGogoCancelBtn");
 			Until(() => Script<GameManager>().gameStage == GAME_STAGE.INGAME_GO);
 			return Script<GameManager>();
+		}
+
+		/// <summary>Whether this character meets no bubble of its own in front of a bear in the coming row.</summary>
+		public static bool IsSafe(GameManager g, int c)
+		{
+			return !Enumerable.Range(0, 7).Any(l => g.lineObjs[l] != null && (int)g.comingBearInfo.myColors[l] == c);
+		}
+
+		/// <summary>How many bubbles of this character stand beside the row, next to it, in the coming row.</summary>
+		public static int Joins(GameManager g, int c)
+		{
+			int joins = 0, lo = Array.FindIndex(g.lineObjs, x => x != null), hi = Array.FindLastIndex(g.lineObjs, x => x != null);
+			for (int l = lo - 1; l >= g.lineNumStart && (int)g.comingBearInfo.myColors[l] == c; l--) joins++;
+			for (int l = hi + 1; l < g.lineNumMax && (int)g.comingBearInfo.myColors[l] == c; l++) joins++;
+			return joins;
+		}
+
+		/// <summary>The character a player picks for the coming row: a safe one that joins the most.</summary>
+		public static int Safe(GameManager g)
+		{
+			int best = -1;
+			foreach (int c in A.k.asf.jz)
+				if (IsSafe(g, c) && (best < 0 || Joins(g, c) > Joins(g, best) || Joins(g, c) == Joins(g, best) && c == (int)g.textureNum)) best = c;
+			return best;
+		}
+
+		/// <summary>Taps the run's button that holds this character.</summary>
+		public static string Switch(int character) { return Tap("IngameUiManager.ClickButton" + A.k.asf.kb[character]); }
+
+		/// <summary>Runs the game as a player who picks a safe character for each row, until the condition holds.</summary>
+		public static void Steer(GameManager g, Func<bool> condition, float seconds = 60f)
+		{
+			for (int i = 0; i < seconds * 30 && !condition(); i++)
+			{
+				if (g.gameStage == GAME_STAGE.INGAME_GO && g.playerState == PLAYER_STATE.WALK && g.crash == CRASH.READY)
+				{
+					int c = Safe(g);
+					if (c >= 0 && c != (int)g.textureNum) Switch(c);
+				}
+				Engine.Frame();
+			}
+			Assert.True(condition(), "condition not reached in " + seconds + " s");
+		}
+
+		public static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 		}
 
 		/// <summary>The rows a list (cUIDraggablePanel) shows, by their name label.</summary>

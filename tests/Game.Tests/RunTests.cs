@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
 using A;
 using UnityEngine;
 using Xunit;
@@ -6,6 +9,19 @@ namespace Game.Tests
 {
 	public class RunTests
 	{
+		/// <summary>A player whose characters are all at this level, with this lineup, in a run.</summary>
+		static GameManager RunWith(string sno, int level, params int[] lineup)
+		{
+			Play.Shop("sno=" + sno);
+			Play.Server.EditUser(sno, u => { var c = new JsonObject(); for (int i = 0; i < 18; i++) c[i.ToString()] = level; u["characters"] = c; });
+			Play.Restart();
+			Play.WaitShop();
+			lineup.CopyTo(k.asf.jz, 0);
+			return Play.Run();
+		}
+
+		static int Lane(GameManager g) { return Array.FindIndex(g.lineObjs, x => x != null); }
+
 		[Fact]
 		public void ARunStartedFromTheShopGoesAndItsMeterAndClockMove()
 		{
@@ -18,6 +34,153 @@ namespace Game.Tests
 			Assert.True(game.playerMove.meter > meter + 30);
 			Assert.NotEqual(time, game.timeLabel.text);
 			Assert.Equal(game.playerMove.meter.ToString("n0") + "m", game.meterLabel.text);
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void ASwipeMovesTheRowOneLaneAndStopsAtTheEdge()
+		{
+			Play.Shop("sno=8102");
+			GameManager game = Play.Run();
+			int lane = Lane(game);
+			Example.Host.Swipe(-1);
+			Assert.Equal(lane - 1, Lane(game));
+			Example.Host.Swipe(-1);
+			Assert.Equal(lane - 1, Lane(game));
+			Example.Host.Swipe(1);
+			Example.Host.Swipe(1);
+			Assert.Equal(lane + 1, Lane(game));
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void AButtonChangesTheBearsATapOnTheCurrentOneFiresItsSkillAndNothingWhilePausedOrOver()
+		{
+			Play.Shop("sno=8103");
+			GameManager game = Play.Run();
+			int toto = (int)PUZZLERUN_COLOR.TOTO, mumu = (int)PUZZLERUN_COLOR.MUMU;
+			Play.Switch(game.textureNum == PUZZLERUN_COLOR.TOTO ? mumu : toto);
+			Play.Switch(toto);
+			Assert.Equal(PUZZLERUN_COLOR.TOTO, game.textureNum);
+			Play.Until(() => game.crash == CRASH.READY);
+			Play.Switch(toto);
+			Assert.True(game.playerMove.isToto);
+			Assert.Equal("0", game.ingameUiManager.btnStackLabel[k.asf.kb[toto]].text);
+			Play.Until(() => !game.playerMove.isToto);
+
+			game.ClickPauseButton();
+			Play.Switch(mumu);
+			Assert.Equal(PUZZLERUN_COLOR.TOTO, game.textureNum);
+			game.ClickPauseButton();
+			Play.Until(() => game.gameStage == GAME_STAGE.GAMEOVER, 70f);
+			Play.Switch(mumu);
+			Assert.Equal(PUZZLERUN_COLOR.TOTO, game.textureNum);
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void ABubbleOfTheBearsOwnKindCrashesOthersPopAndTheSameKindBesideTheRowJoins()
+		{
+			Play.Shop("sno=8104");
+			GameManager game = Play.Run();
+			int join = -1;
+			Play.Steer(game, () => game.crash == CRASH.READY && (join = k.asf.jz.FirstOrDefault(c => Play.IsSafe(game, c) && Play.Joins(game, c) > 0, -1)) >= 0);
+			int expected = game.bearCount + Play.Joins(game, join);
+			Play.Switch(join);
+			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
+			Assert.Equal(expected, game.bearCount);
+
+			Func<int, int> crashes = c => game.lineObjs.Where((b, l) => b != null && (int)game.comingBearInfo.myColors[l] == c).Count();
+			Play.Until(() => game.crash == CRASH.READY);
+			int lost = k.asf.jz.First(c => crashes(c) > 0 && Play.Joins(game, c) == 0);
+			expected = game.bearCount - crashes(lost);
+			Play.Switch(lost);
+			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
+			Assert.Equal(expected, game.bearCount);
+			while (game.gameStage != GAME_STAGE.GAMEOVER)
+			{
+				Play.Until(() => game.crash == CRASH.READY || game.gameStage == GAME_STAGE.GAMEOVER);
+				if (game.gameStage != GAME_STAGE.GAMEOVER) Play.Switch(k.asf.jz.First(c => crashes(c) > 0));
+				Play.Until(() => game.crash == CRASH.AFTER_WAIT || game.gameStage == GAME_STAGE.GAMEOVER);
+			}
+			Assert.Equal(0, game.bearCount);
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void FullRowsCountCombosAndScoreFillTheFeverThatTurnsRowsToCoinsAndEndsBackToWalking()
+		{
+			GameManager game = RunWith("8105", 3, 5, 6, 2, 3, 4);
+			game.feverOption[0].needComboMax = 3;
+			int kiki = (int)PUZZLERUN_COLOR.KIKI;
+			Play.Steer(game, () => game.crash == CRASH.READY && Play.IsSafe(game, kiki));
+			if (game.textureNum != PUZZLERUN_COLOR.KIKI) Play.Switch(kiki);
+			Play.Until(() => Play.Field<bool[]>(game, "skillActiveReady")[kiki]);
+			Play.Switch(kiki);
+			Assert.Equal(3, game.bearCount);
+
+			Play.Steer(game, () => Play.Field<int>(game, "comboNum") == 1);
+			Assert.Equal(30, game.playerMove.score);
+			Play.Steer(game, () => game.playerState == PLAYER_STATE.FEVER);
+			string time = game.timeLabel.text;
+			Play.Until(() => game.comingBearInfo.myColors.Skip(game.lineNumStart).Take(3).All(c => c == PUZZLERUN_COLOR.GOGO));
+			Play.Wait(3f);
+			Assert.Equal(PLAYER_STATE.FEVER, game.playerState);
+			Assert.Equal(time, game.timeLabel.text);
+			Play.Until(() => game.playerState == PLAYER_STATE.WALK, 60f);
+			Play.Wait(0.5f);
+			Assert.False(game.feverBlur.activeSelf);
+			Assert.False(game.backgroundFeverPlane.activeSelf);
+			Assert.Equal(1, game.feverPhase);
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void PepesFreezeAndPoposTimeStopEndAndComeBackWhileUsesRemain()
+		{
+			GameManager game = RunWith("8106", 3, 6, 3, 0, 1, 2);
+			bool[] ready = Play.Field<bool[]>(game, "skillActiveReady");
+			foreach (int c in new[] { (int)PUZZLERUN_COLOR.PEPE, (int)PUZZLERUN_COLOR.POPO })
+			{
+				Play.Steer(game, () => game.crash == CRASH.READY && Play.IsSafe(game, c));
+				if (game.textureNum != (PUZZLERUN_COLOR)c) Play.Switch(c);
+				Play.Until(() => ready[c]);
+				string time = game.timeLabel.text;
+				Play.Switch(c);
+				Assert.Equal("1", game.ingameUiManager.btnStackLabel[k.asf.kb[c]].text);
+				if (c == (int)PUZZLERUN_COLOR.POPO) { Play.Wait(1f); Assert.Equal(time, game.timeLabel.text); }
+				Play.Until(() => ready[c]);
+			}
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void CoinsInTheBearsLanesArePickedUpAndTheOthersLeft()
+		{
+			Play.Shop("sno=8107");
+			GameManager game = Play.Run();
+			Play.Steer(game, () => Play.Field<int>(game, "coinCount") > 0);
+			Assert.Equal(10 * game.bearCount, Play.Field<int>(game, "coinCount"));
+			Play.Wait(1f);
+			Assert.DoesNotContain(Engine.Behaviours.OfType<CoinTrigger>(), c => c.transform.position.z < game.playerController.position.z - 10);
+			Play.NoErrors();
+		}
+
+		[Fact]
+		public void TheClockHurriesAtTwentySecondsACheckpointAddsTimeAndLanesAndTimeUpEndsTheRun()
+		{
+			Play.Shop("sno=8108");
+			GameManager game = Play.Run();
+			Play.Steer(game, () => game.bigWarning.activeSelf);
+			Assert.Equal("19", game.timeLabel.text);
+			Play.Steer(game, () => game.playerMove.meter > 990);
+			int time = int.Parse(game.timeLabel.text);
+			Play.Steer(game, () => game.playerMove.meter > 1010);
+			Assert.True(int.Parse(game.timeLabel.text) > time + 5);
+			Assert.Equal(4, game.lineNumMax - game.lineNumStart);
+			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 90f);
+			Assert.Equal("0", game.timeLabel.text);
+			Assert.True(game.morePlayGo.activeSelf);
 			Play.NoErrors();
 		}
 	}
