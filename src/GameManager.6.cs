@@ -704,6 +704,7 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(3.5f);
 
         goEndingFogPanel.SetActive(true);
+        dataInstance.waitingCallback = true;
         // DesqawnAllObjects starts the shop's load (GotoShop), which waits for this signal.
         StartCoroutine(DesqawnAllObjects());
         SetGotoShop();

@@ -213,11 +213,14 @@ namespace A
 		public bool waitingCallback;
 		public bool ingamePauseRetry;
 		public bool ingamePauseMainmenu;
-		public int gameScore;
-		public float scoreAdd, coinAdd, expAdd;
-		public int levelBonus, distance, maxCombo, missionCoin, newBestScore;
-		public bool recordWithKakaoFlag;
-		public int lh, li, nk, nl, no, np;
+		public int lh, li, nk, nl, no, np;					// the run's score and its bonus, coins and bonus, exp and bonus
+		public int gameScore { get { return lh; } }
+		public float scoreAdd { get { return li; } }
+		public float coinAdd { get { return nk + nl; } }
+		public float expAdd { get { return no + np; } }
+		public int levelBonus, distance, maxCombo, missionCoin;
+		public int newBestScore { get { return lh + li; } }
+		public bool recordWithKakaoFlag;					// the run made a new best score
 		public List<object> isMissionClear = new List<object>();
 		public float resultCountCalc = 0.05f;
 		public int resultReverseFlag;
