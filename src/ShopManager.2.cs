@@ -559,8 +559,8 @@ public partial class ShopManager : MonoBehaviour {
 		if (Debug.isDebugBuild)
 			Debug.Log("============================== ScoreCountOver");
 
-		// Scores are reported only for server logins. Both branches report; only a run without
-		// cleared missions applies the exp and costume effects here.
+		// Scores are reported only for server logins. Both branches report; the score's callback
+		// (OnQueryScoreCallback) then applies the exp and costume effects once.
 		if (A.k.asf.loginType == eLoginUserType.Server)
 		{
 			if (A.k.asf.isMissionClear.Count > 0)
@@ -572,8 +572,6 @@ public partial class ShopManager : MonoBehaviour {
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
 				LoginManager.Instance.ReportScore((int)dataInstance.gameScore + (int)dataInstance.scoreAdd, str, true);
-				shopTopbarView.ApplyGameExp();
-				AfterCostumeImageEffect();
 			}
 			
 			A.k.asf.EndGameReport();
@@ -616,6 +614,7 @@ public partial class ShopManager : MonoBehaviour {
 			CreateRankInfoWithKakao(true);
 			return;
 		}
+		needSetResult = false;
 		shopTopbarView.ApplyGameExp();
 		AfterCostumeImageEffect();
 	}
@@ -633,7 +632,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// </summary>
 	void AfterCostumeImageEffect()
 	{
-		StartCoroutine(ResultAddCounting());
+		StartCoroutine(RoutineResultAdCountPlus());
 		for (int ii = 0; ii < 5; ii++)
 		{
 			if (dataInstance.charCostumeArray[dataInstance.playCharacterArray[ii]] > 0)
@@ -748,6 +747,7 @@ public partial class ShopManager : MonoBehaviour {
 		{
 			tempReverseBoast = true;
 			reverseView.reverseViewPanelGo.SetActive(true);
+			StartCoroutine(RoutinePopupClose());
 			StartCoroutine(ReverseRankLabel());
 		}
 		else
@@ -956,6 +956,7 @@ public partial class ShopManager : MonoBehaviour {
 			{
 				votePanelGo.SetActive(true);
 			}
+			CreateRankInfoWithKakao(true);
 		}
 		else if (dataInstance.playedGameIndex <= dataInstance.tutorialSkipIndex && dataInstance.overTutorialSkip < 6)
 		{
@@ -976,6 +977,8 @@ public partial class ShopManager : MonoBehaviour {
 				// 9-0튜토리얼 2게임남은시점에서 상태조정이 있을 경우 적용하기
 				CreateRankInfoWithKakao(true);
 			}
+			else
+				CreateRankInfoWithKakao(true);
 		}
 		else
 		{

@@ -509,7 +509,7 @@ public partial class ShopManager : MonoBehaviour {
 				needSetMissionResult = true;
 				CheckCurrMission();
 				needSetResult = true; // 리플레이플로우를위해
-				StartCoroutine(ResultCounting());
+				StartCoroutine(RoutineResultCountPlus());
 			}
 		}
 		else {

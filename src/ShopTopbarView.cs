@@ -16,9 +16,24 @@ public class ShopTopbarView
 	public UISlider expSlider;
 
 	/// <summary>
-	/// Shows the level and the share of the level's exp already earned.
+	/// Adds the run's exp: each level threshold (qg) it covers is a level up, with its reward due (nq).
 	/// </summary>
 	public void ApplyGameExp()
+	{
+		A.k.asf.hu += A.k.asf.expAdd;
+		while (A.k.asf.hv < A.k.asf.qg.Length && A.k.asf.hu >= A.k.asf.qg[A.k.asf.hv])
+		{
+			A.k.asf.hu -= A.k.asf.qg[A.k.asf.hv];
+			A.k.asf.hv++;
+			A.k.asf.nq = true;
+		}
+		Show();
+	}
+
+	/// <summary>
+	/// Shows the level and the share of the level's exp already earned.
+	/// </summary>
+	void Show()
 	{
 		coinLabel.text = A.k.asf.hx.ToString("n0");
 		jewelLabel.text = A.k.asf.hw.ToString("n0");
@@ -40,7 +55,7 @@ public class ShopTopbarView
 	public IEnumerator PlayExpSlideBar()
 	{
 		float from = expSlider.value;
-		ApplyGameExp();
+		Show();
 		float to = expSlider.value;
 		for (float t = 0f; t < 0.5f; t += Time.deltaTime)
 		{

@@ -79,6 +79,28 @@ namespace Game.Tests
 			return Script<GameManager>();
 		}
 
+		/// <summary>A player whose characters are all at this level, with this lineup (and what the setup adds), in a run.</summary>
+		public static GameManager RunWith(string sno, int level, int[] lineup, Action setup = null)
+		{
+			Shop("sno=" + sno);
+			Server.EditUser(sno, u => { var c = new System.Text.Json.Nodes.JsonObject(); for (int i = 0; i < 18; i++) c[i.ToString()] = level; u["characters"] = c; });
+			setup?.Invoke();
+			Restart();
+			WaitShop();
+			lineup.CopyTo(A.k.asf.jz, 0);
+			return Run();
+		}
+
+		/// <summary>KIKI (in the lineup) fills every lane with her skill when the coming row lets her.</summary>
+		public static void FillRow(GameManager g)
+		{
+			int kiki = (int)PUZZLERUN_COLOR.KIKI;
+			Steer(g, () => g.crash == CRASH.READY && IsSafe(g, kiki));
+			if (g.textureNum != PUZZLERUN_COLOR.KIKI) Switch(kiki);
+			Until(() => Field<bool[]>(g, "skillActiveReady")[kiki]);
+			Switch(kiki);
+		}
+
 		/// <summary>Whether this character meets no bubble of its own in front of a bear in the coming row.</summary>
 		public static bool IsSafe(GameManager g, int c)
 		{

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.Json.Nodes;
 using A;
 using UnityEngine;
 using Xunit;
@@ -9,17 +8,6 @@ namespace Game.Tests
 {
 	public class RunTests
 	{
-		/// <summary>A player whose characters are all at this level, with this lineup, in a run.</summary>
-		static GameManager RunWith(string sno, int level, params int[] lineup)
-		{
-			Play.Shop("sno=" + sno);
-			Play.Server.EditUser(sno, u => { var c = new JsonObject(); for (int i = 0; i < 18; i++) c[i.ToString()] = level; u["characters"] = c; });
-			Play.Restart();
-			Play.WaitShop();
-			lineup.CopyTo(k.asf.jz, 0);
-			return Play.Run();
-		}
-
 		static int Lane(GameManager g) { return Array.FindIndex(g.lineObjs, x => x != null); }
 
 		[Fact]
@@ -110,13 +98,9 @@ namespace Game.Tests
 		[Fact]
 		public void FullRowsCountCombosAndScoreFillTheFeverThatTurnsRowsToCoinsAndEndsBackToWalking()
 		{
-			GameManager game = RunWith("8105", 3, 5, 6, 2, 3, 4);
+			GameManager game = Play.RunWith("8105", 3, new[] { 5, 6, 2, 3, 4 });
 			game.feverOption[0].needComboMax = 3;
-			int kiki = (int)PUZZLERUN_COLOR.KIKI;
-			Play.Steer(game, () => game.crash == CRASH.READY && Play.IsSafe(game, kiki));
-			if (game.textureNum != PUZZLERUN_COLOR.KIKI) Play.Switch(kiki);
-			Play.Until(() => Play.Field<bool[]>(game, "skillActiveReady")[kiki]);
-			Play.Switch(kiki);
+			Play.FillRow(game);
 			Assert.Equal(3, game.bearCount);
 
 			Play.Steer(game, () => Play.Field<int>(game, "comboNum") == 1);
@@ -138,7 +122,7 @@ namespace Game.Tests
 		[Fact]
 		public void PepesFreezeAndPoposTimeStopEndAndComeBackWhileUsesRemain()
 		{
-			GameManager game = RunWith("8106", 3, 6, 3, 0, 1, 2);
+			GameManager game = Play.RunWith("8106", 3, new[] { 6, 3, 0, 1, 2 });
 			bool[] ready = Play.Field<bool[]>(game, "skillActiveReady");
 			foreach (int c in new[] { (int)PUZZLERUN_COLOR.PEPE, (int)PUZZLERUN_COLOR.POPO })
 			{
