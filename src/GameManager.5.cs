@@ -823,18 +823,17 @@ public partial class GameManager : MonoBehaviour {
 			spawnPools.spawnPoolParticle.Despawn(shieldTrans[lineNum]);
 		}
 
-		Transform shieldTarget = spawnPools.spawnPoolParticle.Spawn(itemUI.shieldShield, 
-			comingBearInfo.bears[lineNum].transform.position, Quaternion.identity);
-
-		shieldTrans[lineNum] = shieldTarget;
-
-		// The shield stays unparented when the lane has no character, so it does not follow the
-		// row.
+		// A lane that has lost its character by now gets no shield.
 		if(lineObjs[lineNum] == null){
 			yield break;
 		}
-		
-		shieldTarget.parent = lineObjs[lineNum].transform;
+
+		Transform shieldTarget = spawnPools.spawnPoolParticle.Spawn(itemUI.shieldShield, 
+			lineObjs[lineNum].transform.position, Quaternion.identity);
+
+		shieldTrans[lineNum] = shieldTarget;
+		// The shield follows the row (the bears in it are spawned again as it changes).
+		shieldTarget.parent = playerController;
 	}
 
 	public void ClickMorePlayOKBtn(){

@@ -210,7 +210,7 @@ public partial class GameManager : MonoBehaviour
         // The same button toggles both ways; the second call resumes the game.
         isPause = !isPause;
 
-        TailOrNotTail(isPause);
+        TailOrNotTail(!isPause);
 
         if (isPause)
         {
@@ -666,8 +666,8 @@ public partial class GameManager : MonoBehaviour
                 CheckBearCount();
                 playerMove.SetDefaultSpeedByMap(anyMapRealIndex);
 
-                // The PLUSUP item adds a character at the start.
-                if (skillActive[(int)GAME_SKILL.PLUSUP] == true)
+                // The "together" item adds a character at the start.
+                if (dataInstance.useItemCount[0] > 0)
                 {
                     AddCharWith();
                     isReadyCombo = true;

@@ -238,10 +238,11 @@ public class LoginManager : MonoBehaviour
 	// ---------------------------------------------------------------- billing
 
 	/// <summary>
-	/// Buys a jewel pack through HSP billing; its answer (paid or not) goes to the shop.
+	/// Buys a jewel pack through HSP billing; its answer (paid or not) goes to the run's jewel shop
+	/// while a run is on, else to the shop scene's.
 	/// </summary>
 	public void PurchaseJewel(string code)
 	{
-		HSPBilling.Purchase(code, paid => A.k.asf.shopManager.onBuyJewelFromHsp(paid));
+		HSPBilling.Purchase(code, paid => { if (A.k.asf.gm) A.k.asf.gm.onBuyJewelFromHsp(paid); else A.k.asf.shopManager.onBuyJewelFromHsp(paid); });
 	}
 }

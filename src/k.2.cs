@@ -41,7 +41,6 @@ namespace A
 		public string[] SelectChars { get { return hj; } }
 		public string[] dataCharInfoKeyArray { get { return hj; } }
 		public string[] mCharName { get { return hj; } }
-		public string[] charCodes { get { return hj; } }
 		public int[] charCodeArray { get { return hk; } }
 		public int[] currCharLevel { get { return hz; } }
 		public int[] dataCharacterGradeArray { get { return hz; } }

@@ -67,16 +67,27 @@ namespace Game.Tests
 			return Script<ShopManager>();
 		}
 
-		/// <summary>From the shop's main panel: the item panel, start (a heart), the run scene; the first run's skip offer refused.</summary>
-		public static GameManager Run()
+		/// <summary>
+		/// From the shop's main panel: the item panel with these items (each tapped twice: chosen, then
+		/// equipped), start (a heart), the run scene up to its skip offer or its start.
+		/// </summary>
+		public static GameManager ToRun(params string[] items)
 		{
 			Tap("ReadyNewBtn");
+			foreach (string item in items) { Tap(item); Tap(item); }
 			Tap("ClickGameStartBtn");
 			Tap("RoutineHeartMove");
 			Until(() => Script<GameManager>() != null && (Script<GameManager>().passGogoGo.activeSelf || Script<GameManager>().gameStage == GAME_STAGE.INGAME_GO), 20f);
-			if (Script<GameManager>().passGogoGo.activeSelf) Tap("ClickPassGogoCancelBtn");
-			Until(() => Script<GameManager>().gameStage == GAME_STAGE.INGAME_GO);
 			return Script<GameManager>();
+		}
+
+		/// <summary>A run started with these items, the skip offer refused, going.</summary>
+		public static GameManager Run(params string[] items)
+		{
+			GameManager game = ToRun(items);
+			if (game.passGogoGo.activeSelf) Tap("ClickPassGogoCancelBtn");
+			Until(() => game.gameStage == GAME_STAGE.INGAME_GO);
+			return game;
 		}
 
 		/// <summary>A player whose characters are all at this level, with this lineup (and what the setup adds), in a run.</summary>
