@@ -11,7 +11,7 @@ namespace Example
 	public static class Host
 	{
 		public static string Help =
-			"tap Method [args] | tap Object.Method [args] | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | toggle NAME | focus on|off | quit";
+			"tap Method [args] | tap Object.Method [args] | touch | swipe left|right | key escape | wait SECONDS | show | global NAME VALUE | toggle NAME | focus on|off | quit";
 
 		/// <summary>Runs one command; returns false for an unknown one.</summary>
 		public static bool Run(string line, Action<string> print)
@@ -21,6 +21,7 @@ namespace Example
 			switch (words[0])
 			{
 			case "tap": print(Tap(words[1], words.Skip(2).ToArray())); Engine.Frame(); return true;
+			case "touch": Touch(); return true;
 			case "swipe": Swipe(words[1] == "left" ? -1 : 1); return true;
 			case "key": Input.Key(KeyCode.Escape); Engine.Frame(); return true;
 			case "wait": Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
@@ -73,6 +74,14 @@ namespace Example
 			if (mark == null) return "no active checkbox " + name;
 			mark.alpha = mark.alpha > 0 ? 0 : 1;
 			return name + (mark.alpha > 0 ? " ticked" : " unticked");
+		}
+
+		/// <summary>A tap on the screen itself (not on a button), in its middle.</summary>
+		public static void Touch()
+		{
+			var at = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+			Input.Press(at); Engine.Frame();
+			Input.Release(at); Engine.Frame();
 		}
 
 		/// <summary>A one-lane swipe in the middle of the screen, over three frames.</summary>

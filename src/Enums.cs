@@ -67,7 +67,8 @@ public enum TUTO_NEED_ACTION { ANY_TOUCH = 1, SLIDE, CHANGE_CHAR, GO_STRAIGHT, T
 /// <summary>The same values as TUTO_NEED_ACTION's tap and slide.</summary>
 public enum ALL_TOUCH { CLICK = 1, SLIDE }
 
-public enum TUTO_PHASE { WAIT_CHANGE_PEPE, WAIT_CHANGE_GOGO, WAIT_CHANGE_POPO }
+/// <summary>Tutorial rows (tutoProcPhase) at which a tap on a character's button is awaited: 3 changes the row, 10 fires its skill.</summary>
+public enum TUTO_PHASE { WAIT_CHANGE_PEPE = 3, WAIT_CHANGE_GOGO = 10, WAIT_CHANGE_POPO }
 public enum USEITEM_STATE { NONE, USING, LULU_HIDE, AFTER_USE, USED }
 public enum ITEM_STATE { SHIELD, CHECK_TIMEUP }
 public enum SWIPE_STATE { NONE, BEGAN, MOVE, ENDED }

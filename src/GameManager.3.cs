@@ -113,8 +113,8 @@ public partial class GameManager : MonoBehaviour
     // 플레이 가능한 곰의 종류
     if(dataInstance.isTutorial && dataInstance.tutorialCleared == 0)
     {
-      // A first tutorial run always uses LULU.
-      preTextureNum = textureNum = PUZZLERUN_COLOR.LULU;
+      // A first tutorial run always uses MUMU, the colour its first rows crash into.
+      preTextureNum = textureNum = PUZZLERUN_COLOR.MUMU;
     }
     else if(prevColor)
     {

@@ -54,7 +54,7 @@ public partial class GameManager : MonoBehaviour {
 	private int mapCurveIndex;
 
     // 피버 옵션
-    public FeverOptByPhase[] feverOption = { new FeverOptByPhase { needComboMax = 10, feverMax = 10 }, new FeverOptByPhase { needComboMax = 15, feverMax = 12 }, new FeverOptByPhase { needComboMax = 20, feverMax = 14 }, new FeverOptByPhase { needComboMax = 25, feverMax = 16 } };
+    public FeverOptByPhase[] feverOption = { new FeverOptByPhase { needComboMax = 10, feverMax = 5 }, new FeverOptByPhase { needComboMax = 15, feverMax = 6 }, new FeverOptByPhase { needComboMax = 20, feverMax = 7 }, new FeverOptByPhase { needComboMax = 25, feverMax = 8 } };
 
     private float itemPlusTime;
 

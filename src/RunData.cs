@@ -29,7 +29,7 @@ public class MapCurve
 public class FeverOptByPhase
 {
 	public int needComboMax = 10;
-	public int feverMax = 10;
+	public int feverMax = 5;
 }
 
 /// <summary>Up to a player level (0: any), how many colours a row needs, by lane count from 3.</summary>

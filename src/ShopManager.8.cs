@@ -237,6 +237,7 @@ public partial class ShopManager : MonoBehaviour
 	{
 		d40ColGo.SetActive(true);
 		dataInstance.kq = true;
+		dataInstance.ou = true;
 		dataInstance.ov = 0;
 		StartCoroutine(StartGameDelay());
 	}

@@ -245,11 +245,16 @@ namespace A
 		public bool isDevMode;
 
 		// ---------------------------------------------------------------- tutorial
-		public bool ou;										// tutorial mode
-		public int ov = 1;									// tutorial step: 0 = the tutorial run is due
-		public bool isTuto;
-		public int TutoPlayCount;
-		public bool OnGetTutoReward;
+		public bool ou;										// tutorial mode, until its reward is in
+		public int ov;										// tutorial step: 0 = the tutorial run is due, 1 = it is done
+		public bool isTuto { get { return ou; } }
+		public int TutoPlayCount { get { return ov; } }
+		/// <summary>The tutorial's reward has been paid (kept on this device); the tutorial mode ends with it.</summary>
+		public bool OnGetTutoReward
+		{
+			get { return ObscuredPrefs.GetBool(pf + "tutoReward"); }
+			set { ObscuredPrefs.SetBool(pf + "tutoReward", value); if (value) ou = false; }
+		}
 		public int tutoRewardCoin = 3000;
 		public int TutoRewardCoin { get { return tutoRewardCoin; } set { tutoRewardCoin = value; } }
 		public int ShopTutorial;

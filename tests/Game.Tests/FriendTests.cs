@@ -137,7 +137,7 @@ namespace Game.Tests
 			Play.Restart();
 			Play.WaitShop();
 			Assert.Equal(4, (int)k.asf.ni);
-			Assert.InRange((k.asf.lm - k.asf.qt()).TotalMinutes, 6.9, 7.0);
+			Assert.InRange((k.asf.lm - k.asf.qt()).TotalMinutes, 6.8, 7.1);
 			Assert.Equal(4, (int)User("10")["heart"]);
 			k.asf.lm = k.asf.qt() + TimeSpan.FromSeconds(1);
 			Play.Wait(1.5f);

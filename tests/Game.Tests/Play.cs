@@ -16,6 +16,9 @@ namespace Game.Tests
 	{
 		public static GameServer Server { get; private set; }
 
+		/// <summary>The next start is a new player's, with the tutorial run due; otherwise the player has played it.</summary>
+		public static bool NewPlayer;
+
 		public static void Start(params string[] settings)
 		{
 			Server?.Dispose();
@@ -27,6 +30,13 @@ namespace Game.Tests
 			Settings.Set("port", ((IPEndPoint)probe.LocalEndpoint).Port.ToString());
 			probe.Stop();
 			Settings.Parse(settings);
+			if (!NewPlayer)
+			{
+				string player = "PR_" + Settings.Get("sno", "100001");
+				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(player + "tutorialStep", 1);
+				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(player + "tutoReward", true);
+			}
+			NewPlayer = false;
 			Server = GameServer.Start();
 			Restart();
 		}
