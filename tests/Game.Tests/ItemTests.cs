@@ -16,8 +16,7 @@ namespace Game.Tests
 			Play.Shop("sno=8301");
 			GameManager game = Play.Run("ClickShopItemShield");
 			Assert.Equal(USEITEM_STATE.USING, game.shieldState);
-			int join = -1;
-			Play.Steer(game, () => game.crash == CRASH.READY && (join = k.asf.jz.FirstOrDefault(c => Play.IsSafe(game, c) && Play.Joins(game, c) > 0, -1)) >= 0);
+			int join = Play.SteerToJoin(game);
 			Play.Switch(join);
 			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
 			Transform[] shields = Play.Field<Transform[]>(game, "shieldTrans");

@@ -137,6 +137,24 @@ namespace Game.Tests
 			return joins;
 		}
 
+		/// <summary>Runs as a player until a coming row offers a join; returns the character that makes it.</summary>
+		public static int SteerToJoin(GameManager g)
+		{
+			int join = -1;
+			Steer(g, () => g.crash == CRASH.READY && (join = A.k.asf.jz.FirstOrDefault(c => IsSafe(g, c) && Joins(g, c) > 0, -1)) >= 0);
+			return join;
+		}
+
+		/// <summary>Plays the run to its end (time up, the continue refused) and waits for the shop.</summary>
+		public static ShopManager Finish(GameManager game, float seconds = 300f)
+		{
+			Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, seconds);
+			Wait(0.5f);
+			if (game.morePlayGo.activeSelf) Tap("ClickMorePlayCancelBtn");
+			Until(() => Application.loadedLevelName == "0815_Shop" && Script<ShopManager>() != null);
+			return Script<ShopManager>();
+		}
+
 		/// <summary>The character a player picks for the coming row: a safe one that joins the most.</summary>
 		public static int Safe(GameManager g)
 		{

@@ -7,22 +7,12 @@ namespace Game.Tests
 {
 	public class ResultTests
 	{
-		/// <summary>Plays the run to its end (time up, the continue refused) and waits for the shop.</summary>
-		static ShopManager Finish(GameManager game)
-		{
-			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 300f);
-			Play.Wait(0.5f);
-			if (game.morePlayGo.activeSelf) Play.Tap("ClickMorePlayCancelBtn");
-			Play.Until(() => Application.loadedLevelName == "0815_Shop" && Play.Script<ShopManager>() != null);
-			return Play.Script<ShopManager>();
-		}
-
 		[Fact]
 		public void AFinishedRunShowsItsScoreDistanceAndCoinsOnTheShopsResultScreen()
 		{
 			Play.Shop("sno=8201");
 			GameManager game = Play.Run();
-			ShopManager shop = Finish(game);
+			ShopManager shop = Play.Finish(game);
 			int meter = k.asf.resultMeter, coins = k.asf.resultCoin;
 			Assert.True(meter > 1000 && coins > 0);
 			Play.Until(() => shop.resultView.resultPanelGo.activeSelf);
@@ -38,7 +28,7 @@ namespace Game.Tests
 		{
 			GameManager game = Play.RunWith(sno, 3, new[] { 5, 6, 2, 3, 4 }, setup);
 			Play.FillRow(game);
-			ShopManager shop = Finish(game);
+			ShopManager shop = Play.Finish(game);
 			Play.Until(() => shop.resultView.normalBtnGo.activeSelf || shop.resultView.reverseBtnGo.activeSelf);
 			return shop;
 		}
@@ -107,7 +97,7 @@ namespace Game.Tests
 			Play.Restart();
 			Play.WaitShop();
 			int coins = k.asf.hx, jewels = k.asf.hw;
-			ShopManager shop = Finish(Play.Run());
+			ShopManager shop = Play.Finish(Play.Run());
 			Play.Until(() => shop.resultView.reverseBtnGo.activeSelf);
 			Assert.Equal(1, k.asf.hv);
 			Assert.Equal(k.asf.expAdd - 10, k.asf.hu);

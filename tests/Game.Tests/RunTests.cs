@@ -71,8 +71,7 @@ namespace Game.Tests
 		{
 			Play.Shop("sno=8104");
 			GameManager game = Play.Run();
-			int join = -1;
-			Play.Steer(game, () => game.crash == CRASH.READY && (join = k.asf.jz.FirstOrDefault(c => Play.IsSafe(game, c) && Play.Joins(game, c) > 0, -1)) >= 0);
+			int join = Play.SteerToJoin(game);
 			int expected = game.bearCount + Play.Joins(game, join);
 			Play.Switch(join);
 			Play.Until(() => game.crash == CRASH.AFTER_WAIT);

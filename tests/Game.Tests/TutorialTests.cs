@@ -54,10 +54,8 @@ namespace Game.Tests
 			Play.Wait(2f);
 			Assert.NotEqual(time, game.timeLabel.text);
 
-			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 120f);
-			Play.Wait(0.5f);
-			if (game.morePlayGo.activeSelf) Play.Tap("ClickMorePlayCancelBtn");
-			Play.Until(() => (shop = Play.Script<ShopManager>()) != null && shop.resultView.reverseBtnGo.activeSelf || shop != null && shop.resultView.normalBtnGo.activeSelf, 30f);
+			shop = Play.Finish(game, 120f);
+			Play.Until(() => shop.resultView.reverseBtnGo.activeSelf || shop.resultView.normalBtnGo.activeSelf, 30f);
 			Play.Tap(shop.resultView.reverseBtnGo.activeSelf ? "ResultReverseBtn" : "ClickResultViewOKBtn");
 			if (shop.levelupView.levelupViewPanelGo.activeSelf) Play.Tap("ClickLevelupOkBtn");
 			Play.Until(() => shop.shopMissionCongratLabel[0].text.Contains(k.asf.tutoRewardCoin + " coins\nin reward for tutorial"), 10f);
