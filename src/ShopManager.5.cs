@@ -470,6 +470,23 @@ public partial class ShopManager : MonoBehaviour
 				return;
 			}
 			
+			// The heart, the stock taken and the coins paid for the equipped items go to the server;
+			// tutorial-free equips cost nothing.
+			onUseBuyItem = false;
+			int useCoin = 0;
+			System.Text.StringBuilder jSon = new System.Text.StringBuilder("{\"heart\":1");
+			for(int i=0; i < dataInstance.mItemEquip.Length; i++)
+			{
+				if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && i <= 3)
+					continue;
+				if(dataInstance.mItemEquip[i] == 1)
+					jSon.Append(",\"i" + i.ToString("00") + "\":1");
+				else if(dataInstance.mItemEquip[i] == 2)
+					useCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+			}
+			jSon.Append(",\"coin\":" + useCoin + "}");
+			GameMaster.Instance.RequestUseBuyItem(jSon.ToString(), delegate(TorretiaNetManager net) { onUseBuyItem = net.isSuccess; });
+			
 			// On the heart path, the scene load is not started here; it is expected to follow the
 			// PlayMaker HeartEffect event.
 			dataInstance.SaveUserInfo();

@@ -273,12 +273,13 @@ namespace StandIn
 
 		static JsonObject BuyUseItem(User u, string data)
 		{
-			// data: {"iNN": qty, ...}, items used from stock
+			// data: {"heart": n, "coin": n, "iNN": qty, ...}: what a run's start spends, the items used from stock
 			JsonObject use;
 			try { use = JsonNode.Parse(data).AsObject(); } catch (Exception) { return Reply(-1); }
-			foreach (var item in use)
-				if (UseItem(u, item.Key, (int)item.Value)["r"].GetValue<int>() != 1) return Reply(-1);
-			return Reply(1);
+			int heart = (int?)use["heart"] ?? 0;
+			var items = use.Where(p => p.Key.StartsWith("i")).Select(p => (slot: ItemSlot(p.Key), qty: (int)p.Value)).ToList();
+			if (heart < 0 || u.heart < heart || items.Any(i => i.slot < 0 || i.qty < 0 || u.items[i.slot] < i.qty)) return Reply(-1);
+			return Spend(u, (int?)use["coin"] ?? 0, 0, 0, () => { u.heart -= heart; foreach (var i in items) u.items[i.slot] -= i.qty; });
 		}
 
 		Mail Deliver(string to, int type, string from, string msg, string cu)

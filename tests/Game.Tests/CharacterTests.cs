@@ -114,13 +114,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StartingARunSpendsAHeartAndLoadsTheRunScene()
+		public void StartingARunSpendsAHeartAndItsItemsOnTheServerAndLoadsTheRunScene()
 		{
-			ShopManager shop = Play.Shop("sno=8007");
+			Play.Shop("sno=8007");
+			Play.Server.EditUser("8007", u => u["items"][4] = 2);
+			Play.Restart();
+			ShopManager shop = Play.WaitShop();
 			Play.Tap("ReadyNewBtn");
+			foreach (string item in new[] { "ClickShopItemShield", "ClickShopItemShield", "ClickShopItemGogoBomb", "ClickShopItemGogoBomb" }) Play.Tap(item);
 			Play.Tap("ClickGameStartBtn");
 			Assert.Equal(4, (int)k.asf.ni);
 			Assert.Contains("HeartEffect", shop.shopItemHeartPlayMaker.Fsm.events);
+			Play.Until(() => shop.onUseBuyItem);
+			var record = Play.Server.UserRecord("8007");
+			Assert.Equal(new[] { 4, 10000 - 800, 1 }, new[] { (int)record["heart"], (int)record["coin"], (int)record["items"][4] });
 			Play.Tap("RoutineHeartMove");
 			Play.Until(() => Application.loadedLevelName == "MainGame");
 		}
