@@ -706,8 +706,9 @@ public partial class ShopManager : MonoBehaviour
 	{
 		tempSlotRank = slotRank;
 		KakaoFriends.Friend friendData = KakaoFriends.Instance.getFriendData(isWorld, index);
-		// ClickSendHeartOkBtn sends to appFriends[tempSendIndex]: the tapped friend's place there.
-		tempSendIndex = KakaoFriends.Instance.appFriends.FindIndex(f => f.sno == friendData.sno);
+		// ClickSendHeartOkBtn sends to appFriends[tempSendIndex]: the tapped friend's place there
+		// (none for the player's own row).
+		tempSendIndex = KakaoFriends.Instance.appFriends.FindIndex(f => f.sno == friendData.sno && f.sno != KakaoLocalUser.Instance.sno);
 		// A heart can be sent only to a friend, after the friend's cooldown tick has passed and if
 		// the friend does not reject hearts; otherwise the slot shows the remaining time.
 		if (tempSendIndex >= 0 && k.asf.qt().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
@@ -770,7 +771,7 @@ public partial class ShopManager : MonoBehaviour
 		shopProfileView.profileImageTexture.MakePixelPerfect();
 		if (k.asf.me == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.oo.Count <= 0)
 		{
-			if (!isWorld)
+			if (!isWorld && KakaoLocalUser.Instance.sno == friendData.sno)
 			{
 				friendData.score = KakaoLocalUser.Instance.extraData.bestScore;
 			}

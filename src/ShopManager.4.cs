@@ -20,10 +20,12 @@ public partial class ShopManager : MonoBehaviour {
 		shopProfileView.charSprite.MakePixelPerfect();
 		InitDragPanel(false);
 		InitDragPanel(true);
+		myCharSelectPopupGo.SetActive(false);
 		viewState = prevState;
 	}//==============================
 
 	public void ClickCloseMyCharSelectBtn(){
+		myCharSelectPopupGo.SetActive(false);
 		viewState = prevState;
 	}//==============================
 
@@ -577,6 +579,7 @@ public partial class ShopManager : MonoBehaviour {
 	}//==============================
 
 	public void ClickDailyLoginOkBtn(){
+		dailyLoginPopupGo.SetActive(false);
 		CheckVoteEvent();
 	}//=============================
 

@@ -735,6 +735,7 @@ public partial class ShopManager : MonoBehaviour {
 			// number, so each notice is muted separately.
 			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + dataInstance.inviteEventNoticeList[0].notice_seq.ToString(), noVisitTimeStamp);
 		}
+		inviteNoticePanelGo.SetActive(false);
 		CheckNoticeRead();
 	}
 
@@ -757,7 +758,8 @@ public partial class ShopManager : MonoBehaviour {
 			StartCoroutine(RoutineHideCharUnlock(noticePanelGo[index % noticePanelGo.Length]));
 			return;
 		}
-		// The next notice's panel is shown with its check mark reset.
+		// The closed panel is hidden, and the next notice's panel is shown with its check mark reset.
+		noticePanelGo[index % noticePanelGo.Length].SetActive(false);
 		noticePanelGo[clickNoticeNum % noticePanelGo.Length].SetActive(true);		
 		noticeCheckSprite[clickNoticeNum % noticePanelGo.Length].alpha = 0;
 		clickNoticeNum++;

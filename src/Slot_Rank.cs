@@ -45,8 +45,8 @@ public class Slot_Rank : MonoBehaviour
 	/// <summary>Shows how long until a heart can be sent to this friend again.</summary>
 	public void SendHeartTimeCountRest()
 	{
-		TimeSpan rest = new TimeSpan(friend.sendHeartTimeTick - A.k.asf.qt().Ticks);
-		infoLabel.text = friend.extraData.rejectHeart ? "Hearts off" : rest.Minutes + " : " + rest.Seconds.ToString("00");
+		TimeSpan rest = new TimeSpan(Math.Max(0, friend.sendHeartTimeTick - A.k.asf.qt().Ticks));
+		infoLabel.text = friend.extraData.rejectHeart ? "Hearts off" : (int)rest.TotalMinutes + " : " + rest.Seconds.ToString("00");
 	}
 
 	public void SetMailData(int index, Action<int, int> onTap)

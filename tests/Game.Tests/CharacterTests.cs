@@ -88,6 +88,7 @@ namespace Game.Tests
 			Assert.Equal("c030", KakaoLocalUser.Instance.extraData.myCharName);
 			Assert.Equal("c030", ObscuredPrefs.GetString(k.asf.path + k.asf.myCharKey));
 			Assert.Equal("c030", shop.shopProfileView.charSprite.spriteName);
+			Assert.False(shop.myCharSelectPopupGo.activeSelf);
 		}
 
 		[Fact]

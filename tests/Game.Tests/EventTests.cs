@@ -23,6 +23,8 @@ namespace Game.Tests
 			ShopManager shop = Play.Shop("sno=9101");
 			Assert.True(shop.inviteNoticePanelGo.activeSelf);
 			CloseNotices(shop, true);
+			Assert.DoesNotContain(shop.noticePanelGo, p => p.activeSelf);
+			Assert.False(shop.inviteNoticePanelGo.activeSelf);
 			Assert.Equal("Welcome back! Here is a login gift.\n+300 Coin\n+10 SocialPoint", shop.shopMissionCongratLabel[0].text);
 			Play.Tap("ClickMissionOKBtn");
 			Play.Wait(2f);
@@ -31,6 +33,7 @@ namespace Game.Tests
 			Play.Tap("ClickMissionOKBtn");
 			Play.Tap("ClickDailyLoginOkBtn");
 			Play.Wait(0.5f);
+			Assert.False(shop.dailyLoginPopupGo.activeSelf);
 			Assert.True(shop.votePanelGo.activeSelf);
 			Assert.Equal(10800, (int)Play.Server.UserRecord("9101")["coin"]);
 

@@ -74,6 +74,11 @@ namespace Game.Tests
 			Assert.Equal(51, k.asf.hy);
 			Play.Tap("dragPanelFriendRanking[1].ClickMain");
 			Assert.False(shop.sendHeartPopupGo.activeSelf);
+			KakaoFriends.Instance.getFriendData(false, 1).sendHeartTimeTick = k.asf.qt().AddMinutes(90).Ticks;
+			Play.Tap("dragPanelFriendRanking[1].ClickMain");
+			Assert.Equal("Mina 90 : 00", Play.Rows(shop.dragPanelFriendRanking)[1]);
+			Play.Tap("dragPanelFriendRanking[0].ClickMain");
+			Assert.False(shop.sendHeartPopupGo.activeSelf);
 		}
 
 		[Fact]
@@ -125,6 +130,8 @@ namespace Game.Tests
 			Assert.Equal("c050_s", shop.shopProfileView.charCombi[0].spriteName);
 			Assert.Equal("c050", shop.shopProfileView.charSprite.spriteName);
 			Assert.False(shop.shopProfileView.myCharChangeBtnGo.activeSelf);
+			Assert.Equal("4200", shop.shopProfileView.scoreLabel.text);
+			Assert.Equal(4200, KakaoFriends.Instance.getFriendData(false, 0).score);
 		}
 
 		[Fact]
