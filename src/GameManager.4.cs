@@ -583,6 +583,10 @@ public partial class GameManager : MonoBehaviour {
 			if (UnityEngine.Debug.isDebugBuild) {
 				Debug.Log ("+++++++++++++++++++++++++++ crashing");
 			}
+			if (mumuChangeCoin) {
+				mumuChangeCoin = false;
+				ReplaceCoinComingBubble ();
+			}
 			if (skillActive [(int)SKILL.MAGNET] == false) {
 				if (playerState != PLAYER_STATE.FEVER && playerState != PLAYER_STATE.GOGO_BOBM) {
 					CheckLineColor ();

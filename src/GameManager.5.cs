@@ -468,14 +468,13 @@ public partial class GameManager : MonoBehaviour {
 
 
 	void ApplyMumuCoinBubble(int charNum){
-		mumuChangeCoin = true;
-
 		skillActive[charNum] = false;
 		
 		Vector3 zeroConst = Vector3.zero;
 		// The coin position is used only when the row is READY with a stored coin position in
-		// front of the incoming row. In every other case the incoming row's bubbles are replaced
-		// with coins.
+		// front of the incoming row: the shot lands on the coin row, and the incoming row turns to
+		// coins when the player reaches it (CrashEvent). In every other case the incoming row's
+		// bubbles are replaced with coins at once.
 		if(crash == CRASH.CRASH ||
 			crash == CRASH.COIN_CRASH ||
 			crash != CRASH.READY ||
@@ -484,6 +483,7 @@ public partial class GameManager : MonoBehaviour {
 			
 			ReplaceCoinComingBubble();
 		} else{
+			mumuChangeCoin = true;
 			for(int i = lineNumStart; i < lineNumMax; i++){
 				Transform mumuTarget = spawnPools.spawnPoolParticle.Spawn(mumuCoinShotTarget, 
 					new Vector3(comingBearInfo.bears[i].transform.position.x, 

@@ -579,15 +579,15 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// A lower rank number is better. On the first query (-1), the rank is only stored. Otherwise,
-	/// going from 10 to 7 gives reverseRanking 3, and 0 means no overtake.
+	/// A lower rank number is better. Each query's rank is stored for the next one to compare
+	/// with; the first query (-1) has nothing to compare. Going from 10 to 7 gives reverseRanking
+	/// 3, and 0 means no overtake.
 	/// </summary>
 	public void OnQueryScoreCallback(HSPScore myScore, int MyRank)
 	{
 		int ranking = MyRank;
 		if (dataInstance.reverseBestScore == -1)
 		{
-			dataInstance.reverseBestScore = ranking;
 			dataInstance.reverseRanking = 0;
 		}
 		else if (dataInstance.reverseBestScore > ranking)
@@ -598,6 +598,7 @@ public partial class ShopManager : MonoBehaviour {
 		{
 			dataInstance.reverseRanking = 0;
 		}
+		dataInstance.reverseBestScore = ranking;
 		
 		if (dataInstance.reverseRanking > 0)
 			reverseView.InitFacebookReverse(myScore, ranking, this);

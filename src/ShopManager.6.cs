@@ -326,10 +326,10 @@ public partial class ShopManager : MonoBehaviour {
 	void SetGachaCoinCount() {
 		if (shopGachaView.coinGachaBtnFree.activeSelf)
 			return;
-		// Only the Minutes and Seconds parts are shown, so a wait of an hour or more drops the
-		// hours. Once the remaining ticks turn negative the free state is rechecked.
+		// The whole wait is shown, in hours, minutes and seconds. Once the remaining ticks turn
+		// negative the free state is rechecked.
 		System.TimeSpan loTime = A.k.asf.lo - A.k.asf.qt();
-		shopGachaView.coinGachaTimeLabel.text = loTime.Minutes.ToString()+" : "+(loTime.Seconds<10? "0"+loTime.Seconds.ToString() : loTime.Seconds.ToString() );
+		shopGachaView.coinGachaTimeLabel.text = ((int)loTime.TotalHours).ToString()+" : "+loTime.Minutes.ToString("00")+" : "+(loTime.Seconds<10? "0"+loTime.Seconds.ToString() : loTime.Seconds.ToString() );
 		if (loTime.Ticks < 0) {
 			CheckGachaTime();
 		}
@@ -339,7 +339,7 @@ public partial class ShopManager : MonoBehaviour {
 		if (shopGachaView.socialGachaBtnFree.activeSelf)
 			return;
 		System.TimeSpan lqTime = A.k.asf.lq - A.k.asf.qt();
-		shopGachaView.socialGachaTimeLabel.text = lqTime.Minutes.ToString()+" : "+(lqTime.Seconds<10? "0"+lqTime.Seconds.ToString() : lqTime.Seconds.ToString() );
+		shopGachaView.socialGachaTimeLabel.text = ((int)lqTime.TotalHours).ToString()+" : "+lqTime.Minutes.ToString("00")+" : "+(lqTime.Seconds<10? "0"+lqTime.Seconds.ToString() : lqTime.Seconds.ToString() );
 		if (lqTime.Ticks < 0) {
 			CheckGachaTime();
 		}

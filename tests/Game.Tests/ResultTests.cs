@@ -86,6 +86,9 @@ namespace Game.Tests
 			Assert.Equal(messages + 1, KakaoFriends.Instance.sentMessages.Count);
 			Play.Tap("ClickReverseOKBtn");
 			Assert.True(shop.shopMainPanelGo.activeSelf);
+			shop = Play.Finish(Play.Run());
+			Play.Until(() => shop.resultView.normalBtnGo.activeSelf || shop.resultView.reverseBtnGo.activeSelf);
+			Assert.Equal(0, k.asf.reverseRanking);
 			Play.NoErrors();
 		}
 

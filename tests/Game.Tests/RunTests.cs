@@ -67,6 +67,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MumusSkillWithACoinRowAheadTurnsTheComingRowToCoinsWhenTheBearsReachIt()
+		{
+			Play.Shop("sno=8109");
+			GameManager game = Play.Run();
+			int mumu = (int)PUZZLERUN_COLOR.MUMU;
+			Play.Steer(game, () => game.crash == CRASH.READY && Play.Field<bool>(game, "tempGetCoinPos") && Play.IsSafe(game, mumu)
+				&& game.comingCoinPos > game.playerController.position.z + 5f && game.comingCoinPos < game.comingBearInfo.bearNumPosZ);
+			if (game.textureNum != PUZZLERUN_COLOR.MUMU) Play.Switch(mumu);
+			Play.Switch(mumu);
+			Func<bool> coins = () => Enumerable.Range(game.lineNumStart, game.lineNumMax - game.lineNumStart).All(l => game.comingBearInfo.myColors[l] == PUZZLERUN_COLOR.GOGO);
+			Assert.False(coins());
+			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
+			Assert.True(coins());
+			Play.NoErrors();
+		}
+
+		[Fact]
 		public void ABubbleOfTheBearsOwnKindCrashesOthersPopAndTheSameKindBesideTheRowJoins()
 		{
 			Play.Shop("sno=8104");
