@@ -567,11 +567,11 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			// All notice buckets are rebuilt from scratch on each load. mo is not cleared here, so
-			// type 2 steps accumulate across loads.
+			// All notice buckets are rebuilt from scratch on each load.
 			A.k.asf.mm.Clear();
 			A.k.asf.ml.Clear();
 			A.k.asf.mn.Clear();
+			A.k.asf.mo.Clear();
 			A.k.asf.mp.Clear();
 			A.k.asf.mr.Clear();
 			A.k.asf.ms.Clear();
@@ -611,15 +611,13 @@ public class GameMaster : MonoBehaviour {
 						{
 							int offValue = int.Parse(jsonData[k]["off"].ToString());
 							string saleItemAll = jsonData[k]["items"].ToString();
-							string[] itemSplitArr = saleItemAll.Split(',');
+							string[] itemSplitArr = saleItemAll.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 							if(Debug.isDebugBuild) {
 								Debug.Log("============================ sale item all : "+saleItemAll);
 							}
 							for(int s = 0; s < itemSplitArr.Length; s++) 
 							{ 
-								// The length check comes after Substring(0,1), so an empty entry
-								// (for example from a trailing comma) still throws before it is
-								// reached.
+								// Empty entries (for example from a trailing comma) are dropped by the split.
 								if(itemSplitArr[s].Substring(0,1) == "c" && itemSplitArr[s].Length > 3) {
 									A.k.asf.ic[A.k.asf.hk[int.Parse(itemSplitArr[s].Substring(1,2))],int.Parse(itemSplitArr[s].Substring(3,1))] = offValue;
 									if(Debug.isDebugBuild) {

@@ -93,12 +93,12 @@ public class NetGateway : MonoBehaviour
 			if (GlobalVariables.Instance.cachedServerStatus.waitTime > GlobalVariables.Instance.cachedServerStatus.waitForceCloseTime)
 			{
 				if (Debug.isDebugBuild)	Debug.Log("================================= Limit Post ");
-				GlobalVariables.Instance.cachedServerStatus.wahitFunc(1);
+				if (GlobalVariables.Instance.cachedServerStatus.wahitFunc != null)	GlobalVariables.Instance.cachedServerStatus.wahitFunc(1);
 			}
 			else if (GlobalVariables.Instance.cachedServerStatus.waitTime > GlobalVariables.Instance.cachedServerStatus.waitTooLongTime)
 			{
 				if (Debug.isDebugBuild)	Debug.Log("================================= wait Post ");
-				GlobalVariables.Instance.cachedServerStatus.wahitFunc(2);
+				if (GlobalVariables.Instance.cachedServerStatus.wahitFunc != null)	GlobalVariables.Instance.cachedServerStatus.wahitFunc(2);
 			}
 			
 			yield return null;
@@ -106,7 +106,7 @@ public class NetGateway : MonoBehaviour
 		
 		if (Debug.isDebugBuild)	Debug.Log("================================= recieve Post ");
 		
-		if (GlobalVariables.Instance.cachedServerStatus.waitTime > GlobalVariables.Instance.cachedServerStatus.waitTooLongTime)
+		if (GlobalVariables.Instance.cachedServerStatus.waitTime > GlobalVariables.Instance.cachedServerStatus.waitTooLongTime && GlobalVariables.Instance.cachedServerStatus.wahitFunc != null)
 			GlobalVariables.Instance.cachedServerStatus.wahitFunc(3);
 		
 		this.showIndicator(false);

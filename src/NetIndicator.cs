@@ -26,8 +26,9 @@ public class NetIndicator : MonoBehaviour
         //Wait for download to complete
         yield return www;
 
-        //Keep the downloaded texture and rotate around the screen centre
-        aTexture = www.texture;
+        //Keep the downloaded texture, unless the download failed, and rotate around the screen centre
+        if (string.IsNullOrEmpty(www.error))
+            aTexture = www.texture;
         pivotPoint = new Vector2(Screen.width / 2, Screen.height / 2);
     }
     

@@ -83,10 +83,11 @@ public class TorretiaNetManager
 		
 		// hsp
 		HSPServiceProperties	gameServiceProperties = HSPCore.GetInstance().GetServiceProperties();
-		string					url = "http://" + gameServiceProperties.GetServerAddress(HSPServiceProperties.HSPServerName.HSPServerName_Gateway) + "/_server_/index.php";
+		string					gateway = gameServiceProperties.GetServerAddress(HSPServiceProperties.HSPServerName.HSPServerName_Gateway);
+		string					url = "http://" + gateway + "/_server_/index.php";
 		if (Debug.isDebugBuild)	Debug.Log("=================================== connect Server : " + url);
 		
-		if (url == null || url.Length <= 0)
+		if (gateway == null || gateway.Length <= 0)
 			gameServiceProperties.LoadServiceProperties(new CallbackManager.ServicePropertiesCallback());
 		
 		WWW	www	= new WWW(url, form);
@@ -142,7 +143,7 @@ public class TorretiaNetManager
 				break;
 		}
 		
-		if (serverState > HSPServiceProperties.HSPLaunchingState.HSPLaunchingStateSuccess)
+		if (serverState > HSPServiceProperties.HSPLaunchingState.HSPLaunchingStateSuccess && GlobalVariables.Instance.cachedServerStatus.wahitFunc != null)
 		{
 			GlobalVariables.Instance.cachedServerStatus.wahitFunc(4);
 		}
@@ -155,8 +156,9 @@ public class TorretiaNetManager
 			// unpack...
 			//-----------------------------
 			string	r			= www.text;
-			string	hash		= r.Substring(0, 32);
-			string	resultStr	= Cipher.Decrypt(r.Substring(32));
+			// A body too short to hold the hash fails as a hash that does not match.
+			string	hash		= r.Length < 32 ? null : r.Substring(0, 32);
+			string	resultStr	= hash == null ? string.Empty : Cipher.Decrypt(r.Substring(32));
 			
 			if (Debug.isDebugBuild)	Debug.Log(resultStr);
 			

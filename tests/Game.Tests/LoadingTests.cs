@@ -87,7 +87,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnAnswerWhoseHashDoesNotMatchFailsTheCall()
+		public void AnAnswerWhoseHashDoesNotMatchOrThatIsEmptyFailsTheCall()
 		{
 			Play.Start("sno=5005");
 			LoggedIn();
@@ -98,6 +98,44 @@ namespace Game.Tests
 			Assert.False(answer.isSuccess);
 			Assert.Equal(-9001, answer.resultCode);
 			Assert.Null(answer.result);
+
+			answer = null;
+			Play.Server.corruptReplies = false;
+			Play.Server.emptyReplies = true;
+			GameMaster.Instance.RequestReward(3, 3, "", 100, net => answer = net);
+			Play.Until(() => answer != null);
+			Assert.False(answer.isSuccess);
+			Assert.Equal(-9001, answer.resultCode);
+		}
+
+		[Fact]
+		public void ALateAnswerReachesItsCallerWhenNoErrorHookIsSet()
+		{
+			Play.Start("sno=5006");
+			LoggedIn();
+			TorretiaNetManager answer = null;
+			k.asf.oj = null;
+			GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = 0f;
+			try
+			{
+				GameMaster.Instance.RequestReward(3, 3, "", 100, net => answer = net);
+				Play.Until(() => answer != null);
+			}
+			finally { GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = 3f; }
+			Assert.True(answer.isSuccess);
+		}
+
+		[Fact]
+		public void ASaleNoticeWhoseItemListEndsInACommaStillLetsLoginFinish()
+		{
+			string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+			Play.Start("sno=5007", "data=" + data);
+			Play.Server.Dispose();
+			string file = System.IO.Path.Combine(data, "server.json");
+			System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("js,cs,hs", "js,cs,hs,"));
+			Play.Start("sno=5007", "data=" + data);
+			LoggedIn();
+			Assert.Equal(20, k.asf.ih[2]);
 		}
 	}
 }
