@@ -13,6 +13,9 @@ public class LevelUpView
     public UILabel jewelLabel;
     public UILabel coinLabel;
 
+    // The hearts Init added, taken back with the coins and jewels if the server refuses the reward.
+    private int heartBonus;
+
     public void Init()
     {
         // Labels are set before the totals change; og and oh are added to hx and hw locally.
@@ -24,7 +27,7 @@ public class LevelUpView
         A.k.asf.hx += (int)A.k.asf.og;
         A.k.asf.hw += (int)A.k.asf.oh;
 
-		int heartBonus = 0;
+		heartBonus = 0;
 		
 		// Tops hearts up to 5, and heartBonus records how many were added. For example ni 2 gives
 		// a bonus of 3, and ni 5 or more gives 0.
@@ -51,7 +54,7 @@ public class LevelUpView
 	}
 
     /// <summary>
-    /// The outcome only reaches the debug log. A failure leaves the local totals unchanged.
+    /// A failure takes back what Init added to the local totals.
     /// </summary>
     public void levelupRewardCoinCallback(TorretiaNetManager net)
     {
@@ -62,6 +65,9 @@ public class LevelUpView
         }
         else
         {
+            A.k.asf.hx -= (int)A.k.asf.og;
+            A.k.asf.hw -= (int)A.k.asf.oh;
+            A.k.asf.ni = (ObscuredInt)((int)A.k.asf.ni - heartBonus);
         }
     }
 

@@ -745,7 +745,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		System.DateTime updateTime = A.k.asf.GetCurrentTime();
 	
-		if(updateTime.Hour>= (int)A.k.asf.RESET_MISSION_HOUR && updateTime.Minute >= (int)A.k.asf.RESET_MISSION_MINUTE){
+		if(updateTime.Hour> (int)A.k.asf.RESET_MISSION_HOUR || updateTime.Hour == (int)A.k.asf.RESET_MISSION_HOUR && updateTime.Minute >= (int)A.k.asf.RESET_MISSION_MINUTE){
 			A.k.asf.nextMissionTime = new System.DateTime(System.DateTime.Today.AddDays(1).Ticks);
 		}
 		else{

@@ -449,6 +449,7 @@ public partial class ShopManager : MonoBehaviour
 		texture2D.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
 		texture2D.Apply();
 		byte[] bytes = texture2D.EncodeToPNG();
+		Destroy(texture2D);
 		new WWWForm().AddBinaryData("image", bytes, "InteractiveConsole.png");
 		if (LoginManager.Instance.LoginType == eLoginType.Facebook)
 		{

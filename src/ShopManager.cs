@@ -416,8 +416,8 @@ public partial class ShopManager : MonoBehaviour {
 
 	public int[] tempStartingNum = {0,1,2,3,4};
 
-	private Color onTabColor = new Color(255f, 206f, 116f);
-	private Color offTabColor = new Color(171f, 106f, 46f);
+	private Color onTabColor = new Color(255f / 255f, 206f / 255f, 116f / 255f);
+	private Color offTabColor = new Color(171f / 255f, 106f / 255f, 46f / 255f);
 		
 	/// <summary>
 	/// The duplicate/network error handler is registered before init, so errors raised during

@@ -117,6 +117,9 @@ namespace Game.Tests
 		public void WhenTheResetTimePassesANewMissionStartsAndTheNextResetIsTomorrow()
 		{
 			ShopManager shop = Play.Shop("sno=9105");
+			// The reset hour has passed this day, but not its minute within the current hour.
+			k.asf.RESET_MISSION_HOUR = System.Math.Max(k.asf.qt().Hour - 1, 0);
+			k.asf.RESET_MISSION_MINUTE = 59;
 			k.asf.missionIndex = -2;
 			k.asf.nextMissionTime = k.asf.qt().AddMinutes(-1);
 			Play.Tap("ClickMainMissionBtn");
