@@ -225,9 +225,9 @@ public partial class GameManager : MonoBehaviour
       // With no maps queued, the next layout starts 20 behind the origin.
       lastMapPosVector.z = -20;
     }
-    else if (mapQueue.Count > 2)
+    else while (mapQueue.Count > 2)
     {
-      // Despawns only one oldest map per call, once more than two are queued.
+      // Despawns the oldest maps, once more than two are queued, down to the two the bears are on.
       spawnPools.spawnMap.Despawn((Transform)mapQueue.Dequeue());
     }
 
@@ -341,13 +341,15 @@ public partial class GameManager : MonoBehaviour
     if(tempfloat > 1000 + checkPointRange)
     {
       newBubblePos.z = newBubblePos.z - tempNewBubblePos.z + tempfloat;
-      bubbleMapIndex += 1;
+      if(bubbleMapIndex < anyMapsAt1000M.Length - 1)
+        bubbleMapIndex += 1;
     }
     else if(tempfloat > 1000 - checkPointRange)
     {
       //한 레벨 컴오브젝트 만약 교체
       newBubblePos.z = newBubblePos.z - tempNewBubblePos.z + 1000 + checkPointRange;
-      bubbleMapIndex += 1;
+      if(bubbleMapIndex < anyMapsAt1000M.Length - 1)
+        bubbleMapIndex += 1;
     }
     else
     {
@@ -429,7 +431,7 @@ public partial class GameManager : MonoBehaviour
           // Forces a needed color when the lanes left are no more than the colors still owed.
           // Otherwise a needed color is placed with chance 1 in the lanes left. Needed colors come
           // from the front of the shuffled pool in order, so they never repeat within a row.
-          if(tempNeedColor >= bubbleRightLineNum - i || UnityEngine.Random.Range(0,templineNumMax - i)==0)
+          if(tempNeedColor >= bubbleRightLineNum - i || UnityEngine.Random.Range(0,bubbleRightLineNum - i)==0)
           {
             tempNeedColor = tempNeedColor - 1;
             randomBtnNum = comingObjShufflePool[tempNeedSelectColor];

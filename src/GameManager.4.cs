@@ -17,7 +17,7 @@ public partial class GameManager : MonoBehaviour {
 		// Counts every later slot up to linePos whose colour already appeared further left. With
 		// fewer than maxLineCount slots, any repeat rejects the row. At full width, up to two
 		// repeats are allowed. A return of -1 tells the caller to reroll.
-		for (int i = templineNumStart + 1; i < linePos; ++i) {
+		for (int i = templineNumStart + 1; i <= linePos; ++i) {
 			for (int j = templineNumStart; j < i; ++j) {
 				if (bgroupColors [j] == bgroupColors [i]) {
 					++sameColorNums;
@@ -779,7 +779,7 @@ public partial class GameManager : MonoBehaviour {
 			if (lineObjs [i] == null) {
 				continue;
 			}
-			if (comingBearInfo.myColors [i] == PUZZLERUN_COLOR.GOGO) {
+			if (comingBearInfo.myColors [i] == PUZZLERUN_COLOR.GOGO || comingBearInfo.bears [i] == null) {
 				continue;
 			}
 			StartCoroutine (ShowBubbleBounceFx (comingBearInfo.bears [i].transform, (int)comingBearInfo.myColors [i]));

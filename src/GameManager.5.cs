@@ -650,7 +650,7 @@ public partial class GameManager : MonoBehaviour {
 				if(i == lineNumStart){
 					tempFlyTail = parrotTail;
 				}
-			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.py[dataInstance.hz[2]]));
+			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.py[dataInstance.hz[3]]));
 		}
 	}
 

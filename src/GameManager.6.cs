@@ -782,12 +782,10 @@ public partial class GameManager : MonoBehaviour
 
         while (true)
         {
-            if (gotoShop)
+            // While a network error popup is showing, the scene waits to activate.
+            if (gotoShop && networkErrorPopupGo.activeSelf == false)
             {
-                // While a network error popup is showing, the scene does not activate, even though
-                // the loop still ends.
-                if (networkErrorPopupGo.activeSelf == false)
-                    async.allowSceneActivation = true;
+                async.allowSceneActivation = true;
                 break;
             }
             else

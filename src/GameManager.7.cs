@@ -73,10 +73,9 @@ public partial class GameManager : MonoBehaviour
         {
             if (comingBearInfo.bears[i] == null)
                 continue;
-            // The loop breaks instead of continuing at the first GOGO-colored bear. Bears in later
-            // lanes get no bomb effect.
+            // GOGO-colored entries get no bomb effect.
             if (comingBearInfo.myColors[i] == PUZZLERUN_COLOR.GOGO)
-                break;
+                continue;
             Transform trans_particle;
             trans_particle = spawnPools.spawnPoolParticle.Spawn(gogoBombEffect, comingBearInfo.bears[i].transform.position, Quaternion.identity);
             spawnPools.spawnPoolParticle.Despawn(trans_particle, 2.0f);

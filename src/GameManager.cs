@@ -521,10 +521,10 @@ public partial class GameManager : MonoBehaviour {
     private Quaternion coinQuater = Quaternion.identity;
 
     /// <summary>
-    /// Built from Screen size when the field is initialised, so it will not follow a later change
-    /// of resolution or orientation.
+    /// Built from Screen size in Awake (Screen is not read while the component is constructed), so
+    /// it will not follow a later change of resolution or orientation.
     /// </summary>
-    private Rect mouseInvalide = new Rect(0, 160.0f, Screen.width, Screen.height - 200);
+    private Rect mouseInvalide;
 
     private int tempDuduComboNum = 1;
     private bool luluFlyEarly = true;
@@ -562,6 +562,7 @@ public partial class GameManager : MonoBehaviour {
         // object.
         instance = this;
         dataInstance = A.k.asf;
+        mouseInvalide = new Rect(0, 160.0f, Screen.width, Screen.height - 200);
         // Registers the error handler before Start, so a duplicate-login or network error raised
         // while loading still reaches the popup.
         dataInstance.oj = DuplicatedLogin;

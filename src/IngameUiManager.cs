@@ -152,6 +152,7 @@ public class IngameUiManager : MonoBehaviour
 
     public void ChangeSkillBar(int charNum)
     {   //변신 스킬 버튼 사용시 
+        currSkillCharNum = charNum;
         skillBarActive = false;
     }
 
@@ -167,11 +168,11 @@ public class IngameUiManager : MonoBehaviour
 
         skillBarTime[tempNum] -= Time.deltaTime;
 
-        // skillBarTime is not reset here, so once it reaches zero a stack is taken every frame
-        // until the bar is turned off.
+        // Each time the bar runs out a stack is taken and the bar is refilled, as InitSkillBar fills it.
         if (skillBarTime[tempNum] <= 0)
         {
             CalcuBtnStack(tempNum);
+            skillBarTime[tempNum] = (float)A.k.asf.hm[A.k.asf.jz[tempNum], A.k.asf.hz[A.k.asf.jz[tempNum]]];
         }
     }
 

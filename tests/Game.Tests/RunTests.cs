@@ -167,6 +167,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALongRunKeepsOnlyTheMapsTheBearsAreOn()
+		{
+			Play.Shop("sno=8110");
+			GameManager game = Play.Run();
+			game.timeMax = 1000f;
+			typeof(GameManager).GetField("currTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(game, 1000f);
+			Play.Steer(game, () => game.playerMove.meter > 3000, 200f);
+			Assert.InRange(Play.Field<System.Collections.Queue>(game, "mapQueue").Count, 1, 5);
+			Play.NoErrors();
+		}
+
+		[Fact]
 		public void TheClockHurriesAtTwentySecondsACheckpointAddsTimeAndLanesAndTimeUpEndsTheRun()
 		{
 			Play.Shop("sno=8108");
