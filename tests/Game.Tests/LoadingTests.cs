@@ -115,13 +115,14 @@ namespace Game.Tests
 			LoggedIn();
 			TorretiaNetManager answer = null;
 			k.asf.oj = null;
+			float tooLong = GlobalVariables.Instance.cachedServerStatus.waitTooLongTime;
 			GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = 0f;
 			try
 			{
 				GameMaster.Instance.RequestReward(3, 3, "", 100, net => answer = net);
 				Play.Until(() => answer != null);
 			}
-			finally { GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = 3f; }
+			finally { GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = tooLong; }
 			Assert.True(answer.isSuccess);
 		}
 
