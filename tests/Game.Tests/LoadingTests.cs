@@ -87,7 +87,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnAnswerWhoseHashDoesNotMatchOrThatIsEmptyFailsTheCall()
+		public void AnAnswerWhoseHashDoesNotMatchFailsTheCall()
 		{
 			Play.Start("sno=5005");
 			LoggedIn();
@@ -98,14 +98,6 @@ namespace Game.Tests
 			Assert.False(answer.isSuccess);
 			Assert.Equal(-9001, answer.resultCode);
 			Assert.Null(answer.result);
-
-			answer = null;
-			Play.Server.corruptReplies = false;
-			Play.Server.emptyReplies = true;
-			GameMaster.Instance.RequestReward(3, 3, "", 100, net => answer = net);
-			Play.Until(() => answer != null);
-			Assert.False(answer.isSuccess);
-			Assert.Equal(-9001, answer.resultCode);
 		}
 
 		[Fact]

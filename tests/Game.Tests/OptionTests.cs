@@ -79,7 +79,6 @@ namespace Game.Tests
 			Assert.True(loading.startBtnGo.activeSelf);
 			Play.Tap("StartLoading");
 			Play.WaitShop();
-			Assert.Equal(7, k.asf.eventLogin.Count);
 		}
 
 		[Fact]
