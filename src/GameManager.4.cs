@@ -153,7 +153,7 @@ public partial class GameManager : MonoBehaviour {
 		// tier to win.
 		comingOjbInterval += additiveBubbleInterval;
 		for (int i = 0; i < comboBubbleMoreDist.Length; ++i) {
-			if (A.k.asf.myLevel < comboBubbleMoreDist [i].limitedLv) {
+			if (A.k.asf.userLevel < comboBubbleMoreDist [i].limitedLv) {
 				comingOjbInterval += comboBubbleMoreDist [i].moreDistance;
 				break;
 			}
@@ -430,7 +430,7 @@ public partial class GameManager : MonoBehaviour {
 	
 	private bool CheckLimitLvSkillTouchGuide()
 	{
-		if (dataInstance.myLevel < dataInstance.skillTouchGuideLimitLv) {
+		if (dataInstance.userLevel < dataInstance.skillTouchGuideLimitLv) {
 			return true;
 		}
 
@@ -472,7 +472,7 @@ public partial class GameManager : MonoBehaviour {
 
 	private bool CheckLimitLvTouchGuide()
 	{
-		if (A.k.asf.myLevel < dataInstance.touchGuideLimitLv) {
+		if (A.k.asf.userLevel < dataInstance.touchGuideLimitLv) {
 			return true;
 		}
 

@@ -840,14 +840,14 @@ public partial class GameManager : MonoBehaviour {
 		if(morePlayBtnGo.activeSelf){
 			// With fewer than 5 gems the jewel shop opens instead. Otherwise the jt amount is
 			// taken from the local balance and the purchase is requested.
-			if(dataInstance.hw < 5){
+			if(dataInstance.userJewel < 5){
 				SetJewelShop();
 				needJewelPopupGo.SetActive(true);
 				return;
 			} else {
-				dataInstance.hw -= (int)dataInstance.jt;
+				dataInstance.userJewel -= (int)dataInstance.jt;
 				GameMaster.Instance.RequestBuyItem("i08", 1, 0, (int)dataInstance.jt);
-				topViewJewelLabel.text = dataInstance.hw.ToString();
+				topViewJewelLabel.text = dataInstance.userJewel.ToString();
 			}
 		}
 		morePlayGo.SetActive(false);
@@ -873,18 +873,18 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	void SetTopView(){
-		topViewJewelLabel.text = dataInstance.hw.ToString("n0");
-		topViewCoinLabel.text = dataInstance.hx.ToString("n0");
-		topViewExpLvLabel.text = dataInstance.hv.ToString("n0");
+		topViewJewelLabel.text = dataInstance.userJewel.ToString("n0");
+		topViewCoinLabel.text = dataInstance.userCoin.ToString("n0");
+		topViewExpLvLabel.text = dataInstance.userLevel.ToString("n0");
 		// At the last level, where the level equals the table length, there is no next threshold,
 		// so MAX is shown. Example: with 30 of 120 xp the display reads 25 %.
-		if(A.k.asf.hv == A.k.asf.qg.Length){
+		if(A.k.asf.userLevel == A.k.asf.levelUpExp.Length){
 			topViewExpLabel.text = "MAX";
 			topViewExpBar.value = 0f;
 		}else{
-			float tResult = (A.k.asf.hu / (float)A.k.asf.qg[A.k.asf.hv] * 100f);
+			float tResult = (A.k.asf.userExp / (float)A.k.asf.levelUpExp[A.k.asf.userLevel] * 100f);
 			topViewExpLabel.text = ((int)tResult).ToString() + " %";
-			topViewExpBar.value = A.k.asf.hu / (float)A.k.asf.qg[A.k.asf.hv];
+			topViewExpBar.value = A.k.asf.userExp / (float)A.k.asf.levelUpExp[A.k.asf.userLevel];
 		}
 	}
 

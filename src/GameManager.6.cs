@@ -271,7 +271,7 @@ public partial class GameManager : MonoBehaviour
                 // If the app stayed in the background longer than gameTimePlayTime (both values
                 // are in ticks), the run is dropped. All objects are despawned, and
                 // skipNextExitPlay sends the flow to the Loading scene instead of the shop.
-                if (dataInstance.gameTimePause + dataInstance.gameTimePlayTime.Ticks < dataInstance.GetNowTime().Ticks)
+                if (dataInstance.gameTimePause + dataInstance.gameTimePlayTime.Ticks < dataInstance.GetCurrentTime().Ticks)
                 {
                     dataInstance.skipNextExitPlay = true;
                     StartCoroutine(DesqawnAllObjects());
@@ -287,7 +287,7 @@ public partial class GameManager : MonoBehaviour
                 ClickPauseButton();
 
                 dataInstance.asPausedFocusGame = true;
-                dataInstance.gameTimePause = dataInstance.GetNowTime().Ticks;
+                dataInstance.gameTimePause = dataInstance.GetCurrentTime().Ticks;
             }
         }
     } // OnApplicationFocus()
@@ -352,7 +352,7 @@ public partial class GameManager : MonoBehaviour
                 // After enough plays, a continue is offered only if the score is between 85% and
                 // 100% of the best score, and only once per run. For example, with a best of
                 // 10,000, scores from 8,501 to 9,999 qualify.
-                if (dataInstance.currPlayTime >= dataInstance.startMorePlayCount)
+                if (dataInstance.totalPlayCount >= dataInstance.startMorePlayCount)
                 {
                     if (playerMove.score > (KakaoLocalUser.Instance.extraData.bestScore * 0.85f)
                         && playerMove.score < KakaoLocalUser.Instance.extraData.bestScore
@@ -597,7 +597,7 @@ public partial class GameManager : MonoBehaviour
             passGogoBtnGo.SetActive(true);
             passGogoGo.SetActive(true);
         }
-        else if(dataInstance.currPlayTime >= dataInstance.startMorePlayCount)
+        else if(dataInstance.totalPlayCount >= dataInstance.startMorePlayCount)
         {
             // The skip offer appears passGogoChance percent of the time; about 25% of those offers
             // are free.

@@ -565,7 +565,7 @@ public partial class GameManager : MonoBehaviour {
         mouseInvalide = new Rect(0, 160.0f, Screen.width, Screen.height - 200);
         // Registers the error handler before Start, so a duplicate-login or network error raised
         // while loading still reaches the popup.
-        dataInstance.oj = DuplicatedLogin;
+        dataInstance.onLoginError = DuplicatedLogin;
         dataInstance.gm = instance;
 
         // >>>>>>>>>>>>>>>>>>> menu깔고 다시 ingame실행시 또 생성되기 때문.
@@ -611,7 +611,7 @@ public partial class GameManager : MonoBehaviour {
     void Start()
     {
 
-        dataInstance.md = true;
+        dataInstance.inGameScene = true;
 
         // Sized 21, one entry per color index 0 to 20.
         puzzleColorLinePos = new int[21];
@@ -645,19 +645,19 @@ public partial class GameManager : MonoBehaviour {
         if(errorType == 0)
         {
             duplicated = true;
-            networkErrorLabel.text = dataInstance.ol;
+            networkErrorLabel.text = dataInstance.serverMsgDuplicatedLogin;
             networkErrorPopupGo.SetActive(true);
         }
         else if(errorType == 1)
         {
             networkError = true;
-            networkErrorLabel.text = dataInstance.ok;
+            networkErrorLabel.text = dataInstance.serverMsgNetworkError;
             networkErrorPopupGo.SetActive(true);
         }
         else if(errorType == 4)
         {
             networkError = true;
-            networkErrorLabel.text = A.k.asf.om;
+            networkErrorLabel.text = A.k.asf.serverMsgForceQuit;
             networkErrorPopupGo.SetActive(true);
         }
     }

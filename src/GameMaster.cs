@@ -83,7 +83,7 @@ public class GameMaster : MonoBehaviour {
 	private void GetAuthKey() {
 		prevCallNumber = callNumber = -1;
 
-		if(A.k.asf.me == HSPLoginType.Guest) 
+		if(A.k.asf.hspLoginType == HSPLoginType.Guest) 
 		{
 			PlayMakerGlobals.Instance.Variables.GetFsmBool("isGuest").Value = true;
 		} else
@@ -98,44 +98,44 @@ public class GameMaster : MonoBehaviour {
 		}
 		
 		if(authKey == null || authKey.Length == 0) {
-			// A previous id in mf on a non-guest login means the account is switching from guest.
-			// The key stored under that id is read, and the switch flag ii = 1 is saved, before
+			// A previous id in previousUserId on a non-guest login means the account is switching from guest.
+			// The key stored under that id is read, and the switch flag userTypeChange = 1 is saved, before
 			// joining with memberType 1.
-			if(A.k.asf.mf.Length > 0 && A.k.asf.me != HSPLoginType.Guest)  
+			if(A.k.asf.previousUserId.Length > 0 && A.k.asf.hspLoginType != HSPLoginType.Guest)  
 			{
 				if (Debug.isDebugBuild) {
-					Debug.Log("============================== Join - ChangeType (sno) : "+A.k.asf.mf);
+					Debug.Log("============================== Join - ChangeType (sno) : "+A.k.asf.previousUserId);
 				}
 				
-				authKey = ObscuredPrefs.GetString(A.k.asf.mf);                          // obscuredprefs 로 변경
-				A.k.asf.ii = 1;                                                   // user guest -> user(kakao) 전환 여부
-				ObscuredPrefs.SetInt(A.k.asf.kc, A.k.asf.ii);          // obscuredprefs 로 변경
-				RequestJoin(KakaoLocalUser.Instance.sno.ToString(), 1, A.k.asf.mf); // 이전 카카오톡 계정 서버에 저장되어 있는 authkey 와 함께 전송
+				authKey = ObscuredPrefs.GetString(A.k.asf.previousUserId);                          // obscuredprefs 로 변경
+				A.k.asf.userTypeChange = 1;                                                   // user guest -> user(kakao) 전환 여부
+				ObscuredPrefs.SetInt(A.k.asf.userTypeChangeKey, A.k.asf.userTypeChange);          // obscuredprefs 로 변경
+				RequestJoin(KakaoLocalUser.Instance.sno.ToString(), 1, A.k.asf.previousUserId); // 이전 카카오톡 계정 서버에 저장되어 있는 authkey 와 함께 전송
 				
 			} else 
 			{
 				if (Debug.isDebugBuild) {
-					Debug.Log("============================== join - NewType (sno) :  "+A.k.asf.mf);
+					Debug.Log("============================== join - NewType (sno) :  "+A.k.asf.previousUserId);
 				}
 				
-				A.k.asf.ii = -1;
+				A.k.asf.userTypeChange = -1;
 				// Clears a leftover switch flag so a new join isn't treated as a conversion.
-				if(ObscuredPrefs.HasKey(A.k.asf.kc)) { // obscuredprefs 로 변경
-					ObscuredPrefs.DeleteKey(A.k.asf.kc);	// obscuredprefs 로 변경
+				if(ObscuredPrefs.HasKey(A.k.asf.userTypeChangeKey)) { // obscuredprefs 로 변경
+					ObscuredPrefs.DeleteKey(A.k.asf.userTypeChangeKey);	// obscuredprefs 로 변경
 				} 
 				
 				string userId = KakaoLocalUser.Instance.sno.ToString();				
-				int memberType = (A.k.asf.me == HSPLoginType.Guest) ? 0 : 1;
+				int memberType = (A.k.asf.hspLoginType == HSPLoginType.Guest) ? 0 : 1;
 				RequestJoin(userId, memberType, string.Empty);
 			} 
 		} else 
 		{
 			if (Debug.isDebugBuild) {
-				Debug.Log("============================== auto Login (sno) : "+A.k.asf.mf);
+				Debug.Log("============================== auto Login (sno) : "+A.k.asf.previousUserId);
 			}
-			A.k.asf.ii = -1;
-			if(ObscuredPrefs.HasKey(A.k.asf.kc)) { // obscuredprefs 로 변경
-				ObscuredPrefs.DeleteKey(A.k.asf.kc);	// obscuredprefs 로 변경
+			A.k.asf.userTypeChange = -1;
+			if(ObscuredPrefs.HasKey(A.k.asf.userTypeChangeKey)) { // obscuredprefs 로 변경
+				ObscuredPrefs.DeleteKey(A.k.asf.userTypeChangeKey);	// obscuredprefs 로 변경
 			}
 			RequestLogin();
 			return;
@@ -367,15 +367,15 @@ public class GameMaster : MonoBehaviour {
 			ObscuredPrefs.SetString(KakaoLocalUser.Instance.sno.ToString(), authKey); // obscuredprefs 로 변경
 			RequestLogin();
 						
-			// A successful conversion join moves ii from 1 to 2 and saves it. Any other join
+			// A successful conversion join moves userTypeChange from 1 to 2 and saves it. Any other join
 			// clears the stored flag.
-			if(A.k.asf.ii == 1) { // kakao 로긴의 경우
-				A.k.asf.ii = 2;
-				ObscuredPrefs.SetInt(A.k.asf.kc, A.k.asf.ii); // obscuredprefs 로 변경
+			if(A.k.asf.userTypeChange == 1) { // kakao 로긴의 경우
+				A.k.asf.userTypeChange = 2;
+				ObscuredPrefs.SetInt(A.k.asf.userTypeChangeKey, A.k.asf.userTypeChange); // obscuredprefs 로 변경
 			} else {
-				A.k.asf.ii = -1;
-				if(ObscuredPrefs.HasKey(A.k.asf.kc)) { // obscuredprefs 로 변경
-					ObscuredPrefs.DeleteKey(A.k.asf.kc);	// obscuredprefs 로 변경
+				A.k.asf.userTypeChange = -1;
+				if(ObscuredPrefs.HasKey(A.k.asf.userTypeChangeKey)) { // obscuredprefs 로 변경
+					ObscuredPrefs.DeleteKey(A.k.asf.userTypeChangeKey);	// obscuredprefs 로 변경
 				} 
 			}
 		} else {
@@ -442,38 +442,38 @@ public class GameMaster : MonoBehaviour {
 			sessionKey = net.result["@s"].ToString();
 			callNumber = prevCallNumber = 0;
 			
-			// Walks the per-level thresholds in qg, subtracting each one it fully covers. For
-			// example, with qg = {100, 200} and exp 250, level becomes 1 and hu keeps 150. If
-			// every step is covered, level becomes qg.Length and hu is zeroed.
+			// Walks the per-level thresholds in levelUpExp, subtracting each one it fully covers. For
+			// example, with levelUpExp = {100, 200} and exp 250, level becomes 1 and userExp keeps 150. If
+			// every step is covered, level becomes levelUpExp.Length and userExp is zeroed.
 			float accExp = float.Parse(net.result["user"]["exp"].ToString());
 			int level = 0;
-			for(int i = 0; i < A.k.asf.qg.Length; i++) {
-				if(accExp >= (float)A.k.asf.qg[i]) {
-					accExp -= (float)A.k.asf.qg[i];
-					if(i == A.k.asf.qg.Length - 1) {
-						level = A.k.asf.qg.Length;
-						A.k.asf.hu = 0;
+			for(int i = 0; i < A.k.asf.levelUpExp.Length; i++) {
+				if(accExp >= (float)A.k.asf.levelUpExp[i]) {
+					accExp -= (float)A.k.asf.levelUpExp[i];
+					if(i == A.k.asf.levelUpExp.Length - 1) {
+						level = A.k.asf.levelUpExp.Length;
+						A.k.asf.userExp = 0;
 						break;
 					}
 				} else {
-					A.k.asf.hu = accExp;
+					A.k.asf.userExp = accExp;
 					level = i;
 					break;
 				}				
 			}			
-			A.k.asf.hv = level;							
-			A.k.asf.hw = int.Parse(net.result["user"]["jewel"].ToString());
-			A.k.asf.hx = int.Parse(net.result["user"]["coin"].ToString());
-			A.k.asf.hy = int.Parse(net.result["user"]["social_point"].ToString());		
-			A.k.asf.ni =(ObscuredInt) int.Parse(net.result["user"]["heart"].ToString());			
+			A.k.asf.userLevel = level;							
+			A.k.asf.userJewel = int.Parse(net.result["user"]["jewel"].ToString());
+			A.k.asf.userCoin = int.Parse(net.result["user"]["coin"].ToString());
+			A.k.asf.userSocialPoint = int.Parse(net.result["user"]["social_point"].ToString());		
+			A.k.asf.userHeart =(ObscuredInt) int.Parse(net.result["user"]["heart"].ToString());			
 			
-			A.k.asf.kw = int.Parse(net.result["user"]["cm_play_cnt"].ToString());
-			A.k.asf.kx = int.Parse(net.result["user"]["cm_distance"].ToString());
-			A.k.asf.ky = int.Parse(net.result["user"]["cm_combo"].ToString());
-			A.k.asf.kz = int.Parse(net.result["user"]["cm_friendship_gacha"].ToString());
-			A.k.asf.la = int.Parse(net.result["user"]["cm_coin_gacha"].ToString());
+			A.k.asf.totalPlayCount = int.Parse(net.result["user"]["cm_play_cnt"].ToString());
+			A.k.asf.totalDistance = int.Parse(net.result["user"]["cm_distance"].ToString());
+			A.k.asf.totalCombo = int.Parse(net.result["user"]["cm_combo"].ToString());
+			A.k.asf.socialGachaCount = int.Parse(net.result["user"]["cm_friendship_gacha"].ToString());
+			A.k.asf.coinGachaCount = int.Parse(net.result["user"]["cm_coin_gacha"].ToString());
 			
-			A.k.asf.lb = net.result["user"]["achievement_data"].ToString();
+			A.k.asf.achievementData = net.result["user"]["achievement_data"].ToString();
 			
 			KakaoLocalUser.Instance.extraData.bestScore = int.Parse(net.result["user"]["cm_best_score"].ToString());
 			KakaoLocalUser.Instance.extraData.bestCombo = int.Parse(net.result["user"]["cm_max_combo"].ToString());
@@ -487,11 +487,11 @@ public class GameMaster : MonoBehaviour {
 				KakaoLocalUser.Instance.extraData.combineChar = result[0];
 			}
 			
-			A.k.asf.jq = int.Parse(net.result["mnum"].ToString());
+			A.k.asf.missionNum = int.Parse(net.result["mnum"].ToString());
 			A.k.asf.mcoin = int.Parse(net.result["mcoin"].ToString());
 			
-			A.k.asf.gn = net.result["balance_data"].ToString();	// client 뽑기 코인 별 등급
-			A.k.asf.qq();
+			A.k.asf.gachaBalanceData = net.result["balance_data"].ToString();	// client 뽑기 코인 별 등급
+			A.k.asf.ApplyGachaBalance();
 			
 			for(int i = 0; i < net.result["characters"].Count; i++) {
 				string characterCode = net.result["characters"][i]["character_id"].ToString();
@@ -539,7 +539,7 @@ public class GameMaster : MonoBehaviour {
 				// differ only in their first two characters share a slot.
 				A.k.asf.ia[int.Parse(itemId.Substring(2,1))] = int.Parse(net.result["items"][i]["qty"].ToString());
 			}
-			A.k.asf.rf();
+			A.k.asf.OnServerDataLoaded();
 						
 			if (Debug.isDebugBuild) {
 				Debug.Log("============================== Load gameServer Data : Success ");
@@ -577,7 +577,7 @@ public class GameMaster : MonoBehaviour {
 			A.k.asf.ms.Clear();
 			A.k.asf.mv.Clear();
 			
-			int currTs = A.k.asf.qs();
+			int currTs = A.k.asf.GetCurrentTimeStamp();
 			if(Debug.isDebugBuild) {
 				Debug.Log("=================================== currTs : "+currTs);
 			}
@@ -772,7 +772,7 @@ public class GameMaster : MonoBehaviour {
 			
 			// onLoginGameServer only becomes true here, after login data and notices have both
 			// loaded. Mail requests are ignored until then.
-			A.k.asf.md = false;
+			A.k.asf.inGameScene = false;
 				
 			onLoginGameServer = true;
 			LoginManager.Instance.loginWhere = LoginMngWhere.GAMESERVER_COMPLETE;
@@ -793,7 +793,7 @@ public class GameMaster : MonoBehaviour {
 			}	
 
 		} else {
-			A.k.asf.ro("=================================== ERROR : result code = " + net.resultCode);	
+			A.k.asf.OutputText("=================================== ERROR : result code = " + net.resultCode);	
 		}
 	}	
 	
@@ -801,9 +801,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callWriteScore : result = Success ");
+			A.k.asf.OutputText("callWriteScore : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -811,9 +811,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyJewel : result = Success ");
+			A.k.asf.OutputText("callBuyJewel : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -821,18 +821,18 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyGold : result = Success ");
+			A.k.asf.OutputText("callBuyGold : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	private void onBuyHeartComplete(TorretiaNetManager net) 
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyHeart : result = Success ");
+			A.k.asf.OutputText("callBuyHeart : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -840,9 +840,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyCharacter : result = Success ");
+			A.k.asf.OutputText("callBuyCharacter : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -850,9 +850,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyCostume : result = Success ");
+			A.k.asf.OutputText("callBuyCostume : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -860,9 +860,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBuyItem : result = Success ");
+			A.k.asf.OutputText("callBuyItem : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -870,9 +870,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callUseItem : result = Success ");
+			A.k.asf.OutputText("callUseItem : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -880,9 +880,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callReward : result = Success ");
+			A.k.asf.OutputText("callReward : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -894,9 +894,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callChangeCostume : result = Success ");
+			A.k.asf.OutputText("callChangeCostume : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 
@@ -904,9 +904,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callAcceptMail : result = Success ");
+			A.k.asf.OutputText("callAcceptMail : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -914,9 +914,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callChangeMemberType : result = Success ");
+			A.k.asf.OutputText("callChangeMemberType : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 
@@ -924,9 +924,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callSendMail : result = Success ");
+			A.k.asf.OutputText("callSendMail : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 
@@ -934,9 +934,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callInvite : result = Success ");
+			A.k.asf.OutputText("callInvite : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 
@@ -944,9 +944,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callAcceptHeart : result = Success ");
+			A.k.asf.OutputText("callAcceptHeart : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -954,9 +954,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callShareScore : result = Success ");
+			A.k.asf.OutputText("callShareScore : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 		
@@ -964,9 +964,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callBragScore : result = Success ");
+			A.k.asf.OutputText("callBragScore : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -975,9 +975,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callInvite : result = Success ");
+			A.k.asf.OutputText("callInvite : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 		
@@ -985,9 +985,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callSendHeart : result = Success ");
+			A.k.asf.OutputText("callSendHeart : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 	
@@ -995,9 +995,9 @@ public class GameMaster : MonoBehaviour {
 	{
 		if(net.isSuccess) 
 		{
-			A.k.asf.ro("callRequestHeart : result = Success ");
+			A.k.asf.OutputText("callRequestHeart : result = Success ");
 		} else {
-			A.k.asf.ro("ERROR : result code = " + net.resultCode);
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Codes of the server-status hook (GlobalVariables.cachedServerStatus.wahitFunc, also A.k.asf.oj):
+/// Codes of the server-status hook (GlobalVariables.cachedServerStatus.wahitFunc, also A.k.asf.onLoginError):
 /// 0 duplicate login, 1 network error, 2/3 waiting too long (show/hide the loading fog), 4 the service
 /// refuses the game (maintenance, update, blocked).
 /// </summary>
@@ -30,18 +30,18 @@ public class GlobalVariables
 		public float waitTooLongTime = 3f;
 		public float waitForceCloseTime = 15f;
 
-		/// <summary>The error hook; its one storage is A.k.asf.oj.</summary>
+		/// <summary>The error hook; its one storage is A.k.asf.onLoginError.</summary>
 		public Action<int> wahitFunc
 		{
-			get { return A.k.asf.oj; }
-			set { A.k.asf.oj = value; }
+			get { return A.k.asf.onLoginError; }
+			set { A.k.asf.onLoginError = value; }
 		}
 
 		/// <summary>Keeps the difference between the server's clock (unix seconds) and this device's.</summary>
 		public void setLocalTimeStamp(int ts)
 		{
 			A.k.asf.serverOffset = 0;
-			A.k.asf.serverOffset = ts - A.k.asf.qs();
+			A.k.asf.serverOffset = ts - A.k.asf.GetCurrentTimeStamp();
 		}
 	}
 }

@@ -18,22 +18,22 @@ public class LevelUpView
 
     public void Init()
     {
-        // Labels are set before the totals change; og and oh are added to hx and hw locally.
-        levelLabel.text = A.k.asf.hv.ToString();
+        // Labels are set before the totals change; og and oh are added to userCoin and userJewel locally.
+        levelLabel.text = A.k.asf.userLevel.ToString();
         jewelLabel.text = ((int)A.k.asf.oh).ToString();
         coinLabel.text = ((int)A.k.asf.og).ToString();
-        bonusLabel.text = "+" + (float) A.k.asf.qe[A.k.asf.hv] / 10 + "%";
+        bonusLabel.text = "+" + (float) A.k.asf.qe[A.k.asf.userLevel] / 10 + "%";
 
-        A.k.asf.hx += (int)A.k.asf.og;
-        A.k.asf.hw += (int)A.k.asf.oh;
+        A.k.asf.userCoin += (int)A.k.asf.og;
+        A.k.asf.userJewel += (int)A.k.asf.oh;
 
 		heartBonus = 0;
 		
-		// Tops hearts up to 5, and heartBonus records how many were added. For example ni 2 gives
-		// a bonus of 3, and ni 5 or more gives 0.
-		if(((int)A.k.asf.ni) < 5) {
-			heartBonus = 5-((int)A.k.asf.ni);
-			A.k.asf.ni = (ObscuredInt)5;
+		// Tops hearts up to 5, and heartBonus records how many were added. For example userHeart 2 gives
+		// a bonus of 3, and userHeart 5 or more gives 0.
+		if(((int)A.k.asf.userHeart) < 5) {
+			heartBonus = 5-((int)A.k.asf.userHeart);
+			A.k.asf.userHeart = (ObscuredInt)5;
 		}
 
         // JSON body of the form {"jewel":J,"coin":C,"heart":H}.
@@ -65,9 +65,9 @@ public class LevelUpView
         }
         else
         {
-            A.k.asf.hx -= (int)A.k.asf.og;
-            A.k.asf.hw -= (int)A.k.asf.oh;
-            A.k.asf.ni = (ObscuredInt)((int)A.k.asf.ni - heartBonus);
+            A.k.asf.userCoin -= (int)A.k.asf.og;
+            A.k.asf.userJewel -= (int)A.k.asf.oh;
+            A.k.asf.userHeart = (ObscuredInt)((int)A.k.asf.userHeart - heartBonus);
         }
     }
 

@@ -17,9 +17,9 @@ public class LoadingManager : MonoBehaviour {
 	void Start() 
 	{
 		// Registered before loading starts so a login error during Init reaches the popup handler.
-		A.k.asf.oj = DuplicatedLogin;
+		A.k.asf.onLoginError = DuplicatedLogin;
 		
-		if(A.k.asf.ij == false)
+		if(A.k.asf.reloadedAfterAbsence == false)
 		{
 			startBtnGo.SetActive(false);
 			StartLoading();
@@ -28,7 +28,7 @@ public class LoadingManager : MonoBehaviour {
 		{
 			// The flag is consumed here, so the next scene load starts loading without waiting for
 			// the button.
-			A.k.asf.ij 	= false;
+			A.k.asf.reloadedAfterAbsence 	= false;
 			startBtnGo.SetActive(true);
 		}
 	}
@@ -43,7 +43,7 @@ public class LoadingManager : MonoBehaviour {
 			QualitySettings.vSyncCount 		= 0;
 			Application.targetFrameRate 	= 30;
 			Screen.sleepTimeout 			= SleepTimeout.NeverSleep;
-			A.k.asf.re();
+			A.k.asf.ResetSession();
 		}
 		else
 		{
@@ -60,7 +60,7 @@ public class LoadingManager : MonoBehaviour {
 		
 		SetLoadState("LOADING RESOURCE >>>> >>>>");
 		
-		A.k.asf.rl();
+		A.k.asf.LoadLocalData();
 		
 		SetLoadState("LOGIN TO GAMESERVER >>>>");
 		GameMaster.Instance.Init();
@@ -111,13 +111,13 @@ public class LoadingManager : MonoBehaviour {
 		if(errorType == (int)ErrorLogin.DuplicatedMemberId)
 		{
 			duplicated 						= true;
-			networkErrorLabel.text			= A.k.asf.ol;
+			networkErrorLabel.text			= A.k.asf.serverMsgDuplicatedLogin;
 			networkErrorPopupGo.SetActive(true);
 		}
 		else if(errorType == (int)ErrorLogin.ServerFail)
 		{
 			networkError 					= true;
-			networkErrorLabel.text			= A.k.asf.ok;
+			networkErrorLabel.text			= A.k.asf.serverMsgNetworkError;
 			networkErrorPopupGo.SetActive(true);
 		}
 		else if(errorType == (int)ErrorLogin.InvalidAppVersion || errorType == (int)ErrorLogin.NotMultiPlayAccount)
@@ -127,7 +127,7 @@ public class LoadingManager : MonoBehaviour {
 		else if(errorType == (int)ErrorLogin.InvalidAppKey)
 		{
 			networkError 					= true;
-			networkErrorLabel.text			= A.k.asf.om;
+			networkErrorLabel.text			= A.k.asf.serverMsgForceQuit;
 			networkErrorPopupGo.SetActive(true);
 		}
 	}

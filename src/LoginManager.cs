@@ -140,7 +140,7 @@ public class LoginManager : MonoBehaviour
 		HSPCore hsp = HSPCore.GetInstance();
 		HSPCore.HSPLoginType type = hsp.GetLoginType();
 		KakaoLocalUser.Instance.sno = hsp.GetMemberNo();
-		A.k.asf.me = type;
+		A.k.asf.hspLoginType = type;
 		LoginType = type == HSPCore.HSPLoginType.Guest ? eLoginType.Guest
 			: type == HSPCore.HSPLoginType.HSPLoginTypeFacebook ? eLoginType.Facebook : eLoginType.Kakao;
 		NextPhase(type == HSPCore.HSPLoginType.Guest ? LoginMngWhere.GUEST_HSPCORE_COMPLETE : LoginMngWhere.HSPCORE_COMPLETE);
@@ -186,7 +186,7 @@ public class LoginManager : MonoBehaviour
 		KakaoFriends.Instance.appFriends.Sort((a, b) => b.score.CompareTo(a.score));
 		// Friends invited lately wait for their invite cooldown before they are listed again.
 		KakaoFriends.Instance.inviteFriends.RemoveAll(f => ES2.Exists(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid)
-			&& ES2.Load<long>(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid) > A.k.asf.qt().Ticks);
+			&& ES2.Load<long>(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid) > A.k.asf.GetCurrentTime().Ticks);
 		A.k.asf.shopManager.InitDragPanel(false);
 	}
 

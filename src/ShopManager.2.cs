@@ -29,7 +29,7 @@ public partial class ShopManager : MonoBehaviour {
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== loginReward (jewel)");
-					dataInstance.dataJewel += int.Parse(rewardData["jewel"].ToString());
+					dataInstance.userJewel += int.Parse(rewardData["jewel"].ToString());
 					// Each granted currency adds one "+amount name" line under the server's
 					// completion message, which becomes the congratulation popup text.
 					congraStr += "\n+" + rewardData["jewel"].ToString() + " " + "Jewel";
@@ -38,21 +38,21 @@ public partial class ShopManager : MonoBehaviour {
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== loginReward (coin)");
-					dataInstance.dataCoin += int.Parse(rewardData["coin"].ToString());
+					dataInstance.userCoin += int.Parse(rewardData["coin"].ToString());
 					congraStr += "\n+" + rewardData["coin"].ToString() + " " + "Coin";
 				}
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "point"))
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== loginReward (point)");
-					dataInstance.dataPoint += int.Parse(rewardData["point"].ToString());
+					dataInstance.userSocialPoint += int.Parse(rewardData["point"].ToString());
 					congraStr += "\n+" + rewardData["point"].ToString() + " " + "SocialPoint";
 				}
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "heart")) 
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== loginReward (heart)");
-					dataInstance.heartInventory += int.Parse(rewardData["heart"].ToString());
+					dataInstance.userHeart += int.Parse(rewardData["heart"].ToString());
 					congraStr += "\n+" + rewardData["heart"].ToString() + " " + "Heart";
 				}							
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "items")) 
@@ -273,25 +273,25 @@ public partial class ShopManager : MonoBehaviour {
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== dailylogin Reward (jewel)");
-					dataInstance.dataJewel += int.Parse(rewardData["jewel"].ToString());
+					dataInstance.userJewel += int.Parse(rewardData["jewel"].ToString());
 				}		
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "coin")) 
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== dailylogin Reward (coin)");
-					dataInstance.dataCoin += int.Parse(rewardData["coin"].ToString());
+					dataInstance.userCoin += int.Parse(rewardData["coin"].ToString());
 				}
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "point"))
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== dailylogin Reward (point)");
-					dataInstance.dataPoint += int.Parse(rewardData["point"].ToString());
+					dataInstance.userSocialPoint += int.Parse(rewardData["point"].ToString());
 				}
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "heart")) 
 				{
 					if (UnityEngine.Debug.isDebugBuild)
 						UnityEngine.Debug.Log("=================================== dailylogin Reward (heart)");
-					dataInstance.heartInventory += int.Parse(rewardData["heart"].ToString());
+					dataInstance.userHeart += int.Parse(rewardData["heart"].ToString());
 				}							
 				if (GameMaster.Instance.JsonDataContainsKey(rewardData, "items")) 
 				{
@@ -501,7 +501,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		// Mission coins are added as soon as the result screen is set up. Run coins are added
 		// later, in AfterCostumeImageEffect.
-		A.k.asf.dataCoin += (int)A.k.asf.missionCoin;
+		A.k.asf.userCoin += (int)A.k.asf.missionCoin;
 		
 		for (int ii = 0; ii < resultView.startCharSprite.Length; ii++)
 		{
@@ -561,7 +561,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		// Scores are reported only for server logins. Both branches report; the score's callback
 		// (OnQueryScoreCallback) then applies the exp and costume effects once.
-		if (A.k.asf.loginType == eLoginUserType.Server)
+		if (A.k.asf.loginUserType == eLoginUserType.Server)
 		{
 			if (A.k.asf.isMissionClear.Count > 0)
 			{
@@ -677,7 +677,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 
 		// Run coins are added here, once per result, alongside the costume effect.
-		dataInstance.dataCoin += (int)dataInstance.coinAdd;
+		dataInstance.userCoin += (int)dataInstance.coinAdd;
 		
 		ApplyGameExp();
 	}
@@ -878,7 +878,7 @@ public partial class ShopManager : MonoBehaviour {
 		tempClickBestScoreBoast = false;
 		
 		// Facebook logins get an extra popup first. Other login types share right away.
-		if (dataInstance.dataKakaoLoginType == HSPCore.HSPLoginType.PluginFacebook)
+		if (dataInstance.hspLoginType == HSPCore.HSPLoginType.PluginFacebook)
 		{
 			resultBestScorePanelGo.SetActive(false);
 			d25FogGo.SetActive(false);
@@ -907,7 +907,7 @@ public partial class ShopManager : MonoBehaviour {
 			string.Empty, string.Empty, string.Empty, string.Empty, new Dictionary<string, string[]>(), SendScreenshotCallback);
 		
 		//점수올라간부분추가
-		dataInstance.dataPoint += 10;
+		dataInstance.userSocialPoint += 10;
 		// The 10 points are added locally and also reported to the server, and the button is
 		// disabled so the reward is granted once per result.
 		GameMaster.Instance.RequestShareScore(10);

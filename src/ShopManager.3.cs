@@ -8,7 +8,7 @@ using UnityEngine;
 public partial class ShopManager : MonoBehaviour
 {
 	/// <summary>
-	/// On regaining focus, a failed dataInstance.rd() check hands off to oj(4) and nothing else
+	/// On regaining focus, a failed dataInstance.rd() check hands off to onLoginError(4) and nothing else
 	/// runs; otherwise the scene reloads only if the app was away longer than the he interval.
 	/// </summary>
 	private void ApplicationFocus(bool focus)
@@ -29,7 +29,7 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== onFocus : inspect");
 				}
-				dataInstance.oj(4);
+				dataInstance.onLoginError(4);
 			}
 			else
 			{
@@ -39,15 +39,15 @@ public partial class ShopManager : MonoBehaviour
 					// ik holds the tick count stored when focus was lost, so this is true when
 					// more than he has passed since then. For example, if he is ten minutes and
 					// the app was away for eleven, the Loading scene is loaded.
-					if (dataInstance.ik + dataInstance.he.Ticks < k.asf.qt().Ticks)
+					if (dataInstance.ik + dataInstance.he.Ticks < k.asf.GetCurrentTime().Ticks)
 					{
 						if (Debug.isDebugBuild)
 						{
 							Debug.Log("=================================== onFocus : load Start");
 						}
-						// ij is set before LoadLevel so the Loading scene can see the reload came
+						// reloadedAfterAbsence is set before LoadLevel so the Loading scene can see the reload came
 						// from a return to the app.
-						dataInstance.ij = true;
+						dataInstance.reloadedAfterAbsence = true;
 						Application.LoadLevel("Loading");
 					}
 					else if (Debug.isDebugBuild)
@@ -80,7 +80,7 @@ public partial class ShopManager : MonoBehaviour
 			// Mark the app as away and stamp the time, so the next focus can measure the time
 			// spent outside.
 			dataInstance.kr = true;
-			dataInstance.ik = k.asf.qt().Ticks;
+			dataInstance.ik = k.asf.GetCurrentTime().Ticks;
 		}
 	}
 
@@ -92,9 +92,9 @@ public partial class ShopManager : MonoBehaviour
 	{
 		dataInstance.ne = 2;
 		ObscuredPrefs.SetInt((string)k.asf.jv + KakaoLocalUser.Instance.sno + k.asf.nf, (int)dataInstance.ne);
-		dataInstance.hx += (int)dataInstance.jp;
-		shopTopbarView.coinLabel.text = k.asf.hx.ToString("n0");
-		shopTopbarView.jewelLabel.text = k.asf.hw.ToString("n0");
+		dataInstance.userCoin += (int)dataInstance.jp;
+		shopTopbarView.coinLabel.text = k.asf.userCoin.ToString("n0");
+		shopTopbarView.jewelLabel.text = k.asf.userJewel.ToString("n0");
 		shopMissionCongratLabel[0].text = "You received\n" + dataInstance.jp + " Coins for review.";
 		shopMissionCongratGo[0].SetActive(true);
 		if (!d25FogGo.activeSelf)
@@ -127,7 +127,7 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== vote Reward Coin : " + jsonData["coin"]);
 				}
-				dataInstance.hx += int.Parse(jsonData["coin"].ToString());
+				dataInstance.userCoin += int.Parse(jsonData["coin"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "jewel"))
 			{
@@ -135,7 +135,7 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== vote Reward Jewel : " + jsonData["jewel"]);
 				}
-				dataInstance.hw += int.Parse(jsonData["jewel"].ToString());
+				dataInstance.userJewel += int.Parse(jsonData["jewel"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "point"))
 			{
@@ -143,7 +143,7 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== loginReward (point)");
 				}
-				dataInstance.hy += int.Parse(jsonData["point"].ToString());
+				dataInstance.userSocialPoint += int.Parse(jsonData["point"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "heart"))
 			{
@@ -152,7 +152,7 @@ public partial class ShopManager : MonoBehaviour
 					Debug.Log("=================================== vote Reward heart : " + jsonData["heart"]);
 				}
 				k data = dataInstance;
-				data.ni = (ObscuredInt)((int)data.ni + int.Parse(jsonData["heart"].ToString()));
+				data.userHeart = (ObscuredInt)((int)data.userHeart + int.Parse(jsonData["heart"].ToString()));
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
 			{
@@ -250,23 +250,23 @@ public partial class ShopManager : MonoBehaviour
 
 	private void SetTopbarPanel()
 	{
-		shopTopbarView.coinLabel.text = k.asf.hx.ToString("n0");
-		shopTopbarView.jewelLabel.text = k.asf.hw.ToString("n0");
-		shopTopbarView.expLvLabel.text = k.asf.hv.ToString();
-		// When hv equals the length of qg the level is the last one and there is no next
-		// threshold; this branch also keeps qg[hv] from being read out of range.
-		if (k.asf.hv == k.asf.qg.Length)
+		shopTopbarView.coinLabel.text = k.asf.userCoin.ToString("n0");
+		shopTopbarView.jewelLabel.text = k.asf.userJewel.ToString("n0");
+		shopTopbarView.expLvLabel.text = k.asf.userLevel.ToString();
+		// When userLevel equals the length of levelUpExp the level is the last one and there is no next
+		// threshold; this branch also keeps levelUpExp[userLevel] from being read out of range.
+		if (k.asf.userLevel == k.asf.levelUpExp.Length)
 		{
 			shopTopbarView.expLabel.text = "MAX";
 			shopTopbarView.expSlider.value = 0f;
 		}
 		else
 		{
-			// Progress is hu divided by the threshold for the current level. For example, hu 150
-			// with qg[hv] 600 shows "25 %" and sets the slider to 0.25.
-			float num = (float)k.asf.hu / (float)k.asf.qg[k.asf.hv] * 100f;
+			// Progress is userExp divided by the threshold for the current level. For example, userExp 150
+			// with levelUpExp[userLevel] 600 shows "25 %" and sets the slider to 0.25.
+			float num = (float)k.asf.userExp / (float)k.asf.levelUpExp[k.asf.userLevel] * 100f;
 			shopTopbarView.expLabel.text = ((int)num).ToString() + " %";
-			shopTopbarView.expSlider.value = (float)k.asf.hu / (float)k.asf.qg[k.asf.hv];
+			shopTopbarView.expSlider.value = (float)k.asf.userExp / (float)k.asf.levelUpExp[k.asf.userLevel];
 		}
 		if (CheckAchieveState())
 		{
@@ -360,7 +360,7 @@ public partial class ShopManager : MonoBehaviour
 					type = int.Parse(jsonData["mail_type"].ToString()),
 					from = ((jsonData["from_sns_uid"] != null) ? jsonData["from_sns_uid"].ToString() : "0"),
 					msg = jsonData["msg"].ToString(),
-					time = k.asf.qu(int.Parse(jsonData["create_ts"].ToString()))
+					time = k.asf.FromTimeStamp(int.Parse(jsonData["create_ts"].ToString()))
 				};
 				dataInstance.mw.Add(mailInfo);
 				// oy ends as the seq of the last entry in the list and is saved below as the next
@@ -388,7 +388,7 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickMailBoxBtn()
 	{
-		k.asf.na = k.asf.qt();
+		k.asf.na = k.asf.GetCurrentTime();
 		int itemCount = k.asf.mw.Count;
 		mailDragPanel.Init(itemCount, onMailListCallback);
 		mailDragPanel.Grid.Reposition();
@@ -424,7 +424,7 @@ public partial class ShopManager : MonoBehaviour
 		case 12:
 		{
 			k data = dataInstance;
-			data.ni = (ObscuredInt)((int)data.ni + 1);
+			data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
 			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, 0);
 			SetHeartCount();
 			responseSno = dataInstance.mw[tempSendIndex].from;
@@ -459,8 +459,8 @@ public partial class ShopManager : MonoBehaviour
 				mailPopupLable.text = "A Heart has been received!\nDo you want to send your friend a Heart?\n(A Facebook message will be sent to your friend.)";
 			}
 			k data2 = dataInstance;
-			data2.ni = (ObscuredInt)((int)data2.ni + 1);
-			dataInstance.hy += value3;
+			data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
+			dataInstance.userSocialPoint += value3;
 			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, value3);
 			SetHeartCount();
 			responseSno = dataInstance.mw[tempSendIndex].from;
@@ -488,20 +488,20 @@ public partial class ShopManager : MonoBehaviour
 			string text = net.result["msg_gain"].ToString();
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "jewel"))
 			{
-				dataInstance.hw += int.Parse(jsonData["jewel"].ToString());
+				dataInstance.userJewel += int.Parse(jsonData["jewel"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "coin"))
 			{
-				dataInstance.hx += int.Parse(jsonData["coin"].ToString());
+				dataInstance.userCoin += int.Parse(jsonData["coin"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "point"))
 			{
-				dataInstance.hy += int.Parse(jsonData["point"].ToString());
+				dataInstance.userSocialPoint += int.Parse(jsonData["point"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "heart"))
 			{
 				k data = dataInstance;
-				data.ni = (ObscuredInt)((int)data.ni + int.Parse(jsonData["heart"].ToString()));
+				data.userHeart = (ObscuredInt)((int)data.userHeart + int.Parse(jsonData["heart"].ToString()));
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
 			{
@@ -546,7 +546,7 @@ public partial class ShopManager : MonoBehaviour
 		else if (tempSelectMailSlotType == 5)
 		{
 			k data = dataInstance;
-			data.ni = (ObscuredInt)((int)data.ni + 1);
+			data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
 			SetHeartCount();
 			GameMaster.Instance.RequestAcceptHeart(responseSeq, 0);
 			AcceptMailYes();
@@ -596,12 +596,12 @@ public partial class ShopManager : MonoBehaviour
 					num += 5;
 				}
 				k data = k.asf;
-				data.ni = (ObscuredInt)((int)data.ni + 1);
+				data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
 			}
 			else if (dataInstance.mw[i].type == 12)
 			{
 				k data2 = k.asf;
-				data2.ni = (ObscuredInt)((int)data2.ni + 1);
+				data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
 			}
 			else
 			{
@@ -613,7 +613,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			k.asf.mw.Add(list[j]);
 		}
-		dataInstance.hy += num;
+		dataInstance.userSocialPoint += num;
 		GameMaster.Instance.RequestAcceptHeart(0, num);
 		SetHeartCount();
 		SetSocialPointLabel();
@@ -711,7 +711,7 @@ public partial class ShopManager : MonoBehaviour
 		tempSendIndex = KakaoFriends.Instance.appFriends.FindIndex(f => f.sno == friendData.sno && f.sno != KakaoLocalUser.Instance.sno);
 		// A heart can be sent only to a friend, after the friend's cooldown tick has passed and if
 		// the friend does not reject hearts; otherwise the slot shows the remaining time.
-		if (tempSendIndex >= 0 && k.asf.qt().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
+		if (tempSendIndex >= 0 && k.asf.GetCurrentTime().Ticks > friendData.sendHeartTimeTick && !friendData.extraData.rejectHeart)
 		{
 			sendHeartPopupGo.SetActive(true);
 		}
@@ -769,7 +769,7 @@ public partial class ShopManager : MonoBehaviour
 		string profileImageUrl = friendData.extraData.profileImageUrl;
 		shopProfileView.profileImageTexture.mainTexture = LoginManager.Instance.GetProfileImage(text, profileImageUrl, shopProfileView.profileImageTexture);
 		shopProfileView.profileImageTexture.MakePixelPerfect();
-		if (k.asf.me == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.oo.Count <= 0)
+		if (k.asf.hspLoginType == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.oo.Count <= 0)
 		{
 			if (!isWorld && KakaoLocalUser.Instance.sno == friendData.sno)
 			{
@@ -795,7 +795,7 @@ public partial class ShopManager : MonoBehaviour
 		GameMaster.Instance.RequestSendHeart(value, 1, RequestSendHeartCallback);
 		// The cooldown ends gz after now. It is stored under a key built from both users' sno, so
 		// it survives restarts for each pair.
-		friend.sendHeartTimeTick = k.asf.qt().Ticks + dataInstance.gz.Ticks;
+		friend.sendHeartTimeTick = k.asf.GetCurrentTime().Ticks + dataInstance.gz.Ticks;
 		ES2.Save(friend.sendHeartTimeTick, key);
 		tempSlotRank.ranking.giftBtnSprite.spriteName = k.asf.lu;
 		tempSlotRank.ranking.giftBtnSprite.MakePixelPerfect();
@@ -809,7 +809,7 @@ public partial class ShopManager : MonoBehaviour
 			{
 				Debug.Log("callSendHeart : result = Success ");
 			}
-			dataInstance.hy++;
+			dataInstance.userSocialPoint++;
 			SetSocialPointLabel();
 		}
 		else if (Debug.isDebugBuild)
@@ -843,11 +843,11 @@ public partial class ShopManager : MonoBehaviour
 	private void SetHeartTimeCount()
 	{
 		// Hearts refill only below 5, and counts above 5 are shown as "+ n".
-		if (k.asf.ni >= 5)
+		if (k.asf.userHeart >= 5)
 		{
 			return;
 		}
-		TimeSpan timeSpan = k.asf.lm - k.asf.qt();
+		TimeSpan timeSpan = k.asf.lm - k.asf.GetCurrentTime();
 		shopMainHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
 		shopItemHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
 		// A negative remaining time means hearts are due: CheckHeartTime adds one for each period
@@ -861,11 +861,11 @@ public partial class ShopManager : MonoBehaviour
 
 	private void CheckHeartTime()
 	{
-		if (k.asf.ni >= 5)
+		if (k.asf.userHeart >= 5)
 		{
 			return;
 		}
-		TimeSpan timeSpan = k.asf.qt() - k.asf.lm;
+		TimeSpan timeSpan = k.asf.GetCurrentTime() - k.asf.lm;
 		if (timeSpan.Ticks >= 0)
 		{
 			// Hearts owed are full gw periods since lm, plus one for lm itself. For example, 25
@@ -874,17 +874,17 @@ public partial class ShopManager : MonoBehaviour
 			long num = timeSpan.Ticks / k.asf.gw.Ticks;
 			long num2 = timeSpan.Ticks % k.asf.gw.Ticks;
 			k data = k.asf;
-			data.ni = (ObscuredInt)((int)data.ni + ((int)num + 1));
-			if (k.asf.ni >= 5)
+			data.userHeart = (ObscuredInt)((int)data.userHeart + ((int)num + 1));
+			if (k.asf.userHeart >= 5)
 			{
 				// Past the cap only the hearts up to 5 are reported. For example, from 3 hearts
 				// with 4 owed, 2 are requested. The timer is not saved on this path.
-				int value = (int)num + 1 - ((int)k.asf.ni - 5);
-				k.asf.ni = 5;
+				int value = (int)num + 1 - ((int)k.asf.userHeart - 5);
+				k.asf.userHeart = 5;
 				GameMaster.Instance.RequestReward(2, 8, string.Empty, value);
 				return;
 			}
-			k.asf.lm = k.asf.qt() + k.asf.gw - new TimeSpan(num2);
+			k.asf.lm = k.asf.GetCurrentTime() + k.asf.gw - new TimeSpan(num2);
 			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
 			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)num + 1);
 		}
@@ -892,16 +892,16 @@ public partial class ShopManager : MonoBehaviour
 
 	private void SetHeartCount()
 	{
-		if (k.asf.ni >= 5)
+		if (k.asf.userHeart >= 5)
 		{
-			shopMainHeartTime.text = "+ " + ((int)k.asf.ni - 5);
-			shopItemHeartTime.text = "+ " + ((int)k.asf.ni - 5);
+			shopMainHeartTime.text = "+ " + ((int)k.asf.userHeart - 5);
+			shopItemHeartTime.text = "+ " + ((int)k.asf.userHeart - 5);
 		}
 		for (int i = 0; i < 5; i++)
 		{
 			// Hearts fill from the end of the array: with 3 hearts, slots 0-1 are hidden and slots
 			// 2-4 are shown.
-			if (i < 5 - k.asf.ni)
+			if (i < 5 - k.asf.userHeart)
 			{
 				shopMainHeartGo[i].SetActive(false);
 				shopItemHeartGo[i].gameObject.SetActive(false);

@@ -96,9 +96,9 @@ public partial class ShopManager : MonoBehaviour {
 
 	private void SetSocialPointLabel(){
 
-		shopMainSocialPointLabel.text = dataInstance.SocialPoint.ToString();
-		requestHeartSPLabel.text= dataInstance.SocialPoint.ToString();
-		shopGachaView.socialPointLabel.text = dataInstance.SocialPoint.ToString();
+		shopMainSocialPointLabel.text = dataInstance.userSocialPoint.ToString();
+		requestHeartSPLabel.text= dataInstance.userSocialPoint.ToString();
+		shopGachaView.socialPointLabel.text = dataInstance.userSocialPoint.ToString();
 	}
 
 
@@ -440,7 +440,7 @@ public partial class ShopManager : MonoBehaviour {
 			d25FogGo.SetActive(false);
 		}
 		if(net.isSuccess){
-		A.k.asf.HeartCount += tempBuyQty;
+		A.k.asf.userHeart += tempBuyQty;
 		A.k.asf.JewelCount -= tempUseJewel;
 		SetTopbarPanel ();
 		SetHeartCount ();
@@ -473,7 +473,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		
 		if(net.isSuccess){
-		A.k.asf.CoinCount += tempBuyQty;
+		A.k.asf.userCoin += tempBuyQty;
 		A.k.asf.JewelCount -= tempUseJewel;
 		
 		SetTopbarPanel();
@@ -732,7 +732,7 @@ public partial class ShopManager : MonoBehaviour {
 			dataInstance.myMissionValue = dataInstance.missionMax;
 			dataInstance.missionIndex = -1;
 			// The reward is paid here, once; the mission view only shows it.
-			A.k.asf.CoinCount += (int)dataInstance.LastMissionReward;
+			A.k.asf.userCoin += (int)dataInstance.LastMissionReward;
 			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
 		}
 
@@ -753,7 +753,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		A.k.asf.nextMissionTime = new System.DateTime(A.k.asf.nextMissionTime.Year, A.k.asf.nextMissionTime.Month, A.k.asf.nextMissionTime.Day,(int)A.k.asf.RESET_MISSION_HOUR, (int)A.k.asf.RESET_MISSION_MINUTE,0);
 
-		A.k.asf.testMessage("nextTime : "+A.k.asf.nextMissionTime.ToString());
+		A.k.asf.OutputText("nextTime : "+A.k.asf.nextMissionTime.ToString());
 		ObscuredPrefs.SetString("nextMissionTime", A.k.asf.nextMissionTime.Ticks.ToString());
 	}//============================
 	

@@ -38,7 +38,7 @@ public partial class ShopManager : MonoBehaviour
 
 		// Fast mode stays locked below FAST_STAGE, and slow is forced on so the toggles never show
 		// fast while it is locked.
-		if( dataInstance.mStage < dataInstance.FAST_STAGE)
+		if( dataInstance.userLevel < dataInstance.FAST_STAGE)
 		{
 			shopItemView.fastInBtnGo.SetActive(false);
 			shopItemView.fastLockBtnGo.SetActive(true);
@@ -64,7 +64,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// Fires the fast-mode tutorial once, on the exact unlock stage. Raising mPanelShopNum
 			// to 5 keeps it from firing again on later visits at that stage.
-			if( (dataInstance.mStage == dataInstance.FAST_STAGE) && (dataInstance.mPanelShopNum < 5) )
+			if( (dataInstance.userLevel == dataInstance.FAST_STAGE) && (dataInstance.mPanelShopNum < 5) )
 			{
 				dataInstance.mPanelShopNum = 5;
 				PlayMakerGlobals.Instance.Variables.GetFsmBool("isTuto").Value = true;
@@ -97,7 +97,7 @@ public partial class ShopManager : MonoBehaviour
 			{
 				// During the default tutorial the first four items (slots 0 to 3) equip for free,
 				// and no stock or coins are taken.
-				if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && i <= 3) // 장비
+				if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && i <= 3) // 장비
 				{
 					shopItemView.itemEquipGo[i].SetActive(true);
 					dataInstance.mItemEquip[i] = 1;
@@ -127,7 +127,7 @@ public partial class ShopManager : MonoBehaviour
 					
 					// The check uses the running total for this pass, so with all set to true a
 					// later item can fail after earlier ones took most of the coins.
-					if((dataInstance.mCoin - equipTotalCoin) >= 0)
+					if((dataInstance.userCoin - equipTotalCoin) >= 0)
 					{
 						shopItemView.itemEquipGo[i].SetActive(true);
 						dataInstance.mItemEquip[i] = 2;
@@ -182,7 +182,7 @@ public partial class ShopManager : MonoBehaviour
 		
 		// Coins are deducted once, after the whole pass. A coin-bought item (state 2) is refunded
 		// at its current sale price by ClickShopItemBuyBtn or RestoreShopItem.
-		dataInstance.mCoin -= equipTotalCoin;
+		dataInstance.userCoin -= equipTotalCoin;
 		
 		Set_DescItemTap();
 	}
@@ -215,7 +215,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// Shows "Free" with the same tutorial rule SetShopItemView uses to equip at no cost.
 			// The two conditions must stay in step.
-			if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && shopEndState <= 3) // 장비
+			if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && shopEndState <= 3) // 장비
 			{
 				shopItemView.itemDrawGo.SetActive(false);
 				shopItemView.itemGachaLevelLockGo.SetActive(false);
@@ -242,7 +242,7 @@ public partial class ShopManager : MonoBehaviour
 				// GACHA_OPEN_STAGE is reached and a lock before that.
 				if(shopEndState > 3) // 뽑기
 				{
-					if(dataInstance.mStage >= dataInstance.GACHA_OPEN_STAGE )
+					if(dataInstance.userLevel >= dataInstance.GACHA_OPEN_STAGE )
 					{
 						shopItemView.itemDrawGo.SetActive(true);
 						shopItemView.itemGachaLevelLockGo.SetActive(false);
@@ -320,7 +320,7 @@ public partial class ShopManager : MonoBehaviour
 	
 		if(dataInstance.mItemEquip[shopEndState] > 0)
 		{
-			if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && shopEndState <= 3) // 장비
+			if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && shopEndState <= 3) // 장비
 			{
 				// 환불아님
 			}
@@ -330,11 +330,11 @@ public partial class ShopManager : MonoBehaviour
 			}
 			else if( dataInstance.mSaleItemPrecent[shopEndState] > 0)
 			{
-				dataInstance.mCoin += dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.mSaleItemPrecent[shopEndState] / 100);
+				dataInstance.userCoin += dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.mSaleItemPrecent[shopEndState] / 100);
 			}
 			else
 			{
-				dataInstance.mCoin += dataInstance.mPrice[shopEndState];
+				dataInstance.userCoin += dataInstance.mPrice[shopEndState];
 			}
 			
 			dataInstance.mItemEquip[shopEndState] = 0;
@@ -345,7 +345,7 @@ public partial class ShopManager : MonoBehaviour
 			// is unlocked; otherwise the tap does nothing.
 			if(shopEndState > 3 && dataInstance.mItem[shopEndState] <= 0)
 			{
-				if(dataInstance.mStage >= dataInstance.GACHA_OPEN_STAGE )
+				if(dataInstance.userLevel >= dataInstance.GACHA_OPEN_STAGE )
 				{
 					shopItemView.drawPopupGo.SetActive(true);
 				}
@@ -373,7 +373,7 @@ public partial class ShopManager : MonoBehaviour
 		for(int i=0; i < dataInstance.mShopOutItemDescs.Length; i++)
 		{
 			// Tutorial-free equips cost nothing, so there is nothing to refund.
-			if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && i <= 3) // 장비
+			if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && i <= 3) // 장비
 				continue;
 				
 			if( dataInstance.mItemEquip[i] > 0)
@@ -384,11 +384,11 @@ public partial class ShopManager : MonoBehaviour
 				}
 				else if( dataInstance.mSaleItemPrecent[i] > 0)
 				{
-					dataInstance.mCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+					dataInstance.userCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
 				}
 				else
 				{
-					dataInstance.mCoin += dataInstance.mPrice[i];
+					dataInstance.userCoin += dataInstance.mPrice[i];
 				}
 			}
 		}
@@ -419,7 +419,7 @@ public partial class ShopManager : MonoBehaviour
 		// equipped items. The m_breakDist of 5 and the other state values come from outside this
 		// code.
 		if(dataInstance.m_breakState && dataInstance.m_breakDist != 5 && dataInstance.mOutItemTime <= 0 &&
-		   dataInstance.mStage == 1)
+		   dataInstance.userLevel == 1)
 		{
 			dataInstance.m_itemUseToy = false;
 			dataInstance.m_breakDist = 0;
@@ -430,15 +430,15 @@ public partial class ShopManager : MonoBehaviour
 		}
 		else
 		{
-			if(dataInstance.mHeart > 0)
+			if(dataInstance.userHeart > 0)
 			{
-				dataInstance.mHeart--;
+				dataInstance.userHeart--;
 				
 				// Dropping from 5 to 4 hearts starts the regen timer one mTenMin from now. The
 				// timer is saved under a per-user key so it survives a restart.
-				if(dataInstance.mHeart == 4)
+				if(dataInstance.userHeart == 4)
 				{
-					dataInstance.mHeartTime = dataInstance.GetNowTime() + dataInstance.mTenMin;
+					dataInstance.mHeartTime = dataInstance.GetCurrentTime() + dataInstance.mTenMin;
 					
 					ObscuredPrefs.SetString(dataInstance.m_UserKey + KakaoLocalUser.Instance.sno.ToString() + "heartTime", dataInstance.mHeartTime.Ticks.ToString());
 				}
@@ -448,9 +448,9 @@ public partial class ShopManager : MonoBehaviour
 				// Picks the heart icon to animate. With 4 hearts left it uses index 0, and with 0
 				// left it uses index 4, so shopItemHeartGo must have at least 5 entries. Above 4
 				// it falls back to index 0.
-				if(dataInstance.mHeart <= 4)
+				if(dataInstance.userHeart <= 4)
 				{
-						PlayMakerGlobals.Instance.Variables.GetFsmGameObject("heartPosGO").Value = shopItemHeartGo[ 4 - (int)dataInstance.mHeart].transform.parent.gameObject;
+						PlayMakerGlobals.Instance.Variables.GetFsmGameObject("heartPosGO").Value = shopItemHeartGo[ 4 - (int)dataInstance.userHeart].transform.parent.gameObject;
 				}
 				else
 				{
@@ -477,7 +477,7 @@ public partial class ShopManager : MonoBehaviour
 			System.Text.StringBuilder jSon = new System.Text.StringBuilder("{\"heart\":1");
 			for(int i=0; i < dataInstance.mItemEquip.Length; i++)
 			{
-				if(dataInstance.m_tutoDefault && (dataInstance.mStage < dataInstance.m_tutoStage) && i <= 3)
+				if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && i <= 3)
 					continue;
 				if(dataInstance.mItemEquip[i] == 1)
 					jSon.Append(",\"i" + i.ToString("00") + "\":1");
@@ -534,7 +534,7 @@ public partial class ShopManager : MonoBehaviour
 		shopEndState = 21;
 		SetSelectCharValue();
 
-		if(dataInstance.mStage < dataInstance.GACHA_OPEN_STAGE )
+		if(dataInstance.userLevel < dataInstance.GACHA_OPEN_STAGE )
 		{
 			shopSeleectView.gachaInBtnGo.SetActive(false);
 			shopSeleectView.gachaLockBtnGo.SetActive(true);
@@ -545,7 +545,7 @@ public partial class ShopManager : MonoBehaviour
 			shopSeleectView.gachaLockBtnGo.SetActive(false);
 		}
 		
-		if(dataInstance.mStage < dataInstance.SHOP_OPEN_STAGE )
+		if(dataInstance.userLevel < dataInstance.SHOP_OPEN_STAGE )
 		{
 			shopSeleectView.shopInBtnGo.SetActive(false);
 			shopSeleectView.shopLockBtnGo.SetActive(true);
@@ -825,7 +825,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// Jewels are added only after the server confirms. On failure the input blocker is
 			// lifted and nothing changes.
-			dataInstance.mJewel += (int)dataInstance.mAchieveReward;
+			dataInstance.userJewel += (int)dataInstance.mAchieveReward;
 			
 			int achieveNum = dataInstance.mOpenAchieveList[tempSendIndex].index;
 			
@@ -1129,7 +1129,7 @@ public partial class ShopManager : MonoBehaviour
 			}
 		}
 		
-		if(dataInstance.m_netState == HSPLoginType.LOCAL_LOGIN)
+		if(dataInstance.hspLoginType == HSPLoginType.LOCAL_LOGIN)
 			return;
 		
 		if(KakaoFriends.Instance.inviteFriends.Count < 0)
@@ -1183,8 +1183,8 @@ public partial class ShopManager : MonoBehaviour
 	
 		if(net.isSuccess)
 		{
-			dataInstance.mCoin += (int)dataInstance.mFriendInviteCoin;
-			dataInstance.mPoint += (int)dataInstance.mFriendInvitePoint;
+			dataInstance.userCoin += (int)dataInstance.mFriendInviteCoin;
+			dataInstance.userSocialPoint += (int)dataInstance.mFriendInvitePoint;
 			
 			SetSocialPointLabel();
 			
@@ -1192,7 +1192,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// Sets a cooldown for that friend and saves it per user and per friend with Easy Save
 			// before the friend is removed from the list. The index is valid only until RemoveAt.
-			KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick = dataInstance.GetNowTime().Ticks + dataInstance.FRIEND_INVITE_TIME.Ticks;
+			KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick = dataInstance.GetCurrentTime().Ticks + dataInstance.FRIEND_INVITE_TIME.Ticks;
 			
 			ES2.Save(KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick, dataInstance.m_SaveKeyPrefix + dataInstance.m_UserID + KakaoFriends.Instance.inviteFriends[tempSendIndex].userid);
 			

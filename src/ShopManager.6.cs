@@ -64,7 +64,7 @@ public partial class ShopManager : MonoBehaviour {
 			
 			if (GameMaster.Instance.JsonDataContainsKey(reward, "coin")) {
 				if (Debug.isDebugBuild) Debug.Log("=================================== inviteReward Coin : " + reward["coin"].ToString());
-				dataInstance.hx += int.Parse(reward["coin"].ToString());
+				dataInstance.userCoin += int.Parse(reward["coin"].ToString());
 				// Each reward kind overwrites the popup icon, so with several kinds the last one
 				// present sets the picture: items win over heart, heart over point, and so on.
 				inviteView.popupItemSprite.spriteName = "Icon_Coin_Big";
@@ -73,19 +73,19 @@ public partial class ShopManager : MonoBehaviour {
 			
 			if(GameMaster.Instance.JsonDataContainsKey(reward, "jewel")) {
 				if (Debug.isDebugBuild)Debug.Log("=================================== inviteReward Jewel : " + reward["jewel"].ToString());
-				dataInstance.hw += int.Parse(reward["jewel"].ToString());
+				dataInstance.userJewel += int.Parse(reward["jewel"].ToString());
 				inviteView.popupItemSprite.spriteName = "Icon_Gem_Big";
 				message += "\n+"+reward["jewel"].ToString()+" Jewel";
 			}
 			if(GameMaster.Instance.JsonDataContainsKey(reward, "point")) {
 				if (Debug.isDebugBuild)Debug.Log("=================================== loginReward (point)");
-				dataInstance.hy += int.Parse(reward["point"].ToString());
+				dataInstance.userSocialPoint += int.Parse(reward["point"].ToString());
 				inviteView.popupItemSprite.spriteName = "p3_friend";
 				message += "\n+"+reward["point"].ToString()+" SocialPoint";
 			}
 			if(GameMaster.Instance.JsonDataContainsKey(reward, "heart")) {
 				if (Debug.isDebugBuild)Debug.Log("=================================== inviteReward heart : " + reward["heart"].ToString());
-				dataInstance.ni += int.Parse(reward["heart"].ToString());
+				dataInstance.userHeart += int.Parse(reward["heart"].ToString());
 				inviteView.popupItemSprite.spriteName = "Icon_Heart_Big";
 				message += "\n+"+reward["heart"].ToString()+" heart";
 			}
@@ -148,13 +148,13 @@ public partial class ShopManager : MonoBehaviour {
 		// lx marks that the request list still needs building; it is cleared after one pass, so
 		// later clicks reuse the same list and never add to it twice.
 		if (dataInstance.lx == true) {
-			long openTick = A.k.asf.qt().Ticks;
+			long openTick = A.k.asf.GetCurrentTime().Ticks;
 			
 			for(int i=0; i<KakaoFriends.Instance.appFriends.Count; i++) {
 				if (KakaoFriends.Instance.appFriends[i].extraData.rejectHeart == true)
 					continue;
 				if (Debug.isDebugBuild)Debug.Log("============================ openTick : " + KakaoFriends.Instance.appFriends[i].sno+" - "+KakaoFriends.Instance.appFriends[i].requestHeartTimeTick);
-				// A friend is listed once now (qt, the clock the cooldown was saved on) is past their
+				// A friend is listed once now (GetCurrentTime, the clock the cooldown was saved on) is past their
 				// saved cooldown tick.
 				// The local user is left out, and so is anyone with rejectHeart set.
 				if (openTick > KakaoFriends.Instance.appFriends[i].requestHeartTimeTick && ( KakaoFriends.Instance.appFriends[i].sno != KakaoLocalUser.Instance.sno) ) {
@@ -163,7 +163,7 @@ public partial class ShopManager : MonoBehaviour {
 			}
 			dataInstance.lx = false;
 		}
-		requestHeartSPLabel.text = dataInstance.hy.ToString();
+		requestHeartSPLabel.text = dataInstance.userSocialPoint.ToString();
 		RequestHeartPanel();
 	}
 	
@@ -204,14 +204,14 @@ public partial class ShopManager : MonoBehaviour {
 	void OnRequestHeartComplete( TorretiaNetManager net ) {
 		if( net.isSuccess )
 		{
-			A.k.asf.ro("callRequestHeart : result = Success ");
-			dataInstance.hy ++;
-			shopMainSocialPointLabel.text = A.k.asf.hy.ToString();
-			requestHeartSPLabel.text = dataInstance.hy.ToString();
+			A.k.asf.OutputText("callRequestHeart : result = Success ");
+			dataInstance.userSocialPoint ++;
+			shopMainSocialPointLabel.text = A.k.asf.userSocialPoint.ToString();
+			requestHeartSPLabel.text = dataInstance.userSocialPoint.ToString();
 			
-			// The cooldown ends at the current qt() time plus the span ha. It is saved with ES2
+			// The cooldown ends at the current GetCurrentTime() time plus the span ha. It is saved with ES2
 			// under a key built from both users' sno, so it applies to this pair only.
-			KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick = A.k.asf.qt().Ticks + dataInstance.ha.Ticks;
+			KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick = A.k.asf.GetCurrentTime().Ticks + dataInstance.ha.Ticks;
 			ES2.Save(KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick, A.k.asf.jv+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ly+KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].sno);
 			if (Debug.isDebugBuild) {
 				Debug.Log("============================ requestTick : " + KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].sno+" - "+KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick);
@@ -226,7 +226,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		else
 		{
-			A.k.asf.ro("ERROR : result code = " + net.resultCode );
+			A.k.asf.OutputText("ERROR : result code = " + net.resultCode );
 		}
 	}
 
@@ -241,9 +241,9 @@ public partial class ShopManager : MonoBehaviour {
 	#region Gacha
 	void SetGachaView() {
 		if (Debug.isDebugBuild) {
-			Debug.Log("================================ SP inGacha : " + A.k.asf.hy.ToString() );
+			Debug.Log("================================ SP inGacha : " + A.k.asf.userSocialPoint.ToString() );
 		} 
-		shopGachaView.socialPointLabel.text = A.k.asf.hy.ToString();//SocialPoint
+		shopGachaView.socialPointLabel.text = A.k.asf.userSocialPoint.ToString();//SocialPoint
 		CheckGachaTime();
 		for (int i=0; i<shopGachaView.bottomItemCountLabel.Length; i++) {
 			// The bottom row of gacha labels shows items 4 and up of ia, so labels[i] is ia[i+4].
@@ -303,14 +303,14 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	void CheckGachaTime() {
-		// A draw is free once qt() reaches the stored time (lo for coin, lq for social); the
+		// A draw is free once GetCurrentTime() reaches the stored time (lo for coin, lq for social); the
 		// difference is zero or more exactly at or after that time.
-		if ((A.k.asf.qt() - A.k.asf.lo).Ticks >= 0 ) {
+		if ((A.k.asf.GetCurrentTime() - A.k.asf.lo).Ticks >= 0 ) {
 			shopGachaView.ChangeCoinGachaBtn(true);
 			shopGachaView.coinGachaTimeLabel.text = "0: "+" 0";
 		} else
 			shopGachaView.ChangeCoinGachaBtn(false);
-		if ((A.k.asf.qt() - A.k.asf.lq).Ticks >= 0 ) {
+		if ((A.k.asf.GetCurrentTime() - A.k.asf.lq).Ticks >= 0 ) {
 			shopGachaView.ChangeSocialGachaBtn(true);
 			shopGachaView.socialGachaTimeLabel.text = "0: "+" 0";
 		} else {
@@ -328,7 +328,7 @@ public partial class ShopManager : MonoBehaviour {
 			return;
 		// The whole wait is shown, in hours, minutes and seconds. Once the remaining ticks turn
 		// negative the free state is rechecked.
-		System.TimeSpan loTime = A.k.asf.lo - A.k.asf.qt();
+		System.TimeSpan loTime = A.k.asf.lo - A.k.asf.GetCurrentTime();
 		shopGachaView.coinGachaTimeLabel.text = ((int)loTime.TotalHours).ToString()+" : "+loTime.Minutes.ToString("00")+" : "+(loTime.Seconds<10? "0"+loTime.Seconds.ToString() : loTime.Seconds.ToString() );
 		if (loTime.Ticks < 0) {
 			CheckGachaTime();
@@ -338,7 +338,7 @@ public partial class ShopManager : MonoBehaviour {
 	void SetGachaSocialCount() {
 		if (shopGachaView.socialGachaBtnFree.activeSelf)
 			return;
-		System.TimeSpan lqTime = A.k.asf.lq - A.k.asf.qt();
+		System.TimeSpan lqTime = A.k.asf.lq - A.k.asf.GetCurrentTime();
 		shopGachaView.socialGachaTimeLabel.text = ((int)lqTime.TotalHours).ToString()+" : "+lqTime.Minutes.ToString("00")+" : "+(lqTime.Seconds<10? "0"+lqTime.Seconds.ToString() : lqTime.Seconds.ToString() );
 		if (lqTime.Ticks < 0) {
 			CheckGachaTime();
@@ -360,7 +360,7 @@ public partial class ShopManager : MonoBehaviour {
 			switch (kindNum) {
 			case 0 :
 				kindNum = int.Parse(gachaName[1].Substring(5));
-				dataInstance.ni += kindNum;
+				dataInstance.userHeart += kindNum;
 				// The first RequestReward argument is the reward kind: 2 heart, 3 coin, 1 jewel, 7
 				// social point, 4 item, 5 character, 6 costume; 5 is passed as the second argument
 				// for every gacha grant.
@@ -369,19 +369,19 @@ public partial class ShopManager : MonoBehaviour {
 				break;
 			case 1 :
 				kindNum = int.Parse(gachaName[1].Substring(4));
-				A.k.asf.hx += kindNum;
+				A.k.asf.userCoin += kindNum;
 				GameMaster.Instance.RequestReward(3, 5, string.Empty, kindNum);
 				tempGachaBonusMent = kindNum.ToString()+" Coin.";
 				break;
 			case 2 :
 				kindNum = int.Parse(gachaName[1].Substring(3));
-				A.k.asf.hw += kindNum;
+				A.k.asf.userJewel += kindNum;
 				GameMaster.Instance.RequestReward(1, 5, string.Empty, kindNum);
 				tempGachaBonusMent = kindNum.ToString()+" Jewel.";
 				break;
 			case 3 :
 				kindNum = int.Parse(gachaName[1].Substring(6));
-				A.k.asf.hy += kindNum;
+				A.k.asf.userSocialPoint += kindNum;
 				GameMaster.Instance.RequestReward(7, 5, string.Empty, kindNum);
 				tempGachaBonusMent = kindNum.ToString()+" SocialPoint.";
 				break;
@@ -437,12 +437,12 @@ public partial class ShopManager : MonoBehaviour {
 			// A free refresh starts the next wait (gx for coin, gy for social) and saves its end
 			// tick per user, so the timer outlasts a restart.
 			shopGachaView.ChangeCoinGachaBtn(false);
-			A.k.asf.lo = A.k.asf.qt() + A.k.asf.gx;
+			A.k.asf.lo = A.k.asf.GetCurrentTime() + A.k.asf.gx;
 			
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.jv+KakaoLocalUser.Instance.sno.ToString()+"coinGachaTime", A.k.asf.lo.Ticks.ToString());
 		} else {
-			if (A.k.asf.hw > 0) {
-				if(A.k.asf.jx == eLoginUserType.Server) {	// isServerSavable
+			if (A.k.asf.userJewel > 0) {
+				if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable
 					// A paid refresh needs at least one jewel and a server login; the jewel is
 					// taken in the callback once the server has taken it.
 					GameMaster.Instance.RequestBuyGachaRefresh(0, 1, onCoinGachaRefresh);
@@ -452,17 +452,17 @@ public partial class ShopManager : MonoBehaviour {
 	}
 
 	void onCoinGachaRefresh(TorretiaNetManager net) {
-		if (net.isSuccess) A.k.asf.hw--; SetTopbarPanel();
+		if (net.isSuccess) A.k.asf.userJewel--; SetTopbarPanel();
 	}
 	
 	public void ClickSocialGachaRefreshBtn() {
 		if (shopGachaView.socialGachaBtnFree.activeSelf) {
 			shopGachaView.ChangeSocialGachaBtn(false);
-			A.k.asf.lq = A.k.asf.qt() + A.k.asf.gy;
+			A.k.asf.lq = A.k.asf.GetCurrentTime() + A.k.asf.gy;
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.jv+KakaoLocalUser.Instance.sno.ToString()+"socialGachaTime", A.k.asf.lq.Ticks.ToString());
 		} else {
-			if (A.k.asf.hw > 0) {
-				if(A.k.asf.jx == eLoginUserType.Server) {	// isServerSavable
+			if (A.k.asf.userJewel > 0) {
+				if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable
 					// This passes the same arguments as the coin refresh (0, 1), with only the
 					// callback differing.
 					GameMaster.Instance.RequestBuyGachaRefresh(0, 1, onSocialGachaRefresh);
@@ -472,7 +472,7 @@ public partial class ShopManager : MonoBehaviour {
 	}
 
 	void onSocialGachaRefresh(TorretiaNetManager net) {
-		if (net.isSuccess) A.k.asf.hw--; SetTopbarPanel();
+		if (net.isSuccess) A.k.asf.userJewel--; SetTopbarPanel();
 	}
 	
 	public void ClickCloseGachaBtn() {
@@ -503,16 +503,16 @@ public partial class ShopManager : MonoBehaviour {
 			tempSaleGachaPrice = coinGachaPrice;
 		}
 		
-		if (A.k.asf.hx < tempSaleGachaPrice)
+		if (A.k.asf.userCoin < tempSaleGachaPrice)
 			return;
-		if(A.k.asf.jx == eLoginUserType.Server) {	// isServerSavable		
+		if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable		
 			GameMaster.Instance.RequestBuyCoinGacha(tempSaleGachaPrice, onCoinGacha);
 		}
 	}
 	void onCoinGacha(TorretiaNetManager net) {
 		if (net.isSuccess) {
 			// Coins go down only on success; a failed request costs nothing.
-			A.k.asf.hx -= tempSaleGachaPrice;
+			A.k.asf.userCoin -= tempSaleGachaPrice;
 			SetTopbarPanel();
 		}
 	}
@@ -526,9 +526,9 @@ public partial class ShopManager : MonoBehaviour {
 		if (Debug.isDebugBuild) {
 			Debug.Log("============================ input sp : " + tempSaleGachaPrice.ToString() );
 		} 
-		if (A.k.asf.hy < tempSaleGachaPrice)
+		if (A.k.asf.userSocialPoint < tempSaleGachaPrice)
 			return;
-		if(A.k.asf.jx == eLoginUserType.Server) {	// isServerSavable			
+		if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable			
 			GameMaster.Instance.RequestBuySocialGacha(tempSaleGachaPrice, onSocialGacha);
 		}
 	}
@@ -537,14 +537,14 @@ public partial class ShopManager : MonoBehaviour {
 			if (Debug.isDebugBuild) {
 				Debug.Log("============================ output sp : " + tempSaleGachaPrice.ToString() );
 			} 
-			A.k.asf.hy -= tempSaleGachaPrice;
+			A.k.asf.userSocialPoint -= tempSaleGachaPrice;
 			SetGachaView();
 		}
 	}
 	
 	public void ClickGachaOK() {
 		SetTopbarPanel();
-		shopGachaView.socialPointLabel.text = A.k.asf.hy.ToString();
+		shopGachaView.socialPointLabel.text = A.k.asf.userSocialPoint.ToString();
 	}
 	#endregion Gacha
 	

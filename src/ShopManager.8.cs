@@ -159,7 +159,7 @@ public partial class ShopManager : MonoBehaviour
 		}
 		// The bar shows the login button when the login type is Facebook and the logout button
 		// otherwise.
-		if (dataInstance.me == HSPCore.HSPLoginType.HSPLoginTypeFacebook)
+		if (dataInstance.hspLoginType == HSPCore.HSPLoginType.HSPLoginTypeFacebook)
 		{
 			optionFbLoginBtnGo.SetActive(true);
 			optionFbLogoutBtnGo.SetActive(false);
@@ -205,14 +205,14 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickLogoutBtn()
 	{
-		if (dataInstance.me == HSPCore.HSPLoginType.HSPLoginTypeFacebook)
+		if (dataInstance.hspLoginType == HSPCore.HSPLoginType.HSPLoginTypeFacebook)
 		{
 			// The user number is kept only for a Facebook login; other login types clear it.
-			dataInstance.mf = KakaoLocalUser.Instance.sno.ToString();
+			dataInstance.previousUserId = KakaoLocalUser.Instance.sno.ToString();
 		}
 		else
 		{
-			dataInstance.mf = string.Empty;
+			dataInstance.previousUserId = string.Empty;
 		}
 		// Both call numbers are reset to -1 before logging out.
 		GameMaster.Instance.prevCallNumber = (GameMaster.Instance.callNumber = -1);
@@ -351,7 +351,7 @@ public partial class ShopManager : MonoBehaviour
 		dailyLoginCompleteGo[completeNum].SetActive(value: true);
 		yield return new WaitForSeconds(0.3f);
 		// The reward step is completeNum + 1, so a zero-based index maps to a one-based day.
-		GameMaster.Instance.RequestEventReward(dataInstance.mn[0].notice_seq, completeNum + 1, A.k.asf.qt().Ticks.ToString(), DailyLoginRewardCallback);
+		GameMaster.Instance.RequestEventReward(dataInstance.mn[0].notice_seq, completeNum + 1, A.k.asf.GetCurrentTime().Ticks.ToString(), DailyLoginRewardCallback);
 	}
 
 	private IEnumerator RoutineResultCountPlus()
@@ -467,7 +467,7 @@ public partial class ShopManager : MonoBehaviour
 		}
 		// The local count and the server request both add 10 here, and this runs whether or not
 		// the Facebook feed branch was taken.
-		dataInstance.hy += 10;
+		dataInstance.userSocialPoint += 10;
 		GameMaster.Instance.RequestShareScore(10);
 		resultBestScorePanelGo.SetActive(value: false);
 		resultBestAlarmGo.SetActive(value: true);

@@ -11,7 +11,7 @@ public partial class ShopManager : MonoBehaviour {
 		if (!net.isSuccess)
 			return;
 		int achieveNum = dataInstance.daily_achieve_goal_seq - 1;
-		dataInstance.mJewel += (int)dataInstance.mAchieveReward;
+		dataInstance.userJewel += (int)dataInstance.mAchieveReward;
 		SaveAchieveState(achieveNum, 1);
 		SetTopbarPanel();
 		achievePopupLabel.text = dataInstance.mAchieveRewardMent + " " + dataInstance.mAchieveReward + " Jewel";

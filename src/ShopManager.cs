@@ -425,7 +425,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// </summary>
 	void Start () {
 		dataInstance = A.k.asf;
-		dataInstance.onDuplicatedLogin = DuplicatedLogin;
+		dataInstance.onLoginError = DuplicatedLogin;
 		InitShopManager();
 	}
 
@@ -477,7 +477,7 @@ public partial class ShopManager : MonoBehaviour {
 		SetTopbarPanel();
 		CreateCostumeCharExtra();
 
-		facebookLoginGo.SetActive(dataInstance.threeLoginType == HSPCore.HSPLoginType.FACEBOOK);
+		facebookLoginGo.SetActive(dataInstance.hspLoginType == HSPCore.HSPLoginType.FACEBOOK);
 		
 		// waitingCallback marks a return from a round. It is cleared first so a later load of this
 		// scene takes the normal start-up path.
@@ -490,15 +490,15 @@ public partial class ShopManager : MonoBehaviour {
 			if(A.k.asf.ingamePauseRetry) {
 				A.k.asf.ingamePauseRetry = false;
 				// A player with no tickets left gets 5 back when retrying from the pause menu.
-				if(dataInstance.myTicket < 1)
-					dataInstance.myTicket = 5;
+				if(dataInstance.userHeart < 1)
+					dataInstance.userHeart = 5;
 				IngamePauseRetryProc();
 			}
 			else if(A.k.asf.ingamePauseMainmenu) {
 				A.k.asf.ingamePauseMainmenu = false;
 				// The same refill to 5 tickets applies when leaving to the main menu from pause.
-				if(dataInstance.myTicket < 1)
-					dataInstance.myTicket = 5;
+				if(dataInstance.userHeart < 1)
+					dataInstance.userHeart = 5;
 				IngamePauseMainmenuProc();
 			}
 			else {
@@ -606,8 +606,8 @@ public partial class ShopManager : MonoBehaviour {
 			A.k.asf.OutputText("callReward : result = Success ");
 			// The coin amount added locally must match the amount sent in RequestReward (10000),
 			// or the displayed balance drifts from the server.
-			A.k.asf.payCoin += 10000;
-			shopTopbarView.coinLabel.text = A.k.asf.payCoin.ToString("n0");
+			A.k.asf.userCoin += 10000;
+			shopTopbarView.coinLabel.text = A.k.asf.userCoin.ToString("n0");
 		}else {
 			A.k.asf.OutputText("ERROR : result code = " + net.resultCode);
 		}
@@ -622,9 +622,9 @@ public partial class ShopManager : MonoBehaviour {
 			if(Debug.isDebugBuild) Debug.Log("=================================== tutoReward success ");
 			
 			// On success the tutorial coins are added and the ticket count is set to 5.
-			dataInstance.payCoin += (int)dataInstance.tutoRewardCoin;
+			dataInstance.userCoin += (int)dataInstance.tutoRewardCoin;
 			SetTopbarPanel();
-			dataInstance.myTicket = 5;
+			dataInstance.userHeart = 5;
 
 			shopMissionCongratLabel[0].text = "You have received\n" + dataInstance.tutoRewardCoin.ToString()+ " coins\nin reward for tutorial.";
 			shopMissionCongratGo[0].SetActive(true);

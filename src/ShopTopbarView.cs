@@ -16,15 +16,15 @@ public class ShopTopbarView
 	public UISlider expSlider;
 
 	/// <summary>
-	/// Adds the run's exp: each level threshold (qg) it covers is a level up, with its reward due (nq).
+	/// Adds the run's exp: each level threshold (levelUpExp) it covers is a level up, with its reward due (nq).
 	/// </summary>
 	public void ApplyGameExp()
 	{
-		A.k.asf.hu += A.k.asf.expAdd;
-		while (A.k.asf.hv < A.k.asf.qg.Length && A.k.asf.hu >= A.k.asf.qg[A.k.asf.hv])
+		A.k.asf.userExp += A.k.asf.expAdd;
+		while (A.k.asf.userLevel < A.k.asf.levelUpExp.Length && A.k.asf.userExp >= A.k.asf.levelUpExp[A.k.asf.userLevel])
 		{
-			A.k.asf.hu -= A.k.asf.qg[A.k.asf.hv];
-			A.k.asf.hv++;
+			A.k.asf.userExp -= A.k.asf.levelUpExp[A.k.asf.userLevel];
+			A.k.asf.userLevel++;
 			A.k.asf.nq = true;
 		}
 		Show();
@@ -35,16 +35,16 @@ public class ShopTopbarView
 	/// </summary>
 	void Show()
 	{
-		coinLabel.text = A.k.asf.hx.ToString("n0");
-		jewelLabel.text = A.k.asf.hw.ToString("n0");
-		expLvLabel.text = A.k.asf.hv.ToString();
-		if (A.k.asf.hv >= A.k.asf.qg.Length)
+		coinLabel.text = A.k.asf.userCoin.ToString("n0");
+		jewelLabel.text = A.k.asf.userJewel.ToString("n0");
+		expLvLabel.text = A.k.asf.userLevel.ToString();
+		if (A.k.asf.userLevel >= A.k.asf.levelUpExp.Length)
 		{
 			expLabel.text = "MAX";
 			expSlider.value = 0f;
 			return;
 		}
-		float rate = A.k.asf.hu / A.k.asf.qg[A.k.asf.hv];
+		float rate = A.k.asf.userExp / A.k.asf.levelUpExp[A.k.asf.userLevel];
 		expLabel.text = ((int)(rate * 100f)).ToString() + " %";
 		expSlider.value = rate;
 	}

@@ -32,7 +32,7 @@ public class Slot_Rank : MonoBehaviour
 		rankLabel.text = (index + 1).ToString();
 		nameLabel.text = friend.extraData.nickname;
 		infoLabel.text = friend.score <= 0 ? "NO SCORE" : friend.score.ToString("n0");
-		ranking.giftBtnSprite.spriteName = A.k.asf.qt().Ticks > friend.sendHeartTimeTick ? "Btn_Gift_On" : A.k.asf.lu;
+		ranking.giftBtnSprite.spriteName = A.k.asf.GetCurrentTime().Ticks > friend.sendHeartTimeTick ? "Btn_Gift_On" : A.k.asf.lu;
 	}
 
 	public void SetMyWorldData(Action sendHeart, Action profile)
@@ -45,7 +45,7 @@ public class Slot_Rank : MonoBehaviour
 	/// <summary>Shows how long until a heart can be sent to this friend again.</summary>
 	public void SendHeartTimeCountRest()
 	{
-		TimeSpan rest = new TimeSpan(Math.Max(0, friend.sendHeartTimeTick - A.k.asf.qt().Ticks));
+		TimeSpan rest = new TimeSpan(Math.Max(0, friend.sendHeartTimeTick - A.k.asf.GetCurrentTime().Ticks));
 		infoLabel.text = friend.extraData.rejectHeart ? "Hearts off" : (int)rest.TotalMinutes + " : " + rest.Seconds.ToString("00");
 	}
 

@@ -15,27 +15,10 @@ namespace A
 	public partial class k
 	{
 		// ---------------------------------------------------------------- one value, several names
-		public int payCoin { get { return hx; } set { hx = value; } }
-		public int dataCoin { get { return hx; } set { hx = value; } }
-		public int mCoin { get { return hx; } set { hx = value; } }
-		public int userCoin { get { return hx; } set { hx = value; } }
-		public int CoinCount { get { return hx; } set { hx = value; } }
-		public int dataJewel { get { return hw; } set { hw = value; } }
-		public int mJewel { get { return hw; } set { hw = value; } }
-		public int userJewel { get { return hw; } set { hw = value; } }
-		public int JewelCount { get { return hw; } set { hw = value; } }
-		public int jewelCount { get { return hw; } set { hw = value; } }
-		public int SocialPoint { get { return hy; } set { hy = value; } }
-		public int dataPoint { get { return hy; } set { hy = value; } }
-		public int mPoint { get { return hy; } set { hy = value; } }
-		public ObscuredInt heartInventory { get { return ni; } set { ni = value; } }
-		public ObscuredInt mHeart { get { return ni; } set { ni = value; } }
-		public ObscuredInt HeartCount { get { return ni; } set { ni = value; } }
-		public ObscuredInt myTicket { get { return ni; } set { ni = value; } }
+		public int JewelCount { get { return userJewel; } set { userJewel = value; } }
+		public int jewelCount { get { return userJewel; } set { userJewel = value; } }
 		public DateTime mHeartTime { get { return lm; } set { lm = value; } }
 		public TimeSpan mTenMin { get { return gw; } set { gw = value; } }
-		public int userLevel { get { return hv; } set { hv = value; } }
-		public int myLevel { get { return hv; } set { hv = value; } }
 
 		public string[] charName { get { return hj; } }
 		public string[] SelectChars { get { return hj; } }
@@ -63,11 +46,6 @@ namespace A
 		public int[] charStartNum { get { return jz; } }
 		public int[] mCharNameNum { get { return jz; } }
 		public int[] playCharacterArray { get { return jz; } }
-		public eLoginUserType loginUserType { get { return jx; } set { jx = value; } }
-		public eLoginUserType loginType { get { return jx; } set { jx = value; } }
-		public HSPCore.HSPLoginType threeLoginType { get { return me; } set { me = value; } }
-		public HSPCore.HSPLoginType dataKakaoLoginType { get { return me; } set { me = value; } }
-		public HSPCore.HSPLoginType m_netState { get { return me; } set { me = value; } }
 		public string KEYPREFIX { get { return jv; } }
 		public string SaveKeyPrefix { get { return jv; } }
 		public string m_UserKey { get { return jv; } }
@@ -91,19 +69,10 @@ namespace A
 		public int mInviteSendCount { get { return mt; } set { mt = value; } }
 		public int mFriendInvitePoint { get { return jm; } set { jm = value; } }
 		public int mFriendInviteCoin { get { return jl; } set { jl = value; } }
-		public Action<int> onDuplicatedLogin { get { return oj; } set { oj = value; } }
-		public string serverMsgDuplicatedLogin { get { return ol; } }
-		public string serverMsgNetworkError { get { return ok; } }
-		public string serverMsgForceQuit { get { return om; } }
 		public bool levelUpFlag { get { return nq; } set { nq = value; } }
 		public int missionMax { get { return le; } set { le = value; } }
 		public ShopManager mainShop { get { return shopManager; } set { shopManager = value; } }
 
-		public void OutputText(string text) { ro(text); }
-		public void testMessage(string text) { ro(text); }
-		public DateTime GetCurrentTime() { return qt(); }
-		public DateTime GetNowTime() { return qt(); }
-		public int GetCurrentTimeStamp() { return qs(); }
 
 		// ---------------------------------------------------------------- characters
 		public int[] hh = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
@@ -151,7 +120,6 @@ namespace A
 		public bool OnRequestComplete = true;
 		public long deliveryItemId;
 		public long deliveryTransactionId;
-		public int mStage { get { return hv; } }
 		public int FAST_STAGE = 3;
 		public int GACHA_OPEN_STAGE = 0;
 		public int SHOP_OPEN_STAGE = 0;
@@ -289,7 +257,7 @@ namespace A
 		/// <summary>True once the game server's data for this player is in.</summary>
 		public bool GetDataComplete()
 		{
-			return jx == eLoginUserType.Server && GameMaster.Instance.onLoginGameServer;
+			return loginUserType == eLoginUserType.Server && GameMaster.Instance.onLoginGameServer;
 		}
 
 		/// <summary>The player's data is missing: log in again through the Loading scene.</summary>
@@ -307,7 +275,7 @@ namespace A
 		// ---------------------------------------------------------------- days
 
 		/// <summary>Today, on the server's clock (the day starts at midnight).</summary>
-		public DateTime GetNowServertDate() { return qt().Date; }
+		public DateTime GetNowServertDate() { return GetCurrentTime().Date; }
 
 		/// <summary>The day change before today's: a daily reward taken before it broke the streak.</summary>
 		public DateTime GetServerHourDateChange() { return GetNowServertDate().AddDays(-1); }
@@ -319,7 +287,7 @@ namespace A
 		/// <summary>Keeps the hearts and the heart timer on this device.</summary>
 		public void SaveUserInfo()
 		{
-			ObscuredPrefs.SetInt(pf + "heart", (int)ni);
+			ObscuredPrefs.SetInt(pf + "heart", (int)userHeart);
 			ObscuredPrefs.SetString(pf + "heartTime", lm.Ticks.ToString());
 		}
 
@@ -349,7 +317,7 @@ namespace A
 		public void EndGameReport()
 		{
 			GameMaster.Instance.RequestWriteScore(KakaoLocalUser.Instance.extraData.combineChar, gameScore + (int)scoreAdd, maxCombo, distance, gameModeIndex,
-				(int)expAdd, (int)coinAdd, recordWithKakaoFlag, KakaoFriends.Instance.appFriends.Count, hv, hv, net => ro("callWriteScore : " + net.isSuccess));
+				(int)expAdd, (int)coinAdd, recordWithKakaoFlag, KakaoFriends.Instance.appFriends.Count, userLevel, userLevel, net => OutputText("callWriteScore : " + net.isSuccess));
 		}
 
 		// ---------------------------------------------------------------- achievements on entry

@@ -17,7 +17,7 @@ namespace Game.Tests
 			Play.Until(() => k.asf.hz[5] == 1);
 			Play.Tap("ClickShopCharBuyBtn");
 			Play.Until(() => k.asf.hz[5] == 2);
-			Assert.Equal(10000 - 3000 - 1000, k.asf.hx);
+			Assert.Equal(10000 - 3000 - 1000, k.asf.userCoin);
 			Assert.Equal("Lv.2", shop.shopCharView.charLvLabel[5].text);
 			var record = Play.Server.UserRecord("8001");
 			Assert.Equal(2, (int)record["characters"]["5"]);
@@ -29,7 +29,7 @@ namespace Game.Tests
 		public void ASecondTapOnALockedCharacterOnSaleDoesNotDiscountItAgain()
 		{
 			ShopManager shop = Play.Shop("sno=8002");
-			k.asf.hx = 2000;
+			k.asf.userCoin = 2000;
 			k.asf.ic[5, 0] = 20;
 			Play.Tap("ClickMainShopBtn");
 			Play.Tap("ClickShopCharKikiBtn");
@@ -38,7 +38,7 @@ namespace Game.Tests
 			Play.Tap("ClickShopCharBuyBtn");
 			Play.Wait(0.5f);
 			Assert.Equal(0, k.asf.hz[5]);
-			Assert.Equal(2000, k.asf.hx);
+			Assert.Equal(2000, k.asf.userCoin);
 		}
 
 		[Fact]
@@ -50,7 +50,7 @@ namespace Game.Tests
 			Play.Tap("ClickShopCostumeBuyBtn");
 			Play.Until(() => shop.storePopupView.buySuccessGo.activeSelf);
 			Assert.Equal(1, k.asf.ib[0, 1]);
-			Assert.Equal(8000, k.asf.hx);
+			Assert.Equal(8000, k.asf.userCoin);
 			Assert.False(shop.d40ColGo.activeSelf);
 			Play.Tap("ClickShopCostumeBuyBtn");
 			Assert.Equal(1, k.asf.ka[0]);
@@ -100,7 +100,7 @@ namespace Game.Tests
 			Play.Tap("ClickShopItemShield");
 			Play.Tap("ClickShopItemShield");
 			Assert.Equal(2, k.asf.mItemEquip[2]);
-			Assert.Equal(10000 - 800, k.asf.hx);
+			Assert.Equal(10000 - 800, k.asf.userCoin);
 			Play.Tap("ClickShopItemGogoBomb");
 			Play.Tap("ClickShopItemGogoBomb");
 			Assert.Equal(1, k.asf.mItemEquip[4]);
@@ -110,7 +110,7 @@ namespace Game.Tests
 			Assert.Equal(0, k.asf.mItemEquip[9]);
 			Assert.True(shop.shopItemView.drawPopupGo.activeSelf);
 			Play.Tap("ClickCloseShopItemView");
-			Assert.Equal(10000, k.asf.hx);
+			Assert.Equal(10000, k.asf.userCoin);
 			Assert.Equal(1, k.asf.ia[4]);
 		}
 
@@ -124,7 +124,7 @@ namespace Game.Tests
 			Play.Tap("ReadyNewBtn");
 			foreach (string item in new[] { "ClickShopItemShield", "ClickShopItemShield", "ClickShopItemGogoBomb", "ClickShopItemGogoBomb" }) Play.Tap(item);
 			Play.Tap("ClickGameStartBtn");
-			Assert.Equal(4, (int)k.asf.ni);
+			Assert.Equal(4, (int)k.asf.userHeart);
 			Assert.Contains("HeartEffect", shop.shopItemHeartPlayMaker.Fsm.events);
 			Play.Until(() => shop.onUseBuyItem);
 			var record = Play.Server.UserRecord("8007");

@@ -29,7 +29,7 @@ namespace Game.Tests
 			Play.Tap("ClickMissionOKBtn");
 			Play.Wait(2f);
 			Assert.True(shop.dailyLoginPopupGo.activeSelf);
-			Assert.Equal(10800, k.asf.hx);
+			Assert.Equal(10800, k.asf.userCoin);
 			Play.Tap("ClickMissionOKBtn");
 			Play.Tap("ClickDailyLoginOkBtn");
 			Play.Wait(0.5f);
@@ -44,7 +44,7 @@ namespace Game.Tests
 			Play.Wait(2f);
 			Assert.False(shop.dailyLoginPopupGo.activeSelf);
 			Assert.True(shop.votePanelGo.activeSelf);
-			Assert.Equal(10800, k.asf.hx);
+			Assert.Equal(10800, k.asf.userCoin);
 		}
 
 		[Theory]
@@ -75,7 +75,7 @@ namespace Game.Tests
 			ShopManager shop = Play.Shop("sno=9103");
 			Play.Tap("ClickAchieveBtn");
 			Play.Tap("achieveDragPanel[16].ClickThird");
-			k.asf.hy = 100;
+			k.asf.userSocialPoint = 100;
 			Play.Tap("ClickSocialGachaBtn");
 			Play.Wait(0.3f);
 			PlayMakerGlobals.Instance.Variables.GetFsmString("gachaItemName").Value = "P1_Coin1";
@@ -84,7 +84,7 @@ namespace Game.Tests
 			Play.Tap("ClickAchieveBtn");
 			Play.Tap("achieveDragPanel[16].ClickSecond");
 			Play.Wait(0.3f);
-			Assert.Equal(15, k.asf.hw);
+			Assert.Equal(15, k.asf.userJewel);
 			Assert.Equal(1, k.asf.mAchieveInfoList[16].complete);
 			Assert.Equal(15, (int)Play.Server.UserRecord("9103")["jewel"]);
 			Play.Restart();
@@ -104,12 +104,12 @@ namespace Game.Tests
 			Application.LoadLevel("0815_Shop");
 			Play.Wait(2f);
 			Assert.Equal(-1, k.asf.missionIndex);
-			int coins = k.asf.hx;
+			int coins = k.asf.userCoin;
 			Assert.Equal(10500, (int)Play.Server.UserRecord("9104")["coin"]);
 			Play.Tap("ClickMainMissionBtn");
 			Play.Tap("ClickMainMissionBtn");
 			Play.Wait(0.3f);
-			Assert.Equal(coins, k.asf.hx);
+			Assert.Equal(coins, k.asf.userCoin);
 			Assert.Equal(10500, (int)Play.Server.UserRecord("9104")["coin"]);
 		}
 
@@ -118,14 +118,14 @@ namespace Game.Tests
 		{
 			ShopManager shop = Play.Shop("sno=9105");
 			// The reset hour has passed this day, but not its minute within the current hour.
-			k.asf.RESET_MISSION_HOUR = System.Math.Max(k.asf.qt().Hour - 1, 0);
+			k.asf.RESET_MISSION_HOUR = System.Math.Max(k.asf.GetCurrentTime().Hour - 1, 0);
 			k.asf.RESET_MISSION_MINUTE = 59;
 			k.asf.missionIndex = -2;
-			k.asf.nextMissionTime = k.asf.qt().AddMinutes(-1);
+			k.asf.nextMissionTime = k.asf.GetCurrentTime().AddMinutes(-1);
 			Play.Tap("ClickMainMissionBtn");
 			Assert.InRange(k.asf.missionIndex, 0, 3);
 			Assert.Equal(0, k.asf.myMissionValue);
-			Assert.True(k.asf.nextMissionTime > k.asf.qt());
+			Assert.True(k.asf.nextMissionTime > k.asf.GetCurrentTime());
 			Assert.Equal(k.asf.RESET_MISSION_HOUR, k.asf.nextMissionTime.Hour);
 			int mission = k.asf.missionIndex;
 			Play.Tap("ClickMainMissionBtn");
@@ -143,10 +143,10 @@ namespace Game.Tests
 			Assert.Equal(11000, (int)Play.Server.UserRecord("9106")["coin"]);
 			Engine.Focus(false);
 			Engine.Focus(true);
-			Assert.Equal(11000, k.asf.hx);
+			Assert.Equal(11000, k.asf.userCoin);
 			Engine.Focus(false);
 			Engine.Focus(true);
-			Assert.Equal(11000, k.asf.hx);
+			Assert.Equal(11000, k.asf.userCoin);
 		}
 	}
 }

@@ -45,11 +45,11 @@ namespace Game.Tests
 			Play.Tap("mailDragPanel[0].ClickMain");
 			Play.Tap("ClickAcceptMailYesBtn");
 			Play.Wait(0.3f);
-			Assert.Equal(6, (int)k.asf.ni);
+			Assert.Equal(6, (int)k.asf.userHeart);
 			Assert.Equal(new[] { 12 }, MailTypes("100002"));
 			Play.Tap("mailDragPanel[0].ClickMain");
 			Play.Wait(0.3f);
-			Assert.Equal(13, k.asf.hw);
+			Assert.Equal(13, k.asf.userJewel);
 			Play.Tap("ClickAcceptAllMail");
 			Play.Tap("ClickAcceptMailYesBtn");
 			Play.Wait(0.3f);
@@ -71,10 +71,10 @@ namespace Game.Tests
 			Play.Tap("ClickSendHeartOkBtn");
 			Play.Wait(0.3f);
 			Assert.Equal(new[] { 2 }, MailTypes("100002"));
-			Assert.Equal(51, k.asf.hy);
+			Assert.Equal(51, k.asf.userSocialPoint);
 			Play.Tap("dragPanelFriendRanking[1].ClickMain");
 			Assert.False(shop.sendHeartPopupGo.activeSelf);
-			KakaoFriends.Instance.getFriendData(false, 1).sendHeartTimeTick = k.asf.qt().AddMinutes(90).Ticks;
+			KakaoFriends.Instance.getFriendData(false, 1).sendHeartTimeTick = k.asf.GetCurrentTime().AddMinutes(90).Ticks;
 			Play.Tap("dragPanelFriendRanking[1].ClickMain");
 			Assert.Equal("Mina 90 : 00", Play.Rows(shop.dragPanelFriendRanking)[1]);
 			Play.Tap("dragPanelFriendRanking[0].ClickMain");
@@ -91,7 +91,7 @@ namespace Game.Tests
 			Play.Tap("OnClickRequestHeartOKBtn");
 			Play.Wait(0.3f);
 			Assert.Equal(new[] { 5 }, MailTypes("100002"));
-			Assert.Equal(51, k.asf.hy);
+			Assert.Equal(51, k.asf.userSocialPoint);
 			Assert.Single(KakaoFriends.Instance.requestHeartFriends);
 			Play.Restart();
 			Play.WaitShop();
@@ -107,8 +107,8 @@ namespace Game.Tests
 			Play.Tap("inviteFriendDragPanel[0].ClickMain");
 			Play.Tap("OnClickInviteOKBtn");
 			Play.Wait(0.5f);
-			Assert.Equal(10000 + 100 + 1000, k.asf.hx);
-			Assert.Equal(60, k.asf.hy);
+			Assert.Equal(10000 + 100 + 1000, k.asf.userCoin);
+			Assert.Equal(60, k.asf.userSocialPoint);
 			Assert.Equal(1, k.asf.mr[0].step);
 			Assert.Equal(11100, (int)User("100001")["coin"]);
 			Assert.Contains("k200001: invited by Player", KakaoFriends.Instance.sentMessages);
@@ -139,16 +139,16 @@ namespace Game.Tests
 		{
 			Play.Start("sno=10");
 			Play.Until(() => Application.loadedLevelName == "0815_Shop");
-			ObscuredPrefs.SetString(k.asf.pf + "heartTime", (k.asf.qt() - TimeSpan.FromMinutes(23)).Ticks.ToString());
+			ObscuredPrefs.SetString(k.asf.pf + "heartTime", (k.asf.GetCurrentTime() - TimeSpan.FromMinutes(23)).Ticks.ToString());
 			Play.Server.EditUser("10", u => u["heart"] = 1);
 			Play.Restart();
 			Play.WaitShop();
-			Assert.Equal(4, (int)k.asf.ni);
-			Assert.InRange((k.asf.lm - k.asf.qt()).TotalMinutes, 6.8, 7.1);
+			Assert.Equal(4, (int)k.asf.userHeart);
+			Assert.InRange((k.asf.lm - k.asf.GetCurrentTime()).TotalMinutes, 6.8, 7.1);
 			Assert.Equal(4, (int)User("10")["heart"]);
-			k.asf.lm = k.asf.qt() + TimeSpan.FromSeconds(1);
+			k.asf.lm = k.asf.GetCurrentTime() + TimeSpan.FromSeconds(1);
 			Play.Wait(1.5f);
-			Assert.Equal(5, (int)k.asf.ni);
+			Assert.Equal(5, (int)k.asf.userHeart);
 			Assert.Equal(5, (int)User("10")["heart"]);
 		}
 	}

@@ -19,7 +19,7 @@ namespace Game.Tests
 			Prize("c070");
 			Play.Tap("CoinGachaComplete");
 			Play.Wait(0.3f);
-			Assert.Equal(8400, k.asf.hx);
+			Assert.Equal(8400, k.asf.userCoin);
 			Assert.Equal(1, k.asf.hz[7]);
 			var record = Play.Server.UserRecord("9001");
 			Assert.Equal(8400, (int)record["coin"]);
@@ -36,10 +36,10 @@ namespace Game.Tests
 			Prize("P2_Gem5");
 			Play.Tap("SocialGachaComplete");
 			Play.Wait(0.3f);
-			Assert.Equal(30, k.asf.hy);
-			Assert.Equal(15, k.asf.hw);
+			Assert.Equal(30, k.asf.userSocialPoint);
+			Assert.Equal(15, k.asf.userJewel);
 			Assert.Equal(15, (int)Play.Server.UserRecord("9002")["jewel"]);
-			k.asf.hy = 10;
+			k.asf.userSocialPoint = 10;
 			Play.Tap("ClickSocialGachaBtn");
 			Play.Wait(0.3f);
 			Assert.Equal(30, (int)Play.Server.UserRecord("9002")["social_point"]);
@@ -53,10 +53,10 @@ namespace Game.Tests
 			Assert.True(shop.shopGachaView.coinGachaBtnFree.activeSelf);
 			Play.Tap("ClickCoinGachaRefreshBtn");
 			Assert.False(shop.shopGachaView.coinGachaBtnFree.activeSelf);
-			Assert.True(k.asf.lo > k.asf.qt());
+			Assert.True(k.asf.lo > k.asf.GetCurrentTime());
 			Play.Tap("ClickCoinGachaRefreshBtn");
 			Play.Wait(0.3f);
-			Assert.Equal(9, k.asf.hw);
+			Assert.Equal(9, k.asf.userJewel);
 			Assert.Equal(9, (int)Play.Server.UserRecord("9003")["jewel"]);
 			Play.Restart();
 			Play.WaitShop();
@@ -94,7 +94,7 @@ namespace Game.Tests
 			Prize(prize);
 			Play.Tap("CoinGachaComplete");
 			Play.Wait(0.3f);
-			Assert.Equal(new[] { hearts, coins, jewels, points }, new[] { (int)k.asf.ni, k.asf.hx, k.asf.hw, k.asf.hy });
+			Assert.Equal(new[] { hearts, coins, jewels, points }, new[] { (int)k.asf.userHeart, k.asf.userCoin, k.asf.userJewel, k.asf.userSocialPoint });
 			var record = Play.Server.UserRecord("9005");
 			Assert.Equal(new[] { hearts, coins, jewels, points }, new[] { (int)record["heart"], (int)record["coin"], (int)record["jewel"], (int)record["social_point"] });
 			if (item >= 0) Assert.Equal(items, (int)record["items"][item]);

@@ -83,7 +83,7 @@ namespace Game.Tests
 			Assert.True(game.passGogoBtnGo.activeSelf);
 			Play.Tap("ClickPassGogoOKBtn");
 			Assert.Equal(PLAYER_STATE.PASS_GOGO, game.playerState);
-			Assert.Equal(10 - k.asf.passGogoPrice, k.asf.hw);
+			Assert.Equal(10 - k.asf.passGogoPrice, k.asf.userJewel);
 			Play.Until(() => Server("8305", "jewel") == 10 - k.asf.passGogoPrice);
 			Play.Until(() => game.playerMove.meter > 1000, 60f);
 			Play.Wait(0.2f);
@@ -98,7 +98,7 @@ namespace Game.Tests
 			Assert.False(game.passGogoBtnGo.activeSelf);
 			Play.Tap("ClickPassGogoOKBtn");
 			Assert.Equal(PLAYER_STATE.PASS_GOGO, game.playerState);
-			Assert.Equal(10, k.asf.hw);
+			Assert.Equal(10, k.asf.userJewel);
 			Play.NoErrors();
 		}
 
@@ -110,16 +110,16 @@ namespace Game.Tests
 			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 300f);
 			Assert.True(game.morePlayBtnGo.activeSelf);
 			Play.Tap("ClickMorePlayOKBtn");
-			Assert.Equal(10 - k.asf.jt, k.asf.hw);
+			Assert.Equal(10 - k.asf.jt, k.asf.userJewel);
 			Play.Until(() => game.gameStage == GAME_STAGE.INGAME_GO);
 			Play.Wait(0.5f);
 			Assert.Equal("9", game.timeLabel.text);
 
-			k.asf.hw = 4;
+			k.asf.userJewel = 4;
 			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 30f);
 			Play.Tap("ClickMorePlayOKBtn");
 			Assert.True(game.needJewelPopupGo.activeSelf);
-			Assert.Equal(4, k.asf.hw);
+			Assert.Equal(4, k.asf.userJewel);
 			Assert.Equal(GAME_STAGE.GAMEOVER, game.gameStage);
 			Play.Tap("ClickMorePlayCancelBtn");
 			Play.Until(() => Application.loadedLevelName == "0815_Shop", 20f);
@@ -133,16 +133,16 @@ namespace Game.Tests
 			GameManager game = Play.Run();
 			game.SetJewelShop();
 			Play.Tap("ClickBuyJewel1Btn");
-			Assert.Equal(10, k.asf.hw);
+			Assert.Equal(10, k.asf.userJewel);
 			try
 			{
 				HSPBilling.PaidAnswerForTests = true;
 				Play.Tap("ClickBuyJewel1Btn");
 			}
 			finally { HSPBilling.PaidAnswerForTests = false; }
-			Play.Until(() => k.asf.hw == 10 + k.asf.jewelPackQty[0]);
-			Assert.Equal(k.asf.hw.ToString(), game.topViewJewelLabel.text);
-			Assert.Equal(k.asf.hw, Server("8308", "jewel"));
+			Play.Until(() => k.asf.userJewel == 10 + k.asf.jewelPackQty[0]);
+			Assert.Equal(k.asf.userJewel.ToString(), game.topViewJewelLabel.text);
+			Assert.Equal(k.asf.userJewel, Server("8308", "jewel"));
 			Play.NoErrors();
 		}
 
@@ -181,7 +181,7 @@ namespace Game.Tests
 			Play.Server.NewSession("8310");
 			Play.Tap("ClickPassGogoOKBtn");
 			Play.Until(() => game.networkErrorPopupGo.activeSelf);
-			Assert.Equal(k.asf.ol, game.networkErrorLabel.text);
+			Assert.Equal(k.asf.serverMsgDuplicatedLogin, game.networkErrorLabel.text);
 			Play.Tap("ClickAlertOKBtn");
 			Assert.True(Engine.quitRequested);
 		}

@@ -15,9 +15,9 @@ namespace Game.Tests
 		{
 			Play.Start("sno=5001");
 			LoggedIn();
-			Assert.Equal(10000, k.asf.hx);
-			Assert.Equal(10, k.asf.hw);
-			Assert.Equal(5, (int)k.asf.ni);
+			Assert.Equal(10000, k.asf.userCoin);
+			Assert.Equal(10, k.asf.userJewel);
+			Assert.Equal(5, (int)k.asf.userHeart);
 			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.hz[0], k.asf.hz[1], k.asf.hz[2], k.asf.hz[3], k.asf.hz[4], k.asf.hz[5] });
 			Assert.Single(k.asf.mp);
 			Assert.Single(k.asf.mm);
@@ -30,7 +30,7 @@ namespace Game.Tests
 			Play.Restart();
 			LoggedIn();
 			Assert.Equal(key, GameMaster.Instance.authKey);
-			Assert.Equal(1234, k.asf.hx);
+			Assert.Equal(1234, k.asf.userCoin);
 			Play.NoErrors();
 		}
 
@@ -46,8 +46,8 @@ namespace Game.Tests
 			Play.Server.EditUser("5002", u => u["exp"] = exp);
 			Play.Restart();
 			LoggedIn();
-			Assert.Equal(level, k.asf.hv);
-			Assert.Equal(rest, k.asf.hu);
+			Assert.Equal(level, k.asf.userLevel);
+			Assert.Equal(rest, k.asf.userExp);
 		}
 
 		[Fact]
@@ -106,7 +106,7 @@ namespace Game.Tests
 			Play.Start("sno=5006");
 			LoggedIn();
 			TorretiaNetManager answer = null;
-			k.asf.oj = null;
+			k.asf.onLoginError = null;
 			float tooLong = GlobalVariables.Instance.cachedServerStatus.waitTooLongTime;
 			GlobalVariables.Instance.cachedServerStatus.waitTooLongTime = 0f;
 			try

@@ -42,7 +42,7 @@ namespace Game.Tests
 			Play.Tap("ClickLogoutBtn");
 			Play.Until(() => Application.loadedLevelName == "Login");
 			Play.WaitShop();
-			Assert.Equal(10000, k.asf.hx);
+			Assert.Equal(10000, k.asf.userCoin);
 			Play.NoErrors();
 		}
 
@@ -58,7 +58,7 @@ namespace Game.Tests
 			Assert.Null(Play.Server.UserRecord("9203"));
 			Play.Restart();
 			Play.WaitShop();
-			Assert.Equal(10000, k.asf.hx);
+			Assert.Equal(10000, k.asf.userCoin);
 		}
 
 		[Fact]
@@ -88,7 +88,7 @@ namespace Game.Tests
 			Play.Server.Dispose();
 			Play.Tap("ClickCoinGachaBtn");
 			Play.Until(() => shop.networkErrorPopupGo.activeSelf, 20);
-			Assert.Equal(k.asf.ok, shop.networkErrorLabel.text);
+			Assert.Equal(k.asf.serverMsgNetworkError, shop.networkErrorLabel.text);
 			Play.Tap("ClickAlertOKBtn");
 			Assert.True(Engine.quitRequested);
 		}

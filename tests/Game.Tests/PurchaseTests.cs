@@ -16,7 +16,7 @@ namespace Game.Tests
 			Assert.True(shop.buyHeartPopGo.activeSelf);
 			Play.Tap("ClickBuyHeartOkBtn");
 			Play.Until(() => shop.buyHeartCompletePopGo.activeSelf);
-			Assert.Equal(10, (int)A.k.asf.ni);
+			Assert.Equal(10, (int)A.k.asf.userHeart);
 			Assert.Equal("6", shop.shopTopbarView.jewelLabel.text);
 			Assert.Equal(10, Server("7001", "heart"));
 			Assert.Equal(6, Server("7001", "jewel"));
@@ -29,16 +29,16 @@ namespace Game.Tests
 			Play.Tap("ClickBuyCoin1Btn");
 			Play.Tap("ClickBuyCoinOkBtn");
 			Play.Until(() => shop.buyCoinCompletePopGo.activeSelf);
-			Assert.Equal(11000, A.k.asf.hx);
-			Assert.Equal(2, A.k.asf.hw);
+			Assert.Equal(11000, A.k.asf.userCoin);
+			Assert.Equal(2, A.k.asf.userJewel);
 			Assert.Equal(11000, Server("7002", "coin"));
 
 			Play.Tap("ClickBuyCoin1Btn");
 			Assert.True(shop.moveCoinToJewelPopGo.activeSelf);
 			Play.Tap("ClickBuyCoinOkBtn");
 			Play.Wait(0.5f);
-			Assert.Equal(11000, A.k.asf.hx);
-			Assert.Equal(2, A.k.asf.hw);
+			Assert.Equal(11000, A.k.asf.userCoin);
+			Assert.Equal(2, A.k.asf.userJewel);
 		}
 
 		[Fact]
@@ -51,7 +51,7 @@ namespace Game.Tests
 				HSPBilling.PaidAnswerForTests = true;
 				Play.Tap("ClickBuyJewel2Btn");
 				Play.Wait(0.5f);
-				Assert.Equal(10 + 66, A.k.asf.hw);
+				Assert.Equal(10 + 66, A.k.asf.userJewel);
 				Assert.Equal(76, Server("7003", "jewel"));
 				Assert.False(ObscuredPrefs.HasKey(record));
 			}
@@ -59,7 +59,7 @@ namespace Game.Tests
 
 			Play.Tap("ClickBuyJewel1Btn");
 			Play.Wait(0.5f);
-			Assert.Equal(76, A.k.asf.hw);
+			Assert.Equal(76, A.k.asf.userJewel);
 			Assert.Equal(76, Server("7003", "jewel"));
 		}
 
@@ -72,7 +72,7 @@ namespace Game.Tests
 			Play.Restart();
 			Play.WaitShop();
 			Play.Wait(0.5f);
-			Assert.Equal(10 + 55, A.k.asf.hw);
+			Assert.Equal(10 + 55, A.k.asf.userJewel);
 			Assert.Equal(65, Server("7004", "jewel"));
 			Assert.False(ObscuredPrefs.HasKey(A.k.asf.path + (string)A.k.asf.deliveryKey));
 		}

@@ -41,12 +41,12 @@ namespace Game.Tests
 			Assert.Equal((k.asf.lh + k.asf.li).ToString("n0"), shop.resultView.totalScoreLabel.text);
 			Assert.Equal(((int)k.asf.coinAdd).ToString("n0"), shop.resultView.coinCountLabel.text);
 			Assert.Equal(((int)k.asf.expAdd).ToString("n0"), shop.resultView.gameExpLabel.text);
-			int coins = k.asf.hx;
+			int coins = k.asf.userCoin;
 			Play.Wait(5f);
-			Assert.Equal(coins, k.asf.hx);
+			Assert.Equal(coins, k.asf.userCoin);
 			Assert.Equal(coins, (int)Play.Server.UserRecord("8203")["coin"]);
 			Assert.Equal((int)k.asf.expAdd, (int)Play.Server.UserRecord("8203")["exp"]);
-			Assert.Equal(k.asf.expAdd, k.asf.hu);
+			Assert.Equal(k.asf.expAdd, k.asf.userExp);
 			Play.Tap("ClickResultViewOKBtn");
 			Assert.True(shop.shopMainPanelGo.activeSelf);
 			Play.NoErrors();
@@ -96,18 +96,18 @@ namespace Game.Tests
 		public void ARunThatCrossesALevelsExpGivesTheLevelUpRewardAndOkReturnsToTheMainPanel()
 		{
 			Play.Shop("sno=8206");
-			Play.Server.EditUser("8206", u => u["exp"] = k.asf.qg[0] - 10);
+			Play.Server.EditUser("8206", u => u["exp"] = k.asf.levelUpExp[0] - 10);
 			Play.Restart();
 			Play.WaitShop();
-			int coins = k.asf.hx, jewels = k.asf.hw;
+			int coins = k.asf.userCoin, jewels = k.asf.userJewel;
 			ShopManager shop = Play.Finish(Play.Run());
 			Play.Until(() => shop.resultView.reverseBtnGo.activeSelf);
-			Assert.Equal(1, k.asf.hv);
-			Assert.Equal(k.asf.expAdd - 10, k.asf.hu);
+			Assert.Equal(1, k.asf.userLevel);
+			Assert.Equal(k.asf.expAdd - 10, k.asf.userExp);
 			Play.Tap("ResultReverseBtn");
 			Assert.True(shop.levelupView.levelupViewPanelGo.activeSelf);
-			Assert.Equal(jewels + k.asf.oh, k.asf.hw);
-			Assert.Equal(5, (int)k.asf.ni);
+			Assert.Equal(jewels + k.asf.oh, k.asf.userJewel);
+			Assert.Equal(5, (int)k.asf.userHeart);
 			Play.Tap("ClickLevelupOkBtn");
 			Assert.True(shop.shopMainPanelGo.activeSelf);
 			Assert.False(k.asf.levelUpFlag);

@@ -56,7 +56,7 @@ namespace Game.Tests
 			Play.Server.NewSession("6002");
 			Play.Tap("ClickCoinGachaBtn");
 			Play.Until(() => shop.networkErrorPopupGo.activeSelf);
-			Assert.Equal(A.k.asf.ol, shop.networkErrorLabel.text);
+			Assert.Equal(A.k.asf.serverMsgDuplicatedLogin, shop.networkErrorLabel.text);
 			Play.Tap("ClickAlertOKBtn");
 			Assert.True(Engine.quitRequested);
 		}

@@ -59,11 +59,11 @@ namespace Game.Tests
 			Play.Tap(shop.resultView.reverseBtnGo.activeSelf ? "ResultReverseBtn" : "ClickResultViewOKBtn");
 			if (shop.levelupView.levelupViewPanelGo.activeSelf) Play.Tap("ClickLevelupOkBtn");
 			Play.Until(() => shop.shopMissionCongratLabel[0].text.Contains(k.asf.tutoRewardCoin + " coins\nin reward for tutorial"), 10f);
-			int rewarded = k.asf.hx;
+			int rewarded = k.asf.userCoin;
 			Play.Until(() => (int)Play.Server.UserRecord("8401")["coin"] == rewarded);
 			Play.Restart();
 			Play.WaitShop();
-			Assert.Equal(rewarded, k.asf.hx);
+			Assert.Equal(rewarded, k.asf.userCoin);
 			Assert.False(k.asf.ou);
 			Play.NoErrors();
 		}
