@@ -569,7 +569,7 @@ public partial class GameManager : MonoBehaviour {
         }
         else
         {
-            if (A.k.asf.itemCounts[5] > 0)
+            if (A.k.asf.mItemEquip[5] > 0)
             {
                 itemUI.wildGogoBtn.SetActive(true);
             }
@@ -577,7 +577,7 @@ public partial class GameManager : MonoBehaviour {
             {
                 itemUI.wildGogoBtn.SetActive(false);
             }
-            if (A.k.asf.itemCounts[4] > 0)
+            if (A.k.asf.mItemEquip[4] > 0)
             {
                 itemUI.gogoBombBtn.SetActive(true);
             }
@@ -605,7 +605,7 @@ public partial class GameManager : MonoBehaviour {
         }
         else
         {
-            if (A.k.asf.itemCounts[7] > 0)
+            if (A.k.asf.mItemEquip[7] > 0)
             {
                 itemUI.paintBubbleBtn.SetActive(true);
             }
@@ -614,7 +614,7 @@ public partial class GameManager : MonoBehaviour {
                 itemUI.paintBubbleBtn.SetActive(false);
             }
 
-            if (A.k.asf.itemCounts[1] > 0)
+            if (A.k.asf.mItemEquip[1] > 0)
             {
                 itemMoreFever = itemUI.moreFever;
                 itemUI.feverPlusBtn.SetActive(true);
@@ -625,7 +625,7 @@ public partial class GameManager : MonoBehaviour {
                 itemUI.feverPlusBtn.SetActive(false);
             }
 
-            if (A.k.asf.itemCounts[2] > 0)
+            if (A.k.asf.mItemEquip[2] > 0)
             {
                 shield = itemUI.useShieldMax;
                 itemUI.shieldBtn.SetActive(true);
@@ -674,18 +674,18 @@ public partial class GameManager : MonoBehaviour {
             // Only owned costumes, with level above 0, in the GOGO, BLACK, BLUE or RED colour add
             // their level's time bonus. timeMax builds up and is never reset here, so repeated
             // calls keep adding to it.
-            if (dataInstance.costumeLevels[dataInstance.charColorOrder[s]] > 0)
+            if (dataInstance.charCostume[dataInstance.charStartNum[s]] > 0)
             {
-                switch (dataInstance.charColorOrder[s])
+                switch (dataInstance.charStartNum[s])
                 {
                     case (int)PUZZLERUN_COLOR.GOGO:
                     case (int)PUZZLERUN_COLOR.BLACK:
                     case (int)PUZZLERUN_COLOR.BLUE:
                     case (int)PUZZLERUN_COLOR.RED:
-                        timeMax += (int)A.k.asf.costumeTimeBonus[dataInstance.charColorOrder[s], A.k.asf.costumeLevels[dataInstance.charColorOrder[s]]];
+                        timeMax += (int)A.k.asf.costumeTimeBonus[dataInstance.charStartNum[s], A.k.asf.charCostume[dataInstance.charStartNum[s]]];
                         if (Debug.isDebugBuild)
                         {
-                            Debug.Log("===================== costumeBonus : time - " + (PUZZLERUN_COLOR)dataInstance.charColorOrder[s]);
+                            Debug.Log("===================== costumeBonus : time - " + (PUZZLERUN_COLOR)dataInstance.charStartNum[s]);
                         }
                         break;
                 }
@@ -710,7 +710,7 @@ public partial class GameManager : MonoBehaviour {
         timeProgressBar.value = currTime / timeMax;
         timeLabel.text = ((int)currTime).ToString();
         timesUp = false;
-        if (A.k.asf.itemCounts[6] > 0)
+        if (A.k.asf.mItemEquip[6] > 0)
         {
             itemPlusTime = itemUI.timePlus;
         }
@@ -839,7 +839,7 @@ public partial class GameManager : MonoBehaviour {
                 // Each of the five slots adds its character code followed by "0", joined with
                 // commas, for example "c1 0,c2 0,..." without the spaces. The order follows
                 // charColorOrder.
-                KakaoLocalUser.Instance.extraData.combineChar += dataInstance.charCodes[dataInstance.charColorOrder[i]] + "0"; //move보정
+                KakaoLocalUser.Instance.extraData.combineChar += dataInstance.charCodes[dataInstance.charStartNum[i]] + "0"; //move보정
             }
             KakaoLocalUser.Instance.extraData.bestCombo = dataInstance.resultCombo;
             dataInstance.isNewBestScore = true;

@@ -67,7 +67,7 @@ public partial class GameManager : MonoBehaviour
     {
       if(lineObjs[i] != null)
       {
-        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[(int)A.k.asf.skillEffectIndex[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
+        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[(int)A.k.asf.textureUsedInGame[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
         AttachParent(tempFxTrans, skillEffects.whoParent);
         // The MUMU effect despawns itself on a timer. Other effects persist as the lane's dust and
         // replace any earlier one in that lane.
@@ -124,7 +124,7 @@ public partial class GameManager : MonoBehaviour
     {
       // The integer Range excludes its maximum, so this picks one of colorOrder slots 0..4.
       textureColorIndex = UnityEngine.Random.Range(0, 5);
-      preTextureNum = textureNum = (PUZZLERUN_COLOR)A.k.asf.colorOrder[textureColorIndex];
+      preTextureNum = textureNum = (PUZZLERUN_COLOR)A.k.asf.charStartNum[textureColorIndex];
     }
     
     
@@ -135,7 +135,7 @@ public partial class GameManager : MonoBehaviour
       Vector3 linePos = new Vector3(playerLineInterval * (i - playeMax / 2), 0, playerController.position.z);
       linePos += oddOffset;
    
-      Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+      Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.charCostume[(int)textureNum]], linePos, Quaternion.identity);
 
       tempPlayers.parent = playerController;
       // Maps bear i into the middle of lineObjs so the row stays centred for any bear count. For
@@ -154,7 +154,7 @@ public partial class GameManager : MonoBehaviour
     Vector3 linePos = new Vector3(playerLineInterval * (lineNum - maxLineCount / 2), 0, playerController.position.z);
     linePos += oddOffset;
 
-    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.charCostume[(int)textureNum]], linePos, Quaternion.identity);
 
     tempPlayers.parent = playerController;
     lineObjs[lineNum] = tempPlayers.gameObject;
@@ -185,7 +185,7 @@ public partial class GameManager : MonoBehaviour
     linePos += oddOffset;
     
     
-    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], linePos, Quaternion.identity);
+    Transform tempPlayers = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.charCostume[(int)textureNum]], linePos, Quaternion.identity);
 
     tempPlayers.parent = playerController;
     lineObjs[originLineNum - offsetLineNum] = tempPlayers.gameObject;
@@ -452,7 +452,7 @@ public partial class GameManager : MonoBehaviour
       
       if(skillActive[(int)SKILL.FLY]
       && luluFlyEarly==true
-      && A.k.asf.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
+      && A.k.asf.charStartNum[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
       {
         randomBtnNum = randomBtnNum + 1;
         // Skips LULU while the early fly skill is active, wrapping over the five pool slots 0..4.
@@ -476,8 +476,8 @@ public partial class GameManager : MonoBehaviour
       }
       else
       {
-        tempBearLineInfo.bubbles[i] = spawnPools.spawnPoolObject.Spawn(crystals[A.k.asf.colorOrder[randomBtnNum]], newBubblePos, Quaternion.identity);
-        tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)A.k.asf.colorOrder[randomBtnNum];
+        tempBearLineInfo.bubbles[i] = spawnPools.spawnPoolObject.Spawn(crystals[A.k.asf.charStartNum[randomBtnNum]], newBubblePos, Quaternion.identity);
+        tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)A.k.asf.charStartNum[randomBtnNum];
       }
       tempBearLineInfo.bearNumPosZ = newBubblePos.z;
     }
@@ -704,7 +704,7 @@ public partial class GameManager : MonoBehaviour
         
         if(skillActive[(int)SKILL.FLY]
         && luluFlyEarly==true
-        && A.k.asf.colorOrder[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
+        && A.k.asf.charStartNum[randomBtnNum]==(int)PUZZLERUN_COLOR.LULU)
         {
           randomBtnNum = randomBtnNum + 1;
           if(randomBtnNum > 4)
@@ -757,8 +757,8 @@ public partial class GameManager : MonoBehaviour
         }
         else
         {
-          tempSpawnedComingObj = spawnPools.spawnPoolObject.Spawn(crystals[sameNum==-1 ? A.k.asf.colorOrder[randomBtnNum] : sameNum], newBubblePos, Quaternion.identity);
-          tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)(sameNum==-1 ? A.k.asf.colorOrder[randomBtnNum] : sameNum);
+          tempSpawnedComingObj = spawnPools.spawnPoolObject.Spawn(crystals[sameNum==-1 ? A.k.asf.charStartNum[randomBtnNum] : sameNum], newBubblePos, Quaternion.identity);
+          tempBearLineInfo.myColors[i] = (PUZZLERUN_COLOR)(sameNum==-1 ? A.k.asf.charStartNum[randomBtnNum] : sameNum);
         }
         tempBearLineInfo.bearNumPosZ = newBubblePos.z;
         tempBearLineInfo.bears[i] = tempSpawnedComingObj.gameObject;
@@ -881,7 +881,7 @@ public partial class GameManager : MonoBehaviour
           {
             // Each row gets one color, chosen from its first live bubble. A row that matched the
             // fever color is redrawn through ComingObjByLevel.
-            randomColor = A.k.asf.colorOrder[ComingObjByLevel()];
+            randomColor = A.k.asf.charStartNum[ComingObjByLevel()];
           }
           else
           {

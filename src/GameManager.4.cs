@@ -10,7 +10,7 @@ public partial class GameManager : MonoBehaviour {
 	private int IsAllRandom (PUZZLERUN_COLOR[] bgroupColors, int randomNum, int linePos)
 	{
 		// 왼쪽부터 등장을 위해, linePos가 #이면 bgroupColors[#]에 값 할당
-		bgroupColors [linePos] = (PUZZLERUN_COLOR)A.k.asf.oneLvInLineNums [randomNum];	// (int <-> PUZZLERUN_COLOR[])
+		bgroupColors [linePos] = (PUZZLERUN_COLOR)A.k.asf.charStartNum [randomNum];	// (int <-> PUZZLERUN_COLOR[])
 		
 		// templineNumStart ~ linePos : 왼쪽에서 linePos까지의 개체 수
 		int sameColorNums = 0;

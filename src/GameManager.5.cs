@@ -359,7 +359,7 @@ public partial class GameManager : MonoBehaviour {
 	IEnumerator WildGogoEnd(){
 		// Waits 0.1 s less than the configured duration, so the end label shows before the full
 		// time runs out.
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[0]] - 0.1f);
+		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[0]] - 0.1f);
 		playerState = PLAYER_STATE.WILD_GOGO_END;
 		ingameUiManager.ReplaceWildEndLabel(textureNum);
 		yield return new WaitForSeconds(ingameUiManager.durationGogoEnd);
@@ -401,7 +401,7 @@ public partial class GameManager : MonoBehaviour {
 		if(isSound) {bgmManager.CharSound(charNum, 0);}
 		playerMove.ApplyTotoSpeed(true);
 		totoSpeedBlur.SetActive(true);
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[2]]);
+		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[2]]);
 
 		totoSpeedBlur.SetActive(false);
 		TailOrNotTail(true);
@@ -583,7 +583,7 @@ public partial class GameManager : MonoBehaviour {
 		
 		// Characters are re-added 0.3 s before the flight ends so they are back in place when the
 		// fly state is cleared.
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[3]] - 0.3f);
+		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[3]] - 0.3f);
 		AddLuluAfterLuluFlying();
 
 		yield return new WaitForSeconds(0.3f);
@@ -650,7 +650,7 @@ public partial class GameManager : MonoBehaviour {
 				if(i == lineNumStart){
 					tempFlyTail = parrotTail;
 				}
-			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.py[dataInstance.hz[3]]));
+			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.py[dataInstance.charLevel[3]]));
 		}
 	}
 
@@ -687,8 +687,8 @@ public partial class GameManager : MonoBehaviour {
 			StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.gd[3]] - 4.5f));
 			yield return new WaitForSeconds((float)dataInstance.py[dataInstance.gd[3]] - 4.5f);
 		} else {
-			StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.hz[4]] - 2));
-			yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[4]] - 2);
+			StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.charLevel[4]] - 2));
+			yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[4]] - 2);
 		}
 
 		
@@ -726,8 +726,8 @@ public partial class GameManager : MonoBehaviour {
 		freezePanel.SetActive(true);
 		TweenAlpha.Begin(freezeTexture.gameObject, 0.3f, 0.16f);
 
-		StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.hz[4]] - 2));
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.hz[4]] - 2);
+		StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.charLevel[4]] - 2));
+		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[4]] - 2);
 		ObscuredInt[] freezeToNormalTween = dataInstance.jr;
 		TweenAlpha.Begin(freezeTexture.gameObject, (float)freezeToNormalTween[2], 0f);
 		yield return new WaitForSeconds((float)freezeToNormalTween[2]);
@@ -903,7 +903,7 @@ public partial class GameManager : MonoBehaviour {
 				newColorCharPos += oddOffset;
 				
 				Transform playerInfo = spawnPools.spawnPoolObject.Spawn(
-					playerObjInfo[(int)textureNum].obj[A.k.asf.ka[(int)textureNum]], 
+					playerObjInfo[(int)textureNum].obj[A.k.asf.charCostume[(int)textureNum]], 
 					newColorCharPos, Quaternion.identity);
 
 				playerInfo.parent = playerController;
@@ -964,7 +964,7 @@ public partial class GameManager : MonoBehaviour {
 
 	void CheckCostumeReady(){
 		if((int)textureNum == 0){
-			if(A.k.asf.ka[0] == 1){
+			if(A.k.asf.charCostume[0] == 1){
 				playerMove.ApplyAliceTotoSpeed(true);
 			} else {
 				playerMove.ApplyAliceTotoSpeed(false);
@@ -990,7 +990,7 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	void SkillOff(){
-		for(int i = 0; i < A.k.asf.hj.Length; i++){
+		for(int i = 0; i < A.k.asf.charName.Length; i++){
 			if(skillActiveReady[i]){
 				skillActiveReady[i] = false;
 			}

@@ -561,12 +561,12 @@ public partial class GameManager : MonoBehaviour
         gameStage = GAME_STAGE.WAIT_TAP;
         yield return new WaitForSeconds(0.5f);
 
-        if (dataInstance.useItemCount[3] > 0)
+        if (dataInstance.mItemEquip[3] > 0)
         {
             for (int i = 0; i < skillPlusBtnEffect.Length; i++)
                 skillPlusBtnEffect[i].SetActive(true);
 
-            if (dataInstance.useItemCount[0] > 0)
+            if (dataInstance.mItemEquip[0] > 0)
             {
                 gridSkillPlusGo.transform.localPosition = gridSkillPlusVec;
                 gridTogetherGo.transform.localPosition = gridTogetherVec;
@@ -581,7 +581,7 @@ public partial class GameManager : MonoBehaviour
 
             yield return new WaitForSeconds(1.2f);
         }
-        else if (dataInstance.useItemCount[0] > 0)
+        else if (dataInstance.mItemEquip[0] > 0)
         {
             gridTogetherGo.transform.localPosition = Vector3.zero;
             gridTogetherGo.SetActive(true);
@@ -667,7 +667,7 @@ public partial class GameManager : MonoBehaviour
                 playerMove.SetDefaultSpeedByMap(anyMapRealIndex);
 
                 // The "together" item adds a character at the start.
-                if (dataInstance.useItemCount[0] > 0)
+                if (dataInstance.mItemEquip[0] > 0)
                 {
                     AddCharWith();
                     isReadyCombo = true;

@@ -9,7 +9,7 @@ public partial class GameManager : MonoBehaviour
         // A zero-second wait still defers the rest of the routine by at least one frame.
         yield return new WaitForSeconds(0.0f);
         Transform trans_particle;
-        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[(int)A.k.asf.effectIndex[colorNum]], target.position, Quaternion.identity);
+        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[(int)A.k.asf.textureUsedInGame[colorNum]], target.position, Quaternion.identity);
         AttachParent(trans_particle, crashOther.whoParent);
         StartCoroutine(DespawnEffect(spawnPools.spawnPoolParticle, trans_particle, crashOther.despawnTime, crashOther.whoParent));
 
@@ -34,7 +34,7 @@ public partial class GameManager : MonoBehaviour
         Vector3 startPos = new Vector3((playerLineInterval * (lineNum - maxLineCount / 2)), 0, playerController.position.z);
         startPos += oddOffset;
 
-        Transform tmpInstance = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.skinIndex[(int)textureNum]], startPos, Quaternion.identity);
+        Transform tmpInstance = spawnPools.spawnPoolObject.Spawn(playerObjInfo[(int)textureNum].obj[A.k.asf.charCostume[(int)textureNum]], startPos, Quaternion.identity);
         tmpInstance.parent = playerController;
         lineObjs[lineNum] = tmpInstance.gameObject;
         tmpInstance.GetComponent<Animation>().Play("walk");
@@ -271,16 +271,16 @@ public partial class GameManager : MonoBehaviour
 		luluFlyEarly = true;
 		// For durations over 2 s, luluFlyEarly stays false until the final 2 s of the flight.
 		// Shorter flights keep it true the whole time.
-		if ((float)dataInstance.skillValues[dataInstance.skillSlots[2]] > 2f)
+		if ((float)dataInstance.skillValues[dataInstance.charLevel[2]] > 2f)
 		{
 			luluFlyEarly = false;
-			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.skillSlots[2]] - 2f);
+			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.charLevel[2]] - 2f);
 			luluFlyEarly = true;
 			yield return new WaitForSeconds(2f);
 		}
 		else
 		{
-			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.skillSlots[2]]);
+			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.charLevel[2]]);
 		}
 
         // Landing runs only if the skill is still active when the flight time runs out.

@@ -496,21 +496,21 @@ public class GameMaster : MonoBehaviour {
 			for(int i = 0; i < net.result["characters"].Count; i++) {
 				string characterCode = net.result["characters"][i]["character_id"].ToString();
 				// Character codes carry a two-digit number at offsets 1–2, so "c05" yields 5,
-				// which hk then maps to the slot in hz. A code shorter than three characters
+				// which charCodeArray then maps to the slot in charLevel. A code shorter than three characters
 				// throws here.
 				int charId = int.Parse(characterCode.Substring(1, 2));
-				A.k.asf.hz[A.k.asf.hk[charId]] = int.Parse(net.result["characters"][i]["lv"].ToString());
+				A.k.asf.charLevel[A.k.asf.charCodeArray[charId]] = int.Parse(net.result["characters"][i]["lv"].ToString());
 			}
 			List<string> tempCosList = new List<string>();
-			// Slots 5, 6 and 17 with no level add that character's qh entry to the costume list.
-			if(A.k.asf.hz[5] <= 0) {
-				tempCosList.Add("string("+(string)A.k.asf.qh[0]+")");
+			// Slots 5, 6 and 17 with no level add that character's charBaseCostumeCodes entry to the costume list.
+			if(A.k.asf.charLevel[5] <= 0) {
+				tempCosList.Add("string("+(string)A.k.asf.charBaseCostumeCodes[0]+")");
 			}
-			if(A.k.asf.hz[6] <= 0) {
-				tempCosList.Add("string("+(string)A.k.asf.qh[1]+")");
+			if(A.k.asf.charLevel[6] <= 0) {
+				tempCosList.Add("string("+(string)A.k.asf.charBaseCostumeCodes[1]+")");
 			}
-			if(A.k.asf.hz[17] <= 0) {
-				tempCosList.Add("string("+(string)A.k.asf.qh[2]+")");
+			if(A.k.asf.charLevel[17] <= 0) {
+				tempCosList.Add("string("+(string)A.k.asf.charBaseCostumeCodes[2]+")");
 			}
 			
 			for(int i = 0; i < net.result["costumes"].Count; i++) {
@@ -518,12 +518,12 @@ public class GameMaster : MonoBehaviour {
 				int charId = int.Parse(costumeCode.Substring(1, 2));
 				// The costume code's fourth character is the costume index for that character, so
 				// "c053" marks costume 3 of the character mapped from 05.
-				A.k.asf.ib[A.k.asf.hk[charId],int.Parse(costumeCode.Substring(3, 1))] = 1;
+				A.k.asf.costumeOwned[A.k.asf.charCodeArray[charId],int.Parse(costumeCode.Substring(3, 1))] = 1;
 			}
 			// Any of the first five characters without costume 2 adds "c0{i}2" to the list saved
 			// below. Indexes 5 and above are skipped by the i < 5 check.
-			for(int i = 0; i < A.k.asf.hj.Length; i++) {
-				if(A.k.asf.ib[i,2] <= 0) {
+			for(int i = 0; i < A.k.asf.charName.Length; i++) {
+				if(A.k.asf.costumeOwned[i,2] <= 0) {
 					if(i < 5) {
 						tempCosList.Add("string(c0"+i+"2)");
 					}
@@ -535,9 +535,9 @@ public class GameMaster : MonoBehaviour {
 			
 			for(int i = 0; i < net.result["items"].Count; i++) {
 				string itemId = net.result["items"][i]["item_id"].ToString();
-				// Only the third character of the item id selects the slot in ia, so ids that
+				// Only the third character of the item id selects the slot in itemStock, so ids that
 				// differ only in their first two characters share a slot.
-				A.k.asf.ia[int.Parse(itemId.Substring(2,1))] = int.Parse(net.result["items"][i]["qty"].ToString());
+				A.k.asf.itemStock[int.Parse(itemId.Substring(2,1))] = int.Parse(net.result["items"][i]["qty"].ToString());
 			}
 			A.k.asf.OnServerDataLoaded();
 						
@@ -619,27 +619,27 @@ public class GameMaster : MonoBehaviour {
 							{ 
 								// Empty entries (for example from a trailing comma) are dropped by the split.
 								if(itemSplitArr[s].Substring(0,1) == "c" && itemSplitArr[s].Length > 3) {
-									A.k.asf.ic[A.k.asf.hk[int.Parse(itemSplitArr[s].Substring(1,2))],int.Parse(itemSplitArr[s].Substring(3,1))] = offValue;
+									A.k.asf.charSaleValue[A.k.asf.charCodeArray[int.Parse(itemSplitArr[s].Substring(1,2))],int.Parse(itemSplitArr[s].Substring(3,1))] = offValue;
 									if(Debug.isDebugBuild) {
 										Debug.Log("============================ sale item all : "+itemSplitArr[s]+", off : "+offValue);
 									}
 								}
 								else if(itemSplitArr[s].Substring(0,1) == "i") { 
-									A.k.asf.ie[int.Parse(itemSplitArr[s].Substring(1,2))] = offValue;
+									A.k.asf.itemSalePercent[int.Parse(itemSplitArr[s].Substring(1,2))] = offValue;
 								}
 								else if(itemSplitArr[s].Substring(0,1) == "g") { 
 									// Gacha ids carry a one-based index at offset 2, so "g01"
-									// writes ig[0].
-									A.k.asf.ig[int.Parse(itemSplitArr[s].Substring(2,1)) - 1] = offValue;
+									// writes gachaSalePercent[0].
+									A.k.asf.gachaSalePercent[int.Parse(itemSplitArr[s].Substring(2,1)) - 1] = offValue;
 								}
 								else if(itemSplitArr[s] == "js") {
-									A.k.asf.ih[0] = offValue;
+									A.k.asf.packSalePercent[0] = offValue;
 								}
 								else if(itemSplitArr[s] == "cs") {
-									A.k.asf.ih[1] = offValue;
+									A.k.asf.packSalePercent[1] = offValue;
 								} 
 								else if(itemSplitArr[s] == "hs") {
-									A.k.asf.ih[2] = offValue;
+									A.k.asf.packSalePercent[2] = offValue;
 								}
 							}
 						}

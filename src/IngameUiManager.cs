@@ -42,16 +42,16 @@ public class IngameUiManager : MonoBehaviour
 
     #region BOTTOM BTN
     /// <summary>
-    /// One stack count per jz entry. When ou is set and ov is 0, every button gets 1 and the table
+    /// One stack count per charStartNum entry. When isTutorialMode is set and tutorialStep is 0, every button gets 1 and the table
     /// lookups are skipped.
     /// </summary>
     private void InitBtnStackNum()
     {
-        btnStackNum = new int[A.k.asf.jz.Length];
+        btnStackNum = new int[A.k.asf.charStartNum.Length];
 
         bool moreSkill = false;
-        // oi[3] above zero adds itemUI.moreSkill to every button outside the ou/ov case.
-        if(A.k.asf.oi[3] > 0) moreSkill = true; 
+        // mItemEquip[3] above zero adds itemUI.moreSkill to every button outside the tutorial case.
+        if(A.k.asf.mItemEquip[3] > 0) moreSkill = true; 
 
         for (int i = 0; i < btnStackNum.Length; i++)
         {
@@ -61,19 +61,19 @@ public class IngameUiManager : MonoBehaviour
             }
             else
             {
-                btnStackNum[i] = (int)A.k.asf.hl[A.k.asf.jz[i], A.k.asf.hz[A.k.asf.jz[i]]];
+                btnStackNum[i] = (int)A.k.asf.skillStack[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
                 btnStackNum[i] += moreSkill ? _gameManager.itemUI.moreSkill : 0;
 
-				Debug.Log("======================== btn " + i + " : " + A.k.asf.jz[i]);
-                // Only the jz values 0 and 13 get an extra from ho, each behind its own ka check.
-                if(A.k.asf.jz[i] == 0) {
-                    if(A.k.asf.ka[0] > 0) {
-                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[A.k.asf.jz[i]]];
+				Debug.Log("======================== btn " + i + " : " + A.k.asf.charStartNum[i]);
+                // Only the charStartNum values 0 and 13 get an extra from costumeStacks, each behind its own charCostume check.
+                if(A.k.asf.charStartNum[i] == 0) {
+                    if(A.k.asf.charCostume[0] > 0) {
+                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
                     }
-                } else if(A.k.asf.jz[i] == 13) {
-					Debug.Log("======================== shushuCostume " + A.k.asf.ka[A.k.asf.jz[i]]);
-					if(A.k.asf.ka[13] == 1) {
-                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.jz[i], A.k.asf.ka[A.k.asf.jz[i]]];
+                } else if(A.k.asf.charStartNum[i] == 13) {
+					Debug.Log("======================== shushuCostume " + A.k.asf.charCostume[A.k.asf.charStartNum[i]]);
+					if(A.k.asf.charCostume[13] == 1) {
+                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
 					}
                 }
             }
@@ -91,15 +91,15 @@ public class IngameUiManager : MonoBehaviour
         {
             if (A.k.asf.ou && A.k.asf.ov == 0)
             {
-                btnSprtie[i].spriteName = A.k.asf.hj[i] + "0_Btn";
+                btnSprtie[i].spriteName = A.k.asf.charName[i] + "0_Btn";
                 btnSprtie[i].MakePixelPerfect();
                 A.k.asf.kb[i] = i;
             }
             else
             {
-                btnSprtie[i].spriteName = A.k.asf.hj[A.k.asf.jz[i]] + "0_Btn";
+                btnSprtie[i].spriteName = A.k.asf.charName[A.k.asf.charStartNum[i]] + "0_Btn";
                 btnSprtie[i].MakePixelPerfect();
-                A.k.asf.kb[A.k.asf.jz[i]] = i;
+                A.k.asf.kb[A.k.asf.charStartNum[i]] = i;
             }
 
             SetBtnStackLabel(i);
@@ -111,14 +111,14 @@ public class IngameUiManager : MonoBehaviour
     {
         if (A.k.asf.ou && A.k.asf.ov == 0)
         {
-            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.hh[btnNum]];
-            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.hj[btnNum] + "0";
+            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.charColorGroup[btnNum]];
+            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.charName[btnNum] + "0";
             btnSkillNameSprite[btnNum].MakePixelPerfect();
         }
         else
         {
-            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.hh[A.k.asf.jz[btnNum]]];
-            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.hj[A.k.asf.jz[btnNum]] + "0";
+            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.charColorGroup[A.k.asf.charStartNum[btnNum]]];
+            btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.charName[A.k.asf.charStartNum[btnNum]] + "0";
             btnSkillNameSprite[btnNum].MakePixelPerfect();
         }
     }
@@ -140,7 +140,7 @@ public class IngameUiManager : MonoBehaviour
         {
             if (btnStackNum[i] > 0)
             {
-                skillBarTime[i] = (float)A.k.asf.hm[A.k.asf.jz[i], A.k.asf.hz[A.k.asf.jz[i]]];
+                skillBarTime[i] = (float)A.k.asf.hm[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
             }
         }
     }
@@ -172,7 +172,7 @@ public class IngameUiManager : MonoBehaviour
         if (skillBarTime[tempNum] <= 0)
         {
             CalcuBtnStack(tempNum);
-            skillBarTime[tempNum] = (float)A.k.asf.hm[A.k.asf.jz[tempNum], A.k.asf.hz[A.k.asf.jz[tempNum]]];
+            skillBarTime[tempNum] = (float)A.k.asf.hm[A.k.asf.charStartNum[tempNum], A.k.asf.charLevel[A.k.asf.charStartNum[tempNum]]];
         }
     }
 
@@ -208,7 +208,7 @@ public class IngameUiManager : MonoBehaviour
     /// </summary>
     public void ReplaceWildEndLabel(PUZZLERUN_COLOR charNum)
     {
-        wildEndSprite.spriteName = A.k.asf.hj[(int)charNum] + "0_Btn";
+        wildEndSprite.spriteName = A.k.asf.charName[(int)charNum] + "0_Btn";
         wildEndGo.SetActive(true);
     }
 
@@ -236,7 +236,7 @@ public class IngameUiManager : MonoBehaviour
     #region ONCLICK
 
     /// <summary>
-    /// Outside the ou/ov case the button sends the character in jz at its slot, not the slot index.
+    /// Outside the tutorial case the button sends the character in charStartNum at its slot, not the slot index.
     /// </summary>
     public void ClickButton0()
     {   //스킬 버튼 클릭시
@@ -246,7 +246,7 @@ public class IngameUiManager : MonoBehaviour
         }
         else
         {
-            _gameManager.ClickButton(A.k.asf.jz[0]);
+            _gameManager.ClickButton(A.k.asf.charStartNum[0]);
         }
         
     }
@@ -258,7 +258,7 @@ public class IngameUiManager : MonoBehaviour
         }
         else
         {
-            _gameManager.ClickButton(A.k.asf.jz[1]);
+            _gameManager.ClickButton(A.k.asf.charStartNum[1]);
         }
 
     }
@@ -270,7 +270,7 @@ public class IngameUiManager : MonoBehaviour
         }
         else
         {
-            _gameManager.ClickButton(A.k.asf.jz[2]);
+            _gameManager.ClickButton(A.k.asf.charStartNum[2]);
         }
 
     }
@@ -282,7 +282,7 @@ public class IngameUiManager : MonoBehaviour
         }
         else
         {
-            _gameManager.ClickButton(A.k.asf.jz[3]);
+            _gameManager.ClickButton(A.k.asf.charStartNum[3]);
         }
 
     }
@@ -294,7 +294,7 @@ public class IngameUiManager : MonoBehaviour
         }
         else
         {
-            _gameManager.ClickButton(A.k.asf.jz[4]);
+            _gameManager.ClickButton(A.k.asf.charStartNum[4]);
         }
 
     }

@@ -77,10 +77,10 @@ public partial class ShopManager : MonoBehaviour {
 							{
 								// Only a character not owned yet (grade 0) is raised to 1; an owned
 								// one skips the achievement and costume setup through continue.
-								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 0)
+								if (dataInstance.charLevel[dataInstance.charCodeArray[pp]] <= 0)
 								{
-									dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] = 1;
-									CheckCharAchieve(dataInstance.charHeroCountArray[dataInstance.charCodeArray[pp]]);
+									dataInstance.charLevel[dataInstance.charCodeArray[pp]] = 1;
+									CheckCharAchieve(dataInstance.charColorGroup[dataInstance.charCodeArray[pp]]);
 									CreateCostumeCharExtraOne(dataInstance.charCodeArray[pp]);
 								}
 								else
@@ -90,9 +90,9 @@ public partial class ShopManager : MonoBehaviour {
 							{
 								// A costume is only granted while its slot is still 0. A duplicate
 								// grant changes nothing and fires no achievement.
-								if (dataInstance.dataCostumeCharacterArray[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] <= 0)
+								if (dataInstance.costumeOwned[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] <= 0)
 								{
-									dataInstance.dataCostumeCharacterArray[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] = 1;
+									dataInstance.costumeOwned[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] = 1;
 									CheckCostumeAchieve(int.Parse(spl[ii].Substring(3,1)));
 								}
 								else
@@ -104,7 +104,7 @@ public partial class ShopManager : MonoBehaviour {
 							int pp = int.Parse(spl[ii].Substring(1, 2));
 							// The amount is read from position 4 to the end, so it can run to
 							// several digits. Position 3 is never read for items.
-							dataInstance.dataItemArray[pp] += int.Parse(spl[ii].Substring(4));
+							dataInstance.itemStock[pp] += int.Parse(spl[ii].Substring(4));
 						}
 					}
 				}
@@ -246,7 +246,7 @@ public partial class ShopManager : MonoBehaviour {
 				}
 				else
 				{
-					dailyLoginRewardSprite[ii].spriteName = dataInstance.dataItemName[int.Parse(nnp[0].Substring(1, 2))];
+					dailyLoginRewardSprite[ii].spriteName = dataInstance.itemName[int.Parse(nnp[0].Substring(1, 2))];
 					dailyLoginRewardLabel[ii].text = "+" + nnp[0].Substring(4);
 				}
 			}
@@ -305,10 +305,10 @@ public partial class ShopManager : MonoBehaviour {
 							int pp = int.Parse(spl[ii].Substring(1, 2));
 							if (spl[ii].Substring(3,1) == "0")
 							{
-								if (dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] <= 0)
+								if (dataInstance.charLevel[dataInstance.charCodeArray[pp]] <= 0)
 								{
-									dataInstance.dataCharacterGradeArray[dataInstance.charCodeArray[pp]] = 1;
-									CheckCharAchieve(dataInstance.charHeroCountArray[dataInstance.charCodeArray[pp]]);
+									dataInstance.charLevel[dataInstance.charCodeArray[pp]] = 1;
+									CheckCharAchieve(dataInstance.charColorGroup[dataInstance.charCodeArray[pp]]);
 									CreateCostumeCharExtraOne(dataInstance.charCodeArray[pp]);
 								}
 								else
@@ -316,9 +316,9 @@ public partial class ShopManager : MonoBehaviour {
 							}
 							else
 							{
-								if (dataInstance.dataCostumeCharacterArray[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] <= 0)
+								if (dataInstance.costumeOwned[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] <= 0)
 								{
-									dataInstance.dataCostumeCharacterArray[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] = 1;
+									dataInstance.costumeOwned[dataInstance.charCodeArray[pp], int.Parse(spl[ii].Substring(3,1))] = 1;
 									CheckCostumeAchieve(int.Parse(spl[ii].Substring(3,1)));
 								}
 								else
@@ -328,7 +328,7 @@ public partial class ShopManager : MonoBehaviour {
 						else
 						{
 							int pp = int.Parse(spl[ii].Substring(1, 2));
-							dataInstance.dataItemArray[pp] += int.Parse(spl[ii].Substring(4));
+							dataInstance.itemStock[pp] += int.Parse(spl[ii].Substring(4));
 						}
 					}
 				}
@@ -505,8 +505,8 @@ public partial class ShopManager : MonoBehaviour {
 		
 		for (int ii = 0; ii < resultView.startCharSprite.Length; ii++)
 		{
-			int nCostumeIndex = dataInstance.charCostumeArray[dataInstance.playCharacterArray[ii]];
-			resultView.startCharSprite[ii].spriteName = dataInstance.dataCharInfoKeyArray[dataInstance.playCharacterArray[ii]] + nCostumeIndex.ToString();
+			int nCostumeIndex = dataInstance.charCostume[dataInstance.charStartNum[ii]];
+			resultView.startCharSprite[ii].spriteName = dataInstance.charName[dataInstance.charStartNum[ii]] + nCostumeIndex.ToString();
 			resultView.startCharSprite[ii].MakePixelPerfect();
 			resultView.startCharOutline[ii].SetActive(false);
 
@@ -636,7 +636,7 @@ public partial class ShopManager : MonoBehaviour {
 		StartCoroutine(RoutineResultAdCountPlus());
 		for (int ii = 0; ii < 5; ii++)
 		{
-			if (dataInstance.charCostumeArray[dataInstance.playCharacterArray[ii]] > 0)
+			if (dataInstance.charCostume[dataInstance.charStartNum[ii]] > 0)
 			{
 				Transform tempTarget = spawnPools.spawnPoolParticle.Spawn(costumeBonusCharFx, resultView.startCharSprite[ii].transform.position, Quaternion.identity);
 				resultView.startCharOutline[ii].SetActive(true);
@@ -647,7 +647,7 @@ public partial class ShopManager : MonoBehaviour {
 				
 				// Only characters 1, 2 and 4 get an extra particle at the coin, exp and score
 				// labels. Each particle is despawned after 2 seconds.
-				switch(dataInstance.playCharacterArray[ii])
+				switch(dataInstance.charStartNum[ii])
 				{
 				case 1:
 				{						

@@ -188,8 +188,8 @@ public partial class ShopManager : MonoBehaviour
 
 	/// <summary>
 	/// Codes starting with "c" give a character ("cNN0") or costume slot S ("cNNS"); NN is two
-	/// digits at positions 1-2. Any other code adds the number from index 4 on to ia[NN]. For
-	/// example, "i05_30" adds 30 to ia[5]. Short, non-numeric or out-of-range codes throw into the
+	/// digits at positions 1-2. Any other code adds the number from index 4 on to itemStock[NN]. For
+	/// example, "i05_30" adds 30 to itemStock[5]. Short, non-numeric or out-of-range codes throw into the
 	/// empty catches below and are skipped without changing anything.
 	/// </summary>
 	private void AddRewardItem(string item)
@@ -203,30 +203,30 @@ public partial class ShopManager : MonoBehaviour
 				{
 					// The character is granted only if it is not owned yet. Setting it to 1 also
 					// runs the achievement check and builds the costume extra.
-					if (dataInstance.hz[(int)dataInstance.hk[num]] > 0)
+					if (dataInstance.charLevel[(int)dataInstance.charCodeArray[num]] > 0)
 					{
 						return;
 					}
-					dataInstance.hz[(int)dataInstance.hk[num]] = 1;
-					CheckCharAchieve((int)dataInstance.hh[(int)dataInstance.hk[num]]);
-					CreateCostumeCharExtraOne((int)dataInstance.hk[num]);
+					dataInstance.charLevel[(int)dataInstance.charCodeArray[num]] = 1;
+					CheckCharAchieve((int)dataInstance.charColorGroup[(int)dataInstance.charCodeArray[num]]);
+					CreateCostumeCharExtraOne((int)dataInstance.charCodeArray[num]);
 				}
 				else
 				{
 					// A costume that is already owned returns early, so its achievement is not
 					// counted twice.
-					if (dataInstance.ib[(int)dataInstance.hk[num], int.Parse(item.Substring(3, 1))] > 0)
+					if (dataInstance.costumeOwned[(int)dataInstance.charCodeArray[num], int.Parse(item.Substring(3, 1))] > 0)
 					{
 						return;
 					}
-					dataInstance.ib[(int)dataInstance.hk[num], int.Parse(item.Substring(3, 1))] = 1;
+					dataInstance.costumeOwned[(int)dataInstance.charCodeArray[num], int.Parse(item.Substring(3, 1))] = 1;
 					CheckCostumeAchieve(int.Parse(item.Substring(3, 1)));
 				}
 			}
 			else
 			{
 				int num2 = int.Parse(item.Substring(1, 2));
-				dataInstance.ia[num2] += int.Parse(item.Substring(4));
+				dataInstance.itemStock[num2] += int.Parse(item.Substring(4));
 			}
 		}
 		catch (IndexOutOfRangeException)
@@ -736,7 +736,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			shopProfileView.myCharChangeBtnGo.SetActive(false);
 		}
-		shopProfileView.charSprite.spriteName = ((friendData.extraData.myCharName == null) ? ((string)dataInstance.ll) : friendData.extraData.myCharName);
+		shopProfileView.charSprite.spriteName = ((friendData.extraData.myCharName == null) ? ((string)dataInstance.defaultProfileChar) : friendData.extraData.myCharName);
 		shopProfileView.charSprite.MakePixelPerfect();
 		string[] array;
 		if (!string.IsNullOrEmpty(friendData.extraData.combineChar) && friendData.extraData.combineChar.Length > 0)
@@ -928,15 +928,15 @@ public partial class ShopManager : MonoBehaviour
 	{
 		for (int i = 0; i < myCharSlot.Length; i++)
 		{
-			// Slots beyond the number of characters in hj are hidden; the rest show owned or
-			// locked according to hz.
-			if (i >= dataInstance.hj.Length)
+			// Slots beyond the number of characters in charName are hidden; the rest show owned or
+			// locked according to charLevel.
+			if (i >= dataInstance.charName.Length)
 			{
 				myCharSlot[i].gameObject.SetActive(false);
 				continue;
 			}
 			myCharSlot[i].gameObject.SetActive(true);
-			if (dataInstance.hz[i] > 0)
+			if (dataInstance.charLevel[i] > 0)
 			{
 				myCharSlot[i].HaveChar();
 			}

@@ -10,7 +10,7 @@ public partial class ShopManager : MonoBehaviour {
 	/// </summary>
 	public void ClickMyCharOkBtn(){
 		
-		KakaoLocalUser.Instance.extraData.myCharName = dataInstance.SelectChars[tempMyChar] + "0";
+		KakaoLocalUser.Instance.extraData.myCharName = dataInstance.charName[tempMyChar] + "0";
 		ObscuredPrefs.SetString (A.k.asf.path+A.k.asf.myCharKey, KakaoLocalUser.Instance.extraData.myCharName);
 		
 		if (Debug.isDebugBuild) Debug.Log("============================= Save myChar : "+A.k.asf.path+A.k.asf.myCharKey +" - "+KakaoLocalUser.Instance.extraData.myCharName);
@@ -198,10 +198,10 @@ public partial class ShopManager : MonoBehaviour {
 
 		if(Debug.isDebugBuild) Debug.Log("Click Request UpgradeChar by Coin");
 		d40ColGo.SetActive (true);
-		GameMaster.Instance.RequestUpgradeChar (A.k.asf.SelectChars[shopEndState]+"0", (A.k.asf.CharLevels[shopEndState]+1), 0, 0, (TorretiaNetManager net) => {
+		GameMaster.Instance.RequestUpgradeChar (A.k.asf.charName[shopEndState]+"0", (A.k.asf.charLevel[shopEndState]+1), 0, 0, (TorretiaNetManager net) => {
 			d40ColGo.SetActive(false);
 			if (net.isSuccess) {
-				A.k.asf.CharLevels[shopEndState]++;
+				A.k.asf.charLevel[shopEndState]++;
 				shopCharView.charUpgradePlayMaker.Fsm.Event("UpEffect");
 				SetShopCharView ();
 				SetShopCharDescValue ();

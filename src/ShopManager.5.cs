@@ -27,9 +27,9 @@ public partial class ShopManager : MonoBehaviour
 		for(int i=0; i<5; i++){
 			// Slot i shows the character at mCharNameNum[i]: its name with the equipped costume
 			// appended, and its current level.
-			int level = dataInstance.mCharLev[dataInstance.mCharNameNum[i]];
+			int level = dataInstance.charLevel[dataInstance.charStartNum[i]];
 			
-			shopItemView.startNewSprite[i].spriteName = dataInstance.mCharName[dataInstance.mCharNameNum[i]] + dataInstance.currCostume[dataInstance.mCharNameNum[i]].ToString();
+			shopItemView.startNewSprite[i].spriteName = dataInstance.charName[dataInstance.charStartNum[i]] + dataInstance.charCostume[dataInstance.charStartNum[i]].ToString();
 			shopItemView.startNewSprite[i].MakePixelPerfect();
 			shopItemView.startNewLvLabel[i].text = "Lv. " + level;
 		}
@@ -90,7 +90,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// itemStackLabel may have more slots than mItem has entries, and this guard stops the
 			// equip pass at the end of mItem.
-			if(i >= dataInstance.mItem.Length)
+			if(i >= dataInstance.itemStock.Length)
 				break;
 
 			if(dataInstance.mItemEquip[i] > 0)
@@ -102,23 +102,23 @@ public partial class ShopManager : MonoBehaviour
 					shopItemView.itemEquipGo[i].SetActive(true);
 					dataInstance.mItemEquip[i] = 1;
 				}
-				else if(dataInstance.mItem[i] > 0)
+				else if(dataInstance.itemStock[i] > 0)
 				{
 					shopItemView.itemEquipGo[i].SetActive(true);
 					// Owned stock is used up the moment the item is marked equipped.
 					// RestoreShopItem or ClickShopItemBuyBtn gives it back if the item is
 					// unequipped or the shop closes.
-					dataInstance.mItem[i]--;
+					dataInstance.itemStock[i]--;
 					dataInstance.mItemEquip[i] = 1;
 				}
 				else if(i <= 3)
 				{
-					if(dataInstance.mSaleItemPrecent[i] > 0)
+					if(dataInstance.itemSalePercent[i] > 0)
 					{
 						// Integer sale price. For example, price 1,000 at 15% off is 1000 -
 						// 150000/100 = 850. Because of integer division, price 99 at 10% off is 99
 						// - 9 = 90.
-						equipTotalCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+						equipTotalCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.itemSalePercent[i] / 100);
 					}
 					else
 					{
@@ -136,11 +136,11 @@ public partial class ShopManager : MonoBehaviour
 					{
 						shopItemView.noCoinPopupGo.SetActive(true);
 						
-						if( dataInstance.mSaleItemPrecent[i] > 0)
+						if( dataInstance.itemSalePercent[i] > 0)
 						{
 							// Takes the failed item's cost back out of the running total so that
 							// only affordable items are deducted at the end.
-							equipTotalCoin -= dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+							equipTotalCoin -= dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.itemSalePercent[i] / 100);
 						}
 						else
 						{
@@ -167,9 +167,9 @@ public partial class ShopManager : MonoBehaviour
 		// long as itemStackLabel.
 		for(int i=0; i < shopItemView.itemStackLabel.Length; i++)
 		{
-				if(dataInstance.mItem[i] > 0)
+				if(dataInstance.itemStock[i] > 0)
 				{
-					shopItemView.itemStackLabel[i].text = dataInstance.mItem[i].ToString();
+					shopItemView.itemStackLabel[i].text = dataInstance.itemStock[i].ToString();
 					shopItemView.itemStackLabel[i].gameObject.SetActive(true);
 				}
 				else
@@ -225,7 +225,7 @@ public partial class ShopManager : MonoBehaviour
 				shopItemView.itemPriceBuyBtnLabel.gameObject.SetActive(true);
 				shopItemView.itemEquipFreeGo.SetActive(false);
 			}
-			else if(dataInstance.mItem[shopEndState] > 0)// 소지중
+			else if(dataInstance.itemStock[shopEndState] > 0)// 소지중
 			{
 				shopItemView.itemDrawGo.SetActive(false);
 				shopItemView.itemGachaLevelLockGo.SetActive(false);
@@ -264,14 +264,14 @@ public partial class ShopManager : MonoBehaviour
 					shopItemView.itemPriceBuyBtnLabel.gameObject.SetActive(true);
 					
 					if(Debug.isDebugBuild)
-						Debug.Log("============================ sale item : " + dataInstance.mSaleItemPrecent[shopEndState]);
-					if(dataInstance.mSaleItemPrecent[shopEndState] > 0)
+						Debug.Log("============================ sale item : " + dataInstance.itemSalePercent[shopEndState]);
+					if(dataInstance.itemSalePercent[shopEndState] > 0)
 					{
 						// On sale, btnSalePriceLabel shows the full price and the buy label shows
 						// the discounted price, worked out the same way as in SetShopItemView.
 						shopItemView.btnSalePriceLabel.text = priceUnitMark[dataInstance.mPurType[shopEndState]] + dataInstance.mPrice[shopEndState].ToString("n0");
 						
-						int salePrice = dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.mSaleItemPrecent[shopEndState] / 100);
+						int salePrice = dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.itemSalePercent[shopEndState] / 100);
 
 						shopItemView.itemPriceBuyBtnLabel.text = priceUnitMark[dataInstance.mPurType[shopEndState]] + salePrice.ToString("n0");
 						shopItemView.btnSaleGo.SetActive(true);
@@ -326,11 +326,11 @@ public partial class ShopManager : MonoBehaviour
 			}
 			else if(dataInstance.mItemEquip[shopEndState] == 1)
 			{
-				dataInstance.mItem[shopEndState]++;
+				dataInstance.itemStock[shopEndState]++;
 			}
-			else if( dataInstance.mSaleItemPrecent[shopEndState] > 0)
+			else if( dataInstance.itemSalePercent[shopEndState] > 0)
 			{
-				dataInstance.userCoin += dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.mSaleItemPrecent[shopEndState] / 100);
+				dataInstance.userCoin += dataInstance.mPrice[shopEndState] - (dataInstance.mPrice[shopEndState] * dataInstance.itemSalePercent[shopEndState] / 100);
 			}
 			else
 			{
@@ -343,7 +343,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			// A gacha item with no stock cannot be equipped. The draw popup opens only once gacha
 			// is unlocked; otherwise the tap does nothing.
-			if(shopEndState > 3 && dataInstance.mItem[shopEndState] <= 0)
+			if(shopEndState > 3 && dataInstance.itemStock[shopEndState] <= 0)
 			{
 				if(dataInstance.userLevel >= dataInstance.GACHA_OPEN_STAGE )
 				{
@@ -370,7 +370,7 @@ public partial class ShopManager : MonoBehaviour
 	/// </summary>
 	public void RestoreShopItem()
 	{
-		for(int i=0; i < dataInstance.mShopOutItemDescs.Length; i++)
+		for(int i=0; i < dataInstance.itemName.Length; i++)
 		{
 			// Tutorial-free equips cost nothing, so there is nothing to refund.
 			if(dataInstance.m_tutoDefault && (dataInstance.userLevel < dataInstance.m_tutoStage) && i <= 3) // 장비
@@ -380,11 +380,11 @@ public partial class ShopManager : MonoBehaviour
 			{
 				if(dataInstance.mItemEquip[i] == 1)
 				{
-					dataInstance.mItem[i]++;
+					dataInstance.itemStock[i]++;
 				}
-				else if( dataInstance.mSaleItemPrecent[i] > 0)
+				else if( dataInstance.itemSalePercent[i] > 0)
 				{
-					dataInstance.userCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+					dataInstance.userCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.itemSalePercent[i] / 100);
 				}
 				else
 				{
@@ -482,7 +482,7 @@ public partial class ShopManager : MonoBehaviour
 				if(dataInstance.mItemEquip[i] == 1)
 					jSon.Append(",\"i" + i.ToString("00") + "\":1");
 				else if(dataInstance.mItemEquip[i] == 2)
-					useCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.mSaleItemPrecent[i] / 100);
+					useCoin += dataInstance.mPrice[i] - (dataInstance.mPrice[i] * dataInstance.itemSalePercent[i] / 100);
 			}
 			jSon.Append(",\"coin\":" + useCoin + "}");
 			GameMaster.Instance.RequestUseBuyItem(jSon.ToString(), delegate(TorretiaNetManager net) { onUseBuyItem = net.isSuccess; });
@@ -1112,7 +1112,7 @@ public partial class ShopManager : MonoBehaviour
 					}
 					else
 					{
-						inviteRewardSprite[i].spriteName = dataInstance.mShopOutItemDescs[int.Parse(splitItems[0].Substring(1,2))];
+						inviteRewardSprite[i].spriteName = dataInstance.itemName[int.Parse(splitItems[0].Substring(1,2))];
 						inviteRewardQtyLabel[i].text = "+" + splitItems[0].Substring(4);
 					}
 				}

@@ -102,25 +102,25 @@ public partial class ShopManager : MonoBehaviour {
 						if (getItem[i].Substring(3,1) == "0") { // char
 							// A character is only granted when it is not owned yet (level 0), and
 							// then it is set to 1.
-							if (dataInstance.hz[dataInstance.hk[index]] <= 0) {
+							if (dataInstance.charLevel[dataInstance.charCodeArray[index]] <= 0) {
 								inviteView.popupItemSprite.spriteName = getItem[i].Substring(0,4);
-								dataInstance.hz[dataInstance.hk[index]] = 1;
-								CheckCharAchieve(dataInstance.hh[dataInstance.hk[index]]);
-								CreateCostumeCharExtraOne(dataInstance.hk[index]);
+								dataInstance.charLevel[dataInstance.charCodeArray[index]] = 1;
+								CheckCharAchieve(dataInstance.charColorGroup[dataInstance.charCodeArray[index]]);
+								CreateCostumeCharExtraOne(dataInstance.charCodeArray[index]);
 							}
 						} else { // costume
-							// hk maps the two-digit index to a row of ib; the costume slot from
+							// charCodeArray maps the two-digit index to a row of costumeOwned; the costume slot from
 							// char 3 is the column.
-							if (dataInstance.ib[dataInstance.hk[index],int.Parse(getItem[i].Substring(3,1))] <= 0) {
+							if (dataInstance.costumeOwned[dataInstance.charCodeArray[index],int.Parse(getItem[i].Substring(3,1))] <= 0) {
 								inviteView.popupItemSprite.spriteName = getItem[i].Substring(0,4);
-								dataInstance.ib[dataInstance.hk[index],int.Parse(getItem[i].Substring(3,1))] = 1;
+								dataInstance.costumeOwned[dataInstance.charCodeArray[index],int.Parse(getItem[i].Substring(3,1))] = 1;
 								CheckCostumeAchieve(int.Parse(getItem[i].Substring(3,1)));
 							}
 						}
 					} else { // items
 						int index = int.Parse(getItem[i].Substring(1,2));
-						inviteView.popupItemSprite.spriteName = dataInstance.qi[index];
-						dataInstance.ia[index] += int.Parse(getItem[i].Substring(4));
+						inviteView.popupItemSprite.spriteName = dataInstance.itemName[index];
+						dataInstance.itemStock[index] += int.Parse(getItem[i].Substring(4));
 					}
 				}
 			}
@@ -246,18 +246,18 @@ public partial class ShopManager : MonoBehaviour {
 		shopGachaView.socialPointLabel.text = A.k.asf.userSocialPoint.ToString();//SocialPoint
 		CheckGachaTime();
 		for (int i=0; i<shopGachaView.bottomItemCountLabel.Length; i++) {
-			// The bottom row of gacha labels shows items 4 and up of ia, so labels[i] is ia[i+4].
-			int itemCount = dataInstance.ia[i+4];
+			// The bottom row of gacha labels shows items 4 and up of itemStock, so labels[i] is itemStock[i+4].
+			int itemCount = dataInstance.itemStock[i+4];
 			shopGachaView.bottomItemCountLabel[i].text = (itemCount==0?string.Empty:itemCount.ToString());
 			shopGachaView.bottomItemSprite[i].color = (itemCount==0?noCountColor:Color.white);
 		}
 		
-		if (dataInstance.ig[0] > 0) {
+		if (dataInstance.gachaSalePercent[0] > 0) {
 			shopGachaView.socialGachaNormalLabel.gameObject.SetActive(false);
-			// Sale price uses integer percent math. With price 1000 and ig[0] = 15, the discount
+			// Sale price uses integer percent math. With price 1000 and gachaSalePercent[0] = 15, the discount
 			// 15000/100 = 150 gives 850; the division truncates, so 999 at 15% gives 999 - 149 =
 			// 850.
-			int finalPrice = socialGachaPrice - ((socialGachaPrice * dataInstance.ig[0]) / 100);
+			int finalPrice = socialGachaPrice - ((socialGachaPrice * dataInstance.gachaSalePercent[0]) / 100);
 			shopGachaView.socialGachaSalePriceLabel.text = finalPrice.ToString("n0");
 			shopGachaView.socialGachaOrigPriceLabel.text = socialGachaPrice.ToString("n0");
 			
@@ -273,10 +273,10 @@ public partial class ShopManager : MonoBehaviour {
 			PlayMakerGlobals.Instance.Variables.GetFsmInt("gachaFPrice").Value = socialGachaPrice;
 		}
 		
-		if (dataInstance.ig[1] > 0) {
+		if (dataInstance.gachaSalePercent[1] > 0) {
 			shopGachaView.coinGachaNormalLabel.gameObject.SetActive(false);
 
-			int finalPrice = coinGachaPrice - ((coinGachaPrice * dataInstance.ig[1]) / 100);
+			int finalPrice = coinGachaPrice - ((coinGachaPrice * dataInstance.gachaSalePercent[1]) / 100);
 			shopGachaView.coinGachaSalePriceLabel.text = finalPrice.ToString("n0");
 			shopGachaView.coinGachaOrigPriceLabel.text = coinGachaPrice.ToString("n0");
 			
@@ -391,17 +391,17 @@ public partial class ShopManager : MonoBehaviour {
 			// items
 			int index = int.Parse(gachaName[0].Substring(1));
 			if (gachaName[2] == "Normal") {
-				dataInstance.ia[index]++;
+				dataInstance.itemStock[index]++;
 				GameMaster.Instance.RequestReward(4, 5, gachaName[0], 1);
 			}
 			else {
-				dataInstance.ia[index] += 3;
+				dataInstance.itemStock[index] += 3;
 				GameMaster.Instance.RequestReward(4, 5, gachaName[0], 3);
 			}
 			
-			shopItemView.itemStackLabel[index].text = dataInstance.ia[index].ToString();
+			shopItemView.itemStackLabel[index].text = dataInstance.itemStock[index].ToString();
 			for (int i=0; i<shopGachaView.bottomItemCountLabel.Length; i++) {
-				int itemCount = dataInstance.ia[i+4];
+				int itemCount = dataInstance.itemStock[i+4];
 				shopGachaView.bottomItemCountLabel[i].text = (itemCount==0?string.Empty:itemCount.ToString());
 				shopGachaView.bottomItemSprite[i].color = (itemCount==0?noCountColor:Color.white);
 			}
@@ -411,15 +411,15 @@ public partial class ShopManager : MonoBehaviour {
 			if (gachaName[0].Substring(3) == "0") {
 				// Unlike the invite path, which grants at level 0 or 1, this grants only at level
 				// 0, so a level 1 character is not granted here.
-				if (dataInstance.hz[dataInstance.hk[index]] <= 0) {
-					dataInstance.hz[dataInstance.hk[index]] = 1;
+				if (dataInstance.charLevel[dataInstance.charCodeArray[index]] <= 0) {
+					dataInstance.charLevel[dataInstance.charCodeArray[index]] = 1;
 					GameMaster.Instance.RequestReward(5, 5, gachaName[0], 1);
-					CheckCharAchieve(dataInstance.hh[dataInstance.hk[index]]);
-					CreateCostumeCharExtraOne(dataInstance.hk[index]);
+					CheckCharAchieve(dataInstance.charColorGroup[dataInstance.charCodeArray[index]]);
+					CreateCostumeCharExtraOne(dataInstance.charCodeArray[index]);
 				}
 			} else {
-				if (dataInstance.ib[dataInstance.hk[index],int.Parse(gachaName[0].Substring(3))] <= 0) {
-					dataInstance.ib[dataInstance.hk[index],int.Parse(gachaName[0].Substring(3))] = 1;
+				if (dataInstance.costumeOwned[dataInstance.charCodeArray[index],int.Parse(gachaName[0].Substring(3))] <= 0) {
+					dataInstance.costumeOwned[dataInstance.charCodeArray[index],int.Parse(gachaName[0].Substring(3))] = 1;
 					GameMaster.Instance.RequestReward(6, 5, gachaName[0], 1);
 					CheckCostumeAchieve(int.Parse(gachaName[0].Substring(3)));
 				}
@@ -495,10 +495,10 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	public void ClickCoinGachaBtn() {
-		if (dataInstance.ig[1] > 0) {
+		if (dataInstance.gachaSalePercent[1] > 0) {
 			// This price is kept in tempSaleGachaPrice so the callback takes off exactly what was
 			// asked for, even if the sale ends in between.
-			tempSaleGachaPrice = coinGachaPrice - ((coinGachaPrice * dataInstance.ig[1]) / 100);
+			tempSaleGachaPrice = coinGachaPrice - ((coinGachaPrice * dataInstance.gachaSalePercent[1]) / 100);
 		} else {
 			tempSaleGachaPrice = coinGachaPrice;
 		}
@@ -518,8 +518,8 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	public void ClickSocialGachaBtn() {
-		if (dataInstance.ig[0] > 0) {
-			tempSaleGachaPrice = socialGachaPrice - ((socialGachaPrice * dataInstance.ig[0]) / 100);
+		if (dataInstance.gachaSalePercent[0] > 0) {
+			tempSaleGachaPrice = socialGachaPrice - ((socialGachaPrice * dataInstance.gachaSalePercent[0]) / 100);
 		} else {
 			tempSaleGachaPrice = socialGachaPrice;
 		}
@@ -553,19 +553,19 @@ public partial class ShopManager : MonoBehaviour {
 	// ====================================================================================================================
 	#region Character
 	void SetShopCharView() {
-		for (int i=0; i<dataInstance.ka.Length; i++) {
-			int costumeIndex = dataInstance.ka[i];
-			shopCharView.charReadySprite[i].spriteName = dataInstance.hj[i]+costumeIndex.ToString();
+		for (int i=0; i<dataInstance.charCostume.Length; i++) {
+			int costumeIndex = dataInstance.charCostume[i];
+			shopCharView.charReadySprite[i].spriteName = dataInstance.charName[i]+costumeIndex.ToString();
 			shopCharView.charReadySprite[i].MakePixelPerfect();
 			
-			// hz is the character level, and 0 means not owned. The banner is yellow for levels
+			// charLevel is the character level, and 0 means not owned. The banner is yellow for levels
 			// 1-3, blue for 4-7, and red for 8 and up.
-			if (A.k.asf.hz[i] > 0) {
-				shopCharView.charLvLabel[i].text = "Lv."+A.k.asf.hz[i].ToString();
+			if (A.k.asf.charLevel[i] > 0) {
+				shopCharView.charLvLabel[i].text = "Lv."+A.k.asf.charLevel[i].ToString();
 				shopCharView.charLvLabel[i].transform.parent.gameObject.SetActive(true);
-				if (A.k.asf.hz[i] < 4)
+				if (A.k.asf.charLevel[i] < 4)
 					shopCharView.charLvBannerSprite[i].spriteName = "Lv_Banner_Yellow";
-				else if (A.k.asf.hz[i] < 8)
+				else if (A.k.asf.charLevel[i] < 8)
 					shopCharView.charLvBannerSprite[i].spriteName = "Lv_Banner_Blue";
 				else
 					shopCharView.charLvBannerSprite[i].spriteName = "Lv_Banner_Red";
@@ -578,9 +578,9 @@ public partial class ShopManager : MonoBehaviour {
 			}
 			else {
 				
-				// hq 2 hides an unowned character completely; any other unowned character is shown
+				// charHideState 2 hides an unowned character completely; any other unowned character is shown
 				// greyed out.
-				if (dataInstance.hq[i] ==2) {
+				if (dataInstance.charHideState[i] ==2) {
 					shopCharView.charGo[i].SetActive(false);
 				} else {
 					shopCharView.charLvLabel[i].transform.parent.gameObject.SetActive(false);

@@ -40,7 +40,7 @@ public partial class ShopManager : MonoBehaviour {
 			}
 			shopCharView.btnPriceLabel.gameObject.SetActive(true);
 		} else {
-			useLv = A.k.asf.currCharLevel[shopEndState];
+			useLv = A.k.asf.charLevel[shopEndState];
 			// Ten is the hard cap for the max-level badge here, independent of maxLv;
 			// ClickShopCharBuyBtn separately refuses upgrades once useLv reaches maxLv.
 			if(10 <= useLv) {
@@ -135,12 +135,12 @@ public partial class ShopManager : MonoBehaviour {
 					GameMaster.Instance.RequestBuyChar(dataInstance.charName[shopEndState] + "0", useGold, 0, delegate(TorretiaNetManager net) { 
 			              	d40ColGo.SetActive(false);
 			              	if (net.isSuccess) {
-			                   	CheckCharAchieve((int)dataInstance.charOrder[shopEndState]);
+			                   	CheckCharAchieve((int)dataInstance.charColorGroup[shopEndState]);
 			                   	storePopupView.buySuccessGo.SetActive(true);
 			                   	// Local balance and level change only after the server confirms,
 			                   	// so a failed request leaves both untouched.
 			                   	dataInstance.userCoin -= useGold;
-								dataInstance.currCharLevel[shopEndState]++;
+								dataInstance.charLevel[shopEndState]++;
 								shopBtnMgrPlayMaker.Fsm.Event("Unlock Lev");
 								SetTopbarPanel();
 								// The level increment must precede the view refresh, so the
@@ -171,10 +171,10 @@ public partial class ShopManager : MonoBehaviour {
 					GameMaster.Instance.RequestBuyChar(dataInstance.charName[shopEndState] + "0", 0, useGold, delegate(TorretiaNetManager net) { 
 			              	d40ColGo.SetActive(false);
 			              	if (net.isSuccess) {
-			                   	CheckCharAchieve((int)dataInstance.charOrder[shopEndState]);
+			                   	CheckCharAchieve((int)dataInstance.charColorGroup[shopEndState]);
 			                   	storePopupView.buySuccessGo.SetActive(true);
 			                   	dataInstance.userJewel -= useGold;
-								dataInstance.currCharLevel[shopEndState]++;
+								dataInstance.charLevel[shopEndState]++;
 							
 								shopBtnMgrPlayMaker.Fsm.Event("Unlock Lev");
 								SetTopbarPanel();
@@ -199,11 +199,11 @@ public partial class ShopManager : MonoBehaviour {
 				d40ColGo.SetActive(true);
 				// The server receives the target level (current + 1) together with the coin cost
 				// read from skillPrice.
-				GameMaster.Instance.RequestUpgradeChar(dataInstance.charName[shopEndState] + "0", (dataInstance.currCharLevel[shopEndState] + 1), useGold, 0, delegate(TorretiaNetManager net) {
+				GameMaster.Instance.RequestUpgradeChar(dataInstance.charName[shopEndState] + "0", (dataInstance.charLevel[shopEndState] + 1), useGold, 0, delegate(TorretiaNetManager net) {
 			              	d40ColGo.SetActive(false);
 			              	if (net.isSuccess) {
 			                	dataInstance.userCoin -= useGold;
-								dataInstance.currCharLevel[shopEndState]++;
+								dataInstance.charLevel[shopEndState]++;
 
 								shopCharView.charUpgradePlayMaker.Fsm.Event("UpEffect");
 								SetTopbarPanel();
@@ -248,7 +248,7 @@ public partial class ShopManager : MonoBehaviour {
 		// start at index 5, so list position equals character index.
 		for (int i = 5; i < dataInstance.charName.Length; i++) {
 			CostumeCharSelect target = null;
-			if (dataInstance.currCharLevel[i] > 0) {
+			if (dataInstance.charLevel[i] > 0) {
 				GameObject obj = NGUITools.AddChild(costumeGrid.gameObject,costumeCharExtraPref);
 				target = obj.GetComponent<CostumeCharSelect>();
 				target.shopManager = this;
@@ -258,7 +258,7 @@ public partial class ShopManager : MonoBehaviour {
 				// sort by character index.
 				obj.name = obj.name + ((i<10)?"0"+i.ToString():i.ToString());
 				target.prefGo = obj;
-				int currCostume = dataInstance.currCostume[i];
+				int currCostume = dataInstance.charCostume[i];
 				target.costumeBaseChar.spriteName = dataInstance.charName[i] + currCostume.ToString();
 			} else {
 				// A locked character still gets a list slot, via a bare CostumeCharSelect, so
@@ -277,7 +277,7 @@ public partial class ShopManager : MonoBehaviour {
 		target.selectCharName = (PUZZLERUN_COLOR)charNum;
 		target.costumeBaseCharName.text = descTitleNameEng[charNum];
 		obj.name = obj.name + ((charNum<10)?"0"+charNum.ToString():charNum.ToString());
-		int currCostume = dataInstance.currCostume[charNum];
+		int currCostume = dataInstance.charCostume[charNum];
 		target.costumeBaseChar.spriteName = dataInstance.charName[charNum] + currCostume.ToString();
 		// Assumes costumeCharList already holds an entry at charNum, which CreateCostumeCharExtra
 		// provides.
@@ -286,7 +286,7 @@ public partial class ShopManager : MonoBehaviour {
 	}
 
 	void SetCostumeChar(int charNum) {
-		int currCostume = dataInstance.currCostume[charNum];
+		int currCostume = dataInstance.charCostume[charNum];
 		// Null entries are skipped so locked characters without a sprite do not throw.
 		if (shopCostumeView.costumeCharList[charNum] == null) return;
 		shopCostumeView.costumeCharList[charNum].spriteName = dataInstance.charName[charNum] + currCostume.ToString();
@@ -310,10 +310,10 @@ public partial class ShopManager : MonoBehaviour {
 				continue;
 			}
 			string imgName = dataInstance.charName[charNum] + i.ToString();
-			if (dataInstance.costumeBuyList[charNum, i] == 1) {
+			if (dataInstance.costumeOwned[charNum, i] == 1) {
 				// Sprite names are the character name followed by the costume tier; tier 0 is the
 				// base look.
-				shopCostumeView.costumeSlot[i-1].SetHave(imgName, (dataInstance.currCostume[charNum] == i));
+				shopCostumeView.costumeSlot[i-1].SetHave(imgName, (dataInstance.charCostume[charNum] == i));
 			} else if((int)dataInstance.costumeStatus[charNum, i] == 1) {
 				shopCostumeView.costumeSlot[i-1].SetNotHave(priceUnitMark[(int)dataInstance.costumePriceType[charNum, i]] + dataInstance.costumePrice[charNum, i].ToString(), imgName);
 			} else {
@@ -326,11 +326,11 @@ public partial class ShopManager : MonoBehaviour {
 	void SetCostumeBuyBtn() {
 		// Picking a hidden or unsold, unowned slot reverts to the previously valid tier before the
 		// button is drawn.
-		if ((int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 2 || (dataInstance.costumeBuyList[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 0)) {
+		if ((int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 2 || (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 0)) {
 			if(Debug.isDebugBuild) Debug.Log("================================= noSale slot");
 			shopCostumeTier = prevCostumeTier;
 		}
-		if (dataInstance.costumeBuyList[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 1) {
+		if (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 1) {
 			// Costume discounts reuse charSaleValue with the tier as column; column 0 belongs to
 			// the character unlock itself.
 			if (dataInstance.charSaleValue[shopEndState, shopCostumeTier] > 0) {
@@ -351,12 +351,12 @@ public partial class ShopManager : MonoBehaviour {
 			prevCostumeTier = shopCostumeTier;
 			SetCostumeSlotOutline(shopCostumeTier);
 			SetCostumeDesc(true);
-		} else if (dataInstance.costumeBuyList[shopEndState, shopCostumeTier] == 1) {
+		} else if (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 1) {
 			shopCostumeView.costumeBtn.isEnabled = true;
 			shopCostumeView.costumeBtnPriceLabel.gameObject.SetActive(false);
 			shopCostumeView.costumeBtnBuySpriteGo.SetActive(false);
 			shopCostumeView.btnSaleGo.SetActive(false);
-			if (dataInstance.currCostume[shopEndState] == shopCostumeTier) {
+			if (dataInstance.charCostume[shopEndState] == shopCostumeTier) {
 				shopCostumeView.costumeBtnHaveSprite.spriteName = "ClearFontBtn";
 			} else {
 				shopCostumeView.costumeBtnHaveSprite.spriteName = "EquipFontBtn";
@@ -408,7 +408,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		if ((int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 2) return;
 
-		if (dataInstance.costumeBuyList[shopEndState, shopCostumeTier] == 0) {
+		if (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0) {
 			int tempCustomPrice = (int)dataInstance.costumePrice[shopEndState, shopCostumeTier];
 			// Reads the price before the status check, but an unsold slot exits before it is used.
 			if ((int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 0) return;
@@ -450,18 +450,18 @@ public partial class ShopManager : MonoBehaviour {
 				}
 			}
 		} else {
-			Debug.Log("======================== currCostume " + dataInstance.currCostume[shopEndState]);
+			Debug.Log("======================== currCostume " + dataInstance.charCostume[shopEndState]);
 			// Pressing the button on the equipped costume unequips it back to tier 0; otherwise
 			// the chosen tier is equipped.
-			if (dataInstance.currCostume[shopEndState] != shopCostumeTier) {
-				dataInstance.currCostume[shopEndState] = shopCostumeTier;
+			if (dataInstance.charCostume[shopEndState] != shopCostumeTier) {
+				dataInstance.charCostume[shopEndState] = shopCostumeTier;
 				Debug.Log("======================== equipCostume " + shopEndState + ", " + shopCostumeTier);
 			} else {
-				dataInstance.currCostume[shopEndState] = 0;
+				dataInstance.charCostume[shopEndState] = 0;
 			}
 			// The equipped costume is stored per user and character in Easy Save 2 under a tag
 			// ending with the character index.
-			ES2.Save(dataInstance.currCostume[shopEndState], dataInstance.saveDataURL + KakaoLocalUser.Instance.sno + ".txt?tag=" + "startingCostume" + shopEndState.ToString());
+			ES2.Save(dataInstance.charCostume[shopEndState], dataInstance.saveDataURL + KakaoLocalUser.Instance.sno + ".txt?tag=" + "startingCostume" + shopEndState.ToString());
 		}
 		// Runs after both buy and equip, refreshing sprite, slots and button; a bought costume is
 		// redrawn again by onBuyCostume.
@@ -473,7 +473,7 @@ public partial class ShopManager : MonoBehaviour {
 	void onBuyCostume(TorretiaNetManager net) {
 		d40ColGo.SetActive(false);
 		if(net.isSuccess) {
-			dataInstance.costumeBuyList[shopEndState, shopCostumeTier] = 1;
+			dataInstance.costumeOwned[shopEndState, shopCostumeTier] = 1;
 			CheckCostumeAchieve(shopCostumeTier);
 			SetTopbarPanel();
 			SetCostumeSlot(shopEndState);
@@ -521,16 +521,16 @@ public partial class ShopManager : MonoBehaviour {
 	
 	void SetSelectCharValue() {
 		ClickToto();
-		for (int i = 0; i < dataInstance.currCharLevel.Length; i++) {
+		for (int i = 0; i < dataInstance.charLevel.Length; i++) {
 			// Guards characters beyond the select view's check markers.
 			if(i >= shopSeleectView.selectCheckGo.Length) break;
 			shopSeleectView.selectCheckGo[i].SetActive(false);
-			if(Debug.isDebugBuild) Debug.Log ("======================== Lv " + (PUZZLERUN_COLOR)i +  " : " +  dataInstance.currCharLevel[i]);
-			if (dataInstance.currCharLevel[i] > 0) {
-				int currCostume = dataInstance.currCostume[i];
+			if(Debug.isDebugBuild) Debug.Log ("======================== Lv " + (PUZZLERUN_COLOR)i +  " : " +  dataInstance.charLevel[i]);
+			if (dataInstance.charLevel[i] > 0) {
+				int currCostume = dataInstance.charCostume[i];
 				shopSeleectView.selectPanelCharSprite[i].spriteName = dataInstance.charName[i] + currCostume.ToString();
 				shopSeleectView.selectPanelCharSprite[i].MakePixelPerfect();
-				shopSeleectView.selectCharCurrLv[i].text = dataInstance.currCharLevel[i].ToString();
+				shopSeleectView.selectCharCurrLv[i].text = dataInstance.charLevel[i].ToString();
 				shopSeleectView.selectCharCurrLv[i].gameObject.SetActive(true);
 				shopSeleectView.selectCharCurrLvGo[i].SetActive(true);
 				shopSeleectView.selectCharGo[i].SetActive(true);
@@ -545,7 +545,7 @@ public partial class ShopManager : MonoBehaviour {
 		// working copy.
 		for(int i = 0; i < 5; i++) {
 			if(!shopSeleectView.startBtnSprite[i].gameObject.gameObject.activeSelf) shopSeleectView.startBtnSprite[i].gameObject.SetActive(true);
-			int currCostume = dataInstance.currCostume[dataInstance.charStartNum[i]];
+			int currCostume = dataInstance.charCostume[dataInstance.charStartNum[i]];
 			shopSeleectView.startBtnSprite[i].spriteName = dataInstance.charName[dataInstance.charStartNum[i]] + currCostume.ToString();
 			shopSeleectView.startBtnSprite[i].MakePixelPerfect();
 			tempStartingNum[i] = dataInstance.charStartNum[i];
@@ -622,7 +622,7 @@ public partial class ShopManager : MonoBehaviour {
 			return;
 		}
 		// Locked characters cannot join the lineup.
-		if (dataInstance.currCharLevel[num] <= 0) {
+		if (dataInstance.charLevel[num] <= 0) {
 			return;
 		}
 		for (int i = 0; i < 5; i++) {
@@ -638,7 +638,7 @@ public partial class ShopManager : MonoBehaviour {
 		for (int i = 0; i < 5; i++) {
 			// Fills the first hidden slot; when all five are full, the tap does nothing.
 			if (!shopSeleectView.startBtnSprite[i].gameObject.activeSelf) {
-				int currCostume = dataInstance.currCostume[(int)charNum];
+				int currCostume = dataInstance.charCostume[(int)charNum];
 				shopSeleectView.startBtnSprite[i].spriteName = dataInstance.charName[num] + currCostume.ToString();
 				shopSeleectView.startBtnSprite[i].MakePixelPerfect();
 				shopSeleectView.startBtnSprite[i].gameObject.SetActive(true);

@@ -18,11 +18,11 @@ public partial class ShopManager : MonoBehaviour
 			{
 				continue;
 			}
-			for (int j = 0; j < dataInstance.hz.Length; j++)
+			for (int j = 0; j < dataInstance.charLevel.Length; j++)
 			{
 				// If every owned character's check is already active, the slot stays -1 and is saved
 				// as -1.
-				if (!shopSeleectView.selectCheckGo[j].activeSelf && dataInstance.hz[j] > 0)
+				if (!shopSeleectView.selectCheckGo[j].activeSelf && dataInstance.charLevel[j] > 0)
 				{
 					tempStartingNum[i] = j;
 					shopSeleectView.selectCheckGo[j].SetActive(true);
@@ -30,20 +30,20 @@ public partial class ShopManager : MonoBehaviour
 				}
 			}
 		}
-		// Copies all five slots into A.k.asf.jz and saves each one under its own key built from
+		// Copies all five slots into A.k.asf.charStartNum and saves each one under its own key built from
 		// the pf prefix and the slot index.
 		for (int k = 0; k < 5; k++)
 		{
-			A.k.asf.jz[k] = tempStartingNum[k];
-			ObscuredPrefs.SetInt(A.k.asf.pf + "StartingNum" + k, A.k.asf.jz[k]);
+			A.k.asf.charStartNum[k] = tempStartingNum[k];
+			ObscuredPrefs.SetInt(A.k.asf.pf + "StartingNum" + k, A.k.asf.charStartNum[k]);
 		}
 		for (int l = 0; l < 5; l++)
 		{
-			// The sprite name is the hj entry plus the ka value for that character.
-			int num = dataInstance.ka[dataInstance.jz[l]];
-			shopItemView.startNewSprite[l].spriteName = dataInstance.hj[dataInstance.jz[l]] + num;
+			// The sprite name is the charName entry plus the charCostume value for that character.
+			int num = dataInstance.charCostume[dataInstance.charStartNum[l]];
+			shopItemView.startNewSprite[l].spriteName = dataInstance.charName[dataInstance.charStartNum[l]] + num;
 			shopItemView.startNewSprite[l].MakePixelPerfect();
-			shopItemView.startNewLvLabel[l].text = "Lv. " + dataInstance.hz[dataInstance.jz[l]];
+			shopItemView.startNewLvLabel[l].text = "Lv. " + dataInstance.charLevel[dataInstance.charStartNum[l]];
 		}
 	}
 
@@ -60,10 +60,10 @@ public partial class ShopManager : MonoBehaviour
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = dataInstance.ka[dataInstance.jz[i]];
-			shopItemView.startNewSprite[i].spriteName = dataInstance.hj[dataInstance.jz[i]] + num;
+			int num = dataInstance.charCostume[dataInstance.charStartNum[i]];
+			shopItemView.startNewSprite[i].spriteName = dataInstance.charName[dataInstance.charStartNum[i]] + num;
 			shopItemView.startNewSprite[i].MakePixelPerfect();
-			shopItemView.startNewLvLabel[i].text = "Lv. " + dataInstance.hz[dataInstance.jz[i]];
+			shopItemView.startNewLvLabel[i].text = "Lv. " + dataInstance.charLevel[dataInstance.charStartNum[i]];
 		}
 	}
 

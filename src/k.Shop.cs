@@ -20,32 +20,7 @@ namespace A
 		public DateTime mHeartTime { get { return lm; } set { lm = value; } }
 		public TimeSpan mTenMin { get { return gw; } set { gw = value; } }
 
-		public string[] charName { get { return hj; } }
-		public string[] SelectChars { get { return hj; } }
-		public string[] dataCharInfoKeyArray { get { return hj; } }
-		public string[] mCharName { get { return hj; } }
-		public int[] charCodeArray { get { return hk; } }
-		public int[] currCharLevel { get { return hz; } }
-		public int[] dataCharacterGradeArray { get { return hz; } }
-		public int[] CharLevels { get { return hz; } }
-		public int[] mCharLev { get { return hz; } }
-		public int[] charHeroCountArray { get { return hh; } }
-		public int[] charOrder { get { return hh; } }
-		public int[] currCostume { get { return ka; } }
-		public int[] charCostumeArray { get { return ka; } }
-		public int[] skinIndex { get { return ka; } }
-		public int[,] dataCostumeCharacterArray { get { return ib; } }
-		public int[,] costumeBuyList { get { return ib; } }
-		public int[,] charSaleValue { get { return ic; } }
-		public int[] mSaleItemPrecent { get { return ie; } }
-		public int[] SaleRates { get { return ih; } }
-		public int[] dataItemArray { get { return ia; } }
-		public int[] mItem { get { return ia; } }
-		public string[] dataItemName { get { return qi; } }
-		public string[] mShopOutItemDescs { get { return qi; } }
-		public int[] charStartNum { get { return jz; } }
-		public int[] mCharNameNum { get { return jz; } }
-		public int[] playCharacterArray { get { return jz; } }
+		public int[] SaleRates { get { return packSalePercent; } }
 		public string KEYPREFIX { get { return jv; } }
 		public string SaveKeyPrefix { get { return jv; } }
 		public string m_UserKey { get { return jv; } }
@@ -75,10 +50,10 @@ namespace A
 
 
 		// ---------------------------------------------------------------- characters
-		public int[] hh = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
-		public int[] hq = new int[20];						// 2 = hidden until owned
-		public int[] ka = new int[18];						// equipped costume tier of each character
-		public int[] jz = { 0, 1, 2, 3, 4 };				// the five characters a run starts with
+		public int[] charColorGroup = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
+		public int[] charHideState = new int[20];						// 2 = hidden until owned
+		public int[] charCostume = new int[18];						// equipped costume tier of each character
+		public int[] charStartNum = { 0, 1, 2, 3, 4 };				// the five characters a run starts with
 		public int[] charNextPrice = { 0, 0, 0, 0, 0, 3000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
 		public int[] charNextJewel = { 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 0, 1, 0, 0, 1, 0, 1, 0, 1, 1 };	// 1 = coins, 0 = jewels
 		public int[] mCharMaxLev = { 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10 };
@@ -97,16 +72,16 @@ namespace A
 					table[r, c] = value(r, c);
 			return table;
 		}
-		public ObscuredString ll = "c040";					// profile character when none is chosen
+		public ObscuredString defaultProfileChar = "c040";					// profile character when none is chosen
 		public string myCharKey = "myChar";
 		public string saveDataURL = "PR_save_";
-		public int HeroNum { get { int n = 0; for (int i = 0; i < hj.Length; i++) if (hz[i] > 0) n++; return n; } }
+		public int HeroNum { get { int n = 0; for (int i = 0; i < charName.Length; i++) if (charLevel[i] > 0) n++; return n; } }
 		public int MaxHeroNum = 5;
 		public int MinHeroNumForGachaLock = 0;
 		public int MinHeroNumForShopLock = 0;
 
 		// ---------------------------------------------------------------- items and stores
-		public string[] qi = { "Item_Together", "Item_Fever", "Item_Shield", "Item_Skill", "Item_Bomb", "Item_GogoRun", "Item_Time", "Item_Paint", "Item_MoreTime", "Item_PassGogo" };
+		public string[] itemName = { "Item_Together", "Item_Fever", "Item_Shield", "Item_Skill", "Item_Bomb", "Item_GogoRun", "Item_Time", "Item_Paint", "Item_MoreTime", "Item_PassGogo" };
 		public int[] mItemEquip = new int[10];				// 0 off, 1 from stock, 2 bought with coins
 		public int[] mPrice = { 500, 800, 1000, 1200, 0, 0, 0, 0, 0, 0 };
 		public int[] mPurType = { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0 };
@@ -333,8 +308,8 @@ namespace A
 		/// <summary>Keeps only owned characters in the lineup.</summary>
 		public IEnumerator CheckBearEquipSkill()
 		{
-			for (int i = 0; i < jz.Length; i++)
-				if (hz[jz[i]] <= 0) jz[i] = i;
+			for (int i = 0; i < charStartNum.Length; i++)
+				if (charLevel[charStartNum[i]] <= 0) charStartNum[i] = i;
 			yield break;
 		}
 

@@ -14,9 +14,9 @@ namespace Game.Tests
 			Play.Tap("ClickMainShopBtn");
 			Play.Tap("ClickShopCharKikiBtn");
 			Play.Tap("ClickShopCharBuyBtn");
-			Play.Until(() => k.asf.hz[5] == 1);
+			Play.Until(() => k.asf.charLevel[5] == 1);
 			Play.Tap("ClickShopCharBuyBtn");
-			Play.Until(() => k.asf.hz[5] == 2);
+			Play.Until(() => k.asf.charLevel[5] == 2);
 			Assert.Equal(10000 - 3000 - 1000, k.asf.userCoin);
 			Assert.Equal("Lv.2", shop.shopCharView.charLvLabel[5].text);
 			var record = Play.Server.UserRecord("8001");
@@ -30,14 +30,14 @@ namespace Game.Tests
 		{
 			ShopManager shop = Play.Shop("sno=8002");
 			k.asf.userCoin = 2000;
-			k.asf.ic[5, 0] = 20;
+			k.asf.charSaleValue[5, 0] = 20;
 			Play.Tap("ClickMainShopBtn");
 			Play.Tap("ClickShopCharKikiBtn");
 			Play.Tap("ClickShopCharBuyBtn");
 			Assert.True(shop.storePopupView.noCoinGo.activeSelf);
 			Play.Tap("ClickShopCharBuyBtn");
 			Play.Wait(0.5f);
-			Assert.Equal(0, k.asf.hz[5]);
+			Assert.Equal(0, k.asf.charLevel[5]);
 			Assert.Equal(2000, k.asf.userCoin);
 		}
 
@@ -49,14 +49,14 @@ namespace Game.Tests
 			Play.Tap("ClickCostumeTier0");
 			Play.Tap("ClickShopCostumeBuyBtn");
 			Play.Until(() => shop.storePopupView.buySuccessGo.activeSelf);
-			Assert.Equal(1, k.asf.ib[0, 1]);
+			Assert.Equal(1, k.asf.costumeOwned[0, 1]);
 			Assert.Equal(8000, k.asf.userCoin);
 			Assert.False(shop.d40ColGo.activeSelf);
 			Play.Tap("ClickShopCostumeBuyBtn");
-			Assert.Equal(1, k.asf.ka[0]);
+			Assert.Equal(1, k.asf.charCostume[0]);
 			Assert.Equal("c001", shop.shopCostumeView.costumeCharList[0].spriteName);
 			Play.Tap("ClickShopCostumeBuyBtn");
-			Assert.Equal(0, k.asf.ka[0]);
+			Assert.Equal(0, k.asf.charCostume[0]);
 			Assert.Contains("c001", Play.Server.UserRecord("8003")["costumes"].ToJsonString());
 		}
 
@@ -64,18 +64,18 @@ namespace Game.Tests
 		public void TheLineupChosenIsKeptAndShownWithLevels()
 		{
 			ShopManager shop = Play.Shop("sno=8004");
-			k.asf.hz[5] = 3;
+			k.asf.charLevel[5] = 3;
 			Play.Tap("ReadyNewBtn");
 			Play.Tap("ClickChangeCharBtn");
 			Play.Tap("ClickStartingBtnTwo");
 			Play.Tap("ClickKiki");
 			Play.Tap("ClickKiki");
 			Play.Tap("ClickCharSelecetCloseBtn");
-			Assert.Equal(new[] { 0, 5, 2, 3, 4 }, k.asf.jz);
+			Assert.Equal(new[] { 0, 5, 2, 3, 4 }, k.asf.charStartNum);
 			Assert.Equal("Lv. 3", shop.shopItemView.startNewLvLabel[1].text);
 			Play.Restart();
 			Play.WaitShop();
-			Assert.Equal(new[] { 0, 5, 2, 3, 4 }, k.asf.jz);
+			Assert.Equal(new[] { 0, 5, 2, 3, 4 }, k.asf.charStartNum);
 		}
 
 		[Fact]
@@ -95,7 +95,7 @@ namespace Game.Tests
 		public void PreRunItemsAreBoughtWithCoinsOrStockAndGivenBackOnClose()
 		{
 			ShopManager shop = Play.Shop("sno=8006");
-			k.asf.ia[4] = 1;
+			k.asf.itemStock[4] = 1;
 			Play.Tap("ReadyNewBtn");
 			Play.Tap("ClickShopItemShield");
 			Play.Tap("ClickShopItemShield");
@@ -104,14 +104,14 @@ namespace Game.Tests
 			Play.Tap("ClickShopItemGogoBomb");
 			Play.Tap("ClickShopItemGogoBomb");
 			Assert.Equal(1, k.asf.mItemEquip[4]);
-			Assert.Equal(0, k.asf.ia[4]);
+			Assert.Equal(0, k.asf.itemStock[4]);
 			Play.Tap("ClickShopItemPassGogo");
 			Play.Tap("ClickShopItemPassGogo");
 			Assert.Equal(0, k.asf.mItemEquip[9]);
 			Assert.True(shop.shopItemView.drawPopupGo.activeSelf);
 			Play.Tap("ClickCloseShopItemView");
 			Assert.Equal(10000, k.asf.userCoin);
-			Assert.Equal(1, k.asf.ia[4]);
+			Assert.Equal(1, k.asf.itemStock[4]);
 		}
 
 		[Fact]

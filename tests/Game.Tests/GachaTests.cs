@@ -20,7 +20,7 @@ namespace Game.Tests
 			Play.Tap("CoinGachaComplete");
 			Play.Wait(0.3f);
 			Assert.Equal(8400, k.asf.userCoin);
-			Assert.Equal(1, k.asf.hz[7]);
+			Assert.Equal(1, k.asf.charLevel[7]);
 			var record = Play.Server.UserRecord("9001");
 			Assert.Equal(8400, (int)record["coin"]);
 			Assert.Equal(1, (int)record["characters"]["7"]);

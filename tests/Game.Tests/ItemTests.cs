@@ -24,7 +24,7 @@ namespace Game.Tests
 
 			Play.Until(() => game.crash == CRASH.READY && game.shieldState == USEITEM_STATE.USING);
 			int bears = game.bearCount;
-			Play.Switch(k.asf.jz.First(c => !Play.IsSafe(game, c) && Play.Joins(game, c) == 0));
+			Play.Switch(k.asf.charStartNum.First(c => !Play.IsSafe(game, c) && Play.Joins(game, c) == 0));
 			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
 			Assert.Equal(bears, game.bearCount);
 			Assert.Equal(2, game.shield);
@@ -36,7 +36,7 @@ namespace Game.Tests
 		public void WildGogoFillsEveryLaneForFiveRowsThenWalksOnWithTheBearsItHad()
 		{
 			Play.Shop("sno=8302");
-			k.asf.ia[5] = 1;
+			k.asf.itemStock[5] = 1;
 			GameManager game = Play.Run("ClickShopItemWildGogo");
 			Assert.True(game.itemUI.wildGogoBtn.activeSelf);
 			int bears = game.bearCount;
@@ -54,7 +54,7 @@ namespace Game.Tests
 		public void TheGogoBombTurnsTheComingRowsToCoins()
 		{
 			Play.Shop("sno=8303");
-			k.asf.ia[4] = 1;
+			k.asf.itemStock[4] = 1;
 			GameManager game = Play.Run("ClickShopItemGogoBomb");
 			Play.Tap("ClickGogoBombBtn");
 			Play.Wait(0.5f);

@@ -18,11 +18,11 @@ namespace Game.Tests
 			Assert.Equal(10000, k.asf.userCoin);
 			Assert.Equal(10, k.asf.userJewel);
 			Assert.Equal(5, (int)k.asf.userHeart);
-			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.hz[0], k.asf.hz[1], k.asf.hz[2], k.asf.hz[3], k.asf.hz[4], k.asf.hz[5] });
+			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.charLevel[0], k.asf.charLevel[1], k.asf.charLevel[2], k.asf.charLevel[3], k.asf.charLevel[4], k.asf.charLevel[5] });
 			Assert.Single(k.asf.mp);
 			Assert.Single(k.asf.mm);
 			Assert.Equal(7, k.asf.mo.Count);
-			Assert.Equal(20, k.asf.ih[2]);
+			Assert.Equal(20, k.asf.packSalePercent[2]);
 			Assert.Equal(LoginMngWhere.ACTIVATE_NEXT_SCENE, LoginManager.Instance.loginWhere);
 			string key = GameMaster.Instance.authKey;
 
@@ -63,11 +63,11 @@ namespace Game.Tests
 			});
 			Play.Restart();
 			LoggedIn();
-			Assert.Equal(4, k.asf.hz[12]);
-			Assert.Equal(1, k.asf.ib[2, 2]);
-			Assert.Equal(1, k.asf.ib[12, 1]);
-			Assert.Equal(0, k.asf.ib[2, 1]);
-			Assert.Equal(3, k.asf.ia[7]);
+			Assert.Equal(4, k.asf.charLevel[12]);
+			Assert.Equal(1, k.asf.costumeOwned[2, 2]);
+			Assert.Equal(1, k.asf.costumeOwned[12, 1]);
+			Assert.Equal(0, k.asf.costumeOwned[2, 1]);
+			Assert.Equal(3, k.asf.itemStock[7]);
 		}
 
 		[Fact]
@@ -128,7 +128,7 @@ namespace Game.Tests
 			System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("js,cs,hs", "js,cs,hs,"));
 			Play.Start("sno=5007", "data=" + data);
 			LoggedIn();
-			Assert.Equal(20, k.asf.ih[2]);
+			Assert.Equal(20, k.asf.packSalePercent[2]);
 		}
 	}
 }

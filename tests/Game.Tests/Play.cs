@@ -108,7 +108,7 @@ namespace Game.Tests
 			setup?.Invoke();
 			Restart();
 			WaitShop();
-			lineup.CopyTo(A.k.asf.jz, 0);
+			lineup.CopyTo(A.k.asf.charStartNum, 0);
 			return Run();
 		}
 
@@ -141,7 +141,7 @@ namespace Game.Tests
 		public static int SteerToJoin(GameManager g)
 		{
 			int join = -1;
-			Steer(g, () => g.crash == CRASH.READY && (join = A.k.asf.jz.FirstOrDefault(c => IsSafe(g, c) && Joins(g, c) > 0, -1)) >= 0);
+			Steer(g, () => g.crash == CRASH.READY && (join = A.k.asf.charStartNum.FirstOrDefault(c => IsSafe(g, c) && Joins(g, c) > 0, -1)) >= 0);
 			return join;
 		}
 
@@ -159,7 +159,7 @@ namespace Game.Tests
 		public static int Safe(GameManager g)
 		{
 			int best = -1;
-			foreach (int c in A.k.asf.jz)
+			foreach (int c in A.k.asf.charStartNum)
 				if (IsSafe(g, c) && (best < 0 || Joins(g, c) > Joins(g, best) || Joins(g, c) == Joins(g, best) && c == (int)g.textureNum)) best = c;
 			return best;
 		}

@@ -15,7 +15,7 @@ namespace Game.Tests
 		{
 			Play.Shop("sno=8101");
 			GameManager game = Play.Run();
-			Assert.Equal(k.asf.hj[k.asf.jz[4]] + "0_Btn", game.ingameUiManager.btnSprtie[4].spriteName);
+			Assert.Equal(k.asf.charName[k.asf.charStartNum[4]] + "0_Btn", game.ingameUiManager.btnSprtie[4].spriteName);
 			int meter = game.playerMove.meter;
 			string time = game.timeLabel.text;
 			Play.Wait(3f);
@@ -96,7 +96,7 @@ namespace Game.Tests
 
 			Func<int, int> crashes = c => game.lineObjs.Where((b, l) => b != null && (int)game.comingBearInfo.myColors[l] == c).Count();
 			Play.Until(() => game.crash == CRASH.READY);
-			int lost = k.asf.jz.First(c => crashes(c) > 0 && Play.Joins(game, c) == 0);
+			int lost = k.asf.charStartNum.First(c => crashes(c) > 0 && Play.Joins(game, c) == 0);
 			expected = game.bearCount - crashes(lost);
 			Play.Switch(lost);
 			Play.Until(() => game.crash == CRASH.AFTER_WAIT);
@@ -104,7 +104,7 @@ namespace Game.Tests
 			while (game.gameStage != GAME_STAGE.GAMEOVER)
 			{
 				Play.Until(() => game.crash == CRASH.READY || game.gameStage == GAME_STAGE.GAMEOVER);
-				if (game.gameStage != GAME_STAGE.GAMEOVER) Play.Switch(k.asf.jz.First(c => crashes(c) > 0));
+				if (game.gameStage != GAME_STAGE.GAMEOVER) Play.Switch(k.asf.charStartNum.First(c => crashes(c) > 0));
 				Play.Until(() => game.crash == CRASH.AFTER_WAIT || game.gameStage == GAME_STAGE.GAMEOVER);
 			}
 			Assert.Equal(0, game.bearCount);
