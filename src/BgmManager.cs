@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Music and sound effects. One instance lives across scenes (created from bgmPrefab). Audio output
 /// belongs to the engine; this keeps which track plays and the last effect played. Music plays
-/// while the music option (A.k.asf.kk) is on, effects while the effects option (km) is on.
+/// while the music option (A.k.asf.bgmOn) is on, effects while the effects option (effectOn) is on.
 /// </summary>
 public class BgmManager : MonoBehaviour
 {
@@ -25,7 +25,7 @@ public class BgmManager : MonoBehaviour
 	public void BgmPlay(int index, bool fromStart, float volume)
 	{
 		bgmIndex = index;
-		isBgmPlay = A.k.asf.kk;
+		isBgmPlay = A.k.asf.bgmOn;
 	}
 
 	public void IntroPlay(int index) { Effect("Intro" + index); }
@@ -60,7 +60,7 @@ public class BgmManager : MonoBehaviour
 
 	void Effect(string name)
 	{
-		if (A.k.asf.km)
+		if (A.k.asf.effectOn)
 			lastEffect = name;
 	}
 }

@@ -271,7 +271,7 @@ public partial class GameManager : MonoBehaviour
                 // If the app stayed in the background longer than gameTimePlayTime (both values
                 // are in ticks), the run is dropped. All objects are despawned, and
                 // skipNextExitPlay sends the flow to the Loading scene instead of the shop.
-                if (dataInstance.gameTimePause + dataInstance.gameTimePlayTime.Ticks < dataInstance.GetCurrentTime().Ticks)
+                if (dataInstance.gameTimePause + dataInstance.maxAwayTime.Ticks < dataInstance.GetCurrentTime().Ticks)
                 {
                     dataInstance.skipNextExitPlay = true;
                     StartCoroutine(DesqawnAllObjects());

@@ -313,8 +313,8 @@ public class GameMaster : MonoBehaviour {
 	// 우정 메달 보내기
 	public void RequestInvite(string toSnsUid, TorretiaNetManager.Callback cb)
     {
-		// The toSnsUid argument is not sent; the counts come from jm and jl.
-		NetGateway.Instance.callInvite((int)A.k.asf.jm, (int)A.k.asf.jl, cb);
+		// The toSnsUid argument is not sent; the counts come from friendInvitePoint and friendInviteCoin.
+		NetGateway.Instance.callInvite((int)A.k.asf.friendInvitePoint, (int)A.k.asf.friendInviteCoin, cb);
     }
 
 	// 생명받기
@@ -568,14 +568,14 @@ public class GameMaster : MonoBehaviour {
 		if(net.isSuccess) 
 		{
 			// All notice buckets are rebuilt from scratch on each load.
-			A.k.asf.mm.Clear();
-			A.k.asf.ml.Clear();
-			A.k.asf.mn.Clear();
-			A.k.asf.mo.Clear();
-			A.k.asf.mp.Clear();
-			A.k.asf.mr.Clear();
-			A.k.asf.ms.Clear();
-			A.k.asf.mv.Clear();
+			A.k.asf.inviteEventNoticeList.Clear();
+			A.k.asf.noticeList.Clear();
+			A.k.asf.dailyEventList.Clear();
+			A.k.asf.eventLogin.Clear();
+			A.k.asf.loginEventNoticeList.Clear();
+			A.k.asf.inviteEventList.Clear();
+			A.k.asf.inviteRewardSteps.Clear();
+			A.k.asf.noticeEventList.Clear();
 			
 			int currTs = A.k.asf.GetCurrentTimeStamp();
 			if(Debug.isDebugBuild) {
@@ -709,65 +709,65 @@ public class GameMaster : MonoBehaviour {
 							
 							if(data.notice_type == 2) 
 							{
-								A.k.asf.mo.Add(mInfo);
+								A.k.asf.eventLogin.Add(mInfo);
 							} else if(data.notice_type == 3) 
 							{
-								A.k.asf.ms.Add(mInfo);
+								A.k.asf.inviteRewardSteps.Add(mInfo);
 							}
 						}
 						if(data.notice_type == 2) 
 						{
-							A.k.asf.mn.Add(data);
+							A.k.asf.dailyEventList.Add(data);
 						} else if(data.notice_type == 3) 
 						{
-							A.k.asf.mr.Add(data);
+							A.k.asf.inviteEventList.Add(data);
 						}
 					}
 					else if(data.notice_type == 7)
 					{
-						A.k.asf.mp.Add(data);
+						A.k.asf.loginEventNoticeList.Add(data);
 					} else if(data.notice_type == 8)
 					{
-						A.k.asf.mv.Add(data);
+						A.k.asf.noticeEventList.Add(data);
 					}
 					
-					// Advances mh up to the highest seen mark below this notice's seq, saves it,
+					// Advances noticeMuteMax up to the highest seen mark below this notice's seq, saves it,
 					// and removes those older per-notice marks. Marks at or above the current seq
 					// are left alone.
-					for(int k = A.k.asf.mh ; k < data.notice_seq ; k++) {
-						if(ObscuredPrefs.HasKey(A.k.asf.pf + A.k.asf.mk + k)) {
-							A.k.asf.mh = k;
-							ObscuredPrefs.SetInt(A.k.asf.pf + A.k.asf.mj, A.k.asf.mh);
-							ObscuredPrefs.DeleteKey(A.k.asf.pf + A.k.asf.mk + k);
+					for(int k = A.k.asf.noticeMuteMax ; k < data.notice_seq ; k++) {
+						if(ObscuredPrefs.HasKey(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteKey + k)) {
+							A.k.asf.noticeMuteMax = k;
+							ObscuredPrefs.SetInt(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteMaxKey, A.k.asf.noticeMuteMax);
+							ObscuredPrefs.DeleteKey(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteKey + k);
 						}
 					}
 					
-					if(ObscuredPrefs.HasKey(A.k.asf.pf + A.k.asf.mk + data.notice_seq)) {
-						int tempTime = ObscuredPrefs.GetInt(A.k.asf.pf + A.k.asf.mk + data.notice_seq);
+					if(ObscuredPrefs.HasKey(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteKey + data.notice_seq)) {
+						int tempTime = ObscuredPrefs.GetInt(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteKey + data.notice_seq);
 						// A stored mark hides the notice until currTs passes the saved time. After
 						// that the notice is shown again and the mark is cleared.
 						if(tempTime < currTs) // 다음날 부터 다시 보도록
 						{
 							if(data.notice_type == 3) {
-								A.k.asf.mm.Add(data);
+								A.k.asf.inviteEventNoticeList.Add(data);
 							}
 							else {
-								A.k.asf.ml.Add(data);
+								A.k.asf.noticeList.Add(data);
 							}
-							ObscuredPrefs.DeleteKey(A.k.asf.pf + A.k.asf.mk + data.notice_seq);
+							ObscuredPrefs.DeleteKey(A.k.asf.userKeyPrefix + A.k.asf.noticeMuteKey + data.notice_seq);
 						}
 					} else { 
 						if(data.notice_type == 3) {
-								A.k.asf.mm.Add(data);
+								A.k.asf.inviteEventNoticeList.Add(data);
 						} else {
-							A.k.asf.ml.Add(data);
+							A.k.asf.noticeList.Add(data);
 						}
 					}
 				}
 			}	
 						
 			if(Debug.isDebugBuild) {
-				Debug.Log("=================================== onNoticeReadList Success (count) : " + A.k.asf.ml.Count);
+				Debug.Log("=================================== onNoticeReadList Success (count) : " + A.k.asf.noticeList.Count);
 			}	
 			
 			// onLoginGameServer only becomes true here, after login data and notices have both

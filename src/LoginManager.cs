@@ -174,19 +174,19 @@ public class LoginManager : MonoBehaviour
 	/// </summary>
 	public void LoadFriendRank()
 	{
-		A.k.asf.os.Clear();
+		A.k.asf.friendsBySno.Clear();
 		foreach (KakaoFriends.Friend friend in KakaoFriends.Instance.appFriends)
 		{
 			Fill(friend, HSPRanking.Of(friend.sno));
-			string pair = (string)A.k.asf.jv + KakaoLocalUser.Instance.sno;
-			if (ES2.Exists(pair + A.k.asf.ls + friend.sno)) friend.sendHeartTimeTick = ES2.Load<long>(pair + A.k.asf.ls + friend.sno);
-			if (ES2.Exists(pair + A.k.asf.ly + friend.sno)) friend.requestHeartTimeTick = ES2.Load<long>(pair + A.k.asf.ly + friend.sno);
-			A.k.asf.os[friend.sno.ToString()] = friend;
+			string pair = (string)A.k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno;
+			if (ES2.Exists(pair + A.k.asf.sendHeartKey + friend.sno)) friend.sendHeartTimeTick = ES2.Load<long>(pair + A.k.asf.sendHeartKey + friend.sno);
+			if (ES2.Exists(pair + A.k.asf.requestHeartKey + friend.sno)) friend.requestHeartTimeTick = ES2.Load<long>(pair + A.k.asf.requestHeartKey + friend.sno);
+			A.k.asf.friendsBySno[friend.sno.ToString()] = friend;
 		}
 		KakaoFriends.Instance.appFriends.Sort((a, b) => b.score.CompareTo(a.score));
 		// Friends invited lately wait for their invite cooldown before they are listed again.
-		KakaoFriends.Instance.inviteFriends.RemoveAll(f => ES2.Exists(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid)
-			&& ES2.Load<long>(A.k.asf.m_SaveKeyPrefix + A.k.asf.m_UserID + f.userid) > A.k.asf.GetCurrentTime().Ticks);
+		KakaoFriends.Instance.inviteFriends.RemoveAll(f => ES2.Exists(A.k.asf.saveKeyPrefix + A.k.asf.m_UserID + f.userid)
+			&& ES2.Load<long>(A.k.asf.saveKeyPrefix + A.k.asf.m_UserID + f.userid) > A.k.asf.GetCurrentTime().Ticks);
 		A.k.asf.shopManager.InitDragPanel(false);
 	}
 

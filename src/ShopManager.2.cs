@@ -117,13 +117,13 @@ public partial class ShopManager : MonoBehaviour {
 				tempEventIndex++;
 				// After the last event, tempEventIndex becomes -2 instead of wrapping, which marks
 				// the event chain as finished.
-				if (tempEventIndex >= dataInstance.eventList.Count)
+				if (tempEventIndex >= dataInstance.loginEventNoticeList.Count)
 					tempEventIndex = -2;
 			}
 			else
 			{
 				tempEventIndex++;
-				if (tempEventIndex >= dataInstance.eventList.Count)
+				if (tempEventIndex >= dataInstance.loginEventNoticeList.Count)
 					tempEventIndex = -2;
 				ClickMissionOKBtn();
 			}
@@ -966,7 +966,7 @@ public partial class ShopManager : MonoBehaviour {
 			if (dataInstance.playedGameIndex == dataInstance.condition7to4 && dataInstance.overTutorialSkip < 4)
 			{
 				dataInstance.overTutorialSkip = 4;
-				ES2.Save(dataInstance.overTutorialSkip, dataInstance.KEYPREFIX + KakaoLocalUser.Instance.sno.ToString() + dataInstance.KEYOVERTUTORIALSKIP);
+				ES2.Save(dataInstance.overTutorialSkip, dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + dataInstance.KEYOVERTUTORIALSKIP);
 				// 7-4튜토리얼 2게임남은시점에서 상태조정이 있을 경우 적용하기
 				CreateRankInfoWithKakao(true);
 			}
@@ -974,7 +974,7 @@ public partial class ShopManager : MonoBehaviour {
 			else if (dataInstance.playedGameIndex == dataInstance.condition9to0 && dataInstance.overTutorialSkip < 6)
 			{
 				dataInstance.overTutorialSkip = 6;
-				ES2.Save(dataInstance.overTutorialSkip, dataInstance.KEYPREFIX + KakaoLocalUser.Instance.sno.ToString() + dataInstance.KEYOVERTUTORIALSKIP);
+				ES2.Save(dataInstance.overTutorialSkip, dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + dataInstance.KEYOVERTUTORIALSKIP);
 				// 9-0튜토리얼 2게임남은시점에서 상태조정이 있을 경우 적용하기
 				CreateRankInfoWithKakao(true);
 			}
@@ -1018,7 +1018,7 @@ public partial class ShopManager : MonoBehaviour {
 		// Marked as rewarded on every path, so the level-up review prompt never appears again for
 		// this user.
 		dataInstance.recommendRewarded = 1;
-		ObscuredPrefs.SetInt(A.k.asf.KEYPREFIX + KakaoLocalUser.Instance.sno.ToString() + A.k.asf.KEYRECOMMENDED, dataInstance.recommendRewarded);
+		ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + A.k.asf.recommendKey, dataInstance.recommendRewarded);
 		
 		Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.puzzlerun");
 	}

@@ -9,7 +9,7 @@ public partial class ShopManager : MonoBehaviour
 {
 	/// <summary>
 	/// On regaining focus, a failed dataInstance.rd() check hands off to onLoginError(4) and nothing else
-	/// runs; otherwise the scene reloads only if the app was away longer than the he interval.
+	/// runs; otherwise the scene reloads only if the app was away longer than the maxAwayTime interval.
 	/// </summary>
 	private void ApplicationFocus(bool focus)
 	{
@@ -33,13 +33,13 @@ public partial class ShopManager : MonoBehaviour
 			}
 			else
 			{
-				if (dataInstance.kr)
+				if (dataInstance.isAway)
 				{
-					dataInstance.kr = false;
-					// ik holds the tick count stored when focus was lost, so this is true when
-					// more than he has passed since then. For example, if he is ten minutes and
+					dataInstance.isAway = false;
+					// awayStartTicks holds the tick count stored when focus was lost, so this is true when
+					// more than maxAwayTime has passed since then. For example, if maxAwayTime is ten minutes and
 					// the app was away for eleven, the Loading scene is loaded.
-					if (dataInstance.ik + dataInstance.he.Ticks < k.asf.GetCurrentTime().Ticks)
+					if (dataInstance.awayStartTicks + dataInstance.maxAwayTime.Ticks < k.asf.GetCurrentTime().Ticks)
 					{
 						if (Debug.isDebugBuild)
 						{
@@ -59,13 +59,13 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== out of App : in");
 				}
-				// The first notice in mv wins over the review reward: if its seq matches ng, ne is
+				// The first notice in noticeEventList wins over the review reward: if its seq matches recommendNoticeSeq, recommendRewarded is
 				// set to 2 and PopVoteReward is not called on this focus.
-				if (dataInstance.mv.Count > 0 && (int)dataInstance.ng == dataInstance.mv[0].notice_seq)
+				if (dataInstance.noticeEventList.Count > 0 && (int)dataInstance.recommendNoticeSeq == dataInstance.noticeEventList[0].notice_seq)
 				{
-					dataInstance.ne = 2;
+					dataInstance.recommendRewarded = 2;
 				}
-				else if ((int)dataInstance.ne == 1)
+				else if ((int)dataInstance.recommendRewarded == 1)
 				{
 					PopVoteReward();
 				}
@@ -79,23 +79,23 @@ public partial class ShopManager : MonoBehaviour
 			}
 			// Mark the app as away and stamp the time, so the next focus can measure the time
 			// spent outside.
-			dataInstance.kr = true;
-			dataInstance.ik = k.asf.GetCurrentTime().Ticks;
+			dataInstance.isAway = true;
+			dataInstance.awayStartTicks = k.asf.GetCurrentTime().Ticks;
 		}
 	}
 
 	/// <summary>
-	/// Grants the review reward once. ne is set to 2 and saved under a per-user key before any
+	/// Grants the review reward once. recommendRewarded is set to 2 and saved under a per-user key before any
 	/// coins are added, so a later focus does not pay it again.
 	/// </summary>
 	private void PopVoteReward()
 	{
-		dataInstance.ne = 2;
-		ObscuredPrefs.SetInt((string)k.asf.jv + KakaoLocalUser.Instance.sno + k.asf.nf, (int)dataInstance.ne);
-		dataInstance.userCoin += (int)dataInstance.jp;
+		dataInstance.recommendRewarded = 2;
+		ObscuredPrefs.SetInt((string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + k.asf.recommendKey, (int)dataInstance.recommendRewarded);
+		dataInstance.userCoin += (int)dataInstance.reviewCoinValue;
 		shopTopbarView.coinLabel.text = k.asf.userCoin.ToString("n0");
 		shopTopbarView.jewelLabel.text = k.asf.userJewel.ToString("n0");
-		shopMissionCongratLabel[0].text = "You received\n" + dataInstance.jp + " Coins for review.";
+		shopMissionCongratLabel[0].text = "You received\n" + dataInstance.reviewCoinValue + " Coins for review.";
 		shopMissionCongratGo[0].SetActive(true);
 		if (!d25FogGo.activeSelf)
 		{
@@ -285,7 +285,7 @@ public partial class ShopManager : MonoBehaviour
 			achieveRewardCountFSM.Fsm.Event("TROPHY_OFF");
 		}
 		// The invite bubble stays visible while the first invite event is below step 3.
-		if (dataInstance.mr.Count > 0 && dataInstance.mr[0].step < 3)
+		if (dataInstance.inviteEventList.Count > 0 && dataInstance.inviteEventList[0].step < 3)
 		{
 			if (!inviteEventBubbleGo.activeSelf)
 			{
@@ -304,45 +304,45 @@ public partial class ShopManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The mail list is saved as a count under base+mx, plus one JSON entry per index under
-	/// base+mx+i. AddUnopenedMail reads it back in the same layout.
+	/// The mail list is saved as a count under base+mailKey, plus one JSON entry per index under
+	/// base+mailKey+i. AddUnopenedMail reads it back in the same layout.
 	/// </summary>
 	private void SaveGetMail()
 	{
-		mailFilename = (string)k.asf.jv + KakaoLocalUser.Instance.sno;
-		ES2.Save(k.asf.mw.Count, mailFilename + k.asf.mx);
-		for (int i = 0; i < k.asf.mw.Count; i++)
+		mailFilename = (string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno;
+		ES2.Save(k.asf.mailList.Count, mailFilename + k.asf.mailKey);
+		for (int i = 0; i < k.asf.mailList.Count; i++)
 		{
-			string value = JsonMapper.ToJson(k.asf.mw[i]);
-			ES2.Save(value, mailFilename + k.asf.mx + i);
+			string value = JsonMapper.ToJson(k.asf.mailList[i]);
+			ES2.Save(value, mailFilename + k.asf.mailKey + i);
 		}
 	}
 
 	/// <summary>
-	/// Saved mail is loaded first, and then the server is asked only for mail after seq oy, so
+	/// Saved mail is loaded first, and then the server is asked only for mail after seq lastMailSeq, so
 	/// earlier mail is not fetched again.
 	/// </summary>
 	private void CheckMailList()
 	{
-		k.asf.mw.Clear();
+		k.asf.mailList.Clear();
 		AddUnopenedMail();
-		GameMaster.Instance.RequestMailList(k.asf.oy, OnMailListCallback);
+		GameMaster.Instance.RequestMailList(k.asf.lastMailSeq, OnMailListCallback);
 	}
 
 	private void AddUnopenedMail()
 	{
-		mailFilename = (string)k.asf.jv + KakaoLocalUser.Instance.sno;
-		// The existence check uses pf as its key prefix, while the loads use mailFilename; both
+		mailFilename = (string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno;
+		// The existence check uses userKeyPrefix as its key prefix, while the loads use mailFilename; both
 		// have to name the same stored file.
-		if (ES2.Exists(dataInstance.pf + k.asf.mx))
+		if (ES2.Exists(dataInstance.userKeyPrefix + k.asf.mailKey))
 		{
-			int num = ES2.Load<int>(mailFilename + k.asf.mx);
+			int num = ES2.Load<int>(mailFilename + k.asf.mailKey);
 			for (int i = 0; i < num; i++)
 			{
-				string value = ES2.Load<string>(mailFilename + k.asf.mx + i);
+				string value = ES2.Load<string>(mailFilename + k.asf.mailKey + i);
 				MailInfo item = new MailInfo();
 				item = JsonMapper.ToObject<MailInfo>(value);
-				k.asf.mw.Add(item);
+				k.asf.mailList.Add(item);
 			}
 		}
 	}
@@ -362,22 +362,22 @@ public partial class ShopManager : MonoBehaviour
 					msg = jsonData["msg"].ToString(),
 					time = k.asf.FromTimeStamp(int.Parse(jsonData["create_ts"].ToString()))
 				};
-				dataInstance.mw.Add(mailInfo);
-				// oy ends as the seq of the last entry in the list and is saved below as the next
+				dataInstance.mailList.Add(mailInfo);
+				// lastMailSeq ends as the seq of the last entry in the list and is saved below as the next
 				// request cursor.
-				dataInstance.oy = mailInfo.mailSeq;
+				dataInstance.lastMailSeq = mailInfo.mailSeq;
 			}
 			RefreshMailBox();
-			ObscuredPrefs.SetInt((string)k.asf.jv + KakaoLocalUser.Instance.sno + dataInstance.oz, dataInstance.oy);
+			ObscuredPrefs.SetInt((string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + dataInstance.mailSeqKey, dataInstance.lastMailSeq);
 			SaveGetMail();
 		}
 	}
 
 	public void RefreshMailBox()
 	{
-		if (dataInstance.mw.Count > 0)
+		if (dataInstance.mailList.Count > 0)
 		{
-			shopMainMailCountLabel.text = dataInstance.mw.Count.ToString();
+			shopMainMailCountLabel.text = dataInstance.mailList.Count.ToString();
 			shopMainMailCountGo.SetActive(true);
 		}
 		else
@@ -388,8 +388,8 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickMailBoxBtn()
 	{
-		k.asf.na = k.asf.GetCurrentTime();
-		int itemCount = k.asf.mw.Count;
+		k.asf.mailBoxOpenTime = k.asf.GetCurrentTime();
+		int itemCount = k.asf.mailList.Count;
 		mailDragPanel.Init(itemCount, onMailListCallback);
 		mailDragPanel.Grid.Reposition();
 		mailDragPanel.ResetPosition();
@@ -398,7 +398,7 @@ public partial class ShopManager : MonoBehaviour
 	public void ResetMailBox()
 	{
 		SaveGetMail();
-		int itemCount = k.asf.mw.Count;
+		int itemCount = k.asf.mailList.Count;
 		mailDragPanel.Init(itemCount, onMailListCallback);
 		mailDragPanel.Grid.Reposition();
 		mailDragPanel.ResetPosition();
@@ -425,10 +425,10 @@ public partial class ShopManager : MonoBehaviour
 		{
 			k data = dataInstance;
 			data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
-			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, 0);
+			GameMaster.Instance.RequestAcceptHeart(dataInstance.mailList[tempSendIndex].mailSeq, 0);
 			SetHeartCount();
-			responseSno = dataInstance.mw[tempSendIndex].from;
-			dataInstance.mw.RemoveAt(tempSendIndex);
+			responseSno = dataInstance.mailList[tempSendIndex].from;
+			dataInstance.mailList.RemoveAt(tempSendIndex);
 			mailPopupAcceptLabel.text = "Received a Heart.";
 			mailPopupAcceptGo.SetActive(true);
 			ResetMailBox();
@@ -437,9 +437,9 @@ public partial class ShopManager : MonoBehaviour
 		// Type 5 only removes the mail here. The heart is added and accepted later in
 		// ClickAcceptMailYesBtn, through responseSeq.
 		case 5:
-			responseSno = dataInstance.mw[tempSendIndex].from;
-			responseSeq = dataInstance.mw[tempSendIndex].mailSeq;
-			dataInstance.mw.RemoveAt(tempSendIndex);
+			responseSno = dataInstance.mailList[tempSendIndex].from;
+			responseSeq = dataInstance.mailList[tempSendIndex].mailSeq;
+			dataInstance.mailList.RemoveAt(tempSendIndex);
 			mailPopupLable.text = "Accept your friend's request and receive a Heart.";
 			mailPopupSelectBtn.SetActive(true);
 			break;
@@ -448,7 +448,7 @@ public partial class ShopManager : MonoBehaviour
 			int value3;
 			// A limitTime heart also grants 5 social points. The same value is sent to the server,
 			// so the local and server totals match.
-			if (dataInstance.mw[tempSendIndex].limitTime)
+			if (dataInstance.mailList[tempSendIndex].limitTime)
 			{
 				value3 = 5;
 				mailPopupLable.text = "Receive the Heart and social points \nand send your friend a Heart.\n(A Facebook message will be sent to your friend.)";
@@ -461,17 +461,17 @@ public partial class ShopManager : MonoBehaviour
 			k data2 = dataInstance;
 			data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
 			dataInstance.userSocialPoint += value3;
-			GameMaster.Instance.RequestAcceptHeart(dataInstance.mw[tempSendIndex].mailSeq, value3);
+			GameMaster.Instance.RequestAcceptHeart(dataInstance.mailList[tempSendIndex].mailSeq, value3);
 			SetHeartCount();
-			responseSno = dataInstance.mw[tempSendIndex].from;
-			dataInstance.mw.RemoveAt(tempSendIndex);
+			responseSno = dataInstance.mailList[tempSendIndex].from;
+			dataInstance.mailList.RemoveAt(tempSendIndex);
 			mailPopupSelectBtn.SetActive(true);
 			break;
 		}
 		// Type 3 keeps the mail until the server answers. OnMailRewardCallback removes it by
 		// tempSendIndex, so that index must not change before the callback.
 		case 3:
-			GameMaster.Instance.RequestAcceptMail(dataInstance.mw[tempSendIndex].mailSeq, OnMailRewardCallback);
+			GameMaster.Instance.RequestAcceptMail(dataInstance.mailList[tempSendIndex].mailSeq, OnMailRewardCallback);
 			break;
 		}
 	}
@@ -518,7 +518,7 @@ public partial class ShopManager : MonoBehaviour
 			SetHeartCount();
 			SetTopbarPanel();
 			// This removal depends on tempSendIndex still pointing at the mail that was accepted.
-			dataInstance.mw.RemoveAt(tempSendIndex);
+			dataInstance.mailList.RemoveAt(tempSendIndex);
 			ResetMailBox();
 		}
 		else
@@ -565,9 +565,9 @@ public partial class ShopManager : MonoBehaviour
 		{
 			return;
 		}
-		if (k.asf.os.ContainsKey(responseSno))
+		if (k.asf.friendsBySno.ContainsKey(responseSno))
 		{
-			KakaoFriends.Friend friend = k.asf.os[responseSno];
+			KakaoFriends.Friend friend = k.asf.friendsBySno[responseSno];
 			KakaoFriends.Instance.SendMessage(friend.userid, "[PuzzleRun] " + KakaoLocalUser.Instance.extraData.nickname + " sent Heart to " + friend.extraData.nickname, OnSendHeartComplete, OnSendHeartError);
 		}
 		GameMaster.Instance.RequestSendHeartReply(responseSno, 0);
@@ -587,31 +587,31 @@ public partial class ShopManager : MonoBehaviour
 	{
 		List<MailInfo> list = new List<MailInfo>();
 		int num = 0;
-		for (int i = 0; i < dataInstance.mw.Count; i++)
+		for (int i = 0; i < dataInstance.mailList.Count; i++)
 		{
-			if (dataInstance.mw[i].type == 2)
+			if (dataInstance.mailList[i].type == 2)
 			{
-				if (k.asf.mw[i].limitTime)
+				if (k.asf.mailList[i].limitTime)
 				{
 					num += 5;
 				}
 				k data = k.asf;
 				data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
 			}
-			else if (dataInstance.mw[i].type == 12)
+			else if (dataInstance.mailList[i].type == 12)
 			{
 				k data2 = k.asf;
 				data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
 			}
 			else
 			{
-				list.Add(k.asf.mw[i]);
+				list.Add(k.asf.mailList[i]);
 			}
 		}
-		k.asf.mw.Clear();
+		k.asf.mailList.Clear();
 		for (int j = 0; j < list.Count; j++)
 		{
-			k.asf.mw.Add(list[j]);
+			k.asf.mailList.Add(list[j]);
 		}
 		dataInstance.userSocialPoint += num;
 		GameMaster.Instance.RequestAcceptHeart(0, num);
@@ -622,14 +622,14 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickAcceptAllMail()
 	{
-		if (dataInstance.mw.Count <= 0)
+		if (dataInstance.mailList.Count <= 0)
 		{
 			return;
 		}
 		int num = 0;
-		for (int i = 0; i < dataInstance.mw.Count; i++)
+		for (int i = 0; i < dataInstance.mailList.Count; i++)
 		{
-			if (dataInstance.mw[i].type == 2 || dataInstance.mw[i].type == 12)
+			if (dataInstance.mailList[i].type == 2 || dataInstance.mailList[i].type == 12)
 			{
 				num++;
 			}
@@ -769,7 +769,7 @@ public partial class ShopManager : MonoBehaviour
 		string profileImageUrl = friendData.extraData.profileImageUrl;
 		shopProfileView.profileImageTexture.mainTexture = LoginManager.Instance.GetProfileImage(text, profileImageUrl, shopProfileView.profileImageTexture);
 		shopProfileView.profileImageTexture.MakePixelPerfect();
-		if (k.asf.hspLoginType == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.oo.Count <= 0)
+		if (k.asf.hspLoginType == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.rankDataList.Count <= 0)
 		{
 			if (!isWorld && KakaoLocalUser.Instance.sno == friendData.sno)
 			{
@@ -785,19 +785,19 @@ public partial class ShopManager : MonoBehaviour
 		d25FogGo.SetActive(false);
 		// The friend is read from appFriends by tempSendIndex, set by the slot's tap.
 		KakaoFriends.Friend friend = KakaoFriends.Instance.appFriends[tempSendIndex];
-		ObscuredString jv = k.asf.jv;
-		string ls = k.asf.ls;
+		ObscuredString jv = k.asf.saveKeyPrefix;
+		string ls = k.asf.sendHeartKey;
 		string text = KakaoLocalUser.Instance.sno.ToString();
 		string value = friend.sno.ToString();
 		string key = (string)jv + text + ls + value;
 		string message = "[PuzzleRun] " + KakaoLocalUser.Instance.extraData.nickname + " sent Heart to " + friend.extraData.nickname;
 		KakaoFriends.Instance.SendMessage(friend.extraData.userId, message, OnSendHeartComplete, OnSendHeartError);
 		GameMaster.Instance.RequestSendHeart(value, 1, RequestSendHeartCallback);
-		// The cooldown ends gz after now. It is stored under a key built from both users' sno, so
+		// The cooldown ends sendHeartInterval after now. It is stored under a key built from both users' sno, so
 		// it survives restarts for each pair.
-		friend.sendHeartTimeTick = k.asf.GetCurrentTime().Ticks + dataInstance.gz.Ticks;
+		friend.sendHeartTimeTick = k.asf.GetCurrentTime().Ticks + dataInstance.sendHeartInterval.Ticks;
 		ES2.Save(friend.sendHeartTimeTick, key);
-		tempSlotRank.ranking.giftBtnSprite.spriteName = k.asf.lu;
+		tempSlotRank.ranking.giftBtnSprite.spriteName = k.asf.giftOffSprite;
 		tempSlotRank.ranking.giftBtnSprite.MakePixelPerfect();
 	}
 
@@ -847,7 +847,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			return;
 		}
-		TimeSpan timeSpan = k.asf.lm - k.asf.GetCurrentTime();
+		TimeSpan timeSpan = k.asf.nextHeartTime - k.asf.GetCurrentTime();
 		shopMainHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
 		shopItemHeartTime.text = timeSpan.Minutes + " : " + ((timeSpan.Seconds >= 10) ? timeSpan.Seconds.ToString() : ("0" + timeSpan.Seconds));
 		// A negative remaining time means hearts are due: CheckHeartTime adds one for each period
@@ -865,14 +865,14 @@ public partial class ShopManager : MonoBehaviour
 		{
 			return;
 		}
-		TimeSpan timeSpan = k.asf.GetCurrentTime() - k.asf.lm;
+		TimeSpan timeSpan = k.asf.GetCurrentTime() - k.asf.nextHeartTime;
 		if (timeSpan.Ticks >= 0)
 		{
-			// Hearts owed are full gw periods since lm, plus one for lm itself. For example, 25
-			// minutes past lm with a 10 minute gw gives 3 hearts, and as 5 minutes of the next
+			// Hearts owed are full heartInterval periods since nextHeartTime, plus one for nextHeartTime itself. For example, 25
+			// minutes past nextHeartTime with a 10 minute heartInterval gives 3 hearts, and as 5 minutes of the next
 			// period have passed, the next heart is due in 5 minutes.
-			long num = timeSpan.Ticks / k.asf.gw.Ticks;
-			long num2 = timeSpan.Ticks % k.asf.gw.Ticks;
+			long num = timeSpan.Ticks / k.asf.heartInterval.Ticks;
+			long num2 = timeSpan.Ticks % k.asf.heartInterval.Ticks;
 			k data = k.asf;
 			data.userHeart = (ObscuredInt)((int)data.userHeart + ((int)num + 1));
 			if (k.asf.userHeart >= 5)
@@ -884,8 +884,8 @@ public partial class ShopManager : MonoBehaviour
 				GameMaster.Instance.RequestReward(2, 8, string.Empty, value);
 				return;
 			}
-			k.asf.lm = k.asf.GetCurrentTime() + k.asf.gw - new TimeSpan(num2);
-			ObscuredPrefs.SetString((string)dataInstance.jv + KakaoLocalUser.Instance.sno + "heartTime", k.asf.lm.Ticks.ToString());
+			k.asf.nextHeartTime = k.asf.GetCurrentTime() + k.asf.heartInterval - new TimeSpan(num2);
+			ObscuredPrefs.SetString((string)dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno + "heartTime", k.asf.nextHeartTime.Ticks.ToString());
 			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)num + 1);
 		}
 	}

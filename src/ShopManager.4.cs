@@ -118,7 +118,7 @@ public partial class ShopManager : MonoBehaviour {
 
 	public void OnTuto1Complete(){
 		A.k.asf.ShopTutorial = 1;
-		ES2.Save(A.k.asf.ShopTutorial, A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
+		ES2.Save(A.k.asf.ShopTutorial, A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 
 		SetShopItemValue();
 	}
@@ -152,7 +152,7 @@ public partial class ShopManager : MonoBehaviour {
 		if(dataInstance.isTuto && dataInstance.TutoPlayCount == 1 && !dataInstance.OnGetTutoReward){
 			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.TutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
 			A.k.asf.ShopTutorial = 0;
-			ES2.Save(A.k.asf.ShopTutorial, A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
+			ES2.Save(A.k.asf.ShopTutorial, A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 			dataInstance.OnGetTutoReward = true;
 		}
 	}//==============================
@@ -606,7 +606,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		else if(dataInstance.PlusTutoCoin == 2){
 			dataInstance.PlusTutoCoin = 3;
-			ObscuredPrefs.SetInt (A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + A.k.asf.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
+			ObscuredPrefs.SetInt (A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + A.k.asf.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
 			shopMissionCongratGo[0].SetActive(false);
 			shopMissionCongratGo[1].SetActive(false);
 			d25FogGo.SetActive(false);
@@ -677,14 +677,14 @@ public partial class ShopManager : MonoBehaviour {
 			//====== mission count check
 			if(dataInstance.missionCount <dataInstance.MissionMaxCount){
 				dataInstance.missionCount ++;
-				ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
+				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
 				dataInstance.ResetMissionIndex();
 				shopMissionLabel.text = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
 				shopMissionSlider.value = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
 			}
 			else{
 				dataInstance.missionIndex = -2;
-				ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
+				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
 				CheckMissionResetTime();
 				shopMissionLabel.text = missionCurrBarMent;
 				shopMissionSlider.value = 0f;
@@ -702,7 +702,7 @@ public partial class ShopManager : MonoBehaviour {
 	public void ClickMissionCheatBtn(){
 		dataInstance.myMissionValue += ((int)dataInstance.missionMax - (int)dataInstance.myMissionValue -1);
 		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
-		ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+		ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
 		SetMissionView();
 		StartCoroutine(ExpFillIE());
 	}//==============================
@@ -737,7 +737,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 
 		tempMissionAddValue = dataInstance.myMissionValue - tempMyMissionValue;
-		ObscuredPrefs.SetInt(A.k.asf.SaveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
+		ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"myMissionValue", (int)dataInstance.myMissionValue);
 
 	}//==============================
 

@@ -438,9 +438,9 @@ public partial class ShopManager : MonoBehaviour
 				// timer is saved under a per-user key so it survives a restart.
 				if(dataInstance.userHeart == 4)
 				{
-					dataInstance.mHeartTime = dataInstance.GetCurrentTime() + dataInstance.mTenMin;
+					dataInstance.nextHeartTime = dataInstance.GetCurrentTime() + dataInstance.heartInterval;
 					
-					ObscuredPrefs.SetString(dataInstance.m_UserKey + KakaoLocalUser.Instance.sno.ToString() + "heartTime", dataInstance.mHeartTime.Ticks.ToString());
+					ObscuredPrefs.SetString(dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + "heartTime", dataInstance.nextHeartTime.Ticks.ToString());
 				}
 				
 				SetHeartCount();
@@ -568,7 +568,7 @@ public partial class ShopManager : MonoBehaviour
 		}
 
 		dataInstance.m_Mode = 1;
-		ObscuredPrefs.SetInt(dataInstance.m_UserKey + KakaoLocalUser.Instance.sno.ToString() + "ModeSpeed", dataInstance.m_Mode);
+		ObscuredPrefs.SetInt(dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + "ModeSpeed", dataInstance.m_Mode);
 	}
 	
 	public void Click_FastBtn()
@@ -579,7 +579,7 @@ public partial class ShopManager : MonoBehaviour
 		}
 
 		dataInstance.m_Mode = 2;
-		ObscuredPrefs.SetInt(dataInstance.m_UserKey + KakaoLocalUser.Instance.sno.ToString() + "ModeSpeed", dataInstance.m_Mode);
+		ObscuredPrefs.SetInt(dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno.ToString() + "ModeSpeed", dataInstance.m_Mode);
 	}
 	
 	/// <summary>
@@ -866,7 +866,7 @@ public partial class ShopManager : MonoBehaviour
 	// 저장 및 수정 부분
 	void SaveAchieveStateAll()
 	{
-		string key = dataInstance.m_SaveKeyPrefix + dataInstance.m_UserDataKey;
+		string key = dataInstance.saveKeyPrefix + dataInstance.m_UserDataKey;
 		
 		// Writes exactly 18 entries, so mAchieveInfoList must have at least 18.
 		for(int i=0; i < 18; i++)
@@ -885,7 +885,7 @@ public partial class ShopManager : MonoBehaviour
 		if(dataInstance.m_localLogin == false)
 		{
 			string toJson = LitJson.JsonMapper.ToJson(dataInstance.mAchieveInfoList[achieveNum]);
-			ObscuredPrefs.SetString(dataInstance.m_SaveKeyPrefix + dataInstance.m_UserDataKey + achieveNum.ToString(), toJson);
+			ObscuredPrefs.SetString(dataInstance.saveKeyPrefix + dataInstance.m_UserDataKey + achieveNum.ToString(), toJson);
 		}
 	}
 	// ========================================================================================================
@@ -1044,18 +1044,18 @@ public partial class ShopManager : MonoBehaviour
 	
 	private void InitFriendPanel()
 	{
-		if(dataInstance.mFriendRewardInfoList.Count > 0)
+		if(dataInstance.inviteRewardSteps.Count > 0)
 		{
 			// Progress comes from the first notice's step. Tiers before the step are claimed, the
 			// tier at the step shows the live send count, and later tiers show 0.
-			NoticeInfo info = dataInstance.mNoticeInfoList[0];
+			NoticeInfo info = dataInstance.inviteEventList[0];
 			
 			for(int i=0; i < inviteRewardGotGo.Length; i++)
 			{
 				int friendCount = 0;
 				int num = 0;
 				
-				friendCount = dataInstance.mFriendRewardInfoList[i].num;
+				friendCount = dataInstance.inviteRewardSteps[i].num;
 				
 				if(info.step < i)
 				{
@@ -1070,37 +1070,37 @@ public partial class ShopManager : MonoBehaviour
 				else if(info.step == i)
 				{
 					inviteRewardGotGo[i].SetActive(false);
-					num = dataInstance.mInviteSendCount;
+					num = dataInstance.inviteSendCount;
 				}
 			
 				inviteRewardNumLabel[i].text = num + "/" + friendCount + " Invite";
 				
 				// Only the first non-zero reward type is shown, checked in this order: jewel,
 				// coin, point, heart, then items.
-				if(dataInstance.mFriendRewardInfoList[i].jewel > 0)
+				if(dataInstance.inviteRewardSteps[i].jewel > 0)
 				{
 					inviteRewardSprite[i].spriteName = "Icon_Gem_Big";
-					inviteRewardQtyLabel[i].text = "+" + dataInstance.mFriendRewardInfoList[i].jewel.ToString();
+					inviteRewardQtyLabel[i].text = "+" + dataInstance.inviteRewardSteps[i].jewel.ToString();
 					
 				}
-				else if(dataInstance.mFriendRewardInfoList[i].coin > 0)
+				else if(dataInstance.inviteRewardSteps[i].coin > 0)
 				{
 					inviteRewardSprite[i].spriteName = "Icon_Coin_Big";
-					inviteRewardQtyLabel[i].text = "+" + dataInstance.mFriendRewardInfoList[i].coin.ToString();
+					inviteRewardQtyLabel[i].text = "+" + dataInstance.inviteRewardSteps[i].coin.ToString();
 				}
-				else if(dataInstance.mFriendRewardInfoList[i].point > 0)
+				else if(dataInstance.inviteRewardSteps[i].point > 0)
 				{
 					inviteRewardSprite[i].spriteName = "p3_friend";
-					inviteRewardQtyLabel[i].text = "+" + dataInstance.mFriendRewardInfoList[i].point.ToString();
+					inviteRewardQtyLabel[i].text = "+" + dataInstance.inviteRewardSteps[i].point.ToString();
 				}
-				else if(dataInstance.mFriendRewardInfoList[i].heart > 0)
+				else if(dataInstance.inviteRewardSteps[i].heart > 0)
 				{
 					inviteRewardSprite[i].spriteName = "Icon_Heart_Big";
-					inviteRewardQtyLabel[i].text = "+" + dataInstance.mFriendRewardInfoList[i].heart.ToString();
+					inviteRewardQtyLabel[i].text = "+" + dataInstance.inviteRewardSteps[i].heart.ToString();
 				}
-				else if(dataInstance.mFriendRewardInfoList[i].items.Length > 0)
+				else if(dataInstance.inviteRewardSteps[i].items.Length > 0)
 				{
-					string[] splitItems = dataInstance.mFriendRewardInfoList[i].items.Split(',');
+					string[] splitItems = dataInstance.inviteRewardSteps[i].items.Split(',');
 					
 					// An item entry starting with "c" uses its first four characters as the
 					// sprite. Otherwise characters 1 to 2 index mShopOutItemDescs and everything
@@ -1158,7 +1158,7 @@ public partial class ShopManager : MonoBehaviour
 		tempSendIndex = index;
 		tempSlotRank = slotRank;
 		
-		invitePopupLabel.text = string.Format("Do you want to send an invitation to {0}?\nInvite a friend to receive [FFD100]{1} Coins[-]\nand {2} Social points.", KakaoFriends.Instance.inviteFriends[tempSendIndex].extraData.nickname, dataInstance.mFriendInviteCoin, dataInstance.mFriendInvitePoint );
+		invitePopupLabel.text = string.Format("Do you want to send an invitation to {0}?\nInvite a friend to receive [FFD100]{1} Coins[-]\nand {2} Social points.", KakaoFriends.Instance.inviteFriends[tempSendIndex].extraData.nickname, dataInstance.friendInviteCoin, dataInstance.friendInvitePoint );
 	}
 	
 	public void OnClickInviteOKBtn()
@@ -1183,8 +1183,8 @@ public partial class ShopManager : MonoBehaviour
 	
 		if(net.isSuccess)
 		{
-			dataInstance.userCoin += (int)dataInstance.mFriendInviteCoin;
-			dataInstance.userSocialPoint += (int)dataInstance.mFriendInvitePoint;
+			dataInstance.userCoin += (int)dataInstance.friendInviteCoin;
+			dataInstance.userSocialPoint += (int)dataInstance.friendInvitePoint;
 			
 			SetSocialPointLabel();
 			
@@ -1194,7 +1194,7 @@ public partial class ShopManager : MonoBehaviour
 			// before the friend is removed from the list. The index is valid only until RemoveAt.
 			KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick = dataInstance.GetCurrentTime().Ticks + dataInstance.FRIEND_INVITE_TIME.Ticks;
 			
-			ES2.Save(KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick, dataInstance.m_SaveKeyPrefix + dataInstance.m_UserID + KakaoFriends.Instance.inviteFriends[tempSendIndex].userid);
+			ES2.Save(KakaoFriends.Instance.inviteFriends[tempSendIndex].inviteTimeTick, dataInstance.saveKeyPrefix + dataInstance.m_UserID + KakaoFriends.Instance.inviteFriends[tempSendIndex].userid);
 			
 			KakaoFriends.Instance.inviteFriends.RemoveAt(tempSendIndex);
 			

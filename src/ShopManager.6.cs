@@ -5,44 +5,44 @@ public partial class ShopManager : MonoBehaviour {
 	
 	#region Invite
 	/// <summary>
-	/// Walks the invite reward ladder: ms holds the per-step targets, mr[0] the notice and its
-	/// current step, mt the running count. No targets or step 3 and up means nothing is left to
+	/// Walks the invite reward ladder: inviteRewardSteps holds the per-step targets, inviteEventList[0] the notice and its
+	/// current step, inviteSendCount the running count. No targets or step 3 and up means nothing is left to
 	/// claim, so it only redraws the friend panel.
 	/// </summary>
 	void CheckInviteEvent() {
-		if (dataInstance.ms.Count <= 0) {
+		if (dataInstance.inviteRewardSteps.Count <= 0) {
 			InitFriendPanel();
 			return;
 		}
 		
-		NoticeInfo noticeInfo = dataInstance.mr[0];
+		NoticeInfo noticeInfo = dataInstance.inviteEventList[0];
 		// The count goes up before the step check, so every call adds one even when no reward is
 		// left; only the threshold branch decides whether it is sent or saved.
-		++dataInstance.mt;
+		++dataInstance.inviteSendCount;
 		
 		if (noticeInfo.step >= 3) {
 			InitFriendPanel();
 			return;
 		}
 		
-		// ms is read with step as the index, so ms must have at least step+1 entries for every
+		// inviteRewardSteps is read with step as the index, so it must have at least step+1 entries for every
 		// step below 3.
-		int currNumber = dataInstance.ms[noticeInfo.step].num;
+		int currNumber = dataInstance.inviteRewardSteps[noticeInfo.step].num;
 		
-		// The server step is one-based (step+1), while ms and mr use zero-based steps.
-		if (dataInstance.mt >= currNumber) { // reward
+		// The server step is one-based (step+1), while inviteRewardSteps and inviteEventList use zero-based steps.
+		if (dataInstance.inviteSendCount >= currNumber) { // reward
 			GameMaster.Instance.RequestEventReward(noticeInfo.notice_seq, noticeInfo.step+1, string.Empty, OnInviteEventCallback);
 		} else {
-			// Below target the count is only saved locally under pf+mu; the server hears nothing
+			// Below target the count is only saved locally under userKeyPrefix+inviteCountKey; the server hears nothing
 			// until the target is met.
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(dataInstance.pf+dataInstance.mu, dataInstance.mt);
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(dataInstance.userKeyPrefix+dataInstance.inviteCountKey, dataInstance.inviteSendCount);
 			InitFriendPanel();
 		}
 	}
 	
 	/// <summary>
 	/// Grants an invite step reward locally once the server accepts it. On failure nothing changes,
-	/// so mt stays at or above the target and the next check asks again.
+	/// so inviteSendCount stays at or above the target and the next check asks again.
 	/// </summary>
 	void OnInviteEventCallback(TorretiaNetManager net) {
 		if (net.isSuccess) {
@@ -54,9 +54,9 @@ public partial class ShopManager : MonoBehaviour {
 			
 			// Reset and advance come before any reward parsing, so a bad "@cu" payload that throws
 			// below still leaves the step claimed.
-			dataInstance.mt = 0;
-			dataInstance.mr[0].step += 1;
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(dataInstance.pf+dataInstance.mu, dataInstance.mt);
+			dataInstance.inviteSendCount = 0;
+			dataInstance.inviteEventList[0].step += 1;
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(dataInstance.userKeyPrefix+dataInstance.inviteCountKey, dataInstance.inviteSendCount);
 			
 			JsonData reward = JsonMapper.ToObject(net.result["@cu"].ToString());
 			
@@ -145,9 +145,9 @@ public partial class ShopManager : MonoBehaviour {
 	// ====================================================================================================================
 	#region RequestHeart
 	public void ClickRequestHeartBtn() {
-		// lx marks that the request list still needs building; it is cleared after one pass, so
+		// requestHeartListDirty marks that the request list still needs building; it is cleared after one pass, so
 		// later clicks reuse the same list and never add to it twice.
-		if (dataInstance.lx == true) {
+		if (dataInstance.requestHeartListDirty == true) {
 			long openTick = A.k.asf.GetCurrentTime().Ticks;
 			
 			for(int i=0; i<KakaoFriends.Instance.appFriends.Count; i++) {
@@ -161,7 +161,7 @@ public partial class ShopManager : MonoBehaviour {
 					KakaoFriends.Instance.requestHeartFriends.Add( KakaoFriends.Instance.appFriends[i] );
 				}
 			}
-			dataInstance.lx = false;
+			dataInstance.requestHeartListDirty = false;
 		}
 		requestHeartSPLabel.text = dataInstance.userSocialPoint.ToString();
 		RequestHeartPanel();
@@ -209,10 +209,10 @@ public partial class ShopManager : MonoBehaviour {
 			shopMainSocialPointLabel.text = A.k.asf.userSocialPoint.ToString();
 			requestHeartSPLabel.text = dataInstance.userSocialPoint.ToString();
 			
-			// The cooldown ends at the current GetCurrentTime() time plus the span ha. It is saved with ES2
+			// The cooldown ends at the current GetCurrentTime() time plus the span requestHeartInterval. It is saved with ES2
 			// under a key built from both users' sno, so it applies to this pair only.
-			KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick = A.k.asf.GetCurrentTime().Ticks + dataInstance.ha.Ticks;
-			ES2.Save(KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick, A.k.asf.jv+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ly+KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].sno);
+			KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick = A.k.asf.GetCurrentTime().Ticks + dataInstance.requestHeartInterval.Ticks;
+			ES2.Save(KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick, A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.requestHeartKey+KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].sno);
 			if (Debug.isDebugBuild) {
 				Debug.Log("============================ requestTick : " + KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].sno+" - "+KakaoFriends.Instance.requestHeartFriends[ tempSendIndex ].requestHeartTimeTick);
 			}
@@ -303,14 +303,14 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	void CheckGachaTime() {
-		// A draw is free once GetCurrentTime() reaches the stored time (lo for coin, lq for social); the
+		// A draw is free once GetCurrentTime() reaches the stored time (nextCoinGachaTime for coin, nextSocialGachaTime for social); the
 		// difference is zero or more exactly at or after that time.
-		if ((A.k.asf.GetCurrentTime() - A.k.asf.lo).Ticks >= 0 ) {
+		if ((A.k.asf.GetCurrentTime() - A.k.asf.nextCoinGachaTime).Ticks >= 0 ) {
 			shopGachaView.ChangeCoinGachaBtn(true);
 			shopGachaView.coinGachaTimeLabel.text = "0: "+" 0";
 		} else
 			shopGachaView.ChangeCoinGachaBtn(false);
-		if ((A.k.asf.GetCurrentTime() - A.k.asf.lq).Ticks >= 0 ) {
+		if ((A.k.asf.GetCurrentTime() - A.k.asf.nextSocialGachaTime).Ticks >= 0 ) {
 			shopGachaView.ChangeSocialGachaBtn(true);
 			shopGachaView.socialGachaTimeLabel.text = "0: "+" 0";
 		} else {
@@ -328,7 +328,7 @@ public partial class ShopManager : MonoBehaviour {
 			return;
 		// The whole wait is shown, in hours, minutes and seconds. Once the remaining ticks turn
 		// negative the free state is rechecked.
-		System.TimeSpan loTime = A.k.asf.lo - A.k.asf.GetCurrentTime();
+		System.TimeSpan loTime = A.k.asf.nextCoinGachaTime - A.k.asf.GetCurrentTime();
 		shopGachaView.coinGachaTimeLabel.text = ((int)loTime.TotalHours).ToString()+" : "+loTime.Minutes.ToString("00")+" : "+(loTime.Seconds<10? "0"+loTime.Seconds.ToString() : loTime.Seconds.ToString() );
 		if (loTime.Ticks < 0) {
 			CheckGachaTime();
@@ -338,7 +338,7 @@ public partial class ShopManager : MonoBehaviour {
 	void SetGachaSocialCount() {
 		if (shopGachaView.socialGachaBtnFree.activeSelf)
 			return;
-		System.TimeSpan lqTime = A.k.asf.lq - A.k.asf.GetCurrentTime();
+		System.TimeSpan lqTime = A.k.asf.nextSocialGachaTime - A.k.asf.GetCurrentTime();
 		shopGachaView.socialGachaTimeLabel.text = ((int)lqTime.TotalHours).ToString()+" : "+lqTime.Minutes.ToString("00")+" : "+(lqTime.Seconds<10? "0"+lqTime.Seconds.ToString() : lqTime.Seconds.ToString() );
 		if (lqTime.Ticks < 0) {
 			CheckGachaTime();
@@ -434,12 +434,12 @@ public partial class ShopManager : MonoBehaviour {
 	
 	public void ClickCoinGachaRefreshBtn() {
 		if (shopGachaView.coinGachaBtnFree.activeSelf) {
-			// A free refresh starts the next wait (gx for coin, gy for social) and saves its end
+			// A free refresh starts the next wait (coinGachaInterval for coin, socialGachaInterval for social) and saves its end
 			// tick per user, so the timer outlasts a restart.
 			shopGachaView.ChangeCoinGachaBtn(false);
-			A.k.asf.lo = A.k.asf.GetCurrentTime() + A.k.asf.gx;
+			A.k.asf.nextCoinGachaTime = A.k.asf.GetCurrentTime() + A.k.asf.coinGachaInterval;
 			
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.jv+KakaoLocalUser.Instance.sno.ToString()+"coinGachaTime", A.k.asf.lo.Ticks.ToString());
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"coinGachaTime", A.k.asf.nextCoinGachaTime.Ticks.ToString());
 		} else {
 			if (A.k.asf.userJewel > 0) {
 				if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable
@@ -458,8 +458,8 @@ public partial class ShopManager : MonoBehaviour {
 	public void ClickSocialGachaRefreshBtn() {
 		if (shopGachaView.socialGachaBtnFree.activeSelf) {
 			shopGachaView.ChangeSocialGachaBtn(false);
-			A.k.asf.lq = A.k.asf.GetCurrentTime() + A.k.asf.gy;
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.jv+KakaoLocalUser.Instance.sno.ToString()+"socialGachaTime", A.k.asf.lq.Ticks.ToString());
+			A.k.asf.nextSocialGachaTime = A.k.asf.GetCurrentTime() + A.k.asf.socialGachaInterval;
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString(dataInstance.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"socialGachaTime", A.k.asf.nextSocialGachaTime.Ticks.ToString());
 		} else {
 			if (A.k.asf.userJewel > 0) {
 				if(A.k.asf.loginUserType == eLoginUserType.Server) {	// isServerSavable

@@ -31,11 +31,11 @@ public partial class ShopManager : MonoBehaviour
 			}
 		}
 		// Copies all five slots into A.k.asf.charStartNum and saves each one under its own key built from
-		// the pf prefix and the slot index.
+		// the userKeyPrefix prefix and the slot index.
 		for (int k = 0; k < 5; k++)
 		{
 			A.k.asf.charStartNum[k] = tempStartingNum[k];
-			ObscuredPrefs.SetInt(A.k.asf.pf + "StartingNum" + k, A.k.asf.charStartNum[k]);
+			ObscuredPrefs.SetInt(A.k.asf.userKeyPrefix + "StartingNum" + k, A.k.asf.charStartNum[k]);
 		}
 		for (int l = 0; l < 5; l++)
 		{
@@ -124,7 +124,7 @@ public partial class ShopManager : MonoBehaviour
 
 	public void SetOptionView()
 	{
-		if (dataInstance.kk)
+		if (dataInstance.bgmOn)
 		{
 			optionBgmSprite.spriteName = "OnOffBar_On";
 		}
@@ -132,7 +132,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			optionBgmSprite.spriteName = "OnOffBar_Off";
 		}
-		if (dataInstance.km)
+		if (dataInstance.effectOn)
 		{
 			optionSoundEffectSprite.spriteName = "OnOffBar_On";
 		}
@@ -140,7 +140,7 @@ public partial class ShopManager : MonoBehaviour
 		{
 			optionSoundEffectSprite.spriteName = "OnOffBar_Off";
 		}
-		if (dataInstance.ko)
+		if (dataInstance.pushOn)
 		{
 			optionNotifySprite.spriteName = "OnOffBar_On";
 		}
@@ -174,8 +174,8 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickOptionBgmBtn()
 	{
-		dataInstance.kk = !dataInstance.kk;
-		if (dataInstance.kk)
+		dataInstance.bgmOn = !dataInstance.bgmOn;
+		if (dataInstance.bgmOn)
 		{
 			bgmManager.BgmPlay(0, true, 0.5f);
 			optionBgmSprite.spriteName = "OnOffBar_On";
@@ -185,15 +185,15 @@ public partial class ShopManager : MonoBehaviour
 			bgmManager.BgmPlay(0, false, 0.5f);
 			optionBgmSprite.spriteName = "OnOffBar_Off";
 		}
-		// The setting is saved only after playback changes, under the pf prefix plus the kl key.
-		ObscuredPrefs.SetBool(dataInstance.pf + (string)dataInstance.kl, dataInstance.kk);
+		// The setting is saved only after playback changes, under the userKeyPrefix prefix plus the bgmKey key.
+		ObscuredPrefs.SetBool(dataInstance.userKeyPrefix + (string)dataInstance.bgmKey, dataInstance.bgmOn);
 	}
 
 	public void ClickOptionSoundEffectBtn()
 	{
-		dataInstance.km = !dataInstance.km;
-		ObscuredPrefs.SetBool(dataInstance.pf + (string)dataInstance.kn, dataInstance.km);
-		if (dataInstance.km)
+		dataInstance.effectOn = !dataInstance.effectOn;
+		ObscuredPrefs.SetBool(dataInstance.userKeyPrefix + (string)dataInstance.effectKey, dataInstance.effectOn);
+		if (dataInstance.effectOn)
 		{
 			optionSoundEffectSprite.spriteName = "OnOffBar_On";
 		}
@@ -260,9 +260,9 @@ public partial class ShopManager : MonoBehaviour
 
 	public void ClickRejectNotice()
 	{
-		dataInstance.ko = !dataInstance.ko;
-		ObscuredPrefs.SetBool(dataInstance.pf + (string)dataInstance.kp, dataInstance.ko);
-		if (dataInstance.ko)
+		dataInstance.pushOn = !dataInstance.pushOn;
+		ObscuredPrefs.SetBool(dataInstance.userKeyPrefix + (string)dataInstance.pushKey, dataInstance.pushOn);
+		if (dataInstance.pushOn)
 		{
 			optionNotifySprite.spriteName = "OnOffBar_On";
 			HSPMessage.SetPushNotification(true, new CallbackManager.SetPushNotificationCB());
@@ -280,15 +280,15 @@ public partial class ShopManager : MonoBehaviour
 		{
 			KakaoLocalUser.Instance.extraData.rejectHeart = false;
 			optionRejectSprite.spriteName = "OnOffBar_On";
-			// Both branches save under the same key, built from jv, the user number and mc, so the
+			// Both branches save under the same key, built from saveKeyPrefix, the user number and rejectHeartKey, so the
 			// stored flag always matches the toggled state.
-			ES2.Save(KakaoLocalUser.Instance.extraData.rejectHeart, (string)A.k.asf.jv + KakaoLocalUser.Instance.sno + dataInstance.mc);
+			ES2.Save(KakaoLocalUser.Instance.extraData.rejectHeart, (string)A.k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + dataInstance.rejectHeartKey);
 		}
 		else
 		{
 			KakaoLocalUser.Instance.extraData.rejectHeart = true;
 			optionRejectSprite.spriteName = "OnOffBar_Off";
-			ES2.Save(KakaoLocalUser.Instance.extraData.rejectHeart, (string)A.k.asf.jv + KakaoLocalUser.Instance.sno + dataInstance.mc);
+			ES2.Save(KakaoLocalUser.Instance.extraData.rejectHeart, (string)A.k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + dataInstance.rejectHeartKey);
 		}
 	}
 
@@ -351,7 +351,7 @@ public partial class ShopManager : MonoBehaviour
 		dailyLoginCompleteGo[completeNum].SetActive(value: true);
 		yield return new WaitForSeconds(0.3f);
 		// The reward step is completeNum + 1, so a zero-based index maps to a one-based day.
-		GameMaster.Instance.RequestEventReward(dataInstance.mn[0].notice_seq, completeNum + 1, A.k.asf.GetCurrentTime().Ticks.ToString(), DailyLoginRewardCallback);
+		GameMaster.Instance.RequestEventReward(dataInstance.dailyEventList[0].notice_seq, completeNum + 1, A.k.asf.GetCurrentTime().Ticks.ToString(), DailyLoginRewardCallback);
 	}
 
 	private IEnumerator RoutineResultCountPlus()

@@ -733,7 +733,7 @@ public partial class ShopManager : MonoBehaviour {
 			int noVisitTimeStamp = A.k.asf.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
 			// The pref key combines the cache file name, the category key and the notice sequence
 			// number, so each notice is muted separately.
-			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + dataInstance.inviteEventNoticeList[0].notice_seq.ToString(), noVisitTimeStamp);
+			ObscuredPrefs.SetInt(dataInstance.userKeyPrefix + dataInstance.noticeMuteKey + dataInstance.inviteEventNoticeList[0].notice_seq.ToString(), noVisitTimeStamp);
 		}
 		inviteNoticePanelGo.SetActive(false);
 		CheckNoticeRead();
@@ -749,7 +749,7 @@ public partial class ShopManager : MonoBehaviour {
 			int noVisitTimeStamp = A.k.asf.GetCurrentTimeStamp() + (int)dataInstance.profileNoVisitInterval.TotalSeconds;
 			// This saves the "don't show again" timestamp for the notice being closed, using the
 			// same key scheme as the invite notice.
-			ObscuredPrefs.SetInt(dataInstance.tempChachFileName + dataInstance.serverFireKeyCategory + A.k.asf.noticeList[index].notice_seq.ToString(), noVisitTimeStamp);
+			ObscuredPrefs.SetInt(dataInstance.userKeyPrefix + dataInstance.noticeMuteKey + A.k.asf.noticeList[index].notice_seq.ToString(), noVisitTimeStamp);
 		}
 		// When the closed notice was the last one, the fog is removed, the daily checks start and
 		// the entry chain goes on with the login events.

@@ -32,7 +32,7 @@ public class Slot_Rank : MonoBehaviour
 		rankLabel.text = (index + 1).ToString();
 		nameLabel.text = friend.extraData.nickname;
 		infoLabel.text = friend.score <= 0 ? "NO SCORE" : friend.score.ToString("n0");
-		ranking.giftBtnSprite.spriteName = A.k.asf.GetCurrentTime().Ticks > friend.sendHeartTimeTick ? "Btn_Gift_On" : A.k.asf.lu;
+		ranking.giftBtnSprite.spriteName = A.k.asf.GetCurrentTime().Ticks > friend.sendHeartTimeTick ? "Btn_Gift_On" : A.k.asf.giftOffSprite;
 	}
 
 	public void SetMyWorldData(Action sendHeart, Action profile)
@@ -53,8 +53,8 @@ public class Slot_Rank : MonoBehaviour
 	{
 		this.index = index;
 		onMail = onTap;
-		MailInfo mail = A.k.asf.mw[index];
-		nameLabel.text = A.k.asf.os.ContainsKey(mail.from) ? A.k.asf.os[mail.from].extraData.nickname : mail.from;
+		MailInfo mail = A.k.asf.mailList[index];
+		nameLabel.text = A.k.asf.friendsBySno.ContainsKey(mail.from) ? A.k.asf.friendsBySno[mail.from].extraData.nickname : mail.from;
 		infoLabel.text = mail.msg;
 	}
 
@@ -85,7 +85,7 @@ public class Slot_Rank : MonoBehaviour
 	}
 
 	// The row's buttons.
-	public void ClickMain() { if (onMail != null) onMail(index, A.k.asf.mw[index].type); else onMain(index, this); }
+	public void ClickMain() { if (onMail != null) onMail(index, A.k.asf.mailList[index].type); else onMain(index, this); }
 	public void ClickSecond() { onSecond(index, this); }
 	public void ClickThird() { onThird(index, this); }
 }

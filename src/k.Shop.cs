@@ -17,33 +17,9 @@ namespace A
 		// ---------------------------------------------------------------- one value, several names
 		public int JewelCount { get { return userJewel; } set { userJewel = value; } }
 		public int jewelCount { get { return userJewel; } set { userJewel = value; } }
-		public DateTime mHeartTime { get { return lm; } set { lm = value; } }
-		public TimeSpan mTenMin { get { return gw; } set { gw = value; } }
 
 		public int[] SaleRates { get { return packSalePercent; } }
-		public string KEYPREFIX { get { return jv; } }
-		public string SaveKeyPrefix { get { return jv; } }
-		public string m_UserKey { get { return jv; } }
-		public string m_SaveKeyPrefix { get { return jv; } }
-		public string path { get { return pf; } }
-		public string tempChachFileName { get { return pf; } }
-		public string serverFireKeyCategory { get { return mk; } }
-		public string KEYRECOMMENDED { get { return nf; } }
-		public int recommendRewarded { get { return ne; } set { ne = value; } }
-		public int recommendNoticeSeq { get { return ng; } set { ng = value; } }
-		public int reviewCoinValue { get { return jp; } set { jp = value; } }
-		public List<NoticeInfo> noticeList { get { return ml; } }
-		public List<NoticeInfo> inviteEventNoticeList { get { return mm; } }
-		public List<NoticeInfo> dailyEventList { get { return mn; } }
-		public List<InviteEventInfo> eventLogin { get { return mo; } }
-		public List<NoticeInfo> loginEventNoticeList { get { return mp; } }
-		public List<NoticeInfo> eventList { get { return mp; } }
-		public List<NoticeInfo> noticeEventList { get { return mv; } }
-		public List<NoticeInfo> mNoticeInfoList { get { return mr; } }
-		public List<InviteEventInfo> mFriendRewardInfoList { get { return ms; } }
-		public int mInviteSendCount { get { return mt; } set { mt = value; } }
-		public int mFriendInvitePoint { get { return jm; } set { jm = value; } }
-		public int mFriendInviteCoin { get { return jl; } set { jl = value; } }
+		public string path { get { return userKeyPrefix; } }
 		public bool levelUpFlag { get { return nq; } set { nq = value; } }
 		public int missionMax { get { return le; } set { le = value; } }
 		public ShopManager mainShop { get { return shopManager; } set { shopManager = value; } }
@@ -109,25 +85,25 @@ namespace A
 		public List<object> cheatBreakCnt = new List<object>();
 
 		// ---------------------------------------------------------------- timers and keys
-		public DateTime lm;									// when the next heart is due
-		public TimeSpan gw = new TimeSpan(0, 10, 0);		// one heart every ten minutes
-		public TimeSpan gx = new TimeSpan(6, 0, 0);			// free coin draw interval
-		public TimeSpan gy = new TimeSpan(6, 0, 0);			// free social draw interval
-		public TimeSpan gz = new TimeSpan(1, 0, 0);			// send-heart cooldown per friend
-		public TimeSpan ha = new TimeSpan(1, 0, 0);			// request-heart cooldown per friend
-		public TimeSpan he = new TimeSpan(0, 10, 0);		// away longer than this: log in again
+		public DateTime nextHeartTime;									// when the next heart is due
+		public TimeSpan heartInterval = new TimeSpan(0, 10, 0);		// one heart every ten minutes
+		public TimeSpan coinGachaInterval = new TimeSpan(6, 0, 0);			// free coin draw interval
+		public TimeSpan socialGachaInterval = new TimeSpan(6, 0, 0);			// free social draw interval
+		public TimeSpan sendHeartInterval = new TimeSpan(1, 0, 0);			// send-heart cooldown per friend
+		public TimeSpan requestHeartInterval = new TimeSpan(1, 0, 0);			// request-heart cooldown per friend
+		public TimeSpan maxAwayTime = new TimeSpan(0, 10, 0);		// away longer than this: log in again
 		public TimeSpan FRIEND_INVITE_TIME = new TimeSpan(24, 0, 0);
 		public TimeSpan profileNoVisitInterval = new TimeSpan(24, 0, 0);
-		public DateTime lo;									// next free coin draw
-		public DateTime lq;									// next free social draw
-		public DateTime na;									// mail box last opened
-		public bool kr;										// the app is away
-		public long ik;										// when it went away
-		public bool kk = true, km = true, ko = true;		// music, effects, push messages
-		public ObscuredString kl = "bgm", kn = "effect", kp = "push";
+		public DateTime nextCoinGachaTime;									// next free coin draw
+		public DateTime nextSocialGachaTime;									// next free social draw
+		public DateTime mailBoxOpenTime;									// mail box last opened
+		public bool isAway;										// the app is away
+		public long awayStartTicks;										// when it went away
+		public bool bgmOn = true, effectOn = true, pushOn = true;		// music, effects, push messages
+		public ObscuredString bgmKey = "bgm", effectKey = "effect", pushKey = "push";
 		public bool kq;
-		public string ls = "sendHeart", ly = "requestHeart", lu = "Btn_Gift_Off", mc = "rejectHeart", mu = "inviteCount";
-		public string mx = "mail", oz = "mailSeq", nf = "recommend";
+		public string sendHeartKey = "sendHeart", requestHeartKey = "requestHeart", giftOffSprite = "Btn_Gift_Off", rejectHeartKey = "rejectHeart", inviteCountKey = "inviteCount";
+		public string mailKey = "mail", mailSeqKey = "mailSeq", recommendKey = "recommend";
 		public string KEYNOTICERECOMMENDED = "recommendNotice";
 		public string KEYUSERNUM = "userNum";
 		public string KEYOVERTUTORIALSKIP = "overTutorialSkip";
@@ -135,19 +111,19 @@ namespace A
 		public string m_UserDataKey { get { return KakaoLocalUser.Instance.sno + "achieve"; } }
 		public string m_UserID { get { return KakaoLocalUser.Instance.sno.ToString(); } }
 		public bool m_localLogin;
-		public bool lx = true;								// the request-heart list must be rebuilt
+		public bool requestHeartListDirty = true;								// the request-heart list must be rebuilt
 
 		// ---------------------------------------------------------------- mail, friends, events
-		public List<MailInfo> mw = new List<MailInfo>();
-		public int oy;										// last mail seq received
-		public Dictionary<string, KakaoFriends.Friend> os = new Dictionary<string, KakaoFriends.Friend>();
-		public List<object> oo = new List<object>();
+		public List<MailInfo> mailList = new List<MailInfo>();
+		public int lastMailSeq;										// last mail seq received
+		public Dictionary<string, KakaoFriends.Friend> friendsBySno = new Dictionary<string, KakaoFriends.Friend>();
+		public List<object> rankDataList = new List<object>();
 		public List<object> friendRankDataList = new List<object>();
 		public List<object> serverScoreMail = new List<object>();
-		public int mt;										// invites toward the current invite-event step
-		public int ne;										// review: 1 went to the store, 2 rewarded
-		public int ng;										// review notice already answered
-		public int jp = 1000;								// review reward coins
+		public int inviteSendCount;										// invites toward the current invite-event step
+		public int recommendRewarded;										// review: 1 went to the store, 2 rewarded
+		public int recommendNoticeSeq;										// review notice already answered
+		public int reviewCoinValue = 1000;								// review reward coins
 		public int goGuestStep = -1;
 		public ShopManager shopManager;
 
@@ -195,8 +171,8 @@ namespace A
 		/// <summary>The tutorial's reward has been paid (kept on this device); the tutorial mode ends with it.</summary>
 		public bool OnGetTutoReward
 		{
-			get { return ObscuredPrefs.GetBool(pf + "tutoReward"); }
-			set { ObscuredPrefs.SetBool(pf + "tutoReward", value); if (value) ou = false; }
+			get { return ObscuredPrefs.GetBool(userKeyPrefix + "tutoReward"); }
+			set { ObscuredPrefs.SetBool(userKeyPrefix + "tutoReward", value); if (value) ou = false; }
 		}
 		public int tutoRewardCoin = 3000;
 		public int TutoRewardCoin { get { return tutoRewardCoin; } set { tutoRewardCoin = value; } }
@@ -262,8 +238,8 @@ namespace A
 		/// <summary>Keeps the hearts and the heart timer on this device.</summary>
 		public void SaveUserInfo()
 		{
-			ObscuredPrefs.SetInt(pf + "heart", (int)userHeart);
-			ObscuredPrefs.SetString(pf + "heartTime", lm.Ticks.ToString());
+			ObscuredPrefs.SetInt(userKeyPrefix + "heart", (int)userHeart);
+			ObscuredPrefs.SetString(userKeyPrefix + "heartTime", nextHeartTime.Ticks.ToString());
 		}
 
 		/// <summary>A new mission: a random kind, no progress, and its target from the player's best.</summary>
@@ -281,10 +257,10 @@ namespace A
 		/// <summary>Keeps the mission state on this device.</summary>
 		public void EMSave()
 		{
-			ObscuredPrefs.SetInt(pf + "missionIndex", missionIndex);
-			ObscuredPrefs.SetInt(pf + "myMissionValue", (int)myMissionValue);
-			ObscuredPrefs.SetInt(pf + "missionMax", missionMax);
-			ObscuredPrefs.SetInt(pf + "missionCount", missionCount);
+			ObscuredPrefs.SetInt(userKeyPrefix + "missionIndex", missionIndex);
+			ObscuredPrefs.SetInt(userKeyPrefix + "myMissionValue", (int)myMissionValue);
+			ObscuredPrefs.SetInt(userKeyPrefix + "missionMax", missionMax);
+			ObscuredPrefs.SetInt(userKeyPrefix + "missionCount", missionCount);
 			ObscuredPrefs.SetString("nextMissionTime", nextMissionTime.Ticks.ToString());
 		}
 

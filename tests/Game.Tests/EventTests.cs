@@ -13,7 +13,7 @@ namespace Game.Tests
 		{
 			Play.Tap("ClickCloseInviteNoticeBtn");
 			if (muteFirst) Example.Host.Toggle("noticeCheckSprite[0]");
-			for (int i = 0; i < k.asf.ml.Count; i++) Play.Tap("ClickCloseNoticeBtn");
+			for (int i = 0; i < k.asf.noticeList.Count; i++) Play.Tap("ClickCloseNoticeBtn");
 			Play.Wait(1f);
 		}
 
@@ -39,7 +39,7 @@ namespace Game.Tests
 
 			Play.Restart();
 			shop = Play.WaitShop();
-			Assert.Equal(4, k.asf.ml.Count);
+			Assert.Equal(4, k.asf.noticeList.Count);
 			CloseNotices(shop, false);
 			Play.Wait(2f);
 			Assert.False(shop.dailyLoginPopupGo.activeSelf);
@@ -136,7 +136,7 @@ namespace Game.Tests
 		public void TheReviewRewardIsPaidOnceWhenThePlayerComesBack()
 		{
 			ShopManager shop = Play.Shop("sno=9106");
-			k.asf.mv.Clear();
+			k.asf.noticeEventList.Clear();
 			Play.Tap("ClickVoteYesBtn");
 			Assert.Equal("https://play.google.com/store/apps/details?id=com.example.puzzlerun", Application.lastOpenedURL);
 			Play.Wait(0.3f);

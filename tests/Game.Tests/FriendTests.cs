@@ -53,7 +53,7 @@ namespace Game.Tests
 			Play.Tap("ClickAcceptAllMail");
 			Play.Tap("ClickAcceptMailYesBtn");
 			Play.Wait(0.3f);
-			Assert.Empty(k.asf.mw);
+			Assert.Empty(k.asf.mailList);
 			Assert.Equal(new[] { 7, 13 }, new[] { (int)User("100001")["heart"], (int)User("100001")["jewel"] });
 			Assert.Empty(MailTypes("100001"));
 		}
@@ -109,7 +109,7 @@ namespace Game.Tests
 			Play.Wait(0.5f);
 			Assert.Equal(10000 + 100 + 1000, k.asf.userCoin);
 			Assert.Equal(60, k.asf.userSocialPoint);
-			Assert.Equal(1, k.asf.mr[0].step);
+			Assert.Equal(1, k.asf.inviteEventList[0].step);
 			Assert.Equal(11100, (int)User("100001")["coin"]);
 			Assert.Contains("k200001: invited by Player", KakaoFriends.Instance.sentMessages);
 			Play.Restart();
@@ -139,14 +139,14 @@ namespace Game.Tests
 		{
 			Play.Start("sno=10");
 			Play.Until(() => Application.loadedLevelName == "0815_Shop");
-			ObscuredPrefs.SetString(k.asf.pf + "heartTime", (k.asf.GetCurrentTime() - TimeSpan.FromMinutes(23)).Ticks.ToString());
+			ObscuredPrefs.SetString(k.asf.userKeyPrefix + "heartTime", (k.asf.GetCurrentTime() - TimeSpan.FromMinutes(23)).Ticks.ToString());
 			Play.Server.EditUser("10", u => u["heart"] = 1);
 			Play.Restart();
 			Play.WaitShop();
 			Assert.Equal(4, (int)k.asf.userHeart);
-			Assert.InRange((k.asf.lm - k.asf.GetCurrentTime()).TotalMinutes, 6.8, 7.1);
+			Assert.InRange((k.asf.nextHeartTime - k.asf.GetCurrentTime()).TotalMinutes, 6.8, 7.1);
 			Assert.Equal(4, (int)User("10")["heart"]);
-			k.asf.lm = k.asf.GetCurrentTime() + TimeSpan.FromSeconds(1);
+			k.asf.nextHeartTime = k.asf.GetCurrentTime() + TimeSpan.FromSeconds(1);
 			Play.Wait(1.5f);
 			Assert.Equal(5, (int)k.asf.userHeart);
 			Assert.Equal(5, (int)User("10")["heart"]);

@@ -53,7 +53,7 @@ namespace Game.Tests
 			Assert.True(shop.shopGachaView.coinGachaBtnFree.activeSelf);
 			Play.Tap("ClickCoinGachaRefreshBtn");
 			Assert.False(shop.shopGachaView.coinGachaBtnFree.activeSelf);
-			Assert.True(k.asf.lo > k.asf.GetCurrentTime());
+			Assert.True(k.asf.nextCoinGachaTime > k.asf.GetCurrentTime());
 			Play.Tap("ClickCoinGachaRefreshBtn");
 			Play.Wait(0.3f);
 			Assert.Equal(9, k.asf.userJewel);

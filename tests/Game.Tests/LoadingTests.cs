@@ -19,9 +19,9 @@ namespace Game.Tests
 			Assert.Equal(10, k.asf.userJewel);
 			Assert.Equal(5, (int)k.asf.userHeart);
 			Assert.Equal(new[] { 1, 1, 1, 1, 1, 0 }, new[] { k.asf.charLevel[0], k.asf.charLevel[1], k.asf.charLevel[2], k.asf.charLevel[3], k.asf.charLevel[4], k.asf.charLevel[5] });
-			Assert.Single(k.asf.mp);
-			Assert.Single(k.asf.mm);
-			Assert.Equal(7, k.asf.mo.Count);
+			Assert.Single(k.asf.loginEventNoticeList);
+			Assert.Single(k.asf.inviteEventNoticeList);
+			Assert.Equal(7, k.asf.eventLogin.Count);
 			Assert.Equal(20, k.asf.packSalePercent[2]);
 			Assert.Equal(LoginMngWhere.ACTIVATE_NEXT_SCENE, LoginManager.Instance.loginWhere);
 			string key = GameMaster.Instance.authKey;

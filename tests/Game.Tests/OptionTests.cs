@@ -24,8 +24,8 @@ namespace Game.Tests
 			Play.Restart();
 			shop = Play.WaitShop();
 			Play.Tap("ClickOptionBtn");
-			Assert.False(k.asf.kk);
-			Assert.False(k.asf.km);
+			Assert.False(k.asf.bgmOn);
+			Assert.False(k.asf.effectOn);
 			Assert.False(BgmManager.Instance.isBgmPlay);
 			Assert.True(KakaoLocalUser.Instance.extraData.rejectHeart);
 			Assert.Equal("OnOffBar_Off", shop.optionNotifySprite.spriteName);
@@ -65,14 +65,14 @@ namespace Game.Tests
 		public void ComingBackAfterLongerThanTheLimitLogsInAgainFromLoading()
 		{
 			ShopManager shop = Play.Shop("sno=9204");
-			k.asf.he = System.TimeSpan.FromSeconds(30);
+			k.asf.maxAwayTime = System.TimeSpan.FromSeconds(30);
 			Engine.Focus(false);
 			Play.Wait(20);
 			Engine.Focus(true);
 			Play.Wait(0.2f);
 			Assert.Equal("0815_Shop", Application.loadedLevelName);
 			Engine.Focus(false);
-			Play.Wait((float)k.asf.he.TotalSeconds + 1);
+			Play.Wait((float)k.asf.maxAwayTime.TotalSeconds + 1);
 			Engine.Focus(true);
 			Play.Until(() => Application.loadedLevelName == "Loading");
 			LoadingManager loading = Play.Script<LoadingManager>();
