@@ -312,7 +312,7 @@ public partial class GameManager : MonoBehaviour {
         playerState = PLAYER_STATE.PASS_GOGO;
         prevPassGogoColor = textureNum;
 
-        int skillIndex = A.k.asf.skillIndexByColor[(int)textureNum];
+        int skillIndex = A.k.asf.charBtnIndex[(int)textureNum];
         btnSkillFSM[skillIndex].Fsm.Event("SKILL OFF");
         GetSkillTouchGuideInfo(skillIndex, false);
 
@@ -354,7 +354,7 @@ public partial class GameManager : MonoBehaviour {
         numBeforeWildGogo = (bearCount == (lineNumMax - lineNumStart)) ? 0 : bearCount;
         prevPassGogoColor = textureNum;
 
-        int skillIndex = A.k.asf.skillIndexByColor[(int)textureNum];
+        int skillIndex = A.k.asf.charBtnIndex[(int)textureNum];
         btnSkillFSM[skillIndex].Fsm.Event("SKILL OFF");
         GetSkillTouchGuideInfo(skillIndex, false);
 
@@ -785,10 +785,10 @@ public partial class GameManager : MonoBehaviour {
         dataInstance.resultBonusScore = 0;
         dataInstance.resultScore = 0;
         dataInstance.resultCoin = 0;
-        dataInstance.resultMeter = 0;
-        dataInstance.resultCombo = 0;
+        dataInstance.distance = 0;
+        dataInstance.maxCombo = 0;
         dataInstance.resultBaseExp = 0;
-        dataInstance.resultLevelBonus = 0;
+        dataInstance.levelBonus = 0;
     }
 
     void SetResultValue()
@@ -808,14 +808,14 @@ public partial class GameManager : MonoBehaviour {
 
         dataInstance.resultScore = playerMove.score;
         dataInstance.resultCoin = coinCount;
-        dataInstance.resultMeter = (int)playerMove.meter;
-        dataInstance.resultCombo = comboTotalNum;
+        dataInstance.distance = (int)playerMove.meter;
+        dataInstance.maxCombo = comboTotalNum;
         dataInstance.UpdateResultBonus();
         // Level bonus is the raw score times the rate for the user's level, read as parts per
         // thousand and truncated. A score of 12,000 with a rate of 50 gives 12000 * 50 / 1000 =
         // 600 bonus points.
-        dataInstance.resultLevelBonus = (int)((int)dataInstance.resultScore * (float)dataInstance.levelBonusRates[dataInstance.userLevel] / 1000f);
-        dataInstance.resultBonusScore += dataInstance.resultLevelBonus; //처음 fbLevelBonus을 위해 exp 누적치 1회 계산
+        dataInstance.levelBonus = (int)((int)dataInstance.resultScore * (float)dataInstance.levelBonusRates[dataInstance.userLevel] / 1000f);
+        dataInstance.resultBonusScore += dataInstance.levelBonus; //처음 fbLevelBonus을 위해 exp 누적치 1회 계산
         // The total includes the bonus added by UpdateResultBonus plus the level bonus, so the
         // best-score check and the reward both use the boosted figure rather than the raw run
         // score.
@@ -841,12 +841,12 @@ public partial class GameManager : MonoBehaviour {
                 // charColorOrder.
                 KakaoLocalUser.Instance.extraData.combineChar += dataInstance.charCodes[dataInstance.charStartNum[i]] + "0"; //move보정
             }
-            KakaoLocalUser.Instance.extraData.bestCombo = dataInstance.resultCombo;
-            dataInstance.isNewBestScore = true;
+            KakaoLocalUser.Instance.extraData.bestCombo = dataInstance.maxCombo;
+            dataInstance.recordWithKakaoFlag = true;
         }
         else
         {
-            dataInstance.isNewBestScore = false;
+            dataInstance.recordWithKakaoFlag = false;
         }
 
         if (dataInstance.isTutorialMode == true && dataInstance.tutorialStep == 1)

@@ -111,7 +111,7 @@ public partial class GameManager : MonoBehaviour
   {
     int textureColorIndex;
     // 플레이 가능한 곰의 종류
-    if(dataInstance.isTutorial && dataInstance.tutorialCleared == 0)
+    if(dataInstance.isTutorialMode && dataInstance.tutorialCleared == 0)
     {
       // A first tutorial run always uses MUMU, the colour its first rows crash into.
       preTextureNum = textureNum = PUZZLERUN_COLOR.MUMU;
@@ -522,7 +522,7 @@ public partial class GameManager : MonoBehaviour
       tempNewBubblePos.x = playerLineInterval * (i - maxLineCount / 2);
       
       // level과 상관없이 위치가 정해짐.
-      if( dataInstance.isTutorial == true )
+      if( dataInstance.isTutorialMode == true )
       {
         // set posZ temp pos
         tempNewBubblePos.z = tutoBubblePos[tutoProcPhase];

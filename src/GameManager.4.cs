@@ -229,7 +229,7 @@ public partial class GameManager : MonoBehaviour {
 		if(tutoNeedTouch) {
 			// During the tutorial, a tap advances only when the current step expects a click.
 			// Slides are handled in LineMoveLeft.
-			if(dataInstance.isTutorial && tutoNeedAction[tutoProcMentIndex] != (int)ALL_TOUCH.CLICK) {
+			if(dataInstance.isTutorialMode && tutoNeedAction[tutoProcMentIndex] != (int)ALL_TOUCH.CLICK) {
 				return;
 			}
 			if(Input.GetMouseButtonDown(0)) {
@@ -325,7 +325,7 @@ public partial class GameManager : MonoBehaviour {
 	private void LineMoveRight ()
 	{
 		// Right moves are blocked entirely until the tutorial is cleared.
-		if (dataInstance.tutorialClear == 0) {
+		if (dataInstance.tutorialStep == 0) {
 			return;
 		}
 		// The group of bearCount characters starts at leftPos, so it may not extend past
@@ -406,7 +406,7 @@ public partial class GameManager : MonoBehaviour {
 		--leftPos;
 
 		// The tutorial slide step is completed by a left move only.
-		if ( dataInstance.isTutorial && dataInstance.tutorialClear == 0 && tutoNeedAction[tutoProcMentIndex] == (int)ALL_TOUCH.SLIDE && tutoNeedSlide )
+		if ( dataInstance.isTutorialMode && dataInstance.tutorialStep == 0 && tutoNeedAction[tutoProcMentIndex] == (int)ALL_TOUCH.SLIDE && tutoNeedSlide )
 		{
 			gameStage = GAME_STAGE.INGAME_GO;
 			pauseBtnCollider.SetActive (false);
@@ -447,7 +447,7 @@ public partial class GameManager : MonoBehaviour {
 		    gameStage != GAME_STAGE.INGAME_GO ||
 		    playerState != PLAYER_STATE.WALK ||
 		    skillActive[ (int)SKILL.MAGNET ] != false  ||
-		    ( dataInstance.isTutorial && dataInstance.tutorialClear == 0 ) ||
+		    ( dataInstance.isTutorialMode && dataInstance.tutorialStep == 0 ) ||
 		    ( touchGuideParent.activeSelf || CheckLimitLvSkillTouchGuide() == false ) )
 		{
 			if( UnityEngine.Debug.isDebugBuild )
@@ -490,7 +490,7 @@ public partial class GameManager : MonoBehaviour {
 		if (gameStage != GAME_STAGE.INGAME_GO)	// 퍼즈일때
 			return;
 
-		if (playerState != PLAYER_STATE.WALK || skillActive[(int)SKILL.MAGNET] || (dataInstance.isTutorial && dataInstance.tutorialClear == 0))	// 퍼즈일때 || touch or slide or balloon(isTutorial == 1) 튜토리얼 중일 때 || 전구 스킬 중일 때 || 플레이어 상태가 걷기 상태가 아닐 때
+		if (playerState != PLAYER_STATE.WALK || skillActive[(int)SKILL.MAGNET] || (dataInstance.isTutorialMode && dataInstance.tutorialStep == 0))	// 퍼즈일때 || touch or slide or balloon(isTutorial == 1) 튜토리얼 중일 때 || 전구 스킬 중일 때 || 플레이어 상태가 걷기 상태가 아닐 때
 			return;
 
 		isBlinkTap = false;		// 갔다 왔다를 위해
@@ -505,7 +505,7 @@ public partial class GameManager : MonoBehaviour {
 					if (comingBearInfo.bears [i] == null)
 						continue;
 					
-					needTouchNums[dataInstance.colorToBtnIndex[(int)comingBearInfo.myColors[i]]] = 0;
+					needTouchNums[dataInstance.charBtnIndex[(int)comingBearInfo.myColors[i]]] = 0;
 				}
 				for (int i = 0; i < needTouchNums.Length; ++i) {
 					if (needTouchNums[i] == 1) {		// 필요한 친구이면
@@ -520,11 +520,11 @@ public partial class GameManager : MonoBehaviour {
 				}
 				// If the currently selected colour is itself unneeded, the skill guide replaces
 				// the blinking warning.
-				if(needTouchNums[dataInstance.colorToBtnIndex[(int)textureNum]] == 1) {	// 해당 색(textureNum)이 필요한(1) 친구이면
+				if(needTouchNums[dataInstance.charBtnIndex[(int)textureNum]] == 1) {	// 해당 색(textureNum)이 필요한(1) 친구이면
 					if(isBlinkTap) {
 						isBlinkTap = false;
 					}
-					int btnIndex = A.k.asf.colorToBtnIndex[(int)textureNum];
+					int btnIndex = A.k.asf.charBtnIndex[(int)textureNum];
 					GetSkillTouchGuideInfo(btnIndex, true);
 				}
 				
@@ -602,7 +602,7 @@ public partial class GameManager : MonoBehaviour {
 				// uses it.
 				ChangeComingBearInterval ();
 			}
-			if (dataInstance.isTutorial && dataInstance.tutorialClear == 0) {
+			if (dataInstance.isTutorialMode && dataInstance.tutorialStep == 0) {
 				CreateComingBubbleTuto (1);
 			} else {
 				CreateComingBubble (false);
@@ -671,7 +671,7 @@ public partial class GameManager : MonoBehaviour {
 				comboStep += tempDuduComboNum;
 				++comboSpeed;
 
-				bool isTutoFever = dataInstance.tutorialClear == 0 && tutoProcPhase < 10;
+				bool isTutoFever = dataInstance.tutorialStep == 0 && tutoProcPhase < 10;
 				int needComboMax = feverOption [feverPhase].needComboMax;
 				bool isFeverFull = isTutoFever ? comboStep == 2 : comboStep >= needComboMax;
 				// The added amount is clipped so the fever bar fills exactly to needComboMax. For

@@ -25,7 +25,7 @@ public partial class GameManager : MonoBehaviour {
 
 		// During the tutorial step whose required action is 4, meeting a row clears the pending
 		// crash requirement before any lane is processed.
-		if(dataInstance.ou && dataInstance.ov == 0 &&
+		if(dataInstance.isTutorialMode && dataInstance.tutorialStep == 0 &&
 			tutoProcMentIndex < tutoNeedAction.Length &&
 			tutoNeedAction[tutoProcMentIndex] == 4 && tutoNeedCrash){
 			
@@ -237,10 +237,10 @@ public partial class GameManager : MonoBehaviour {
 	/// 5-entry table, combo 73 gives index 7, which is clamped to 4.
 	/// </summary>
 	int MoreComboScoreMini(){
-		ObscuredInt[] miniScoreArray = dataInstance.qd;
+		ObscuredInt[] miniScoreArray = dataInstance.comboLaneScore;
 		int num;
-		if(comboNum / 10 >= dataInstance.qd.Length){
-			num = dataInstance.qd.Length - 1;
+		if(comboNum / 10 >= dataInstance.comboLaneScore.Length){
+			num = dataInstance.comboLaneScore.Length - 1;
 		} else{
 			num = comboNum / 10;
 		}
@@ -359,7 +359,7 @@ public partial class GameManager : MonoBehaviour {
 	IEnumerator WildGogoEnd(){
 		// Waits 0.1 s less than the configured duration, so the end label shows before the full
 		// time runs out.
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[0]] - 0.1f);
+		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[0]] - 0.1f);
 		playerState = PLAYER_STATE.WILD_GOGO_END;
 		ingameUiManager.ReplaceWildEndLabel(textureNum);
 		yield return new WaitForSeconds(ingameUiManager.durationGogoEnd);
@@ -401,7 +401,7 @@ public partial class GameManager : MonoBehaviour {
 		if(isSound) {bgmManager.CharSound(charNum, 0);}
 		playerMove.ApplyTotoSpeed(true);
 		totoSpeedBlur.SetActive(true);
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[2]]);
+		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]]);
 
 		totoSpeedBlur.SetActive(false);
 		TailOrNotTail(true);
@@ -583,7 +583,7 @@ public partial class GameManager : MonoBehaviour {
 		
 		// Characters are re-added 0.3 s before the flight ends so they are back in place when the
 		// fly state is cleared.
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[3]] - 0.3f);
+		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[3]] - 0.3f);
 		AddLuluAfterLuluFlying();
 
 		yield return new WaitForSeconds(0.3f);
@@ -650,7 +650,7 @@ public partial class GameManager : MonoBehaviour {
 				if(i == lineNumStart){
 					tempFlyTail = parrotTail;
 				}
-			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.py[dataInstance.charLevel[3]]));
+			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.skillSeconds[dataInstance.charLevel[3]]));
 		}
 	}
 
@@ -684,15 +684,15 @@ public partial class GameManager : MonoBehaviour {
 		freezePanel.SetActive(true);
 		TweenAlpha.Begin(freezeTexture.gameObject, 0.3f, 0.16f);
 		if(feverPhase == 3) {
-			StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.gd[3]] - 4.5f));
-			yield return new WaitForSeconds((float)dataInstance.py[dataInstance.gd[3]] - 4.5f);
+			StartCoroutine(CheckFeverTime((float)dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f));
+			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f);
 		} else {
-			StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.charLevel[4]] - 2));
-			yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[4]] - 2);
+			StartCoroutine(CheckFeverTime((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2));
+			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2);
 		}
 
 		
-		ObscuredInt[] freezeToNormalTween = dataInstance.jr;
+		ObscuredInt[] freezeToNormalTween = dataInstance.freezeTweenSeconds;
 		TweenAlpha.Begin(freezeTexture.gameObject, (float)freezeToNormalTween[0], 0f);
 		yield return new WaitForSeconds((float)freezeToNormalTween[0]);
 
@@ -726,9 +726,9 @@ public partial class GameManager : MonoBehaviour {
 		freezePanel.SetActive(true);
 		TweenAlpha.Begin(freezeTexture.gameObject, 0.3f, 0.16f);
 
-		StartCoroutine(CheckFeverTime((float)dataInstance.py[dataInstance.charLevel[4]] - 2));
-		yield return new WaitForSeconds((float)dataInstance.py[dataInstance.charLevel[4]] - 2);
-		ObscuredInt[] freezeToNormalTween = dataInstance.jr;
+		StartCoroutine(CheckFeverTime((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2));
+		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2);
+		ObscuredInt[] freezeToNormalTween = dataInstance.freezeTweenSeconds;
 		TweenAlpha.Begin(freezeTexture.gameObject, (float)freezeToNormalTween[2], 0f);
 		yield return new WaitForSeconds((float)freezeToNormalTween[2]);
 
@@ -764,7 +764,7 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	public void GetCoin(Vector3 pos){
-		coinCount += dataInstance.ju;
+		coinCount += dataInstance.coinValue;
 		if(isSound) {BgmManager.Instance.CoinPlay();}
 	}
 
@@ -838,15 +838,15 @@ public partial class GameManager : MonoBehaviour {
 
 	public void ClickMorePlayOKBtn(){
 		if(morePlayBtnGo.activeSelf){
-			// With fewer than 5 gems the jewel shop opens instead. Otherwise the jt amount is
+			// With fewer than 5 gems the jewel shop opens instead. Otherwise the continueJewelPrice amount is
 			// taken from the local balance and the purchase is requested.
 			if(dataInstance.userJewel < 5){
 				SetJewelShop();
 				needJewelPopupGo.SetActive(true);
 				return;
 			} else {
-				dataInstance.userJewel -= (int)dataInstance.jt;
-				GameMaster.Instance.RequestBuyItem("i08", 1, 0, (int)dataInstance.jt);
+				dataInstance.userJewel -= (int)dataInstance.continueJewelPrice;
+				GameMaster.Instance.RequestBuyItem("i08", 1, 0, (int)dataInstance.continueJewelPrice);
 				topViewJewelLabel.text = dataInstance.userJewel.ToString();
 			}
 		}
@@ -938,7 +938,7 @@ public partial class GameManager : MonoBehaviour {
 		// The ready state is set only when the button has stacks, the skill is neither active nor
 		// already ready, and it belongs to the current colour. DUDU needs a full row; KIKI needs a
 		// row that is not full.
-		if(ingameUiManager.btnStackNum[A.k.asf.kb[colorNum]] <= 0){
+		if(ingameUiManager.btnStackNum[A.k.asf.charBtnIndex[colorNum]] <= 0){
 			return;
 		}
 		if(skillActive[colorNum]){
@@ -957,8 +957,8 @@ public partial class GameManager : MonoBehaviour {
 			return;
 		}
 
-		btnSkillFSM[A.k.asf.kb[colorNum]].Fsm.Event("SKILL ON");
-		GetSkillTouchGuideInfo(A.k.asf.kb[colorNum], true);
+		btnSkillFSM[A.k.asf.charBtnIndex[colorNum]].Fsm.Event("SKILL ON");
+		GetSkillTouchGuideInfo(A.k.asf.charBtnIndex[colorNum], true);
 		skillActiveReady[colorNum] = true;
 	}
 

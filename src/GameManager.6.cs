@@ -31,7 +31,7 @@ public partial class GameManager : MonoBehaviour
 
         // In the first tutorial phase only character 0 is accepted, and only while the tutorial is
         // waiting for a character change; every other tap is dropped.
-        if (dataInstance.tutorialInProgress && dataInstance.tutorialPhase == 0)
+        if (dataInstance.isTutorialMode && dataInstance.tutorialStep == 0)
         {
             if (!tutoNeedChangeChar)
                 return;
@@ -62,7 +62,7 @@ public partial class GameManager : MonoBehaviour
                 return;
         }
 
-        int skillBtnIndex = (int)dataInstance.btnSkillNum[charNum];
+        int skillBtnIndex = (int)dataInstance.charBtnIndex[charNum];
         int getTextureNum = charNum;
 
         if (Debug.isDebugBuild)
@@ -185,7 +185,7 @@ public partial class GameManager : MonoBehaviour
 
             // The old character's skill button is looked up through preTextureNum, so that value
             // must not be updated before this line.
-            btnSkillFSM[dataInstance.btnSkillNum[(int)preTextureNum]].Fsm.Event("SKILL OFF");
+            btnSkillFSM[dataInstance.charBtnIndex[(int)preTextureNum]].Fsm.Event("SKILL OFF");
             GetSkillTouchGuideInfo(skillBtnIndex, false);
             ingameUiManager.ChangeSkillBar(getTextureNum);
             CheckSkillReady(getTextureNum);
@@ -243,14 +243,14 @@ public partial class GameManager : MonoBehaviour
 
     public void ClickRetryBtn()
     {
-        dataInstance.retryPlay = true;
+        dataInstance.ingamePauseRetry = true;
         InGameOver(true);
     } // ClickRetryBtn()
 
 
     public void ClickMainmenuBtn()
     {
-        dataInstance.toMain = true;
+        dataInstance.ingamePauseMainmenu = true;
         InGameOver(true);
     } // ClickMainmenuBtn()
     //----------------------[END CLICK]-----------------------//
@@ -296,7 +296,7 @@ public partial class GameManager : MonoBehaviour
     void ShowTime()
     {
 		// In the first tutorial phase the clock does not run and the game cannot time out.
-		if(dataInstance.tutorialInProgress && dataInstance.tutorialPhase == 0) { return; }
+		if(dataInstance.isTutorialMode && dataInstance.tutorialStep == 0) { return; }
 		
         if (currTime > 0f)
         {
@@ -646,8 +646,8 @@ public partial class GameManager : MonoBehaviour
                 BgmManager.Instance.BgmPlay(bgmIndex);
 
 
-            if (dataInstance.tutorialInProgress
-                && dataInstance.tutorialPhase == 0)
+            if (dataInstance.isTutorialMode
+                && dataInstance.tutorialStep == 0)
             {
                 CheckSkillReady((int)this.textureNum);
                 tutoProcNum++;
@@ -696,7 +696,7 @@ public partial class GameManager : MonoBehaviour
     {
         // Leaving through retry or the main menu fills the skip result values instead of the full
         // result.
-        if (dataInstance.toMain || dataInstance.retryPlay)
+        if (dataInstance.ingamePauseMainmenu || dataInstance.ingamePauseRetry)
             SetSkipResultValue();
         else
             SetResultValue();

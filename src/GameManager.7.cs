@@ -149,8 +149,8 @@ public partial class GameManager : MonoBehaviour
 
 		//tutorial flag
 		if (tutoNeedCrash &&
-			dataInstance.feverTutoPlaying &&
-			dataInstance.feverTutoStep == 0)
+			dataInstance.isTutorialMode &&
+			dataInstance.tutorialStep == 0)
 		{
 			tutoNeedCrash = false;
 		}
@@ -271,16 +271,16 @@ public partial class GameManager : MonoBehaviour
 		luluFlyEarly = true;
 		// For durations over 2 s, luluFlyEarly stays false until the final 2 s of the flight.
 		// Shorter flights keep it true the whole time.
-		if ((float)dataInstance.skillValues[dataInstance.charLevel[2]] > 2f)
+		if ((float)dataInstance.skillSeconds[dataInstance.charLevel[2]] > 2f)
 		{
 			luluFlyEarly = false;
-			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.charLevel[2]] - 2f);
+			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]] - 2f);
 			luluFlyEarly = true;
 			yield return new WaitForSeconds(2f);
 		}
 		else
 		{
-			yield return new WaitForSeconds((float)dataInstance.skillValues[dataInstance.charLevel[2]]);
+			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]]);
 		}
 
         // Landing runs only if the skill is still active when the flight time runs out.

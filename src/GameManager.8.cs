@@ -96,8 +96,8 @@ public partial class GameManager : MonoBehaviour
 			tempTimeUpIndex = timeUpArray.Length - 1;
 		}
 
-		// bonusTime is added only when gp is set, otherwise zero.
-		float bonusTime = dataInstance.gp ? (float)dataInstance.gv : 0f;
+		// bonusTime is added only when isCheckpointBonus is set, otherwise zero.
+		float bonusTime = dataInstance.isCheckpointBonus ? (float)dataInstance.checkpointBonusTime : 0f;
 		Timeup(timeUpArray[tempTimeUpIndex] + itemPlusTime + bonusTime);
 
 		if (itemPlusTime > 0f)

@@ -624,7 +624,7 @@ public partial class GameManager : MonoBehaviour {
         lineDustObjs = new GameObject[maxLineCount];
         // The full tutorial runs only when both flags on the data object hold; every other case
         // starts the normal game.
-        if(dataInstance.ou && dataInstance.ov == 0)
+        if(dataInstance.isTutorialMode && dataInstance.tutorialStep == 0)
         {
             SetIngameTutorialTotal();
         }

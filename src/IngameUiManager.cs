@@ -55,7 +55,7 @@ public class IngameUiManager : MonoBehaviour
 
         for (int i = 0; i < btnStackNum.Length; i++)
         {
-            if (A.k.asf.ou && A.k.asf.ov == 0)
+            if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
             {
                 btnStackNum[i] = 1;
             }
@@ -68,12 +68,12 @@ public class IngameUiManager : MonoBehaviour
                 // Only the charStartNum values 0 and 13 get an extra from costumeStacks, each behind its own charCostume check.
                 if(A.k.asf.charStartNum[i] == 0) {
                     if(A.k.asf.charCostume[0] > 0) {
-                        btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
+                        btnStackNum[i] += (int)A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
                     }
                 } else if(A.k.asf.charStartNum[i] == 13) {
 					Debug.Log("======================== shushuCostume " + A.k.asf.charCostume[A.k.asf.charStartNum[i]]);
 					if(A.k.asf.charCostume[13] == 1) {
-                    	btnStackNum[i] += (int)A.k.asf.ho[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
+                    	btnStackNum[i] += (int)A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
 					}
                 }
             }
@@ -82,24 +82,24 @@ public class IngameUiManager : MonoBehaviour
     }
 
     /// <summary>
-    /// kb maps a character to its button index, and ResetSkillBar and UseSkillBar read it. It must
+    /// charBtnIndex maps a character to its button index, and ResetSkillBar and UseSkillBar read it. It must
     /// be filled here before either of them runs.
     /// </summary>
     private void SetBottomBtn()
     {
         for (int i = 0; i < btnSprtie.Length; i++)
         {
-            if (A.k.asf.ou && A.k.asf.ov == 0)
+            if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
             {
                 btnSprtie[i].spriteName = A.k.asf.charName[i] + "0_Btn";
                 btnSprtie[i].MakePixelPerfect();
-                A.k.asf.kb[i] = i;
+                A.k.asf.charBtnIndex[i] = i;
             }
             else
             {
                 btnSprtie[i].spriteName = A.k.asf.charName[A.k.asf.charStartNum[i]] + "0_Btn";
                 btnSprtie[i].MakePixelPerfect();
-                A.k.asf.kb[A.k.asf.charStartNum[i]] = i;
+                A.k.asf.charBtnIndex[A.k.asf.charStartNum[i]] = i;
             }
 
             SetBtnStackLabel(i);
@@ -109,7 +109,7 @@ public class IngameUiManager : MonoBehaviour
 
     private void SetBtnOutlineColor(int btnNum)
     {
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.charColorGroup[btnNum]];
             btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.charName[btnNum] + "0";
@@ -140,14 +140,14 @@ public class IngameUiManager : MonoBehaviour
         {
             if (btnStackNum[i] > 0)
             {
-                skillBarTime[i] = (float)A.k.asf.hm[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
+                skillBarTime[i] = (float)A.k.asf.skillBarSeconds[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
             }
         }
     }
 
     public void ResetSkillBar(int charNum)
     {   //스킬 사용이나 레벨업으로 인한 스킬 변화 발생시 
-        CalcuBtnStack(A.k.asf.kb[charNum]);
+        CalcuBtnStack(A.k.asf.charBtnIndex[charNum]);
     }
 
     public void ChangeSkillBar(int charNum)
@@ -164,7 +164,7 @@ public class IngameUiManager : MonoBehaviour
     {   //스킬바 사용
         if (!skillBarActive) return;
 
-        var tempNum = A.k.asf.kb[currSkillCharNum];
+        var tempNum = A.k.asf.charBtnIndex[currSkillCharNum];
 
         skillBarTime[tempNum] -= Time.deltaTime;
 
@@ -172,7 +172,7 @@ public class IngameUiManager : MonoBehaviour
         if (skillBarTime[tempNum] <= 0)
         {
             CalcuBtnStack(tempNum);
-            skillBarTime[tempNum] = (float)A.k.asf.hm[A.k.asf.charStartNum[tempNum], A.k.asf.charLevel[A.k.asf.charStartNum[tempNum]]];
+            skillBarTime[tempNum] = (float)A.k.asf.skillBarSeconds[A.k.asf.charStartNum[tempNum], A.k.asf.charLevel[A.k.asf.charStartNum[tempNum]]];
         }
     }
 
@@ -240,7 +240,7 @@ public class IngameUiManager : MonoBehaviour
     /// </summary>
     public void ClickButton0()
     {   //스킬 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(0);
         }
@@ -252,7 +252,7 @@ public class IngameUiManager : MonoBehaviour
     }
     public void ClickButton1()
     {   //스킬 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(1);
         }
@@ -264,7 +264,7 @@ public class IngameUiManager : MonoBehaviour
     }
     public void ClickButton2()
     {   //스킬 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(2);
         }
@@ -276,7 +276,7 @@ public class IngameUiManager : MonoBehaviour
     }
     public void ClickButton3()
     {   //스킬 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(3);
         }
@@ -288,7 +288,7 @@ public class IngameUiManager : MonoBehaviour
     }
     public void ClickButton4()
     {   //스킬 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(4);
         }
@@ -300,7 +300,7 @@ public class IngameUiManager : MonoBehaviour
     }
     public void ClickSkillBarBtn()
     {   //스킬바 버튼 클릭시
-        if (A.k.asf.ou && A.k.asf.ov == 0)
+        if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
             _gameManager.ClickButton(0);
         }

@@ -18,14 +18,14 @@ public class LevelUpView
 
     public void Init()
     {
-        // Labels are set before the totals change; og and oh are added to userCoin and userJewel locally.
+        // Labels are set before the totals change; levelUpCoin and levelUpJewel are added to userCoin and userJewel locally.
         levelLabel.text = A.k.asf.userLevel.ToString();
-        jewelLabel.text = ((int)A.k.asf.oh).ToString();
-        coinLabel.text = ((int)A.k.asf.og).ToString();
-        bonusLabel.text = "+" + (float) A.k.asf.qe[A.k.asf.userLevel] / 10 + "%";
+        jewelLabel.text = ((int)A.k.asf.levelUpJewel).ToString();
+        coinLabel.text = ((int)A.k.asf.levelUpCoin).ToString();
+        bonusLabel.text = "+" + (float) A.k.asf.levelBonusRates[A.k.asf.userLevel] / 10 + "%";
 
-        A.k.asf.userCoin += (int)A.k.asf.og;
-        A.k.asf.userJewel += (int)A.k.asf.oh;
+        A.k.asf.userCoin += (int)A.k.asf.levelUpCoin;
+        A.k.asf.userJewel += (int)A.k.asf.levelUpJewel;
 
 		heartBonus = 0;
 		
@@ -39,9 +39,9 @@ public class LevelUpView
         // JSON body of the form {"jewel":J,"coin":C,"heart":H}.
         System.Text.StringBuilder param = new System.Text.StringBuilder();
         param.Append("{\"jewel\":");
-        param.Append(A.k.asf.oh.ToString());
+        param.Append(A.k.asf.levelUpJewel.ToString());
         param.Append(",\"coin\":");
-        param.Append(A.k.asf.og.ToString());
+        param.Append(A.k.asf.levelUpCoin.ToString());
         param.Append(",\"heart\":");
 		param.Append(heartBonus.ToString());
         param.Append("}");
@@ -49,8 +49,8 @@ public class LevelUpView
 
         GameMaster.Instance.RequestReward2(2, param.ToString(), 0, levelupRewardCoinCallback);
 
-		// nq is cleared right after sending, without waiting for the callback.
-		A.k.asf.nq = false;
+		// levelUpFlag is cleared right after sending, without waiting for the callback.
+		A.k.asf.levelUpFlag = false;
 	}
 
     /// <summary>
@@ -65,8 +65,8 @@ public class LevelUpView
         }
         else
         {
-            A.k.asf.userCoin -= (int)A.k.asf.og;
-            A.k.asf.userJewel -= (int)A.k.asf.oh;
+            A.k.asf.userCoin -= (int)A.k.asf.levelUpCoin;
+            A.k.asf.userJewel -= (int)A.k.asf.levelUpJewel;
             A.k.asf.userHeart = (ObscuredInt)((int)A.k.asf.userHeart - heartBonus);
         }
     }

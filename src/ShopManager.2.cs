@@ -479,7 +479,7 @@ public partial class ShopManager : MonoBehaviour {
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedCoin").Value = (int)A.k.asf.coinAdd;
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedExp").Value = (int)A.k.asf.expAdd;
 		
-		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = (int)A.k.asf.gameScore;
+		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = (int)A.k.asf.resultScore;
 		resultView.gameComboPlayMaker.FsmVariables.GetFsmInt("combo_i").Value = (int)A.k.asf.maxCombo;
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("bestScore").Value = KakaoLocalUser.Instance.extraData.bestScore;
 		
@@ -490,7 +490,7 @@ public partial class ShopManager : MonoBehaviour {
 			resultView.bestScoreLabel.text = dataInstance.newBestScore.ToString();
 		else
 			resultView.bestScoreLabel.text = KakaoLocalUser.Instance.extraData.bestScore.ToString("n0");
-		resultView.gameScoreLabel.text = A.k.asf.gameScore.ToString("n0");
+		resultView.gameScoreLabel.text = A.k.asf.resultScore.ToString("n0");
 		resultView.levelBonusLabel.text = A.k.asf.levelBonus.ToString("n0");
 		resultView.distanceLabel.text = A.k.asf.distance.ToString("n0") + "m";
 		resultView.maxComboLabel.text = A.k.asf.maxCombo.ToString("n0");
@@ -566,12 +566,12 @@ public partial class ShopManager : MonoBehaviour {
 			if (A.k.asf.isMissionClear.Count > 0)
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
-				LoginManager.Instance.ReportScore((int)dataInstance.gameScore + (int)dataInstance.scoreAdd, str, true);
+				LoginManager.Instance.ReportScore((int)dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
 			}
 			else
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
-				LoginManager.Instance.ReportScore((int)dataInstance.gameScore + (int)dataInstance.scoreAdd, str, true);
+				LoginManager.Instance.ReportScore((int)dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
 			}
 			
 			A.k.asf.EndGameReport();

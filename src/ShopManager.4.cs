@@ -40,7 +40,7 @@ public partial class ShopManager : MonoBehaviour {
 
 
 		if(LoginManager.Instance.onProgressWorldRank){
-			A.k.asf.mainShop.d55LoadingFogGo.SetActive(true);
+			A.k.asf.shopManager.d55LoadingFogGo.SetActive(true);
 		}
 
 		if(!bgmManager.isBgmPlay){
@@ -149,8 +149,8 @@ public partial class ShopManager : MonoBehaviour {
 
 	void CheckIngameTutorialComplete(){
 
-		if(dataInstance.isTuto && dataInstance.TutoPlayCount == 1 && !dataInstance.OnGetTutoReward){
-			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.TutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
+		if(dataInstance.isTutorialMode && dataInstance.tutorialStep == 1 && !dataInstance.OnGetTutoReward){
+			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.tutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
 			A.k.asf.ShopTutorial = 0;
 			ES2.Save(A.k.asf.ShopTutorial, A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 			dataInstance.OnGetTutoReward = true;

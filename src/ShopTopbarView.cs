@@ -16,7 +16,7 @@ public class ShopTopbarView
 	public UISlider expSlider;
 
 	/// <summary>
-	/// Adds the run's exp: each level threshold (levelUpExp) it covers is a level up, with its reward due (nq).
+	/// Adds the run's exp: each level threshold (levelUpExp) it covers is a level up, with its reward due (levelUpFlag).
 	/// </summary>
 	public void ApplyGameExp()
 	{
@@ -25,7 +25,7 @@ public class ShopTopbarView
 		{
 			A.k.asf.userExp -= A.k.asf.levelUpExp[A.k.asf.userLevel];
 			A.k.asf.userLevel++;
-			A.k.asf.nq = true;
+			A.k.asf.levelUpFlag = true;
 		}
 		Show();
 	}

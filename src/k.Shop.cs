@@ -20,9 +20,7 @@ namespace A
 
 		public int[] SaleRates { get { return packSalePercent; } }
 		public string path { get { return userKeyPrefix; } }
-		public bool levelUpFlag { get { return nq; } set { nq = value; } }
 		public int missionMax { get { return le; } set { le = value; } }
-		public ShopManager mainShop { get { return shopManager; } set { shopManager = value; } }
 
 
 		// ---------------------------------------------------------------- characters
@@ -101,7 +99,7 @@ namespace A
 		public long awayStartTicks;										// when it went away
 		public bool bgmOn = true, effectOn = true, pushOn = true;		// music, effects, push messages
 		public ObscuredString bgmKey = "bgm", effectKey = "effect", pushKey = "push";
-		public bool kq;
+		public bool isTutorialAgain;
 		public string sendHeartKey = "sendHeart", requestHeartKey = "requestHeart", giftOffSprite = "Btn_Gift_Off", rejectHeartKey = "rejectHeart", inviteCountKey = "inviteCount";
 		public string mailKey = "mail", mailSeqKey = "mailSeq", recommendKey = "recommend";
 		public string KEYNOTICERECOMMENDED = "recommendNotice";
@@ -131,13 +129,12 @@ namespace A
 		public bool waitingCallback;
 		public bool ingamePauseRetry;
 		public bool ingamePauseMainmenu;
-		public int lh, li, nk, nl, no, np;					// the run's score and its bonus, coins and bonus, exp and bonus
-		public int gameScore { get { return lh; } }
-		public float scoreAdd { get { return li; } }
-		public float coinAdd { get { return nk + nl; } }
-		public float expAdd { get { return no + np; } }
+		public int resultScore, resultBonusScore, resultCoin, resultExtraReward, resultBaseExp, resultBonusExp;					// the run's score and its bonus, coins and bonus, exp and bonus
+		public float scoreAdd { get { return resultBonusScore; } }
+		public float coinAdd { get { return resultCoin + resultExtraReward; } }
+		public float expAdd { get { return resultBaseExp + resultBonusExp; } }
 		public int levelBonus, distance, maxCombo, missionCoin;
-		public int newBestScore { get { return lh + li; } }
+		public int newBestScore { get { return resultScore + resultBonusScore; } }
 		public bool recordWithKakaoFlag;					// the run made a new best score
 		public List<object> isMissionClear = new List<object>();
 		public float resultCountCalc = 0.05f;
@@ -146,10 +143,10 @@ namespace A
 		public int reverseBestScore = -1;
 		public int reverseRanking;
 		public bool reverseRankAnimationFlag = true;
-		public bool nq;
+		public bool levelUpFlag;
 		public bool serverGetLevelUp;
-		public int[] qe = Table(1, 21, (r, lv) => lv * 10).Cast<int>().ToArray();	// level bonus, tenths of a percent
-		public int og = 1000, oh = 1;						// level-up coins and jewels
+		public int[] levelBonusRates = Table(1, 21, (r, lv) => lv * 10).Cast<int>().ToArray();	// level bonus, tenths of a percent
+		public int levelUpCoin = 1000, levelUpJewel = 1;						// level-up coins and jewels
 		public int playedGameIndex, tutorialSkipIndex, condition7to4, condition9to0, overTutorialSkip;
 
 		// ---------------------------------------------------------------- missions
@@ -164,18 +161,15 @@ namespace A
 		public bool isDevMode;
 
 		// ---------------------------------------------------------------- tutorial
-		public bool ou;										// tutorial mode, until its reward is in
-		public int ov;										// tutorial step: 0 = the tutorial run is due, 1 = it is done
-		public bool isTuto { get { return ou; } }
-		public int TutoPlayCount { get { return ov; } }
+		public bool isTutorialMode;										// tutorial mode, until its reward is in
+		public int tutorialStep;										// tutorial step: 0 = the tutorial run is due, 1 = it is done
 		/// <summary>The tutorial's reward has been paid (kept on this device); the tutorial mode ends with it.</summary>
 		public bool OnGetTutoReward
 		{
 			get { return ObscuredPrefs.GetBool(userKeyPrefix + "tutoReward"); }
-			set { ObscuredPrefs.SetBool(userKeyPrefix + "tutoReward", value); if (value) ou = false; }
+			set { ObscuredPrefs.SetBool(userKeyPrefix + "tutoReward", value); if (value) isTutorialMode = false; }
 		}
 		public int tutoRewardCoin = 3000;
-		public int TutoRewardCoin { get { return tutoRewardCoin; } set { tutoRewardCoin = value; } }
 		public int ShopTutorial;
 		public string ShopTutorialKey = "shopTutorial";
 		public int[] TutorialSteps = new int[5];
@@ -267,7 +261,7 @@ namespace A
 		/// <summary>Tells the game server the run's result: score, combo, distance, exp, coins and the lineup.</summary>
 		public void EndGameReport()
 		{
-			GameMaster.Instance.RequestWriteScore(KakaoLocalUser.Instance.extraData.combineChar, gameScore + (int)scoreAdd, maxCombo, distance, gameModeIndex,
+			GameMaster.Instance.RequestWriteScore(KakaoLocalUser.Instance.extraData.combineChar, resultScore + (int)scoreAdd, maxCombo, distance, gameModeIndex,
 				(int)expAdd, (int)coinAdd, recordWithKakaoFlag, KakaoFriends.Instance.appFriends.Count, userLevel, userLevel, net => OutputText("callWriteScore : " + net.isSuccess));
 		}
 

@@ -110,7 +110,7 @@ namespace Game.Tests
 			Play.Steer(game, () => game.gameStage == GAME_STAGE.GAMEOVER, 300f);
 			Assert.True(game.morePlayBtnGo.activeSelf);
 			Play.Tap("ClickMorePlayOKBtn");
-			Assert.Equal(10 - k.asf.jt, k.asf.userJewel);
+			Assert.Equal(10 - k.asf.continueJewelPrice, k.asf.userJewel);
 			Play.Until(() => game.gameStage == GAME_STAGE.INGAME_GO);
 			Play.Wait(0.5f);
 			Assert.Equal("9", game.timeLabel.text);

@@ -165,7 +165,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Taps the run's button that holds this character.</summary>
-		public static string Switch(int character) { return Tap("IngameUiManager.ClickButton" + A.k.asf.kb[character]); }
+		public static string Switch(int character) { return Tap("IngameUiManager.ClickButton" + A.k.asf.charBtnIndex[character]); }
 
 		/// <summary>Runs the game as a player who picks a safe character for each row, until the condition holds.</summary>
 		public static void Steer(GameManager g, Func<bool> condition, float seconds = 60f)

@@ -13,7 +13,7 @@ namespace Game.Tests
 			Play.Shop("sno=8201");
 			GameManager game = Play.Run();
 			ShopManager shop = Play.Finish(game);
-			int meter = k.asf.resultMeter, coins = k.asf.resultCoin;
+			int meter = k.asf.distance, coins = k.asf.resultCoin;
 			Assert.True(meter > 1000 && coins > 0);
 			Play.Until(() => shop.resultView.resultPanelGo.activeSelf);
 			Assert.False(shop.shopMainPanelGo.activeSelf);
@@ -37,8 +37,8 @@ namespace Game.Tests
 		public void TheResultCountsToItsTotalsAndAddsTheRunsCoinsAndExpOnceHereAndOnTheServer()
 		{
 			ShopManager shop = ScoredResult("8203");
-			Assert.True(k.asf.lh > 0);
-			Assert.Equal((k.asf.lh + k.asf.li).ToString("n0"), shop.resultView.totalScoreLabel.text);
+			Assert.True(k.asf.resultScore > 0);
+			Assert.Equal((k.asf.resultScore + k.asf.resultBonusScore).ToString("n0"), shop.resultView.totalScoreLabel.text);
 			Assert.Equal(((int)k.asf.coinAdd).ToString("n0"), shop.resultView.coinCountLabel.text);
 			Assert.Equal(((int)k.asf.expAdd).ToString("n0"), shop.resultView.gameExpLabel.text);
 			int coins = k.asf.userCoin;
@@ -106,7 +106,7 @@ namespace Game.Tests
 			Assert.Equal(k.asf.expAdd - 10, k.asf.userExp);
 			Play.Tap("ResultReverseBtn");
 			Assert.True(shop.levelupView.levelupViewPanelGo.activeSelf);
-			Assert.Equal(jewels + k.asf.oh, k.asf.userJewel);
+			Assert.Equal(jewels + k.asf.levelUpJewel, k.asf.userJewel);
 			Assert.Equal(5, (int)k.asf.userHeart);
 			Play.Tap("ClickLevelupOkBtn");
 			Assert.True(shop.shopMainPanelGo.activeSelf);

@@ -53,7 +53,7 @@ namespace Game.Tests
 			Play.Until(() => game.crash == CRASH.READY);
 			Play.Switch(toto);
 			Assert.True(game.playerMove.isToto);
-			Assert.Equal("0", game.ingameUiManager.btnStackLabel[k.asf.kb[toto]].text);
+			Assert.Equal("0", game.ingameUiManager.btnStackLabel[k.asf.charBtnIndex[toto]].text);
 			Play.Until(() => !game.playerMove.isToto);
 
 			game.ClickPauseButton();
@@ -147,7 +147,7 @@ namespace Game.Tests
 				Play.Until(() => ready[c]);
 				string time = game.timeLabel.text;
 				Play.Switch(c);
-				Assert.Equal("1", game.ingameUiManager.btnStackLabel[k.asf.kb[c]].text);
+				Assert.Equal("1", game.ingameUiManager.btnStackLabel[k.asf.charBtnIndex[c]].text);
 				if (c == (int)PUZZLERUN_COLOR.POPO) { Play.Wait(1f); Assert.Equal(time, game.timeLabel.text); }
 				Play.Until(() => ready[c]);
 			}

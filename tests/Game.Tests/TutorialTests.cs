@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.True(game.playerMove.isToto);
 			Assert.Equal(41, Awaited(game));
 			Example.Host.Touch();
-			Play.Until(() => k.asf.ov == 1, 20f);
+			Play.Until(() => k.asf.tutorialStep == 1, 20f);
 			Assert.False(game.tutoPanelGo.activeSelf);
 			string time = game.timeLabel.text;
 			Play.Wait(2f);
@@ -64,7 +64,7 @@ namespace Game.Tests
 			Play.Restart();
 			Play.WaitShop();
 			Assert.Equal(rewarded, k.asf.userCoin);
-			Assert.False(k.asf.ou);
+			Assert.False(k.asf.isTutorialMode);
 			Play.NoErrors();
 		}
 
