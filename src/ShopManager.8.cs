@@ -522,10 +522,10 @@ public partial class ShopManager : MonoBehaviour
 				tempMyMissionValue += tempMissionAddValue / 10f;
 				countNum++;
 			}
-			shopMissionLabel.text = ((int)tempMyMissionValue).ToString() + " / " + dataInstance.le.ToString();
-			// Slider value is the current progress over dataInstance.le; a zero le gives an
+			shopMissionLabel.text = ((int)tempMyMissionValue).ToString() + " / " + dataInstance.missionMax.ToString();
+			// Slider value is the current progress over dataInstance.missionMax; a zero missionMax gives an
 			// infinite or NaN value.
-			shopMissionSlider.value = tempMyMissionValue / (float)(int)dataInstance.le;
+			shopMissionSlider.value = tempMyMissionValue / (float)(int)dataInstance.missionMax;
 		}
 	}
 }

@@ -9,25 +9,22 @@ using LitJson;
 namespace A
 {
 	/// <summary>
-	/// The shop's part of A.k.asf: the readable names the shop scripts use for the values above (one
-	/// storage each), and the shop's own tables and state.
+	/// The shop's part of A.k.asf: the shop's own tables and state, and the second names the jewel
+	/// purchases read for values kept elsewhere.
 	/// </summary>
 	public partial class k
 	{
-		// ---------------------------------------------------------------- one value, several names
+		// ---------------------------------------------------------------- second names the jewel purchases read
 		public int JewelCount { get { return userJewel; } set { userJewel = value; } }
 		public int jewelCount { get { return userJewel; } set { userJewel = value; } }
-
 		public int[] SaleRates { get { return packSalePercent; } }
 		public string path { get { return userKeyPrefix; } }
-		public int missionMax { get { return le; } set { le = value; } }
-
 
 		// ---------------------------------------------------------------- characters
-		public int[] charColorGroup = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };	// colour group
-		public int[] charHideState = new int[20];						// 2 = hidden until owned
-		public int[] charCostume = new int[18];						// equipped costume tier of each character
-		public int[] charStartNum = { 0, 1, 2, 3, 4 };				// the five characters a run starts with
+		public int[] charColorGroup = { 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 3, 4, 0, 1, 2, 0, 0 };
+		public int[] charHideState = new int[20];		// 2 = hidden until owned
+		public int[] charCostume = new int[18];			// equipped costume tier of each character
+		public int[] charStartNum = { 0, 1, 2, 3, 4 };	// the five characters a run starts with
 		public int[] charNextPrice = { 0, 0, 0, 0, 0, 3000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
 		public int[] charNextJewel = { 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 0, 1, 0, 0, 1, 0, 1, 0, 1, 1 };	// 1 = coins, 0 = jewels
 		public int[] mCharMaxLev = { 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10 };
@@ -46,7 +43,7 @@ namespace A
 					table[r, c] = value(r, c);
 			return table;
 		}
-		public ObscuredString defaultProfileChar = "c040";					// profile character when none is chosen
+		public ObscuredString defaultProfileChar = "c040";	// profile character when none is chosen
 		public string myCharKey = "myChar";
 		public string saveDataURL = "PR_save_";
 		public int HeroNum { get { int n = 0; for (int i = 0; i < charName.Length; i++) if (charLevel[i] > 0) n++; return n; } }
@@ -56,7 +53,7 @@ namespace A
 
 		// ---------------------------------------------------------------- items and stores
 		public string[] itemName = { "Item_Together", "Item_Fever", "Item_Shield", "Item_Skill", "Item_Bomb", "Item_GogoRun", "Item_Time", "Item_Paint", "Item_MoreTime", "Item_PassGogo" };
-		public int[] mItemEquip = new int[10];				// 0 off, 1 from stock, 2 bought with coins
+		public int[] mItemEquip = new int[10];	// 0 off, 1 from stock, 2 bought with coins
 		public int[] mPrice = { 500, 800, 1000, 1200, 0, 0, 0, 0, 0, 0 };
 		public int[] mPurType = { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0 };
 		public int[] COIN_BUY_QTY = { 1000, 5500, 12000, 25000, 65000 };
@@ -83,21 +80,21 @@ namespace A
 		public List<object> cheatBreakCnt = new List<object>();
 
 		// ---------------------------------------------------------------- timers and keys
-		public DateTime nextHeartTime;									// when the next heart is due
-		public TimeSpan heartInterval = new TimeSpan(0, 10, 0);		// one heart every ten minutes
-		public TimeSpan coinGachaInterval = new TimeSpan(6, 0, 0);			// free coin draw interval
-		public TimeSpan socialGachaInterval = new TimeSpan(6, 0, 0);			// free social draw interval
-		public TimeSpan sendHeartInterval = new TimeSpan(1, 0, 0);			// send-heart cooldown per friend
-		public TimeSpan requestHeartInterval = new TimeSpan(1, 0, 0);			// request-heart cooldown per friend
-		public TimeSpan maxAwayTime = new TimeSpan(0, 10, 0);		// away longer than this: log in again
+		public DateTime nextHeartTime;
+		public TimeSpan heartInterval = new TimeSpan(0, 10, 0);	// one heart every ten minutes
+		public TimeSpan coinGachaInterval = new TimeSpan(6, 0, 0);
+		public TimeSpan socialGachaInterval = new TimeSpan(6, 0, 0);
+		public TimeSpan sendHeartInterval = new TimeSpan(1, 0, 0);		// per friend
+		public TimeSpan requestHeartInterval = new TimeSpan(1, 0, 0);	// per friend
+		public TimeSpan maxAwayTime = new TimeSpan(0, 10, 0);			// away longer than this: log in again
 		public TimeSpan FRIEND_INVITE_TIME = new TimeSpan(24, 0, 0);
 		public TimeSpan profileNoVisitInterval = new TimeSpan(24, 0, 0);
-		public DateTime nextCoinGachaTime;									// next free coin draw
-		public DateTime nextSocialGachaTime;									// next free social draw
-		public DateTime mailBoxOpenTime;									// mail box last opened
-		public bool isAway;										// the app is away
-		public long awayStartTicks;										// when it went away
-		public bool bgmOn = true, effectOn = true, pushOn = true;		// music, effects, push messages
+		public DateTime nextCoinGachaTime;
+		public DateTime nextSocialGachaTime;
+		public DateTime mailBoxOpenTime;
+		public bool isAway;
+		public long awayStartTicks;									// when it went away
+		public bool bgmOn = true, effectOn = true, pushOn = true;	// music, effects, push messages
 		public ObscuredString bgmKey = "bgm", effectKey = "effect", pushKey = "push";
 		public bool isTutorialAgain;
 		public string sendHeartKey = "sendHeart", requestHeartKey = "requestHeart", giftOffSprite = "Btn_Gift_Off", rejectHeartKey = "rejectHeart", inviteCountKey = "inviteCount";
@@ -109,19 +106,19 @@ namespace A
 		public string m_UserDataKey { get { return KakaoLocalUser.Instance.sno + "achieve"; } }
 		public string m_UserID { get { return KakaoLocalUser.Instance.sno.ToString(); } }
 		public bool m_localLogin;
-		public bool requestHeartListDirty = true;								// the request-heart list must be rebuilt
+		public bool requestHeartListDirty = true;
 
 		// ---------------------------------------------------------------- mail, friends, events
 		public List<MailInfo> mailList = new List<MailInfo>();
-		public int lastMailSeq;										// last mail seq received
+		public int lastMailSeq;
 		public Dictionary<string, KakaoFriends.Friend> friendsBySno = new Dictionary<string, KakaoFriends.Friend>();
 		public List<object> rankDataList = new List<object>();
 		public List<object> friendRankDataList = new List<object>();
 		public List<object> serverScoreMail = new List<object>();
-		public int inviteSendCount;										// invites toward the current invite-event step
-		public int recommendRewarded;										// review: 1 went to the store, 2 rewarded
-		public int recommendNoticeSeq;										// review notice already answered
-		public int reviewCoinValue = 1000;								// review reward coins
+		public int inviteSendCount;		// invites toward the current invite-event step
+		public int recommendRewarded;	// review: 1 went to the store, 2 rewarded
+		public int recommendNoticeSeq;	// review notice already answered
+		public int reviewCoinValue = 1000;
 		public int goGuestStep = -1;
 		public ShopManager shopManager;
 
@@ -129,13 +126,13 @@ namespace A
 		public bool waitingCallback;
 		public bool ingamePauseRetry;
 		public bool ingamePauseMainmenu;
-		public int resultScore, resultBonusScore, resultCoin, resultExtraReward, resultBaseExp, resultBonusExp;					// the run's score and its bonus, coins and bonus, exp and bonus
+		public int resultScore, resultBonusScore, resultCoin, resultExtraReward, resultBaseExp, resultBonusExp;
 		public float scoreAdd { get { return resultBonusScore; } }
 		public float coinAdd { get { return resultCoin + resultExtraReward; } }
 		public float expAdd { get { return resultBaseExp + resultBonusExp; } }
 		public int levelBonus, distance, maxCombo, missionCoin;
 		public int newBestScore { get { return resultScore + resultBonusScore; } }
-		public bool recordWithKakaoFlag;					// the run made a new best score
+		public bool recordWithKakaoFlag;	// the run made a new best score
 		public List<object> isMissionClear = new List<object>();
 		public float resultCountCalc = 0.05f;
 		public int resultReverseFlag;
@@ -146,12 +143,12 @@ namespace A
 		public bool levelUpFlag;
 		public bool serverGetLevelUp;
 		public int[] levelBonusRates = Table(1, 21, (r, lv) => lv * 10).Cast<int>().ToArray();	// level bonus, tenths of a percent
-		public int levelUpCoin = 1000, levelUpJewel = 1;						// level-up coins and jewels
+		public int levelUpCoin = 1000, levelUpJewel = 1;
 		public int playedGameIndex, tutorialSkipIndex, condition7to4, condition9to0, overTutorialSkip;
 
 		// ---------------------------------------------------------------- missions
 		public bool missionEnabled = true;
-		public int missionIndex, missionCount, MissionMaxCount = 3, le, LastMissionReward = 500;
+		public int missionIndex, missionCount, MissionMaxCount = 3, missionMax, LastMissionReward = 500;
 		public float myMissionValue;
 		public int[,] MissionTable = { { 1, 2 }, { 2, 2 }, { 3, 2 }, { 1, 100000 } };	// kind (1 score, 2 combo, 3 distance), factor of the best (the last: the target)
 		public float MyScore, PlayCount, MyCombo, BestChasingDistance;
@@ -161,8 +158,8 @@ namespace A
 		public bool isDevMode;
 
 		// ---------------------------------------------------------------- tutorial
-		public bool isTutorialMode;										// tutorial mode, until its reward is in
-		public int tutorialStep;										// tutorial step: 0 = the tutorial run is due, 1 = it is done
+		public bool isTutorialMode;	// until the tutorial's reward is in
+		public int tutorialStep;	// 0 = the tutorial run is due, 1 = it is done
 		/// <summary>The tutorial's reward has been paid (kept on this device); the tutorial mode ends with it.</summary>
 		public bool OnGetTutoReward
 		{
