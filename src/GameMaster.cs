@@ -55,7 +55,7 @@ public class GameMaster : MonoBehaviour {
 		
 		if(!data.IsObject) return result;
 		
-		IDictionary dictionary = data as IDictionary;
+		IDictionary dictionary = data;
 		if(dictionary == null) return result;
 		
 		if(dictionary.Contains(key)) result = true;
@@ -314,7 +314,7 @@ public class GameMaster : MonoBehaviour {
 	public void RequestInvite(string toSnsUid, TorretiaNetManager.Callback cb)
     {
 		// The toSnsUid argument is not sent; the counts come from friendInvitePoint and friendInviteCoin.
-		NetGateway.Instance.callInvite((int)A.k.asf.friendInvitePoint, (int)A.k.asf.friendInviteCoin, cb);
+		NetGateway.Instance.callInvite(A.k.asf.friendInvitePoint, A.k.asf.friendInviteCoin, cb);
     }
 
 	// 생명받기
@@ -448,8 +448,8 @@ public class GameMaster : MonoBehaviour {
 			float accExp = float.Parse(net.result["user"]["exp"].ToString());
 			int level = 0;
 			for(int i = 0; i < A.k.asf.levelUpExp.Length; i++) {
-				if(accExp >= (float)A.k.asf.levelUpExp[i]) {
-					accExp -= (float)A.k.asf.levelUpExp[i];
+				if(accExp >= A.k.asf.levelUpExp[i]) {
+					accExp -= A.k.asf.levelUpExp[i];
 					if(i == A.k.asf.levelUpExp.Length - 1) {
 						level = A.k.asf.levelUpExp.Length;
 						A.k.asf.userExp = 0;

@@ -84,7 +84,7 @@ public static class NGUITools
 {
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		var child = (GameObject)Object.Instantiate(prefab);
+		var child = Object.Instantiate(prefab);
 		child.transform.SetParent(parent.transform, false);
 		return child;
 	}

@@ -83,7 +83,7 @@ namespace UnityEngine
 			if (Prefabs.TryGetValue(field, out Type[] carried) && (type == typeof(Transform) || type == typeof(GameObject)))
 			{
 				GameObject prefab = Prefab(field, carried);
-				return type == typeof(Transform) ? (object)prefab.transform : prefab;
+				return type == typeof(Transform) ? prefab.transform : prefab;
 			}
 			if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(Engine).Assembly)
 			{
