@@ -27,7 +27,6 @@ namespace A
 		public int[] charStartNum = { 0, 1, 2, 3, 4 };	// the five characters a run starts with
 		public int[] charNextPrice = { 0, 0, 0, 0, 0, 3000, 8000, 12000, 20, 15000, 25, 20000, 30, 40, 30000, 50, 40000, 60, 0, 0 };
 		public int[] charNextJewel = { 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 0, 1, 0, 0, 1, 0, 1, 0, 1, 1 };	// 1 = coins, 0 = jewels
-		public int[] mCharMaxLev = { 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10 };
 		public int[,] skillPrice = Table(20, 11, (c, lv) => lv < 2 ? 0 : 500 * lv);		// coins to reach a level
 		public int[,] skillStack = Table(20, 11, (c, lv) => lv == 0 ? 0 : 1 + lv / 3);	// skill uses a run at a level
 		// 0 not for sale, 1 for sale, 2 hidden: tier 1 of every character with a costume, tier 2 of the first five
