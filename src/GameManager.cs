@@ -418,6 +418,10 @@ public partial class GameManager : MonoBehaviour {
     private float tutoProcCheckPos = 10f;
 
     private float waitMentTime = 1.2f;
+	/// <summary>
+	/// Seconds a tutorial line that waits for nothing (TIME_OVER) stays up.
+	/// </summary>
+	private const float TUTO_MENT_TIME = 2f;
 
     public AnyMapAtPos[] anyMapsForBeginner = { new AnyMapAtPos(3, 10f), new AnyMapAtPos(4, 10f), new AnyMapAtPos(5, 5f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(6, 0f), new AnyMapAtPos(7, 0f) };
     public AnyMapAtPos[] anyMapsForNormal = { new AnyMapAtPos(3, 0f), new AnyMapAtPos(4, 0f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(6, 0f), new AnyMapAtPos(7, 0f), new AnyMapAtPos(5, 0f), new AnyMapAtPos(7, 0f) };

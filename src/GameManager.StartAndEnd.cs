@@ -1054,6 +1054,23 @@ public partial class GameManager : MonoBehaviour {
         }
     }
 
+	/// <summary>
+	/// Plays an animation on every bear at the given speed, from the given time.
+	/// </summary>
+	void PlayAni(string aniName, float speed, float time = 0f)
+	{
+		PlayAni(aniName);
+		for (int i = lineNumStart; i < lineNumMax; i++)
+		{
+			if (lineObjs[i] == null)
+			{
+				continue;
+			}
+			lineObjs[i].animation[aniName].speed = speed;
+			lineObjs[i].animation[aniName].time = time;
+		}
+	}
+
     void PlayerLineMove()
     {
         currPlayerPos = playerController.position;
