@@ -111,7 +111,7 @@ public partial class ShopManager : MonoBehaviour {
 				SetTopbarPanel();
 				SetHeartCount();
 				// tempEventIndex picks which congratulation label and popup to use, so both arrays
-				// need at least as many slots as eventList has entries.
+				// need at least as many slots as loginEventNoticeList has entries.
 				shopMissionCongratLabel[tempEventIndex].text = congraStr;
 				shopMissionCongratGo[tempEventIndex].SetActive(true);
 				tempEventIndex++;
@@ -628,7 +628,7 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The loop assumes exactly five played characters, so playCharacterArray, startCharSprite and
+	/// The loop assumes exactly five played characters, so charStartNum, startCharSprite and
 	/// related arrays need at least five entries.
 	/// </summary>
 	void AfterCostumeImageEffect()

@@ -25,7 +25,7 @@ public partial class ShopManager : MonoBehaviour
 		SetTopbarPanel();
 		
 		for(int i=0; i<5; i++){
-			// Slot i shows the character at mCharNameNum[i]: its name with the equipped costume
+			// Slot i shows the character at charStartNum[i]: its name with the equipped costume
 			// appended, and its current level.
 			int level = dataInstance.charLevel[dataInstance.charStartNum[i]];
 			
@@ -88,8 +88,8 @@ public partial class ShopManager : MonoBehaviour
 			if( all == false && i != shopEndState)
 				continue;
 			
-			// itemStackLabel may have more slots than mItem has entries, and this guard stops the
-			// equip pass at the end of mItem.
+			// itemStackLabel may have more slots than itemStock has entries, and this guard stops the
+			// equip pass at the end of itemStock.
 			if(i >= dataInstance.itemStock.Length)
 				break;
 
@@ -163,7 +163,7 @@ public partial class ShopManager : MonoBehaviour
 			}
 		}
 		
-		// Unlike the first loop, this one has no mItem.Length guard, so mItem must be at least as
+		// Unlike the first loop, this one has no itemStock.Length guard, so itemStock must be at least as
 		// long as itemStackLabel.
 		for(int i=0; i < shopItemView.itemStackLabel.Length; i++)
 		{
@@ -434,7 +434,7 @@ public partial class ShopManager : MonoBehaviour
 			{
 				dataInstance.userHeart--;
 				
-				// Dropping from 5 to 4 hearts starts the regen timer one mTenMin from now. The
+				// Dropping from 5 to 4 hearts starts the regen timer one heartInterval from now. The
 				// timer is saved under a per-user key so it survives a restart.
 				if(dataInstance.userHeart == 4)
 				{
@@ -1103,7 +1103,7 @@ public partial class ShopManager : MonoBehaviour
 					string[] splitItems = dataInstance.inviteRewardSteps[i].items.Split(',');
 					
 					// An item entry starting with "c" uses its first four characters as the
-					// sprite. Otherwise characters 1 to 2 index mShopOutItemDescs and everything
+					// sprite. Otherwise characters 1 to 2 index itemName and everything
 					// from character 4 on is the quantity.
 					if(splitItems[0].Substring(0,1) == "c")
 					{

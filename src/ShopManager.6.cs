@@ -243,7 +243,7 @@ public partial class ShopManager : MonoBehaviour {
 		if (Debug.isDebugBuild) {
 			Debug.Log("================================ SP inGacha : " + A.k.asf.userSocialPoint.ToString() );
 		} 
-		shopGachaView.socialPointLabel.text = A.k.asf.userSocialPoint.ToString();//SocialPoint
+		shopGachaView.socialPointLabel.text = A.k.asf.userSocialPoint.ToString();
 		CheckGachaTime();
 		for (int i=0; i<shopGachaView.bottomItemCountLabel.Length; i++) {
 			// The bottom row of gacha labels shows items 4 and up of itemStock, so labels[i] is itemStock[i+4].

@@ -304,7 +304,7 @@ public partial class ShopManager : MonoBehaviour {
 	void SetCostumeSlot(int charNum) {
 		for (int i = 1; i <= shopCostumeView.costumeSlot.Length; i++) {
 			// costumeStatus 2 hides the slot outright; 1 means on sale; 0 without ownership shows
-			// empty. Ownership in costumeBuyList wins over status 1.
+			// empty. Ownership in costumeOwned wins over status 1.
 			if ((int)dataInstance.costumeStatus[charNum, i] == 2) {
 				shopCostumeView.costumeSlot[i-1].SetEmpty();
 				continue;
