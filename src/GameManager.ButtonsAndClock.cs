@@ -62,7 +62,7 @@ public partial class GameManager : MonoBehaviour
                 return;
         }
 
-        int skillBtnIndex = (int)dataInstance.charBtnIndex[charNum];
+        int skillBtnIndex = dataInstance.charBtnIndex[charNum];
         int getTextureNum = charNum;
 
         if (Debug.isDebugBuild)
@@ -268,7 +268,7 @@ public partial class GameManager : MonoBehaviour
             {
                 dataInstance.asPausedFocusGame = false;
 
-                // If the app stayed in the background longer than gameTimePlayTime (both values
+                // If the app stayed in the background longer than maxAwayTime (both values
                 // are in ticks), the run is dropped. All objects are despawned, and
                 // skipNextExitPlay sends the flow to the Loading scene instead of the shop.
                 if (dataInstance.gameTimePause + dataInstance.maxAwayTime.Ticks < dataInstance.GetCurrentTime().Ticks)
@@ -309,7 +309,7 @@ public partial class GameManager : MonoBehaviour
                 if (currTime >= timeMax)
                     currTime = timeMax;
 
-                timeProgressBar.value = currTime / (float)timeMax;
+                timeProgressBar.value = currTime / timeMax;
                 timeLabel.text = ((int)currTime).ToString();
            }
         }
@@ -831,7 +831,7 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(0f);
 
         Transform fxTrans = spawnPools.spawnPoolParticle.Spawn(
-                bubbleBounce.fxPrefabs[(int)dataInstance.textureUsedInGame[colorNum]],
+                bubbleBounce.fxPrefabs[dataInstance.textureUsedInGame[colorNum]],
                 target.position,
                 Quaternion.Euler(new Vector3(300f, 0f, 0f)));
 

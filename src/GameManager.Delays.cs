@@ -97,7 +97,7 @@ public partial class GameManager : MonoBehaviour
 		}
 
 		// bonusTime is added only when isCheckpointBonus is set, otherwise zero.
-		float bonusTime = dataInstance.isCheckpointBonus ? (float)dataInstance.checkpointBonusTime : 0f;
+		float bonusTime = dataInstance.isCheckpointBonus ? dataInstance.checkpointBonusTime : 0f;
 		Timeup(timeUpArray[tempTimeUpIndex] + itemPlusTime + bonusTime);
 
 		if (itemPlusTime > 0f)

@@ -681,7 +681,7 @@ public partial class GameManager : MonoBehaviour {
 					tempDuduComboNum -= comboStep - needComboMax;
 				}
 
-				float feverAdd = isTutoFever ? tempDuduComboNum / 2f : (float)tempDuduComboNum / (float)needComboMax;
+				float feverAdd = isTutoFever ? tempDuduComboNum / 2f : (float)tempDuduComboNum / needComboMax;
 				currFeverbarFSM.Fsm.Variables.GetFsmFloat ("addValue").Value = feverAdd;
 				currFeverbarFSM.Fsm.Event ("ADD FEVER");
 

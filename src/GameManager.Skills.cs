@@ -238,13 +238,13 @@ public partial class GameManager : MonoBehaviour {
 	/// </summary>
 	int MoreComboScoreMini(){
 		ObscuredInt[] miniScoreArray = dataInstance.comboLaneScore;
-		int num;
+		int index;
 		if(comboNum / 10 >= dataInstance.comboLaneScore.Length){
-			num = dataInstance.comboLaneScore.Length - 1;
+			index = dataInstance.comboLaneScore.Length - 1;
 		} else{
-			num = comboNum / 10;
+			index = comboNum / 10;
 		}
-		int score = miniScoreArray[num];
+		int score = miniScoreArray[index];
 		return score;
 	}
 
@@ -359,7 +359,7 @@ public partial class GameManager : MonoBehaviour {
 	IEnumerator WildGogoEnd(){
 		// Waits 0.1 s less than the configured duration, so the end label shows before the full
 		// time runs out.
-		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[0]] - 0.1f);
+		yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.charLevel[0]] - 0.1f);
 		playerState = PLAYER_STATE.WILD_GOGO_END;
 		ingameUiManager.ReplaceWildEndLabel(textureNum);
 		yield return new WaitForSeconds(ingameUiManager.durationGogoEnd);
@@ -401,7 +401,7 @@ public partial class GameManager : MonoBehaviour {
 		if(isSound) {bgmManager.CharSound(charNum, 0);}
 		playerMove.ApplyTotoSpeed(true);
 		totoSpeedBlur.SetActive(true);
-		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]]);
+		yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.charLevel[2]]);
 
 		totoSpeedBlur.SetActive(false);
 		TailOrNotTail(true);
@@ -470,7 +470,6 @@ public partial class GameManager : MonoBehaviour {
 	void ApplyMumuCoinBubble(int charNum){
 		skillActive[charNum] = false;
 		
-		Vector3 zeroConst = Vector3.zero;
 		// The coin position is used only when the row is READY with a stored coin position in
 		// front of the incoming row: the shot lands on the coin row, and the incoming row turns to
 		// coins when the player reaches it (CrashEvent). In every other case the incoming row's
@@ -502,7 +501,6 @@ public partial class GameManager : MonoBehaviour {
 		}
 		skillActive[charNum] = false;
 
-		Vector3 zeroConst = Vector3.zero;
 		if(crash == CRASH.CRASH ||
 			crash == CRASH.COIN_CRASH ||
 			crash != CRASH.READY ||
@@ -561,9 +559,9 @@ public partial class GameManager : MonoBehaviour {
 			tempPosAfterSkill = playerController.position.z;
 		}
 
-		// Characters 1 and 5 keep their skill effect here; every other character's effect is
+		// MUMU and KIKI keep their skill effect here; every other character's effect is
 		// removed.
-		if(charNum == 1 || charNum == 5){
+		if(charNum == (int)PUZZLERUN_COLOR.MUMU || charNum == (int)PUZZLERUN_COLOR.KIKI){
 		} else {
 			DespawnSkillEffect();
 		}
@@ -579,11 +577,11 @@ public partial class GameManager : MonoBehaviour {
 
 		if(isSound) {BgmManager.Instance.BgmPlay(10, false);}
 		
-		if(isSound) {BgmManager.Instance.CharSound(2, 0);}
+		if(isSound) {BgmManager.Instance.CharSound((int)PUZZLERUN_COLOR.LULU, 0);}
 		
 		// Characters are re-added 0.3 s before the flight ends so they are back in place when the
 		// fly state is cleared.
-		yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[3]] - 0.3f);
+		yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.charLevel[3]] - 0.3f);
 		AddLuluAfterLuluFlying();
 
 		yield return new WaitForSeconds(0.3f);
@@ -596,13 +594,13 @@ public partial class GameManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.7f);
 		PlayAni("walk");
-		SkillOverProc(2);
+		SkillOverProc((int)PUZZLERUN_COLOR.LULU);
 
 		if(isSound) {BgmManager.Instance.BgmPlay(bgmIndex, true);}
 	}
 
 	void ApplyLuluGround(){
-		if(!skillActive[2]) 	return;
+		if(!skillActive[(int)SKILL.FLY]) 	return;
 
 		PlayAni("walk");
 		luluSpeedBlur.SetActive(false);
@@ -634,7 +632,7 @@ public partial class GameManager : MonoBehaviour {
 			shieldState = USEITEM_STATE.USING;
 			SpawnShieldAll();
 		}
-		skillActive[2] = false;
+		skillActive[(int)SKILL.FLY] = false;
 		CheckSkillReady(2);
 	}
 
@@ -650,7 +648,7 @@ public partial class GameManager : MonoBehaviour {
 				if(i == lineNumStart){
 					tempFlyTail = parrotTail;
 				}
-			StartCoroutine(DespawnFlyTail(parrotTail, (float)dataInstance.skillSeconds[dataInstance.charLevel[3]]));
+			StartCoroutine(DespawnFlyTail(parrotTail, dataInstance.skillSeconds[dataInstance.charLevel[3]]));
 		}
 	}
 
@@ -684,8 +682,8 @@ public partial class GameManager : MonoBehaviour {
 		freezePanel.SetActive(true);
 		TweenAlpha.Begin(freezeTexture.gameObject, 0.3f, 0.16f);
 		if(feverPhase == 3) {
-			StartCoroutine(CheckFeverTime((float)dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f));
-			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f);
+			StartCoroutine(CheckFeverTime(dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f));
+			yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.freezeSeconds[3]] - 4.5f);
 		} else {
 			StartCoroutine(CheckFeverTime((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2));
 			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[4]] - 2);
@@ -771,7 +769,7 @@ public partial class GameManager : MonoBehaviour {
 	public void ClickBtnShield(){
 		// The shield is blocked while character 2's skill is active, while it is already up,
 		// outside INGAME_GO, and in the player states between IN_GAME and OUT_GAME.
-		if(skillActive[2] || shieldState == USEITEM_STATE.USING ||
+		if(skillActive[(int)SKILL.FLY] || shieldState == USEITEM_STATE.USING ||
 			gameStage != GAME_STAGE.INGAME_GO ||
 			(playerState > PLAYER_STATE.IN_GAME && playerState < PLAYER_STATE.OUT_GAME)){
 			
@@ -882,9 +880,9 @@ public partial class GameManager : MonoBehaviour {
 			topViewExpLabel.text = "MAX";
 			topViewExpBar.value = 0f;
 		}else{
-			float tResult = (A.k.asf.userExp / (float)A.k.asf.levelUpExp[A.k.asf.userLevel] * 100f);
+			float tResult = (A.k.asf.userExp / A.k.asf.levelUpExp[A.k.asf.userLevel] * 100f);
 			topViewExpLabel.text = ((int)tResult).ToString() + " %";
-			topViewExpBar.value = A.k.asf.userExp / (float)A.k.asf.levelUpExp[A.k.asf.userLevel];
+			topViewExpBar.value = A.k.asf.userExp / A.k.asf.levelUpExp[A.k.asf.userLevel];
 		}
 	}
 
@@ -963,8 +961,8 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	void CheckCostumeReady(){
-		if((int)textureNum == 0){
-			if(A.k.asf.charCostume[0] == 1){
+		if(textureNum == PUZZLERUN_COLOR.TOTO){
+			if(A.k.asf.charCostume[(int)PUZZLERUN_COLOR.TOTO] == 1){
 				playerMove.ApplyAliceTotoSpeed(true);
 			} else {
 				playerMove.ApplyAliceTotoSpeed(false);

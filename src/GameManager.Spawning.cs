@@ -67,7 +67,7 @@ public partial class GameManager : MonoBehaviour
     {
       if(lineObjs[i] != null)
       {
-        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[(int)A.k.asf.textureUsedInGame[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
+        Transform tempFxTrans = spawnPools.spawnPoolParticle.Spawn(skillEffects.fxPrefabs[A.k.asf.textureUsedInGame[(int)textureNum]], lineObjs[i].transform.position, Quaternion.identity);
         AttachParent(tempFxTrans, skillEffects.whoParent);
         // The MUMU effect despawns itself on a timer. Other effects persist as the lane's dust and
         // replace any earlier one in that lane.
@@ -122,7 +122,7 @@ public partial class GameManager : MonoBehaviour
     }
     else
     {
-      // The integer Range excludes its maximum, so this picks one of colorOrder slots 0..4.
+      // The integer Range excludes its maximum, so this picks one of charStartNum slots 0..4.
       textureColorIndex = UnityEngine.Random.Range(0, 5);
       preTextureNum = textureNum = (PUZZLERUN_COLOR)A.k.asf.charStartNum[textureColorIndex];
     }
@@ -532,7 +532,7 @@ public partial class GameManager : MonoBehaviour
 
       int tempColor;
       // tutoBubble is indexed relative to lineNumStart, so it assumes exactly three lanes.
-      tempColor = tempColor = tutoBubble[i-lineNumStart];
+      tempColor = tutoBubble[i-lineNumStart];
 
       if(playerState==PLAYER_STATE.FEVER && comboStep > (int)PLAYER_GROUP.NONE)
       {

@@ -140,7 +140,7 @@ public partial class GameManager : MonoBehaviour {
 
     void SetMapProperty()
     {
-        int playerLevel = (int)A.k.asf.playerLevel;
+        int playerLevel = A.k.asf.playerLevel;
 
         // The event additions are reset first so a level without an event adds nothing. A player
         // level outside both cases keeps the previous anyMapsAt1000M.
@@ -682,7 +682,7 @@ public partial class GameManager : MonoBehaviour {
                     case (int)PUZZLERUN_COLOR.BLACK:
                     case (int)PUZZLERUN_COLOR.BLUE:
                     case (int)PUZZLERUN_COLOR.RED:
-                        timeMax += (int)A.k.asf.costumeTimeBonus[dataInstance.charStartNum[s], A.k.asf.charCostume[dataInstance.charStartNum[s]]];
+                        timeMax += A.k.asf.costumeTimeBonus[dataInstance.charStartNum[s], A.k.asf.charCostume[dataInstance.charStartNum[s]]];
                         if (Debug.isDebugBuild)
                         {
                             Debug.Log("===================== costumeBonus : time - " + (PUZZLERUN_COLOR)dataInstance.charStartNum[s]);
@@ -808,13 +808,13 @@ public partial class GameManager : MonoBehaviour {
 
         dataInstance.resultScore = playerMove.score;
         dataInstance.resultCoin = coinCount;
-        dataInstance.distance = (int)playerMove.meter;
+        dataInstance.distance = playerMove.meter;
         dataInstance.maxCombo = comboTotalNum;
         dataInstance.UpdateResultBonus();
         // Level bonus is the raw score times the rate for the user's level, read as parts per
         // thousand and truncated. A score of 12,000 with a rate of 50 gives 12000 * 50 / 1000 =
         // 600 bonus points.
-        dataInstance.levelBonus = (int)((int)dataInstance.resultScore * (float)dataInstance.levelBonusRates[dataInstance.userLevel] / 1000f);
+        dataInstance.levelBonus = (int)(dataInstance.resultScore * (float)dataInstance.levelBonusRates[dataInstance.userLevel] / 1000f);
         dataInstance.resultBonusScore += dataInstance.levelBonus; //처음 fbLevelBonus을 위해 exp 누적치 1회 계산
         // The total includes the bonus added by UpdateResultBonus plus the level bonus, so the
         // best-score check and the reward both use the boosted figure rather than the raw run
@@ -822,7 +822,7 @@ public partial class GameManager : MonoBehaviour {
         resultTotalScore = dataInstance.resultScore + dataInstance.resultBonusScore;
 
         // The best record is replaced only when the total strictly beats it. A tie keeps the old
-        // record and leaves isNewBestScore false.
+        // record and leaves recordWithKakaoFlag false.
         if (resultTotalScore > KakaoLocalUser.Instance.extraData.bestScore)
         {
             // The old best is stored before it is overwritten so the result screen can show both
@@ -838,7 +838,7 @@ public partial class GameManager : MonoBehaviour {
                 }
                 // Each of the five slots adds its character code followed by "0", joined with
                 // commas, for example "c1 0,c2 0,..." without the spaces. The order follows
-                // charColorOrder.
+                // charStartNum.
                 KakaoLocalUser.Instance.extraData.combineChar += dataInstance.charCodes[dataInstance.charStartNum[i]] + "0"; //move보정
             }
             KakaoLocalUser.Instance.extraData.bestCombo = dataInstance.maxCombo;
@@ -857,7 +857,7 @@ public partial class GameManager : MonoBehaviour {
             // Reward points are the total score divided by rewardScoreUnit, capped at rewardMax.
             // With a unit of 1,000, a total of 23,500 and a cap of 20, the quotient is 23 and 20
             // is credited. Integer division drops the remainder, and a unit of zero would throw.
-            dataInstance.resultRewardPoint += (resultTotalScore / (int)dataInstance.rewardScoreUnit) > dataInstance.rewardMax ? (int)dataInstance.rewardMax : (resultTotalScore / (int)dataInstance.rewardScoreUnit);
+            dataInstance.resultRewardPoint += (resultTotalScore / dataInstance.rewardScoreUnit) > dataInstance.rewardMax ? dataInstance.rewardMax : (resultTotalScore / dataInstance.rewardScoreUnit);
         }
 
         // Best distance is tracked separately from best score and can improve even when the score
@@ -927,7 +927,7 @@ public partial class GameManager : MonoBehaviour {
         // A positive keepMap with a full line fills every lane in the new range. The lanes get
         // gogo characters during WILD_GOGO and friends otherwise. While skill 2 is active this
         // branch is skipped.
-        if (keepMap > 0 && onStarting == true && skillActive[2] == false)
+        if (keepMap > 0 && onStarting == true && skillActive[(int)SKILL.FLY] == false)
         {
             TailOrNotTail(false);
             for (int i = lineNumStart; i < lineNumMax; i++)
@@ -968,7 +968,7 @@ public partial class GameManager : MonoBehaviour {
                     runDusts[i].gameObject.SetActive(false);
                     walkDusts[i].gameObject.SetActive(false);
                     feverDust[i].SetActive(false);
-                    if (skillActive[2] == true)
+                    if (skillActive[(int)SKILL.FLY] == true)
                     {
                         DespawnFlyTailInDropLine();
                     }
@@ -1083,7 +1083,7 @@ public partial class GameManager : MonoBehaviour {
             currPlayerPos.x = targetPos;
             eLineMove = LINE_MOVE.NONE;
 
-            if (skillActive[2] == false)
+            if (skillActive[(int)SKILL.FLY] == false)
             {
                 PlayAni("walk");
             }

@@ -9,7 +9,7 @@ public partial class GameManager : MonoBehaviour
         // A zero-second wait still defers the rest of the routine by at least one frame.
         yield return new WaitForSeconds(0.0f);
         Transform trans_particle;
-        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[(int)A.k.asf.textureUsedInGame[colorNum]], target.position, Quaternion.identity);
+        trans_particle = spawnPools.spawnPoolParticle.Spawn(crashOther.fxPrefabs[A.k.asf.textureUsedInGame[colorNum]], target.position, Quaternion.identity);
         AttachParent(trans_particle, crashOther.whoParent);
         StartCoroutine(DespawnEffect(spawnPools.spawnPoolParticle, trans_particle, crashOther.despawnTime, crashOther.whoParent));
 
@@ -271,20 +271,20 @@ public partial class GameManager : MonoBehaviour
 		luluFlyEarly = true;
 		// For durations over 2 s, luluFlyEarly stays false until the final 2 s of the flight.
 		// Shorter flights keep it true the whole time.
-		if ((float)dataInstance.skillSeconds[dataInstance.charLevel[2]] > 2f)
+		if (dataInstance.skillSeconds[dataInstance.charLevel[2]] > 2f)
 		{
 			luluFlyEarly = false;
-			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]] - 2f);
+			yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.charLevel[2]] - 2f);
 			luluFlyEarly = true;
 			yield return new WaitForSeconds(2f);
 		}
 		else
 		{
-			yield return new WaitForSeconds((float)dataInstance.skillSeconds[dataInstance.charLevel[2]]);
+			yield return new WaitForSeconds(dataInstance.skillSeconds[dataInstance.charLevel[2]]);
 		}
 
         // Landing runs only if the skill is still active when the flight time runs out.
-        if (skillActive[2])
+        if (skillActive[(int)SKILL.FLY])
             ApplyLuluGround();
     }
 
@@ -312,17 +312,17 @@ public partial class GameManager : MonoBehaviour
 		if (touchGuide[2].activeSelf)
 			touchGuide[2].SetActive(false);
 
-		Transform obj;
+		Transform bear;
 		Transform fx;
 		for (int i = 0; i < lineObjs.Length; i++)
 		{
 			if (lineObjs[i] == null)
 				continue;
 
-			obj = lineObjs[i].transform;
+			bear = lineObjs[i].transform;
 			// The effect is spawned rotated 270° about X. It despawns after the same
 			// pipiFreezeTime as the freeze.
-			fx = spawnPools.spawnPoolParticle.Spawn(pipiFreezeEffect, obj.position, Quaternion.Euler(new Vector3(270, 0, 0)));
+			fx = spawnPools.spawnPoolParticle.Spawn(pipiFreezeEffect, bear.position, Quaternion.Euler(new Vector3(270, 0, 0)));
 			spawnPools.spawnPoolParticle.Despawn(fx, pipiFreezeTime);
 		}
 		
@@ -334,7 +334,7 @@ public partial class GameManager : MonoBehaviour
     {
         yield return new WaitForSeconds(pipiCooltime);
         isPipiCooltime = false;
-        // After the cooldown, skill number 6 is ended.
-        SkillOverProc(6);
+        // After the cooldown, PEPE's skill is ended.
+        SkillOverProc((int)PUZZLERUN_COLOR.PEPE);
     }
 }

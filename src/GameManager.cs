@@ -98,14 +98,14 @@ public partial class GameManager : MonoBehaviour {
     private int uiBtnNumStart;
     public int lineNumMax = 7;
     /// <summary>
-    /// Together with lineNumMaxArray, indexed by the same step: each step gives the first and last
-    /// usable lane, widening from 3..4 at step 0 to 0..7 at step 7, so the two arrays must keep
-    /// equal length.
+    /// Together with lineNumMaxArray, indexed by the same step: each step gives the first usable
+    /// lane and the one past the last, widening from lane 3 alone at step 0 to lanes 0 to 6 at
+    /// step 7, so the two arrays must keep equal length.
     /// </summary>
     private int[] lineNumStartArray = new int[]{ 3, 3, 2, 2, 1, 1, 0, 0 };
     /// <summary>
     /// Paired element by element with lineNumStartArray; for example step 3 opens lanes 2 through
-    /// 5, four lanes wide.
+    /// 4, three lanes wide.
     /// </summary>
     private int[] lineNumMaxArray = new int[]{ 4, 4, 4, 5, 5, 6, 6, 7 };
     private int uiBtnNumMax = 5;
@@ -708,8 +708,8 @@ public partial class GameManager : MonoBehaviour {
         ResetItemValue();
         ResetUIValue();
 
-        // The map is built before the tutorial bubble and the player, and the player is then
-        // placed in lane 3, the middle of the widest 0..7 span.
+        // The map is built before the tutorial bubble and the player, and the player's three
+        // bears are then placed in lanes 2 to 4, around the middle lane 3.
         CreateComingMap(true);
         CreateComingBubbleTuto(1);
     	CreatePlayer(3, false);

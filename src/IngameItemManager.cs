@@ -26,7 +26,7 @@ public class IngameItemManager : MonoBehaviour
             return;
         }
 
-        Transform shCoin = SpawnPools.Instance.spawnCoin.Spawn(coinPrefab, lastCoinPos, Quaternion.identity);
+        SpawnPools.Instance.spawnCoin.Spawn(coinPrefab, lastCoinPos, Quaternion.identity);
     }
 
 

@@ -61,19 +61,19 @@ public class IngameUiManager : MonoBehaviour
             }
             else
             {
-                btnStackNum[i] = (int)A.k.asf.skillStack[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
+                btnStackNum[i] = A.k.asf.skillStack[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
                 btnStackNum[i] += moreSkill ? _gameManager.itemUI.moreSkill : 0;
 
 				Debug.Log("======================== btn " + i + " : " + A.k.asf.charStartNum[i]);
-                // Only the charStartNum values 0 and 13 get an extra from costumeStacks, each behind its own charCostume check.
-                if(A.k.asf.charStartNum[i] == 0) {
-                    if(A.k.asf.charCostume[0] > 0) {
-                        btnStackNum[i] += (int)A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
+                // Only TOTO and SHUSHU get an extra from costumeStacks, each behind its own charCostume check.
+                if(A.k.asf.charStartNum[i] == (int)PUZZLERUN_COLOR.TOTO) {
+                    if(A.k.asf.charCostume[(int)PUZZLERUN_COLOR.TOTO] > 0) {
+                        btnStackNum[i] += A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
                     }
-                } else if(A.k.asf.charStartNum[i] == 13) {
+                } else if(A.k.asf.charStartNum[i] == (int)PUZZLERUN_COLOR.SHUSHU) {
 					Debug.Log("======================== shushuCostume " + A.k.asf.charCostume[A.k.asf.charStartNum[i]]);
-					if(A.k.asf.charCostume[13] == 1) {
-                    	btnStackNum[i] += (int)A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
+					if(A.k.asf.charCostume[(int)PUZZLERUN_COLOR.SHUSHU] == 1) {
+                    	btnStackNum[i] += A.k.asf.costumeStacks[A.k.asf.charStartNum[i], A.k.asf.charCostume[A.k.asf.charStartNum[i]]];
 					}
                 }
             }
@@ -111,13 +111,13 @@ public class IngameUiManager : MonoBehaviour
     {
         if (A.k.asf.isTutorialMode && A.k.asf.tutorialStep == 0)
         {
-            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.charColorGroup[btnNum]];
+            btnOutlineSprite[btnNum].color = charColor[A.k.asf.charColorGroup[btnNum]];
             btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.charName[btnNum] + "0";
             btnSkillNameSprite[btnNum].MakePixelPerfect();
         }
         else
         {
-            btnOutlineSprite[btnNum].color = charColor[(int)A.k.asf.charColorGroup[A.k.asf.charStartNum[btnNum]]];
+            btnOutlineSprite[btnNum].color = charColor[A.k.asf.charColorGroup[A.k.asf.charStartNum[btnNum]]];
             btnSkillNameSprite[btnNum].spriteName = "Sk_" + A.k.asf.charName[A.k.asf.charStartNum[btnNum]] + "0";
             btnSkillNameSprite[btnNum].MakePixelPerfect();
         }
@@ -125,8 +125,7 @@ public class IngameUiManager : MonoBehaviour
 
     public void SetBtnStackLabel(int btnNum)
     {
-        var tempNum = btnStackNum[btnNum];
-        btnStackLabel[btnNum].text = tempNum.ToString();
+        btnStackLabel[btnNum].text = btnStackNum[btnNum].ToString();
     }
 
 	#endregion
@@ -140,7 +139,7 @@ public class IngameUiManager : MonoBehaviour
         {
             if (btnStackNum[i] > 0)
             {
-                skillBarTime[i] = (float)A.k.asf.skillBarSeconds[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
+                skillBarTime[i] = A.k.asf.skillBarSeconds[A.k.asf.charStartNum[i], A.k.asf.charLevel[A.k.asf.charStartNum[i]]];
             }
         }
     }
@@ -172,7 +171,7 @@ public class IngameUiManager : MonoBehaviour
         if (skillBarTime[tempNum] <= 0)
         {
             CalcuBtnStack(tempNum);
-            skillBarTime[tempNum] = (float)A.k.asf.skillBarSeconds[A.k.asf.charStartNum[tempNum], A.k.asf.charLevel[A.k.asf.charStartNum[tempNum]]];
+            skillBarTime[tempNum] = A.k.asf.skillBarSeconds[A.k.asf.charStartNum[tempNum], A.k.asf.charLevel[A.k.asf.charStartNum[tempNum]]];
         }
     }
 
