@@ -520,6 +520,16 @@ public partial class ShopManager : MonoBehaviour
 		
 		Application.LoadLevel("MainGame");
 	}
+
+	/// <summary>
+	/// Starts the run once the loading overlay is gone.
+	/// </summary>
+	private IEnumerator StartGameAfterLoading()
+	{
+		while(d55LoadingFogGo.activeSelf)
+			yield return null;
+		StartGameInNewPanel();
+	}
 	
 	/// <summary>
 	/// shopEndState 21 marks the character-select view; the item tab is kept in endStateBeforeGacha
@@ -825,7 +835,7 @@ public partial class ShopManager : MonoBehaviour
 			
 			// Jewels are added only after the server confirms. On failure the input blocker is
 			// lifted and nothing changes.
-			dataInstance.userJewel += (int)dataInstance.mAchieveReward;
+			dataInstance.userJewel += dataInstance.mAchieveReward;
 			
 			int achieveNum = dataInstance.mOpenAchieveList[tempSendIndex].index;
 			
@@ -861,6 +871,23 @@ public partial class ShopManager : MonoBehaviour
 			if(Debug.isDebugBuild)
 				Debug.Log("===================================achieve Reward Error ");
 		}
+	}
+
+	/// <summary>
+	/// The answer to the achievement reward claimed on entry (FogOffDelay): the jewels are added
+	/// and the achievement is marked claimed.
+	/// </summary>
+	private void OnAchieveCallback(TorretiaNetManager net)
+	{
+		if (!net.isSuccess)
+			return;
+		int achieveNum = dataInstance.daily_achieve_goal_seq - 1;
+		dataInstance.userJewel += dataInstance.mAchieveReward;
+		SaveAchieveState(achieveNum, 1);
+		SetTopbarPanel();
+		achievePopupLabel.text = dataInstance.mAchieveRewardMent + " " + dataInstance.mAchieveReward + " Jewel";
+		achievePopupLabel.gameObject.SetActive(true);
+		achievePopupGo.SetActive(true);
 	}
 	
 	// 저장 및 수정 부분
