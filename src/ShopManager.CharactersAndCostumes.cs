@@ -613,25 +613,25 @@ public partial class ShopManager : MonoBehaviour {
 	}
 	
 	void SetStartingBtn(PUZZLERUN_COLOR charNum) {
-		int num = (int)charNum;
-		SetSelectCharDesc(num);
+		int charIndex = (int)charNum;
+		SetSelectCharDesc(charIndex);
 		// The first tap on a character only selects it and shows its description; a second tap on
 		// the same character toggles it in the starting lineup.
-		if (shopEndState != num) {
-			shopEndState = num;
+		if (shopEndState != charIndex) {
+			shopEndState = charIndex;
 			return;
 		}
 		// Locked characters cannot join the lineup.
-		if (dataInstance.charLevel[num] <= 0) {
+		if (dataInstance.charLevel[charIndex] <= 0) {
 			return;
 		}
 		for (int i = 0; i < 5; i++) {
-			if (tempStartingNum[i] == num) {
+			if (tempStartingNum[i] == charIndex) {
 				shopSeleectView.startBtnSprite[i].gameObject.SetActive(false);
 				// -1 marks an empty starting slot; a hidden sprite GameObject marks the same state
 				// in the second loop.
 				tempStartingNum[i] = -1;
-				shopSeleectView.selectCheckGo[num].SetActive(false);
+				shopSeleectView.selectCheckGo[charIndex].SetActive(false);
 				return;
 			}
 		}
@@ -639,11 +639,11 @@ public partial class ShopManager : MonoBehaviour {
 			// Fills the first hidden slot; when all five are full, the tap does nothing.
 			if (!shopSeleectView.startBtnSprite[i].gameObject.activeSelf) {
 				int currCostume = dataInstance.charCostume[(int)charNum];
-				shopSeleectView.startBtnSprite[i].spriteName = dataInstance.charName[num] + currCostume.ToString();
+				shopSeleectView.startBtnSprite[i].spriteName = dataInstance.charName[charIndex] + currCostume.ToString();
 				shopSeleectView.startBtnSprite[i].MakePixelPerfect();
 				shopSeleectView.startBtnSprite[i].gameObject.SetActive(true);
-				tempStartingNum[i] = num;
-				shopSeleectView.selectCheckGo[num].SetActive(true);
+				tempStartingNum[i] = charIndex;
+				shopSeleectView.selectCheckGo[charIndex].SetActive(true);
 				for(int j = i; j < 5; j++) {
 					if(tempStartingNum[j] == -1) return;
 				}

@@ -1080,27 +1080,27 @@ public partial class ShopManager : MonoBehaviour
 			for(int i=0; i < inviteRewardGotGo.Length; i++)
 			{
 				int friendCount = 0;
-				int num = 0;
+				int sent = 0;
 				
 				friendCount = dataInstance.inviteRewardSteps[i].num;
 				
 				if(info.step < i)
 				{
 					inviteRewardGotGo[i].SetActive(false);
-					num = 0;
+					sent = 0;
 				}
 				else if(info.step > i)
 				{
 					inviteRewardGotGo[i].SetActive(true);
-					num = friendCount;
+					sent = friendCount;
 				}
 				else if(info.step == i)
 				{
 					inviteRewardGotGo[i].SetActive(false);
-					num = dataInstance.inviteSendCount;
+					sent = dataInstance.inviteSendCount;
 				}
 			
-				inviteRewardNumLabel[i].text = num + "/" + friendCount + " Invite";
+				inviteRewardNumLabel[i].text = sent + "/" + friendCount + " Invite";
 				
 				// Only the first non-zero reward type is shown, checked in this order: jewel,
 				// coin, point, heart, then items.

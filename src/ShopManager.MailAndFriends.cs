@@ -120,7 +120,7 @@ public partial class ShopManager : MonoBehaviour
 			// "@cu" holds a JSON string that is parsed a second time. Each of coin, jewel, point,
 			// heart and items is optional and only added when the key exists.
 			JsonData jsonData = JsonMapper.ToObject(net.result["@cu"].ToString());
-			string text = net.result["msg_complete"].ToString();
+			string message = net.result["msg_complete"].ToString();
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "coin"))
 			{
 				if (Debug.isDebugBuild)
@@ -151,27 +151,23 @@ public partial class ShopManager : MonoBehaviour
 				{
 					Debug.Log("=================================== vote Reward heart : " + jsonData["heart"]);
 				}
-				k data = dataInstance;
-				data.userHeart = (ObscuredInt)((int)data.userHeart + int.Parse(jsonData["heart"].ToString()));
+				dataInstance.userHeart += int.Parse(jsonData["heart"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
 			{
 				// items is a comma list of reward codes, and each code is applied on its own by
 				// AddRewardItem.
-				string[] array = jsonData["items"].ToString().Split(new char[1]
-				{
-					','
-				});
-				for (int i = 0; i < array.Length; i++)
+				string[] codes = jsonData["items"].ToString().Split(',');
+				for (int i = 0; i < codes.Length; i++)
 				{
 					if (Debug.isDebugBuild)
 					{
-						Debug.Log("=================================== loginReward : " + array[i]);
+						Debug.Log("=================================== loginReward : " + codes[i]);
 					}
-					AddRewardItem(array[i]);
+					AddRewardItem(codes[i]);
 				}
 			}
-			shopMissionCongratLabel[0].text = text;
+			shopMissionCongratLabel[0].text = message;
 			shopMissionCongratGo[0].SetActive(true);
 			if (!d25FogGo.activeSelf)
 			{
@@ -198,35 +194,35 @@ public partial class ShopManager : MonoBehaviour
 		{
 			if (item.Substring(0, 1) == "c")
 			{
-				int num = int.Parse(item.Substring(1, 2));
+				int charCode = int.Parse(item.Substring(1, 2));
 				if (item.Substring(3, 1) == "0")
 				{
 					// The character is granted only if it is not owned yet. Setting it to 1 also
 					// runs the achievement check and builds the costume extra.
-					if (dataInstance.charLevel[(int)dataInstance.charCodeArray[num]] > 0)
+					if (dataInstance.charLevel[(int)dataInstance.charCodeArray[charCode]] > 0)
 					{
 						return;
 					}
-					dataInstance.charLevel[(int)dataInstance.charCodeArray[num]] = 1;
-					CheckCharAchieve((int)dataInstance.charColorGroup[(int)dataInstance.charCodeArray[num]]);
-					CreateCostumeCharExtraOne((int)dataInstance.charCodeArray[num]);
+					dataInstance.charLevel[(int)dataInstance.charCodeArray[charCode]] = 1;
+					CheckCharAchieve((int)dataInstance.charColorGroup[(int)dataInstance.charCodeArray[charCode]]);
+					CreateCostumeCharExtraOne((int)dataInstance.charCodeArray[charCode]);
 				}
 				else
 				{
 					// A costume that is already owned returns early, so its achievement is not
 					// counted twice.
-					if (dataInstance.costumeOwned[(int)dataInstance.charCodeArray[num], int.Parse(item.Substring(3, 1))] > 0)
+					if (dataInstance.costumeOwned[(int)dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] > 0)
 					{
 						return;
 					}
-					dataInstance.costumeOwned[(int)dataInstance.charCodeArray[num], int.Parse(item.Substring(3, 1))] = 1;
+					dataInstance.costumeOwned[(int)dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] = 1;
 					CheckCostumeAchieve(int.Parse(item.Substring(3, 1)));
 				}
 			}
 			else
 			{
-				int num2 = int.Parse(item.Substring(1, 2));
-				dataInstance.itemStock[num2] += int.Parse(item.Substring(4));
+				int itemIndex = int.Parse(item.Substring(1, 2));
+				dataInstance.itemStock[itemIndex] += int.Parse(item.Substring(4));
 			}
 		}
 		catch (IndexOutOfRangeException)
@@ -264,9 +260,9 @@ public partial class ShopManager : MonoBehaviour
 		{
 			// Progress is userExp divided by the threshold for the current level. For example, userExp 150
 			// with levelUpExp[userLevel] 600 shows "25 %" and sets the slider to 0.25.
-			float num = (float)k.asf.userExp / (float)k.asf.levelUpExp[k.asf.userLevel] * 100f;
-			shopTopbarView.expLabel.text = ((int)num).ToString() + " %";
-			shopTopbarView.expSlider.value = (float)k.asf.userExp / (float)k.asf.levelUpExp[k.asf.userLevel];
+			float percent = k.asf.userExp / k.asf.levelUpExp[k.asf.userLevel] * 100f;
+			shopTopbarView.expLabel.text = ((int)percent).ToString() + " %";
+			shopTopbarView.expSlider.value = k.asf.userExp / k.asf.levelUpExp[k.asf.userLevel];
 		}
 		if (CheckAchieveState())
 		{
@@ -313,8 +309,8 @@ public partial class ShopManager : MonoBehaviour
 		ES2.Save(k.asf.mailList.Count, mailFilename + k.asf.mailKey);
 		for (int i = 0; i < k.asf.mailList.Count; i++)
 		{
-			string value = JsonMapper.ToJson(k.asf.mailList[i]);
-			ES2.Save(value, mailFilename + k.asf.mailKey + i);
+			string json = JsonMapper.ToJson(k.asf.mailList[i]);
+			ES2.Save(json, mailFilename + k.asf.mailKey + i);
 		}
 	}
 
@@ -336,12 +332,11 @@ public partial class ShopManager : MonoBehaviour
 		// have to name the same stored file.
 		if (ES2.Exists(dataInstance.userKeyPrefix + k.asf.mailKey))
 		{
-			int num = ES2.Load<int>(mailFilename + k.asf.mailKey);
-			for (int i = 0; i < num; i++)
+			int count = ES2.Load<int>(mailFilename + k.asf.mailKey);
+			for (int i = 0; i < count; i++)
 			{
-				string value = ES2.Load<string>(mailFilename + k.asf.mailKey + i);
-				MailInfo item = new MailInfo();
-				item = JsonMapper.ToObject<MailInfo>(value);
+				string json = ES2.Load<string>(mailFilename + k.asf.mailKey + i);
+				MailInfo item = JsonMapper.ToObject<MailInfo>(json);
 				k.asf.mailList.Add(item);
 			}
 		}
@@ -407,8 +402,8 @@ public partial class ShopManager : MonoBehaviour
 
 	private void onMailListCallback(cUIListItem item, int index)
 	{
-		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
-		component.SetMailData(index, OnClickMailSlotBtnCallback);
+		Slot_Rank slot = item.Target.GetComponent<Slot_Rank>();
+		slot.SetMailData(index, OnClickMailSlotBtnCallback);
 	}
 
 	public void OnClickMailSlotBtnCallback(int index, int mailType)
@@ -423,8 +418,7 @@ public partial class ShopManager : MonoBehaviour
 		// is rebuilt.
 		case 12:
 		{
-			k data = dataInstance;
-			data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
+			dataInstance.userHeart += 1;
 			GameMaster.Instance.RequestAcceptHeart(dataInstance.mailList[tempSendIndex].mailSeq, 0);
 			SetHeartCount();
 			responseSno = dataInstance.mailList[tempSendIndex].from;
@@ -445,23 +439,22 @@ public partial class ShopManager : MonoBehaviour
 			break;
 		case 2:
 		{
-			int value3;
+			int socialPoint;
 			// A limitTime heart also grants 5 social points. The same value is sent to the server,
 			// so the local and server totals match.
 			if (dataInstance.mailList[tempSendIndex].limitTime)
 			{
-				value3 = 5;
+				socialPoint = 5;
 				mailPopupLable.text = "Receive the Heart and social points \nand send your friend a Heart.\n(A Facebook message will be sent to your friend.)";
 			}
 			else
 			{
-				value3 = 0;
+				socialPoint = 0;
 				mailPopupLable.text = "A Heart has been received!\nDo you want to send your friend a Heart?\n(A Facebook message will be sent to your friend.)";
 			}
-			k data2 = dataInstance;
-			data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
-			dataInstance.userSocialPoint += value3;
-			GameMaster.Instance.RequestAcceptHeart(dataInstance.mailList[tempSendIndex].mailSeq, value3);
+			dataInstance.userHeart += 1;
+			dataInstance.userSocialPoint += socialPoint;
+			GameMaster.Instance.RequestAcceptHeart(dataInstance.mailList[tempSendIndex].mailSeq, socialPoint);
 			SetHeartCount();
 			responseSno = dataInstance.mailList[tempSendIndex].from;
 			dataInstance.mailList.RemoveAt(tempSendIndex);
@@ -485,7 +478,7 @@ public partial class ShopManager : MonoBehaviour
 				Debug.Log("=================================== mail Reward Success ");
 			}
 			JsonData jsonData = JsonMapper.ToObject(net.result["@cu"].ToString());
-			string text = net.result["msg_gain"].ToString();
+			string message = net.result["msg_gain"].ToString();
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "jewel"))
 			{
 				dataInstance.userJewel += int.Parse(jsonData["jewel"].ToString());
@@ -500,21 +493,17 @@ public partial class ShopManager : MonoBehaviour
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "heart"))
 			{
-				k data = dataInstance;
-				data.userHeart = (ObscuredInt)((int)data.userHeart + int.Parse(jsonData["heart"].ToString()));
+				dataInstance.userHeart += int.Parse(jsonData["heart"].ToString());
 			}
 			if (GameMaster.Instance.JsonDataContainsKey(jsonData, "items"))
 			{
-				string[] array = jsonData["items"].ToString().Split(new char[1]
+				string[] codes = jsonData["items"].ToString().Split(',');
+				for (int i = 0; i < codes.Length; i++)
 				{
-					','
-				});
-				for (int i = 0; i < array.Length; i++)
-				{
-					AddRewardItem(array[i]);
+					AddRewardItem(codes[i]);
 				}
 			}
-			mailPopupAcceptLabel.text = text;
+			mailPopupAcceptLabel.text = message;
 			SetHeartCount();
 			SetTopbarPanel();
 			// This removal depends on tempSendIndex still pointing at the mail that was accepted.
@@ -545,8 +534,7 @@ public partial class ShopManager : MonoBehaviour
 		}
 		else if (tempSelectMailSlotType == 5)
 		{
-			k data = dataInstance;
-			data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
+			dataInstance.userHeart += 1;
 			SetHeartCount();
 			GameMaster.Instance.RequestAcceptHeart(responseSeq, 0);
 			AcceptMailYes();
@@ -585,36 +573,34 @@ public partial class ShopManager : MonoBehaviour
 	/// </summary>
 	public void AcceptAllMail()
 	{
-		List<MailInfo> list = new List<MailInfo>();
-		int num = 0;
+		List<MailInfo> kept = new List<MailInfo>();
+		int socialPoint = 0;
 		for (int i = 0; i < dataInstance.mailList.Count; i++)
 		{
 			if (dataInstance.mailList[i].type == 2)
 			{
 				if (k.asf.mailList[i].limitTime)
 				{
-					num += 5;
+					socialPoint += 5;
 				}
-				k data = k.asf;
-				data.userHeart = (ObscuredInt)((int)data.userHeart + 1);
+				k.asf.userHeart += 1;
 			}
 			else if (dataInstance.mailList[i].type == 12)
 			{
-				k data2 = k.asf;
-				data2.userHeart = (ObscuredInt)((int)data2.userHeart + 1);
+				k.asf.userHeart += 1;
 			}
 			else
 			{
-				list.Add(k.asf.mailList[i]);
+				kept.Add(k.asf.mailList[i]);
 			}
 		}
 		k.asf.mailList.Clear();
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < kept.Count; j++)
 		{
-			k.asf.mailList.Add(list[j]);
+			k.asf.mailList.Add(kept[j]);
 		}
-		dataInstance.userSocialPoint += num;
-		GameMaster.Instance.RequestAcceptHeart(0, num);
+		dataInstance.userSocialPoint += socialPoint;
+		GameMaster.Instance.RequestAcceptHeart(0, socialPoint);
 		SetHeartCount();
 		SetSocialPointLabel();
 		SaveGetMail();
@@ -626,17 +612,17 @@ public partial class ShopManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int heartMails = 0;
 		for (int i = 0; i < dataInstance.mailList.Count; i++)
 		{
 			if (dataInstance.mailList[i].type == 2 || dataInstance.mailList[i].type == 12)
 			{
-				num++;
+				heartMails++;
 			}
 		}
 		// The confirm popup appears only when at least one heart mail exists; other mail types
 		// cannot be accepted in bulk.
-		if (num != 0)
+		if (heartMails != 0)
 		{
 			tempSendIndex = -1;
 			mailPopupLable.text = "If you accept all the Hearts at once,\nyou will not be able to send your friend a Heart.";
@@ -680,25 +666,25 @@ public partial class ShopManager : MonoBehaviour
 
 	private void ItemFriendListCallback(cUIListItem item, int index)
 	{
-		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
-		component.SetData(index, SLOT_TYPE.RANK, delegate(int index2, Slot_Rank slotRank)
+		Slot_Rank slot = item.Target.GetComponent<Slot_Rank>();
+		slot.SetData(index, SLOT_TYPE.RANK, delegate(int friendIndex, Slot_Rank slotRank)
 		{
-			OnClickSendHeartBtnCallback(index2, slotRank, false);
-		}, delegate(int index3, Slot_Rank slotRank)
+			OnClickSendHeartBtnCallback(friendIndex, slotRank, false);
+		}, delegate(int friendIndex, Slot_Rank slotRank)
 		{
-			OnClickProfileBtnCallback(index3, slotRank, false);
+			OnClickProfileBtnCallback(friendIndex, slotRank, false);
 		});
 	}
 
 	private void ItemWorldListCallback(cUIListItem item, int index)
 	{
-		Slot_Rank component = item.Target.GetComponent<Slot_Rank>();
-		component.SetData(index, SLOT_TYPE.WORLDRANK, delegate(int index2, Slot_Rank slotRank)
+		Slot_Rank slot = item.Target.GetComponent<Slot_Rank>();
+		slot.SetData(index, SLOT_TYPE.WORLDRANK, delegate(int friendIndex, Slot_Rank slotRank)
 		{
-			OnClickSendHeartBtnCallback(index2, slotRank, true);
-		}, delegate(int index3, Slot_Rank slotRank)
+			OnClickSendHeartBtnCallback(friendIndex, slotRank, true);
+		}, delegate(int friendIndex, Slot_Rank slotRank)
 		{
-			OnClickProfileBtnCallback(index3, slotRank, true);
+			OnClickProfileBtnCallback(friendIndex, slotRank, true);
 		});
 	}
 
@@ -738,16 +724,16 @@ public partial class ShopManager : MonoBehaviour
 		}
 		shopProfileView.charSprite.spriteName = ((friendData.extraData.myCharName == null) ? ((string)dataInstance.defaultProfileChar) : friendData.extraData.myCharName);
 		shopProfileView.charSprite.MakePixelPerfect();
-		string[] array;
+		string[] combination;
 		if (!string.IsNullOrEmpty(friendData.extraData.combineChar) && friendData.extraData.combineChar.Length > 0)
 		{
-			array = friendData.extraData.combineChar.Split(',');
+			combination = friendData.extraData.combineChar.Split(',');
 		}
 		else
 		{
 			// Without saved combine data, five default parts are shown. charCombi must not be
-			// longer than the array used.
-			array = new string[5]
+			// longer than the combination used.
+			combination = new string[5]
 			{
 				"c000",
 				"c010",
@@ -758,16 +744,16 @@ public partial class ShopManager : MonoBehaviour
 		}
 		for (int i = 0; i < shopProfileView.charCombi.Length; i++)
 		{
-			shopProfileView.charCombi[i].spriteName = array[i] + "_s";
+			shopProfileView.charCombi[i].spriteName = combination[i] + "_s";
 			shopProfileView.charCombi[i].MakePixelPerfect();
 		}
 		shopProfileView.nicknameLabel.text = friendData.extraData.nickname;
 		shopProfileView.bestComboLabel.text = friendData.extraData.bestCombo.ToString("n0");
 		shopProfileView.bestScoreLabel.text = friendData.extraData.bestScore.ToString("n0");
 		shopProfileView.profileImageTexture.mainTexture = defaultProfileImage;
-		string text = friendData.sno.ToString();
+		string sno = friendData.sno.ToString();
 		string profileImageUrl = friendData.extraData.profileImageUrl;
-		shopProfileView.profileImageTexture.mainTexture = LoginManager.Instance.GetProfileImage(text, profileImageUrl, shopProfileView.profileImageTexture);
+		shopProfileView.profileImageTexture.mainTexture = LoginManager.Instance.GetProfileImage(sno, profileImageUrl, shopProfileView.profileImageTexture);
 		shopProfileView.profileImageTexture.MakePixelPerfect();
 		if (k.asf.hspLoginType == HSPCore.HSPLoginType.SUCCESS_LOGIN || k.asf.rankDataList.Count <= 0)
 		{
@@ -785,14 +771,12 @@ public partial class ShopManager : MonoBehaviour
 		d25FogGo.SetActive(false);
 		// The friend is read from appFriends by tempSendIndex, set by the slot's tap.
 		KakaoFriends.Friend friend = KakaoFriends.Instance.appFriends[tempSendIndex];
-		ObscuredString jv = k.asf.saveKeyPrefix;
-		string ls = k.asf.sendHeartKey;
-		string text = KakaoLocalUser.Instance.sno.ToString();
-		string value = friend.sno.ToString();
-		string key = (string)jv + text + ls + value;
+		string mySno = KakaoLocalUser.Instance.sno.ToString();
+		string friendSno = friend.sno.ToString();
+		string key = (string)k.asf.saveKeyPrefix + mySno + k.asf.sendHeartKey + friendSno;
 		string message = "[PuzzleRun] " + KakaoLocalUser.Instance.extraData.nickname + " sent Heart to " + friend.extraData.nickname;
 		KakaoFriends.Instance.SendMessage(friend.extraData.userId, message, OnSendHeartComplete, OnSendHeartError);
-		GameMaster.Instance.RequestSendHeart(value, 1, RequestSendHeartCallback);
+		GameMaster.Instance.RequestSendHeart(friendSno, 1, RequestSendHeartCallback);
 		// The cooldown ends sendHeartInterval after now. It is stored under a key built from both users' sno, so
 		// it survives restarts for each pair.
 		friend.sendHeartTimeTick = k.asf.GetCurrentTime().Ticks + dataInstance.sendHeartInterval.Ticks;
@@ -871,22 +855,21 @@ public partial class ShopManager : MonoBehaviour
 			// Hearts owed are full heartInterval periods since nextHeartTime, plus one for nextHeartTime itself. For example, 25
 			// minutes past nextHeartTime with a 10 minute heartInterval gives 3 hearts, and as 5 minutes of the next
 			// period have passed, the next heart is due in 5 minutes.
-			long num = timeSpan.Ticks / k.asf.heartInterval.Ticks;
-			long num2 = timeSpan.Ticks % k.asf.heartInterval.Ticks;
-			k data = k.asf;
-			data.userHeart = (ObscuredInt)((int)data.userHeart + ((int)num + 1));
+			long periods = timeSpan.Ticks / k.asf.heartInterval.Ticks;
+			long rest = timeSpan.Ticks % k.asf.heartInterval.Ticks;
+			k.asf.userHeart += (int)periods + 1;
 			if (k.asf.userHeart >= 5)
 			{
 				// Past the cap only the hearts up to 5 are reported. For example, from 3 hearts
 				// with 4 owed, 2 are requested. The timer is not saved on this path.
-				int value = (int)num + 1 - ((int)k.asf.userHeart - 5);
+				int granted = (int)periods + 1 - (k.asf.userHeart - 5);
 				k.asf.userHeart = 5;
-				GameMaster.Instance.RequestReward(2, 8, string.Empty, value);
+				GameMaster.Instance.RequestReward(2, 8, string.Empty, granted);
 				return;
 			}
-			k.asf.nextHeartTime = k.asf.GetCurrentTime() + k.asf.heartInterval - new TimeSpan(num2);
+			k.asf.nextHeartTime = k.asf.GetCurrentTime() + k.asf.heartInterval - new TimeSpan(rest);
 			ObscuredPrefs.SetString((string)dataInstance.saveKeyPrefix + KakaoLocalUser.Instance.sno + "heartTime", k.asf.nextHeartTime.Ticks.ToString());
-			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)num + 1);
+			GameMaster.Instance.RequestReward(2, 8, string.Empty, (int)periods + 1);
 		}
 	}
 

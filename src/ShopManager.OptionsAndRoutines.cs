@@ -40,8 +40,8 @@ public partial class ShopManager : MonoBehaviour
 		for (int l = 0; l < 5; l++)
 		{
 			// The sprite name is the charName entry plus the charCostume value for that character.
-			int num = dataInstance.charCostume[dataInstance.charStartNum[l]];
-			shopItemView.startNewSprite[l].spriteName = dataInstance.charName[dataInstance.charStartNum[l]] + num;
+			int costume = dataInstance.charCostume[dataInstance.charStartNum[l]];
+			shopItemView.startNewSprite[l].spriteName = dataInstance.charName[dataInstance.charStartNum[l]] + costume;
 			shopItemView.startNewSprite[l].MakePixelPerfect();
 			shopItemView.startNewLvLabel[l].text = "Lv. " + dataInstance.charLevel[dataInstance.charStartNum[l]];
 		}
@@ -60,8 +60,8 @@ public partial class ShopManager : MonoBehaviour
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = dataInstance.charCostume[dataInstance.charStartNum[i]];
-			shopItemView.startNewSprite[i].spriteName = dataInstance.charName[dataInstance.charStartNum[i]] + num;
+			int costume = dataInstance.charCostume[dataInstance.charStartNum[i]];
+			shopItemView.startNewSprite[i].spriteName = dataInstance.charName[dataInstance.charStartNum[i]] + costume;
 			shopItemView.startNewSprite[i].MakePixelPerfect();
 			shopItemView.startNewLvLabel[i].text = "Lv. " + dataInstance.charLevel[dataInstance.charStartNum[i]];
 		}
