@@ -20,8 +20,8 @@ public class LevelUpView
     {
         // Labels are set before the totals change; levelUpCoin and levelUpJewel are added to userCoin and userJewel locally.
         levelLabel.text = A.k.asf.userLevel.ToString();
-        jewelLabel.text = ((int)A.k.asf.levelUpJewel).ToString();
-        coinLabel.text = ((int)A.k.asf.levelUpCoin).ToString();
+        jewelLabel.text = A.k.asf.levelUpJewel.ToString();
+        coinLabel.text = A.k.asf.levelUpCoin.ToString();
         bonusLabel.text = "+" + (float) A.k.asf.levelBonusRates[A.k.asf.userLevel] / 10 + "%";
 
         A.k.asf.userCoin += (int)A.k.asf.levelUpCoin;

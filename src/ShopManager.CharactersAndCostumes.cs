@@ -135,7 +135,7 @@ public partial class ShopManager : MonoBehaviour {
 					GameMaster.Instance.RequestBuyChar(dataInstance.charName[shopEndState] + "0", useGold, 0, delegate(TorretiaNetManager net) { 
 			              	d40ColGo.SetActive(false);
 			              	if (net.isSuccess) {
-			                   	CheckCharAchieve((int)dataInstance.charColorGroup[shopEndState]);
+			                   	CheckCharAchieve(dataInstance.charColorGroup[shopEndState]);
 			                   	storePopupView.buySuccessGo.SetActive(true);
 			                   	// Local balance and level change only after the server confirms,
 			                   	// so a failed request leaves both untouched.
@@ -171,7 +171,7 @@ public partial class ShopManager : MonoBehaviour {
 					GameMaster.Instance.RequestBuyChar(dataInstance.charName[shopEndState] + "0", 0, useGold, delegate(TorretiaNetManager net) { 
 			              	d40ColGo.SetActive(false);
 			              	if (net.isSuccess) {
-			                   	CheckCharAchieve((int)dataInstance.charColorGroup[shopEndState]);
+			                   	CheckCharAchieve(dataInstance.charColorGroup[shopEndState]);
 			                   	storePopupView.buySuccessGo.SetActive(true);
 			                   	dataInstance.userJewel -= useGold;
 								dataInstance.charLevel[shopEndState]++;
@@ -326,11 +326,11 @@ public partial class ShopManager : MonoBehaviour {
 	void SetCostumeBuyBtn() {
 		// Picking a hidden or unsold, unowned slot reverts to the previously valid tier before the
 		// button is drawn.
-		if ((int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 2 || (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 0)) {
+		if (dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 2 || (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 0)) {
 			if(Debug.isDebugBuild) Debug.Log("================================= noSale slot");
 			shopCostumeTier = prevCostumeTier;
 		}
-		if (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && (int)dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 1) {
+		if (dataInstance.costumeOwned[shopEndState, shopCostumeTier] == 0 && dataInstance.costumeStatus[shopEndState, shopCostumeTier] == 1) {
 			// Costume discounts reuse charSaleValue with the tier as column; column 0 belongs to
 			// the character unlock itself.
 			if (dataInstance.charSaleValue[shopEndState, shopCostumeTier] > 0) {

@@ -479,8 +479,8 @@ public partial class ShopManager : MonoBehaviour {
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedCoin").Value = (int)A.k.asf.coinAdd;
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("addedExp").Value = (int)A.k.asf.expAdd;
 		
-		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = (int)A.k.asf.resultScore;
-		resultView.gameComboPlayMaker.FsmVariables.GetFsmInt("combo_i").Value = (int)A.k.asf.maxCombo;
+		resultView.gameScorePlayMaker.FsmVariables.GetFsmInt("score_i").Value = A.k.asf.resultScore;
+		resultView.gameComboPlayMaker.FsmVariables.GetFsmInt("combo_i").Value = A.k.asf.maxCombo;
 		PlayMakerGlobals.Instance.Variables.GetFsmInt("bestScore").Value = KakaoLocalUser.Instance.extraData.bestScore;
 		
 		resultView.totalScoreLabel.text = "0";
@@ -495,8 +495,8 @@ public partial class ShopManager : MonoBehaviour {
 		resultView.distanceLabel.text = A.k.asf.distance.ToString("n0") + "m";
 		resultView.maxComboLabel.text = A.k.asf.maxCombo.ToString("n0");
 		
-		CheckMaraAchieve((int)A.k.asf.distance);
-		CheckCombosAchieve((int)A.k.asf.maxCombo);
+		CheckMaraAchieve(A.k.asf.distance);
+		CheckCombosAchieve(A.k.asf.maxCombo);
 		CheckGamesAchieve();
 
 		// Mission coins are added as soon as the result screen is set up. Run coins are added
@@ -566,12 +566,12 @@ public partial class ShopManager : MonoBehaviour {
 			if (A.k.asf.isMissionClear.Count > 0)
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
-				LoginManager.Instance.ReportScore((int)dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
+				LoginManager.Instance.ReportScore(dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
 			}
 			else
 			{
 				string str = JsonMapper.ToJson(KakaoLocalUser.Instance.extraData);
-				LoginManager.Instance.ReportScore((int)dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
+				LoginManager.Instance.ReportScore(dataInstance.resultScore + (int)dataInstance.scoreAdd, str, true);
 			}
 			
 			A.k.asf.EndGameReport();

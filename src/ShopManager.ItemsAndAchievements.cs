@@ -1211,7 +1211,7 @@ public partial class ShopManager : MonoBehaviour
 		if(net.isSuccess)
 		{
 			dataInstance.userCoin += (int)dataInstance.friendInviteCoin;
-			dataInstance.userSocialPoint += (int)dataInstance.friendInvitePoint;
+			dataInstance.userSocialPoint += dataInstance.friendInvitePoint;
 			
 			SetSocialPointLabel();
 			

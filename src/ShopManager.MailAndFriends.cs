@@ -61,11 +61,11 @@ public partial class ShopManager : MonoBehaviour
 				}
 				// The first notice in noticeEventList wins over the review reward: if its seq matches recommendNoticeSeq, recommendRewarded is
 				// set to 2 and PopVoteReward is not called on this focus.
-				if (dataInstance.noticeEventList.Count > 0 && (int)dataInstance.recommendNoticeSeq == dataInstance.noticeEventList[0].notice_seq)
+				if (dataInstance.noticeEventList.Count > 0 && dataInstance.recommendNoticeSeq == dataInstance.noticeEventList[0].notice_seq)
 				{
 					dataInstance.recommendRewarded = 2;
 				}
-				else if ((int)dataInstance.recommendRewarded == 1)
+				else if (dataInstance.recommendRewarded == 1)
 				{
 					PopVoteReward();
 				}
@@ -91,7 +91,7 @@ public partial class ShopManager : MonoBehaviour
 	private void PopVoteReward()
 	{
 		dataInstance.recommendRewarded = 2;
-		ObscuredPrefs.SetInt((string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + k.asf.recommendKey, (int)dataInstance.recommendRewarded);
+		ObscuredPrefs.SetInt((string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + k.asf.recommendKey, dataInstance.recommendRewarded);
 		dataInstance.userCoin += (int)dataInstance.reviewCoinValue;
 		shopTopbarView.coinLabel.text = k.asf.userCoin.ToString("n0");
 		shopTopbarView.jewelLabel.text = k.asf.userJewel.ToString("n0");
@@ -199,23 +199,23 @@ public partial class ShopManager : MonoBehaviour
 				{
 					// The character is granted only if it is not owned yet. Setting it to 1 also
 					// runs the achievement check and builds the costume extra.
-					if (dataInstance.charLevel[(int)dataInstance.charCodeArray[charCode]] > 0)
+					if (dataInstance.charLevel[dataInstance.charCodeArray[charCode]] > 0)
 					{
 						return;
 					}
-					dataInstance.charLevel[(int)dataInstance.charCodeArray[charCode]] = 1;
-					CheckCharAchieve((int)dataInstance.charColorGroup[(int)dataInstance.charCodeArray[charCode]]);
-					CreateCostumeCharExtraOne((int)dataInstance.charCodeArray[charCode]);
+					dataInstance.charLevel[dataInstance.charCodeArray[charCode]] = 1;
+					CheckCharAchieve(dataInstance.charColorGroup[dataInstance.charCodeArray[charCode]]);
+					CreateCostumeCharExtraOne(dataInstance.charCodeArray[charCode]);
 				}
 				else
 				{
 					// A costume that is already owned returns early, so its achievement is not
 					// counted twice.
-					if (dataInstance.costumeOwned[(int)dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] > 0)
+					if (dataInstance.costumeOwned[dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] > 0)
 					{
 						return;
 					}
-					dataInstance.costumeOwned[(int)dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] = 1;
+					dataInstance.costumeOwned[dataInstance.charCodeArray[charCode], int.Parse(item.Substring(3, 1))] = 1;
 					CheckCostumeAchieve(int.Parse(item.Substring(3, 1)));
 				}
 			}

@@ -366,9 +366,9 @@ public partial class ShopManager : MonoBehaviour
 		while (totalCount < 0.9f)
 		{
 			totalCount += 0.02f;
-			myScoreCount += (int)A.k.asf.resultScore * countUnit;
-			myMoneyCount += (int)A.k.asf.resultCoin * countUnit;
-			myExpCount += (int)A.k.asf.resultBaseExp * countUnit;
+			myScoreCount += A.k.asf.resultScore * countUnit;
+			myMoneyCount += A.k.asf.resultCoin * countUnit;
+			myExpCount += A.k.asf.resultBaseExp * countUnit;
 			resultView.totalScoreLabel.text = ((int)myScoreCount).ToString("n0");
 			resultView.coinCountLabel.text = ((int)myMoneyCount).ToString("n0");
 			resultView.gameExpLabel.text = ((int)myExpCount).ToString("n0");
@@ -377,9 +377,9 @@ public partial class ShopManager : MonoBehaviour
 		bgmManager.UI_Score(b: false);
 		// The exact final values are written after the loop, so any rounding or overshoot from the
 		// stepped count is corrected.
-		resultView.totalScoreLabel.text = ((int)A.k.asf.resultScore).ToString("n0");
-		resultView.coinCountLabel.text = ((int)A.k.asf.resultCoin).ToString("n0");
-		resultView.gameExpLabel.text = ((int)A.k.asf.resultBaseExp).ToString("n0");
+		resultView.totalScoreLabel.text = A.k.asf.resultScore.ToString("n0");
+		resultView.coinCountLabel.text = A.k.asf.resultCoin.ToString("n0");
+		resultView.gameExpLabel.text = A.k.asf.resultBaseExp.ToString("n0");
 		yield return new WaitForSeconds(0.4f);
 		ScoreCountOver();
 	}
@@ -395,37 +395,37 @@ public partial class ShopManager : MonoBehaviour
 	private IEnumerator RoutineResultAdCountPlus()
 	{
 		float totalCount = 0f;
-		float myScoreCount = (int)A.k.asf.resultScore;
-		float myMoneyCount = (int)A.k.asf.resultCoin;
-		float myExpCount = (int)A.k.asf.resultBaseExp;
+		float myScoreCount = A.k.asf.resultScore;
+		float myMoneyCount = A.k.asf.resultCoin;
+		float myExpCount = A.k.asf.resultBaseExp;
 		bgmManager.UI_Score(b: true);
 		while (totalCount < 0.9f)
 		{
 			totalCount += 0.02f;
 			// Bonus counters animate only when the bonus is above 2; smaller bonuses jump straight
 			// to the final sum below.
-			if ((int)A.k.asf.resultBonusScore > 2)
+			if (A.k.asf.resultBonusScore > 2)
 			{
-				myScoreCount += (int)A.k.asf.resultBonusScore * countUnit;
+				myScoreCount += A.k.asf.resultBonusScore * countUnit;
 				resultView.totalScoreLabel.text = ((int)myScoreCount).ToString("n0");
 			}
-			if ((int)A.k.asf.resultExtraReward > 2)
+			if (A.k.asf.resultExtraReward > 2)
 			{
-				myMoneyCount += (int)A.k.asf.resultExtraReward * countUnit;
+				myMoneyCount += A.k.asf.resultExtraReward * countUnit;
 				resultView.coinCountLabel.text = ((int)myMoneyCount).ToString("n0");
 			}
-			if ((int)A.k.asf.resultBonusExp > 2)
+			if (A.k.asf.resultBonusExp > 2)
 			{
-				myExpCount += (int)A.k.asf.resultBonusExp * countUnit;
+				myExpCount += A.k.asf.resultBonusExp * countUnit;
 				resultView.gameExpLabel.text = ((int)myExpCount).ToString("n0");
 			}
 			yield return new WaitForSeconds(0.02f);
 		}
 		bgmManager.UI_Score(b: false);
 		// Final labels show base plus bonus, e.g. 1,200 score and a 300 bonus display as 1,500.
-		resultView.totalScoreLabel.text = ((int)A.k.asf.resultScore + (int)A.k.asf.resultBonusScore).ToString("n0");
-		resultView.coinCountLabel.text = ((int)A.k.asf.resultCoin + (int)A.k.asf.resultExtraReward).ToString("n0");
-		resultView.gameExpLabel.text = ((int)A.k.asf.resultBaseExp + (int)A.k.asf.resultBonusExp).ToString("n0");
+		resultView.totalScoreLabel.text = (A.k.asf.resultScore + A.k.asf.resultBonusScore).ToString("n0");
+		resultView.coinCountLabel.text = (A.k.asf.resultCoin + A.k.asf.resultExtraReward).ToString("n0");
+		resultView.gameExpLabel.text = (A.k.asf.resultBaseExp + A.k.asf.resultBonusExp).ToString("n0");
 		yield return new WaitForSeconds(0.2f);
 		ResultRestSetValue();
 	}
@@ -525,7 +525,7 @@ public partial class ShopManager : MonoBehaviour
 			shopMissionLabel.text = ((int)tempMyMissionValue).ToString() + " / " + dataInstance.missionMax.ToString();
 			// Slider value is the current progress over dataInstance.missionMax; a zero missionMax gives an
 			// infinite or NaN value.
-			shopMissionSlider.value = tempMyMissionValue / (float)(int)dataInstance.missionMax;
+			shopMissionSlider.value = tempMyMissionValue / dataInstance.missionMax;
 		}
 	}
 }

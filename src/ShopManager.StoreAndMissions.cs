@@ -150,7 +150,7 @@ public partial class ShopManager : MonoBehaviour {
 	void CheckIngameTutorialComplete(){
 
 		if(dataInstance.isTutorialMode && dataInstance.tutorialStep == 1 && !dataInstance.OnGetTutoReward){
-			GameMaster.Instance.RequestReward(3, 3, string.Empty, (int)dataInstance.tutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
+			GameMaster.Instance.RequestReward(3, 3, string.Empty, dataInstance.tutoRewardCoin, new TorretiaNetManager.Callback(OnTutoRewardCallback));
 			A.k.asf.ShopTutorial = 0;
 			ES2.Save(A.k.asf.ShopTutorial, A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+A.k.asf.ShopTutorialKey);
 			dataInstance.OnGetTutoReward = true;
@@ -606,7 +606,7 @@ public partial class ShopManager : MonoBehaviour {
 		}
 		else if(dataInstance.PlusTutoCoin == 2){
 			dataInstance.PlusTutoCoin = 3;
-			ObscuredPrefs.SetInt (A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + A.k.asf.PlusTutoKey, (int)dataInstance.PlusTutoCoin);
+			ObscuredPrefs.SetInt (A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString () + A.k.asf.PlusTutoKey, dataInstance.PlusTutoCoin);
 			shopMissionCongratGo[0].SetActive(false);
 			shopMissionCongratGo[1].SetActive(false);
 			d25FogGo.SetActive(false);
@@ -677,14 +677,14 @@ public partial class ShopManager : MonoBehaviour {
 			//====== mission count check
 			if(dataInstance.missionCount <dataInstance.MissionMaxCount){
 				dataInstance.missionCount ++;
-				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", (int)dataInstance.missionCount);
+				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionCount", dataInstance.missionCount);
 				dataInstance.ResetMissionIndex();
 				shopMissionLabel.text = dataInstance.myMissionValue.ToString()+" / "+dataInstance.missionMax.ToString();
 				shopMissionSlider.value = (float)dataInstance.myMissionValue/(float)dataInstance.missionMax;
 			}
 			else{
 				dataInstance.missionIndex = -2;
-				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", (int)dataInstance.missionIndex);
+				ObscuredPrefs.SetInt(A.k.asf.saveKeyPrefix+KakaoLocalUser.Instance.sno.ToString()+"missionIndex", dataInstance.missionIndex);
 				CheckMissionResetTime();
 				shopMissionLabel.text = missionCurrBarMent;
 				shopMissionSlider.value = 0f;
@@ -745,13 +745,13 @@ public partial class ShopManager : MonoBehaviour {
 
 		System.DateTime updateTime = A.k.asf.GetCurrentTime();
 	
-		if(updateTime.Hour> (int)A.k.asf.RESET_MISSION_HOUR || updateTime.Hour == (int)A.k.asf.RESET_MISSION_HOUR && updateTime.Minute >= (int)A.k.asf.RESET_MISSION_MINUTE){
+		if(updateTime.Hour> A.k.asf.RESET_MISSION_HOUR || updateTime.Hour == A.k.asf.RESET_MISSION_HOUR && updateTime.Minute >= A.k.asf.RESET_MISSION_MINUTE){
 			A.k.asf.nextMissionTime = new System.DateTime(System.DateTime.Today.AddDays(1).Ticks);
 		}
 		else{
 			A.k.asf.nextMissionTime = new System.DateTime(System.DateTime.Today.Ticks);
 		}
-		A.k.asf.nextMissionTime = new System.DateTime(A.k.asf.nextMissionTime.Year, A.k.asf.nextMissionTime.Month, A.k.asf.nextMissionTime.Day,(int)A.k.asf.RESET_MISSION_HOUR, (int)A.k.asf.RESET_MISSION_MINUTE,0);
+		A.k.asf.nextMissionTime = new System.DateTime(A.k.asf.nextMissionTime.Year, A.k.asf.nextMissionTime.Month, A.k.asf.nextMissionTime.Day,A.k.asf.RESET_MISSION_HOUR, A.k.asf.RESET_MISSION_MINUTE,0);
 
 		A.k.asf.OutputText("nextTime : "+A.k.asf.nextMissionTime.ToString());
 		ObscuredPrefs.SetString("nextMissionTime", A.k.asf.nextMissionTime.Ticks.ToString());
@@ -763,13 +763,13 @@ public partial class ShopManager : MonoBehaviour {
 				A.k.asf.missionMax = A.k.asf.MissionTable[A.k.asf.missionIndex, 1];
 			}
 			else if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==1){
-				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestScore * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestScore * A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
 			else if(A.k.asf.MissionTable[A.k.asf.missionIndex, 0]==2){
-				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestCombo * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestCombo * A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
 			else{
-				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestDistance * (int)A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
+				A.k.asf.missionMax = (KakaoLocalUser.Instance.extraData.bestDistance * A.k.asf.MissionTable[A.k.asf.missionIndex, 1]);
 			}
 			
 		}
@@ -779,7 +779,7 @@ public partial class ShopManager : MonoBehaviour {
 		TimeSpan betweenTime = A.k.asf.nextMissionTime - A.k.asf.GetCurrentTime();
 		if(betweenTime.Ticks < 0){
 			A.k.asf.missionIndex = UnityEngine.Random.Range(0, A.k.asf.MissionTable.GetLength(0));
-			ObscuredPrefs.SetInt(dataInstance.path+"missionIndex", (int)A.k.asf.missionIndex);
+			ObscuredPrefs.SetInt(dataInstance.path+"missionIndex", A.k.asf.missionIndex);
 			A.k.asf.myMissionValue = 0;
 			ObscuredPrefs.SetInt(dataInstance.path+"myMissionValue", (int)A.k.asf.myMissionValue);
 			A.k.asf.onMissionToday = false;
