@@ -465,7 +465,7 @@ public class GameMaster : MonoBehaviour {
 			A.k.asf.userJewel = int.Parse(net.result["user"]["jewel"].ToString());
 			A.k.asf.userCoin = int.Parse(net.result["user"]["coin"].ToString());
 			A.k.asf.userSocialPoint = int.Parse(net.result["user"]["social_point"].ToString());		
-			A.k.asf.userHeart =(ObscuredInt) int.Parse(net.result["user"]["heart"].ToString());			
+			A.k.asf.userHeart = int.Parse(net.result["user"]["heart"].ToString());			
 			
 			A.k.asf.totalPlayCount = int.Parse(net.result["user"]["cm_play_cnt"].ToString());
 			A.k.asf.totalDistance = int.Parse(net.result["user"]["cm_distance"].ToString());

@@ -24,16 +24,16 @@ public class LevelUpView
         coinLabel.text = A.k.asf.levelUpCoin.ToString();
         bonusLabel.text = "+" + (float) A.k.asf.levelBonusRates[A.k.asf.userLevel] / 10 + "%";
 
-        A.k.asf.userCoin += (int)A.k.asf.levelUpCoin;
-        A.k.asf.userJewel += (int)A.k.asf.levelUpJewel;
+        A.k.asf.userCoin += A.k.asf.levelUpCoin;
+        A.k.asf.userJewel += A.k.asf.levelUpJewel;
 
 		heartBonus = 0;
 		
 		// Tops hearts up to 5, and heartBonus records how many were added. For example userHeart 2 gives
 		// a bonus of 3, and userHeart 5 or more gives 0.
-		if(((int)A.k.asf.userHeart) < 5) {
-			heartBonus = 5-((int)A.k.asf.userHeart);
-			A.k.asf.userHeart = (ObscuredInt)5;
+		if(A.k.asf.userHeart < 5) {
+			heartBonus = 5-A.k.asf.userHeart;
+			A.k.asf.userHeart = 5;
 		}
 
         // JSON body of the form {"jewel":J,"coin":C,"heart":H}.
@@ -65,9 +65,9 @@ public class LevelUpView
         }
         else
         {
-            A.k.asf.userCoin -= (int)A.k.asf.levelUpCoin;
-            A.k.asf.userJewel -= (int)A.k.asf.levelUpJewel;
-            A.k.asf.userHeart = (ObscuredInt)((int)A.k.asf.userHeart - heartBonus);
+            A.k.asf.userCoin -= A.k.asf.levelUpCoin;
+            A.k.asf.userJewel -= A.k.asf.levelUpJewel;
+            A.k.asf.userHeart -= heartBonus;
         }
     }
 

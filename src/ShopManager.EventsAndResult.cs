@@ -501,7 +501,7 @@ public partial class ShopManager : MonoBehaviour {
 
 		// Mission coins are added as soon as the result screen is set up. Run coins are added
 		// later, in AfterCostumeImageEffect.
-		A.k.asf.userCoin += (int)A.k.asf.missionCoin;
+		A.k.asf.userCoin += A.k.asf.missionCoin;
 		
 		for (int ii = 0; ii < resultView.startCharSprite.Length; ii++)
 		{

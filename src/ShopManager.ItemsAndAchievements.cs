@@ -1210,7 +1210,7 @@ public partial class ShopManager : MonoBehaviour
 	
 		if(net.isSuccess)
 		{
-			dataInstance.userCoin += (int)dataInstance.friendInviteCoin;
+			dataInstance.userCoin += dataInstance.friendInviteCoin;
 			dataInstance.userSocialPoint += dataInstance.friendInvitePoint;
 			
 			SetSocialPointLabel();

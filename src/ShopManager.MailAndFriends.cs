@@ -92,7 +92,7 @@ public partial class ShopManager : MonoBehaviour
 	{
 		dataInstance.recommendRewarded = 2;
 		ObscuredPrefs.SetInt((string)k.asf.saveKeyPrefix + KakaoLocalUser.Instance.sno + k.asf.recommendKey, dataInstance.recommendRewarded);
-		dataInstance.userCoin += (int)dataInstance.reviewCoinValue;
+		dataInstance.userCoin += dataInstance.reviewCoinValue;
 		shopTopbarView.coinLabel.text = k.asf.userCoin.ToString("n0");
 		shopTopbarView.jewelLabel.text = k.asf.userJewel.ToString("n0");
 		shopMissionCongratLabel[0].text = "You received\n" + dataInstance.reviewCoinValue + " Coins for review.";

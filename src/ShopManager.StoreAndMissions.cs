@@ -732,7 +732,7 @@ public partial class ShopManager : MonoBehaviour {
 			dataInstance.myMissionValue = dataInstance.missionMax;
 			dataInstance.missionIndex = -1;
 			// The reward is paid here, once; the mission view only shows it.
-			A.k.asf.userCoin += (int)dataInstance.LastMissionReward;
+			A.k.asf.userCoin += dataInstance.LastMissionReward;
 			GameMaster.Instance.RequestReward(3, 10, string.Empty, (int)dataInstance.LastMissionReward);
 		}
 

@@ -622,7 +622,7 @@ public partial class ShopManager : MonoBehaviour {
 			if(Debug.isDebugBuild) Debug.Log("=================================== tutoReward success ");
 			
 			// On success the tutorial coins are added and the ticket count is set to 5.
-			dataInstance.userCoin += (int)dataInstance.tutoRewardCoin;
+			dataInstance.userCoin += dataInstance.tutoRewardCoin;
 			SetTopbarPanel();
 			dataInstance.userHeart = 5;
 
